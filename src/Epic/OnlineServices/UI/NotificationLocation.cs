@@ -1,0 +1,13 @@
+namespace Epic.OnlineServices.UI
+{
+	/// <summary>
+	/// TopLeft is 0, so an unset location places notifications top left.
+	/// </summary>
+	public enum NotificationLocation
+	{
+		TopLeft,
+		TopRight,
+		BottomLeft,
+		BottomRight
+	}
+}

@@ -1,0 +1,8 @@
+using Prinelix.Infrastructure;
+using EasPlatformService;
+using UnityEngine;
+
+public class GdkBadWordsUtility
+{
+
+}

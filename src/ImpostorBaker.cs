@@ -1,0 +1,9 @@
+using AmplifyImpostors;
+using UnityEngine;
+
+public class ImpostorBaker : MonoBehaviour
+{
+	public GameObject ObjectToBake;
+
+	private AmplifyImpostor _amplify;
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Prinelix.AccountServices
+{
+    /// <summary>
+    /// Empty component with no members.
+    /// </summary>
+    public class GdkAchievements : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,13 @@
+using Steamworks;
+using UnityEngine;
+using Prinelix.Events;
+
+namespace Prinelix.AccountServices
+{
+    /// <summary>
+    /// Empty component with no members.
+    /// </summary>
+    public class SteamWorkshop : MonoBehaviour
+    {
+    }
+}

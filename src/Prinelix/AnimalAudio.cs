@@ -1,0 +1,7 @@
+namespace Prinelix
+{
+    using UnityEngine;
+    public class AnimalAudio : AnimalAudioBase<LandAnimal>
+    {
+    }
+}

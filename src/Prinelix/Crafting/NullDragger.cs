@@ -1,0 +1,8 @@
+namespace Prinelix.Crafting
+{
+    public class NullDragger : IDragger
+    {
+        public bool CanDrag { get; set; }
+        public IDraggable Draggable { get { return null; } }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Prinelix
+{
+	/// <summary>
+	/// Callback raised with the object a raycast concerns, typed as IBase.
+	/// </summary>
+	public delegate void RaycasterEventHandler(IBase obj);
+}

@@ -1,0 +1,10 @@
+namespace Prinelix.UI
+{
+	/// <summary>
+	/// Carries the number of maps inserted.
+	/// </summary>
+	public class CartographerEventArgs
+	{
+		public int MapsInserted;
+	}
+}

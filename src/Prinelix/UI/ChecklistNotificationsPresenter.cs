@@ -1,0 +1,6 @@
+namespace Prinelix.UI
+{
+  public class ChecklistNotificationsPresenter : NotificationsPresenterBase<ChecklistNotification, NewNotificationEvent<ChecklistNotification>, ChecklistController>
+  {
+  }
+}

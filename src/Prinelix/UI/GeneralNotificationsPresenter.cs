@@ -1,0 +1,6 @@
+namespace Prinelix.UI
+{
+  public class GeneralNotificationsPresenter : NotificationsPresenterBase<LocalizedNotification, NewNotificationEvent<LocalizedNotification>, GeneralNotificationPresenter>
+  {
+  }
+}

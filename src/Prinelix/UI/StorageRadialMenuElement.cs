@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Prinelix.UI
+{
+    public class StorageRadialMenuElement : CustomRadialMenuElement
+    {
+        protected override void Format() { }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Prinelix.UI {
+    /// <summary>
+    /// Concrete rebinding button using a TextMeshPro label.
+    /// </summary>
+    public class TMPInputFieldButtonViewAdapter : InputFieldButtonBase<TMPLabelViewAdapter> { }
+}
