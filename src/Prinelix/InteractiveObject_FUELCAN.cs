@@ -11,6 +11,8 @@ namespace Prinelix
 {
 	/// <summary>
 	/// Any object that holds fuel up to a fixed capacity and can take fuel from another source.
+	/// Refill takes the fuel on offer and returns a float; the amount used or left over depends on
+	/// FuelCapacity and Fuel.
 	/// </summary>
 	public interface IHaveFuel
 	{

@@ -522,19 +522,6 @@ namespace Prinelix
 		bool HasHash(int hash);
 	}
 
-	/// <summary>
-	/// Refill takes the fuel on offer and returns a float; the amount used or left over depends on
-	/// FuelCapacity and Fuel.
-	/// </summary>
-	public interface IHaveFuel
-	{
-		float FuelCapacity { get; }
-
-		float Fuel { get; }
-
-		float Refill(float availableFuel);
-	}
-
 	public interface IHavePosition
 	{
 		Vector3 Position { get; }

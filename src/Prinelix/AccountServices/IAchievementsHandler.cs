@@ -2,13 +2,6 @@ using Prinelix.Obfuscated.Users;
 
 namespace Prinelix.AccountServices
 {
-    public interface IAchievementsHandler
-    {
-        bool IsAchievementUnlocked(EAchievement achId);
-        void SubmitStats(AccountUserStats stats, bool immediate = false);
-        void UnlockAchievement(EAchievement ach);
-    }
-
     /// <summary>
     /// Handler that does nothing: no achievement is ever reported as unlocked.
     /// </summary>

@@ -2,7 +2,7 @@ using UnityEngine;
 
 namespace Prinelix.Language
 {
-    public class LocalizationTerms
+    public partial class LocalizationTerms
     {
         public static string GetActionTerm(string actionName)
         {
