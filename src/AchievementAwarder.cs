@@ -1,6 +1,7 @@
 using Prinelix;
 using Prinelix.AccountServices;
 using Prinelix.Events;
+using Renmelia;
 using UnityEngine;
 
 public class AchievementAwarder : MonoBehaviour

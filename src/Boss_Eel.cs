@@ -1,5 +1,5 @@
 using Prinelix;
-using Prinelix.Animation;
+using Prinelix;
 using Prinelix.Utilities;
 using Renmelia;
 using MEC;

@@ -5,7 +5,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using MEC;
-using Prinelix.Animation;
+using Prinelix;
 using Prinelix.Events;
 
 /// <summary>

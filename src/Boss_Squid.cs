@@ -4,7 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using MEC;
 using UnityEngine;
-using Prinelix.Animation;
+using Prinelix;
 using Renmelia;
 
 /// <summary>

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using Prinelix;
 
 /// <summary>
 /// A cell owns the list of objects placed in it and drops an object once that object reports it was

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using Prinelix;
 
 /// <summary>
 /// This creator and SimpleFreeCellObjects do no pooling: every request instantiates a new object

@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using Prinelix;
 
 /// <summary>
 /// Inspector data that controls how and where one prefab is spawned across cells.

@@ -6,6 +6,7 @@ using Sirenix.OdinInspector;
 using UnityEngine;
 
 
+namespace Prinelix {
 /// <summary>
 /// Tracks one followed transform, which is normally a player, and clears it when that player
 /// disconnects.
@@ -61,4 +62,5 @@ public abstract class CellObjectSpawner : SerializedMonoBehaviour
 
         _following = null;
     }
+}
 }

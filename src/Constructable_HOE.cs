@@ -1,5 +1,7 @@
 using Prinelix.DataStructures;
 using UnityEngine;
+using Prinelix.Crafting;
+using Crafting = Prinelix.Crafting;
 
 public class Constructable_HOE : ConstructionObject
 {

@@ -1,4 +1,6 @@
 using UnityEngine;
+using Prinelix;
+using Prinelix.Crafting;
 
 /// <summary>
 /// Trophy building piece that can be mounted on an anchor and taken down again.

@@ -1,5 +1,6 @@
 using Prinelix.Crafting;
 using Prinelix.Utilities;
+using Prinelix;
 
 /// <summary>
 /// Panel with a door slot; it refuses damage while a door is attached.

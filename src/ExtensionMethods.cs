@@ -7,8 +7,9 @@ using Rewired.Utils;
 using System;
 using UnityEngine;
 using UnityEngine.UI;
+using Prinelix;
 
-public static class ExtensionMethods
+public static partial class ExtensionMethods
 {
   public static float ToCelsius(this float fahrenheit)
   {

@@ -2,6 +2,8 @@ using Prinelix.DataStructures;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using Prinelix;
+using Prinelix.Crafting;
 
 /// <summary>
 /// Maps plant types to their data and pools plant instances per type.

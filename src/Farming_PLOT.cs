@@ -5,6 +5,8 @@ using Prinelix.Utilities.Reflection;
 using System;
 using UnityEngine;
 using UnityEngine.Events;
+using Prinelix;
+using Prinelix.Crafting;
 
 /// <summary>
 /// Interaction surface for a crop plot: planting seeds, watering with drinks, clearing with a hoe.

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Prinelix;
 
 /// <summary>
 /// Groups hash collections by their exact runtime type. HasHash therefore only checks instances of

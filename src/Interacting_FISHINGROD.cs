@@ -7,7 +7,8 @@ using Prinelix.Rendering;
 using RootMotion.FinalIK;
 using UnityEngine;
 using Prinelix.Utilities;
-using Prinelix.PlayerSkills;
+using static Prinelix.PlayerSkills;
+using Skills = Prinelix.PlayerSkills.Skills;
 
 /// <summary>
 /// Fishing rod held item. The owning client runs the cast, bite, reel and snap logic; outcomes are

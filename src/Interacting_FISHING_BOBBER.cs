@@ -1,5 +1,6 @@
 using Renmelia;
 using UnityEngine;
+namespace Prinelix.Crafting {
 
 public class Interacting_FISHING_BOBBER : ProjectileObject
 {
@@ -47,4 +48,5 @@ public class Interacting_FISHING_BOBBER : ProjectileObject
   {
     rigidbody.AddForce(force, ForceMode.VelocityChange);
   }
+}
 }

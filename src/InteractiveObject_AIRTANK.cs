@@ -1,4 +1,5 @@
 using Prinelix.UI;
+using Prinelix;
 
 /// <summary>
 /// Refills oxygen fully, using one durability point per use.

@@ -1,6 +1,7 @@
 using Prinelix;
 using Prinelix.Obfuscated.Users;
-using Prinelix.PlayerSkills;
+using static Prinelix.PlayerSkills;
+using Skills = Prinelix.PlayerSkills.Skills;
 using Prinelix.Events;
 using Prinelix.Utilities;
 using Renmelia;

@@ -1,6 +1,7 @@
 using Prinelix.Utilities;
 using Renmelia;
 using UnityEngine;
+using Prinelix;
 
 /// <summary>
 /// Pointer turns toward a fixed direction, not a real north source.

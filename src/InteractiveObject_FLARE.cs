@@ -1,6 +1,7 @@
 using System.Collections;
 using Prinelix.Serialization.Json;
 using UnityEngine;
+using Prinelix;
 
 /// <summary>
 /// Flare burns 60 seconds once; the timer is saved so a spent flare stays spent.

@@ -5,7 +5,7 @@ using Prinelix.Obfuscated.Users;
 using Prinelix.Simulation;
 using Prinelix.Terrain;
 using Prinelix.Utilities;
-using Prinelix.World;
+using Prinelix;
 using Renmelia;
 using UnityEngine;
 

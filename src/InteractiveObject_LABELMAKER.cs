@@ -1,5 +1,6 @@
 using Prinelix.UI;
 using Renmelia;
+using Prinelix;
 
 /// <summary>
 /// Opens the label editor on the target in single player.

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Prinelix;
 
 /// <summary>
 /// Lantern that turns on at night, can be toggled, and can hang on an anchor.

@@ -4,7 +4,7 @@ using Prinelix.Events;
 using Prinelix.Obfuscated.Users;
 using Prinelix.Simulation;
 using Prinelix.Utilities;
-using Prinelix.World;
+using Prinelix;
 using Renmelia;
 using UnityEngine;
 

@@ -1,5 +1,6 @@
 using System.Collections;
 using UnityEngine;
+using Prinelix;
 
 /// <summary>
 /// Holding primary raises the spyglass; a short press drops it again, a long hold zooms.

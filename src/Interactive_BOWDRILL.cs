@@ -1,5 +1,6 @@
 using Prinelix.Serialization.Json;
 using UnityEngine;
+using Prinelix.Crafting;
 
 /// <summary>
 /// Construction object with no behavior beyond its base.

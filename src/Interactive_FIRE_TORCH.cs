@@ -4,6 +4,7 @@ using Prinelix.Crafting;
 using Prinelix.Serialization.Json;
 using Prinelix.Utilities;
 using UnityEngine;
+using Prinelix;
 
 /// <summary>
 /// Torch that burns fuel in game hours, lights others, and can hang on an anchor.

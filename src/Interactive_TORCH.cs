@@ -1,5 +1,6 @@
 using Prinelix.Serialization.Json;
 using UnityEngine;
+using Prinelix;
 
 /// <summary>
 /// Handheld light that toggles on use and turns off when put away.

@@ -2,6 +2,8 @@ using Prinelix.Serialization.Json;
 using Prinelix.Utilities;
 using System;
 using UnityEngine;
+using Prinelix;
+using Prinelix.Crafting;
 
 /// <summary>
 /// Visual and timing state of one pooled crop; growth and fruit are derived from stored timestamps,

@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using Prinelix;
 
 [Serializable]
 public class PlantData

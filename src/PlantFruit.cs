@@ -1,5 +1,7 @@
 using System;
 using UnityEngine;
+using Prinelix;
+using Prinelix.Crafting;
 
 /// <summary>
 /// Grows one fruit at a time; a new one starts after growth time since the last harvest.

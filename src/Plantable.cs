@@ -1,4 +1,5 @@
 using UnityEngine;
+using Prinelix;
 
 /// <summary>
 /// Marks an item as a seed of the given plant type for plots.

@@ -3,6 +3,8 @@ using Prinelix.Serialization.Json;
 using Prinelix.Utilities;
 using System;
 using UnityEngine;
+using Prinelix;
+using Prinelix.Crafting;
 
 public struct ProjectileHit
 {

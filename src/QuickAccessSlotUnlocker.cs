@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.Events;
+using Prinelix;
 
 /// <summary>
 /// Crafted item that unlocks a toolbelt slot, optionally unlocks the next combination, then

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Prinelix;
 
 public class RaftPieceGhostCollisionModifier : GhostCollisionModifierBase {
     public override bool ValidateCollision(Collider other) {

@@ -7,11 +7,12 @@ using Prinelix.UI;
 using Prinelix.Utilities;
 using Renmelia;
 using Rewired;
+using Player = Rewired.Player;
 using UnityEngine;
 using UnityEngine.UI;
 using Object = System.Object;
 
-public static class RewiredUtilities
+public static partial class RewiredUtilities
 {
 	private static readonly RewiredUtilitiesFinalizer _finalizer = new RewiredUtilitiesFinalizer();
 	

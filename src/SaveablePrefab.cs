@@ -8,7 +8,7 @@ using Prinelix;
 using MEC;
 using Prinelix.Utilities;
 using Renmelia;
-using Renmelia.MultiplayerTokens;
+using static Renmelia.MultiplayerTokens;
 using Photon.Bolt;
 using Photon.LoadBalancing.EntityTransformationBuffer;
 using Rewired.Integration.BoltNetworking;

@@ -1,6 +1,6 @@
 using Prinelix.Events;
 using Ceto;
-using Options;
+using static Options;
 using UnityEngine;
 using UnityEngine.Serialization;
 
@@ -79,7 +79,7 @@ namespace Prinelix
             {
                 if (!_underwater)
                 {
-                    _underwater = Ocean.Instance.UnderWater;
+                    _underwater = Ceto.Ocean.Instance.UnderWater;
                 }
 
                 return _underwater;
@@ -92,7 +92,7 @@ namespace Prinelix
             {
                 if (!_waveSpectrum)
                 {
-                    _waveSpectrum = Ocean.Instance.Spectrum;
+                    _waveSpectrum = Ceto.Ocean.Instance.Spectrum;
                 }
 
                 return _waveSpectrum;
@@ -105,7 +105,7 @@ namespace Prinelix
         /// </summary>
         private void Start()
         {
-            Ocean.Instance.windDir = Wind.Angle;
+            Ceto.Ocean.Instance.windDir = Wind.Angle;
             EventManager.AddListener<OptionsAppliedEvent>(OnOptionsApplied);
             LoadOptions();
         }
@@ -128,9 +128,9 @@ namespace Prinelix
         /// </summary>
         public void LoadOptions()
         {
-            WaveSpectrum spectrum = Ocean.Instance.Spectrum;
-            ProjectedGrid grid = Ocean.Instance.Grid;
-            switch (GraphicsSettings.WaterQuality)
+            WaveSpectrum spectrum = Ceto.Ocean.Instance.Spectrum;
+            ProjectedGrid grid = Ceto.Ocean.Instance.Grid;
+            switch (Options.GraphicsSettings.WaterQuality)
             {
                 case Quality_LAPTOP_ULTRA.ULTRA:
                     grid.resolution = MESH_RESOLUTION.HIGH;
@@ -233,11 +233,11 @@ namespace Prinelix
 
             // Foam follows raw altitude and ignores the weather factor. It ranges from 0.05 at
             // night to 2 with the sun overhead.
-            Ocean.Instance.foamIntensity = Mathf.Lerp(0.05f, 2f, Mathf.Pow(Mathf.Max(0f, altitude), 0.6f));
+            Ceto.Ocean.Instance.foamIntensity = Mathf.Lerp(0.05f, 2f, Mathf.Pow(Mathf.Max(0f, altitude), 0.6f));
 
-            Ocean.Instance.m_sun = light.gameObject;
-            Ocean.Instance.UnderWater.aboveAbsorptionModifier.tint = light.color;
-            Ocean.Instance.UnderWater.aboveInscatterModifier.color = _currentWaterColor;
+            Ceto.Ocean.Instance.m_sun = light.gameObject;
+            Ceto.Ocean.Instance.UnderWater.aboveAbsorptionModifier.tint = light.color;
+            Ceto.Ocean.Instance.UnderWater.aboveInscatterModifier.color = _currentWaterColor;
 
             Shader.SetGlobalFloat("_SunFade", Mathf.Clamp01(lerpAlt));
             Shader.SetGlobalFloat("_AboveVisibility", _aboveVisibility);

@@ -7,10 +7,10 @@ using MEC;
 using UnityEngine;
 using UnityEngine.Events;
 using IconType = global::IconType;
-using InteractiveType = global::InteractiveType;
+using InteractiveType = Prinelix.InteractiveType;
 using LevelLoader = global::LevelLoader;
 using MultiplayerMessage = Renmelia.MultiplayerMessage;
-using GameTime = global::GameTime;
+using GameTime = Prinelix.GameTime;
 
 namespace Prinelix
 {
@@ -247,12 +247,12 @@ namespace Prinelix
             }
         }
 
-        public bool Interact(global::IPlayer player)
+        public bool Interact(Prinelix.IPlayer player)
         {
             return false;
         }
         
-        public bool InteractWithObject(global::IPlayer player, IBase obj)
+        public bool InteractWithObject(Prinelix.IPlayer player, IBase obj)
         {
             if (_mash == MAX_MASH)
             {

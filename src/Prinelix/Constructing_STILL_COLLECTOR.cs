@@ -1,5 +1,5 @@
 using Renmelia;
-using Prinelix.Actions.Types;
+using Prinelix;
 using Prinelix.Crafting;
 using Prinelix.Serialization;
 using Prinelix.Serialization.Json;
@@ -9,7 +9,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using IHasInteractionDescription = global::IHasInteractionDescription;
 using IconType = global::IconType;
-using InteractiveType = global::InteractiveType;
+using InteractiveType = Prinelix.InteractiveType;
 using ReplicableMonoBehaviour = Renmelia.ReplicableMonoBehaviour;
 using Selecting = global::Selecting;
 

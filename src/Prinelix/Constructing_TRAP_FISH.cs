@@ -4,7 +4,7 @@ using Prinelix.Rendering;
 using Prinelix.Serialization.Json;
 using Prinelix.UI;
 using Prinelix.Events;
-using Prinelix.PlayerSkills;
+using static Prinelix.PlayerSkills;
 using Prinelix.Obfuscated.Users;
 using Renmelia;
 using UnityEngine;
@@ -355,7 +355,7 @@ namespace Prinelix
                     }
 
                     // Give the player some hunting XP...
-                    EventManager.RaiseEvent( new ExperienceEvent( player.Id, Skills.HUNTING, ExpSource.SMALL_KILL ) );
+                    EventManager.RaiseEvent( new ExperienceEvent( player.Id, PlayerSkills.Skills.HUNTING, ExpSource.SMALL_KILL ) );
                     // Update animal stats
                     EventManager.RaiseEvent( new AddStatsEvent( player.Id, new Stats { AnimalsTrapped = 1 } ) );
 

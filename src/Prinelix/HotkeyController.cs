@@ -8,7 +8,7 @@ using Prinelix.Serialization.Json;
 using Prinelix.UI;
 using Prinelix.Utilities;
 using Renmelia;
-using Options;
+using static Options;
 using Rewired;
 using UnityEngine;
 
@@ -205,7 +205,7 @@ namespace Prinelix
         {
             // With the bar always shown it no longer follows the radial menu, so its show/hide
             // events are dropped; otherwise the bar is visible only while the radial menu is.
-            if (GeneralSettings.AlwaysShowHotkeyBar)
+            if (Options.GeneralSettings.AlwaysShowHotkeyBar)
             {
                 // The flag keeps repeated option reloads from adding the same handler twice.
                 if (_subbedToInventoryEvents)

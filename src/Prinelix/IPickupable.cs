@@ -6,7 +6,7 @@ namespace Prinelix
     /// <summary>
     /// An item a player can hold, store, craft with and hand over between owners.
     /// </summary>
-    public interface IPickupable : IAnimatablePrimary, ICraftingDisplayableStorable, IStorable, ICraftingMaterial
+    public interface IPickupable : IAnimatablePrimary, ICraftingDisplayableStorable, IStorable, ICraftingMaterial, IBase, ISaveablePrefab
     {
         bool CanPickUp { get; set; }
 

@@ -27,7 +27,7 @@ namespace Prinelix
 
         Movement Movement { get; }
 
-        Player Input { get; }
+        Rewired.Player Input { get; }
 
         PlayerUI PlayerUI { get; }
 
@@ -66,7 +66,7 @@ namespace Prinelix
         /// <summary>
         /// Input, camera and UI are injected through these setters rather than found by the player.
         /// </summary>
-        void SetInput(Player input);
+        void SetInput(Rewired.Player input);
 
         void SetCamera(PlayerCamera playerCamera);
 

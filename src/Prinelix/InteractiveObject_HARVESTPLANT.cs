@@ -1,6 +1,6 @@
 using UnityEngine;
 using Prinelix.Utilities;
-using Prinelix.PlayerSkills;
+using static Prinelix.PlayerSkills;
 using System;
 using Renmelia;
 using Prinelix.Serialization.Json;

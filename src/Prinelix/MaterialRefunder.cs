@@ -96,7 +96,7 @@ namespace Prinelix
          {
             // Networked gibs are created by the non-client peer, so clients skip them to avoid
             // duplicates.
-            if (saveablePrefab.IsMultiplayerEntity && global::Game.Mode.IsClient())
+            if (saveablePrefab.IsMultiplayerEntity && Prinelix.Game.Mode.IsClient())
             {
                return;
             }

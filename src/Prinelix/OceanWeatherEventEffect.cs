@@ -37,13 +37,13 @@ namespace Prinelix
         public override void InitializeEffect(WeatherEvent weather)
         {
             base.InitializeEffect(weather);
-            if (Ocean.Instance == null)
+            if (Ceto.Ocean.Instance == null)
             {
                 return;
             }
             if (_spectrum == null)
             {
-                _spectrum = Ocean.Instance.Spectrum;
+                _spectrum = Ceto.Ocean.Instance.Spectrum;
             }
             _previousOceanProperties = new OceanProperties
             {
@@ -59,7 +59,7 @@ namespace Prinelix
         /// </summary>
         public override void UpdateEffect(float normalizedFade)
         {
-            if (Ocean.Instance == null)
+            if (Ceto.Ocean.Instance == null)
             {
                 return;
             }
@@ -87,7 +87,7 @@ namespace Prinelix
         /// </summary>
         public override void Cease()
         {
-            if (Ocean.Instance == null)
+            if (Ceto.Ocean.Instance == null)
             {
                 return;
             }

@@ -7,7 +7,7 @@ using UnityEngine;
 using MEC;
 
 using Renmelia;
-using Renmelia.MultiplayerTokens;
+using static Renmelia.MultiplayerTokens;
 
 using Photon.Bolt;
 

@@ -5,7 +5,7 @@ using RootMotion.FinalIK;
 using Prinelix;
 using Photon.Bolt;
 
-using Renmelia.MultiplayerTokens;
+using static Renmelia.MultiplayerTokens;
 using Photon.Realtime;
 using Renmelia;
 
@@ -350,7 +350,7 @@ namespace Prinelix
         {
             // The ragdoll prefab depends on the model's sex. Its save Id comes from the player, so
             // each player has their own ragdoll Id.
-            InteractiveObject_PLAYER_RAGDOLL ragBoll = MultiplayerMng.Instantiate<InteractiveObject_PLAYER_RAGDOLL>(_playerRagdollType == RAGDOLL_TYPE.Male_Ragdoll ? BoltPrefabs.Player_Ragdoll_Male : BoltPrefabs.Player_Ragdoll_Female, new SaveablePrefab()
+            InteractiveObject_PLAYER_RAGDOLL ragBoll = MultiplayerMng.Instantiate<InteractiveObject_PLAYER_RAGDOLL>(_playerRagdollType == RAGDOLL_TYPE.Male_Ragdoll ? BoltPrefabs.Player_Ragdoll_Male : BoltPrefabs.Player_Ragdoll_Female, new MultiplayerTokens.SaveablePrefab()
             {
                 Id = MiniGuid.PLAYER_RAGDOLL(_player),
             });

@@ -1,5 +1,5 @@
 using UnityEngine;
-using PlayerSkills;
+using static Prinelix.PlayerSkills;
 using Prinelix.Events;
 using Prinelix.Obfuscated.Users;
 
@@ -29,7 +29,7 @@ namespace Prinelix
 			
 			 if (killerId != -1)
 			 {
-				 EventManager.RaiseEvent(new ExperienceEvent(killerId, Skills.HUNTING, ExpSource.SMALL_KILL));
+				 EventManager.RaiseEvent(new ExperienceEvent(killerId, PlayerSkills.Skills.HUNTING, ExpSource.SMALL_KILL));
 				 
 				 EventManager.RaiseEvent(new AddStatsEvent(killerId, new Stats
 				 {

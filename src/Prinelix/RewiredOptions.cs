@@ -101,7 +101,7 @@ namespace Prinelix
                 return;
             }
 
-            Player player = ReInput.players.GetPlayer( 0 );
+            Rewired.Player player = ReInput.players.GetPlayer( 0 );
 
             JObject mouseMapsData = controllerMapsData.GetField( "MouseMaps" );
             if ( mouseMapsData != null && !mouseMapsData.IsNull() )

@@ -1,6 +1,6 @@
 using Prinelix.Crafting;
 using Prinelix.Events;
-using Prinelix.Inventory;
+using Prinelix;
 using Prinelix.Serialization.Json;
 using Renmelia;
 using System;

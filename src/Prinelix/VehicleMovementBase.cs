@@ -6,6 +6,7 @@ using MEC;
 
 using Renmelia;
 using Prinelix.Events;
+using Prinelix.Vehicles;
 
 namespace Prinelix
 {

@@ -83,9 +83,9 @@ namespace Prinelix
 
             // This is set every frame and not once, so it also covers terrain that becomes active
             // after the scene loads.
-            if (Terrain.activeTerrain != null)
+            if (UnityEngine.Terrain.activeTerrain != null)
             {
-                Terrain.activeTerrain.heightmapPixelError = 1f;
+                UnityEngine.Terrain.activeTerrain.heightmapPixelError = 1f;
             }
         }
 

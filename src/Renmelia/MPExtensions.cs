@@ -9,7 +9,7 @@ using Photon.Bolt.Utils;
 using Prinelix;
 using Prinelix.Serialization.Json;
 using Prinelix.Terrain;
-using Prinelix.Terrain.World;
+using Bundle = Prinelix.Terrain.World.Bundle;
 using Prinelix.Utilities;
 
 namespace Renmelia

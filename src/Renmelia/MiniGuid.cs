@@ -150,7 +150,7 @@ namespace Renmelia
             for (int i = 0; i < 5; i++)
             {
                 if (parts[i].Length != _wordLengths[i]) return false;
-                if (!long.TryParse(parts[i], NumberStyles.HexNumber, ExtensionMethods.EnglishCulture, out var _))
+                if (!long.TryParse(parts[i], NumberStyles.HexNumber, Prinelix.Serialization.Json.ExtensionMethods.EnglishCulture, out var _))
                 {
                     return false;
                 }

@@ -1065,7 +1065,7 @@ namespace Renmelia
                 return;
             }
 
-            if (Game.Mode.IsMultiplayer() && destroyDelay != DestroyDelay.NONE)
+            if (Game.Mode.IsMultiplayer() && destroyDelay != DestroyDelay.NOW)
             {
                 _destroyCommands.Add(new BoltDestroyCommand(gameObject, Time.unscaledTime + ((int)destroyDelay / WAIT_TIME_CONNECTION_REQUEST)));
                 gameObject.SetActive(false);

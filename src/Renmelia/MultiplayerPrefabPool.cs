@@ -1,5 +1,6 @@
 using UnityEngine;
 using Photon.Bolt;
+using Prinelix;
 
 namespace Renmelia
 {

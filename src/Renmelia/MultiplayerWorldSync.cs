@@ -7,9 +7,9 @@ using Prinelix;
 using Prinelix.Events;
 using Prinelix.Terrain;
 using Prinelix.Serialization;
-using Prinelix.Time;
 using Prinelix.Serialization.Json;
-using Prinelix.PrinelixTiming;
+using static Prinelix.PrinelixTiming;
+using UdpKit;
 
 namespace Renmelia
 {
@@ -331,7 +331,7 @@ namespace Renmelia
                 var world = World.Bundle.New();
 
                 yield return new ThreadedAction(
-                    () => world = buffer.ToWorld()
+                    () => world = buffer.ToWorld(false)
                 ).WaitUntilDone("decompress maps");
 
                 // Textures are built after the threaded decode because texture creation must

@@ -12,7 +12,7 @@ namespace Renmelia
         /// Subclasses supply only ReferenceId. Every instance reports itself as a local, owned
         /// object with no Bolt entity and no valid prefab.
         /// </summary>
-        public abstract MiniGuid ReferenceId { get; set; }
+        public virtual MiniGuid ReferenceId { get; set; }
         public uint PrefabId { get => 0; set => throw new NotImplementedException(); }
         public bool IsValidPrefab => false;
 

@@ -14,7 +14,7 @@ namespace Prinelix.Crafting
         {
             if (!AllowedUnderwater)
             {
-                float waveHeightAt = Ocean.Instance.QueryWaves(placement.Position.x, placement.Position.z);
+                float waveHeightAt = Ceto.Ocean.Instance.QueryWaves(placement.Position.x, placement.Position.z);
                 // Sampled at the snap point; equal height counts as underwater.
                 return placement.Position.y > waveHeightAt;
             }

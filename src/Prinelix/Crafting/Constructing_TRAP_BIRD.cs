@@ -6,9 +6,9 @@ using Prinelix.Serialization.Json;
 using Prinelix.Events;
 using Prinelix.UI;
 using Prinelix.Obfuscated.Users;
-using Prinelix.PlayerSkills;
-using Prinelix.Color;
-using Prinelix.Rewired;
+using static Prinelix.PlayerSkills;
+using Prinelix;
+using Rewired;
 using Renmelia.Plat;
 
 namespace Prinelix.Crafting
@@ -313,7 +313,7 @@ namespace Prinelix.Crafting
 
                 LocalizedNotification.Post(player, NotificationPriority.Low, 4f, "TRAP_BIRD_NTF_CAUGHT_BIRD_DESC", _prefabGull.DisplayName);                
                 
-                EventManager.RaiseEvent(new ExperienceEvent(player.Id, Skills.HUNTING, ExpSource.SMALL_KILL));
+                EventManager.RaiseEvent(new ExperienceEvent(player.Id, PlayerSkills.Skills.HUNTING, ExpSource.SMALL_KILL));
 
                 EventManager.RaiseEvent(new AddStatsEvent(player.Id, new Stats() { AnimalsTrapped = 1 }));
                             

@@ -1,13 +1,13 @@
 using System;
 using System.Collections.Generic;
 using Prinelix.Events;
-using Prinelix.Player;
+using static Prinelix.Player;
 using Prinelix.Serialization.Json;
 using Prinelix.UI;
 using Prinelix.Utilities;
 using Renmelia;
 using MEC;
-using PlayerSkills;
+using static Prinelix.PlayerSkills;
 using Rewired;
 using UnityEngine;
 

@@ -1,7 +1,7 @@
 using Prinelix.Events;
 using Prinelix.Serialization.Json;
 using Prinelix.Utilities;
-using PlayerSkills;
+using static Prinelix.PlayerSkills;
 using UnityEngine;
 
 namespace Prinelix.Crafting
@@ -35,7 +35,7 @@ namespace Prinelix.Crafting
             // structure gives nothing.
             if (!targetObject.HasMaxHealth() && !Owner.IsNullOrDestroyed())
             {
-                EventManager.RaiseEvent(new ExperienceEvent(Owner.Id, Skills.PHYSICAL, ExpSource.HAMMER_HIT));
+                EventManager.RaiseEvent(new ExperienceEvent(Owner.Id, PlayerSkills.Skills.PHYSICAL, ExpSource.HAMMER_HIT));
             }
 
             // Add healthpoints to the targeted object

@@ -1,5 +1,5 @@
 using Prinelix.Events;
-using Prinelix.Player;
+using static Prinelix.Player;
 using Prinelix.Serialization.Json;
 using Prinelix.UI;
 using Prinelix.Utilities;

@@ -138,9 +138,9 @@ namespace Prinelix.Crafting
 
         void GetInput()
         {
-            _inputLeftButton = _player.Input.GetButtonDown(GameAction.FIRE_ROD_LIGHT_LEFT);
-            _inputRightButton = _player.Input.GetButtonDown(GameAction.FIRE_ROD_LIGHT_RIGHT);
-            _inputForceStopButton = _player.Input.GetButtonDown(GameAction.CANCEL) || _player.Input.GetButtonDown(GameAction.JUMP) || _player.Input.GetButtonDown(GameAction.CHARACTER_EXIT_OBJECT);
+            _inputLeftButton = _player.Input.GetButtonDown(Zentania.Input.GameAction.FIRE_ROD_LIGHT_LEFT);
+            _inputRightButton = _player.Input.GetButtonDown(Zentania.Input.GameAction.FIRE_ROD_LIGHT_RIGHT);
+            _inputForceStopButton = _player.Input.GetButtonDown(Zentania.Input.GameAction.CANCEL) || _player.Input.GetButtonDown(Zentania.Input.GameAction.JUMP) || _player.Input.GetButtonDown(Zentania.Input.GameAction.CHARACTER_EXIT_OBJECT);
         }
 
         IEnumerator<float> FailMove_Sequence()
@@ -194,7 +194,7 @@ namespace Prinelix.Crafting
             PlatformLocalizedText platformLocalizedText = new PlatformLocalizedText();
             platformLocalizedText.SetPlayer(_player.Id);
             platformLocalizedText.SetTerm("FIRE_LIGHTER_NTF_PRESS_TO_LIGHT");
-            platformLocalizedText.SetActions(new int[] { GameAction.FIRE_ROD_LIGHT_LEFT, GameAction.FIRE_ROD_LIGHT_RIGHT });
+            platformLocalizedText.SetActions(new int[] { Zentania.Input.GameAction.FIRE_ROD_LIGHT_LEFT, Zentania.Input.GameAction.FIRE_ROD_LIGHT_RIGHT });
             LocalizedNotification.Post(_player, NotificationPriority.Immediate, 8, platformLocalizedText, false);
 
             bool completed = false;

@@ -7,7 +7,7 @@ using Prinelix.Serialization;
 using UnityEngine.Events;
 using System.Collections.Generic;
 using Renmelia.Achievements;
-using Renmelia.MultiplayerZoneSync;
+using static Renmelia.MultiplayerZoneSync;
 using Sirenix.OdinInspector;
 using Prinelix.Utilities;
 

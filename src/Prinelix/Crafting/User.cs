@@ -5,6 +5,7 @@ using Renmelia;
 using UdpKit;
 using Renmelia.Replication;
 using UnityEngine;
+using Prinelix.Utilities;
 
 namespace Prinelix.Crafting
 {

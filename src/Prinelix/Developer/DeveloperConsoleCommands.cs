@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 using System.Text;
-using Options;
+using static Options;
 using Prinelix.Utilities;
 using Prinelix.Utilities.UGUI;
 using Prinelix.Developer.UI;
@@ -269,6 +269,7 @@ namespace Prinelix.Developer
 			}
 			
 			StringBuilder sb = new StringBuilder();
+			var GraphicsSettings = Options.GraphicsSettings;
 			sb.Append("Graphics Settings:\n");
 			sb.AppendFormat("Preset:                 [{0}]\n", GraphicsSettings.Preset);
 			sb.AppendFormat("Resolution:             [{0}]\n", GraphicsSettings.Resolution);

@@ -3,6 +3,7 @@ using Prinelix.Serialization;
 using Rewired;
 using System.Linq;
 using UnityEngine;
+using IView = Prinelix.Developer.UI.ITestingConsoleViewAdapter;
 
 namespace Prinelix.Developer
 {

@@ -1,5 +1,5 @@
 using System.Linq;
-using Prinelix.Localization;
+using Prinelix;
 using Prinelix.Obfuscated.Language;
 using Rewired;
 using UnityEngine;

@@ -11,7 +11,7 @@ namespace Prinelix.Serialization
 	/// </summary>
 	public static class LoadingActionUtilities
 	{
-		public static void ExecuteDeferredAction(Action action)
+		public static void ExecuteDeferredAction(this Action action)
 		{
 			if (action == null)
 			{

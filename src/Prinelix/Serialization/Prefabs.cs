@@ -257,7 +257,7 @@ namespace Prinelix.Serialization
         /// With safe set, a missing or default reference becomes a fresh MiniGuid, so the caller
         /// never gets a default id. The new id is not written back into data.
         /// </summary>
-        public static MiniGuid GetReferenceId(JObject data, bool safe = true)
+        public static MiniGuid GetReferenceId(this JObject data, bool safe = true)
         {
             var result = new MiniGuid();
             var referenceIdToken = data.GetField("reference");

@@ -3,7 +3,7 @@ using Prinelix.Serialization.Json;
 using System;
 using Prinelix.Utilities;
 using Renmelia;
-using Game = Renmelia.Game;
+using Game = Prinelix.Game;
 
 namespace Prinelix.Serialization
 {
@@ -40,7 +40,7 @@ namespace Prinelix.Serialization
 			}
 		}
 
-		public static JObject SavePrefabToJObject(ISaveablePrefab instance)
+		public static JObject SavePrefabToJObject(this ISaveablePrefab instance)
 		{
             // An id of 0 could not be resolved when loading, so such objects are not saved.
             if (instance.PrefabId == 0)

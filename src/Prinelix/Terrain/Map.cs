@@ -1,10 +1,10 @@
 using Prinelix.Serialization.Json;
-using Zone;
+using static Zone;
 
 namespace Prinelix.Terrain
 {
     [System.Serializable]
-    public class Map
+    public partial class Map
 	{
 		public MapEditorData EditorData;
 

@@ -1,5 +1,5 @@
 using UnityEngine;
-using Zone;
+using static Zone;
 
 namespace Prinelix.Terrain
 {

@@ -20,6 +20,7 @@ using static Prinelix.Terrain.World;
 
 namespace Prinelix.UI
 {
+    using Player = global::Rewired.Player;
     public class CartographerMenuPresenter : MonoBehaviour
     {
         [SerializeField] private MainMenuPresenter _mainMenuPresenter;
@@ -1090,7 +1091,7 @@ namespace Prinelix.UI
             var playersDataJson = swJson["PlayersData"];
             if (playersDataJson != null && playersDataJson.HasValues)
             {
-                var jItems = playersDataJson.Children();
+                IJEnumerable<JToken> jItems = playersDataJson.Children();
                 if (playersDataJson.Type == JTokenType.Object)
                 {
                     jItems = playersDataJson.Children().Children();

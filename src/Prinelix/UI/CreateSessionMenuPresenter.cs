@@ -7,7 +7,7 @@ using System;
 using System.Linq;
 using Prinelix.Mods;
 using Prinelix.Terrain;
-using Prinelix.Time;
+using Prinelix;
 using Prinelix.UI;
 using Prinelix.Utilities;
 using Prinelix.Utilities.Reflection;
@@ -19,6 +19,7 @@ using Sirenix.Utilities;
 
 namespace Prinelix.UI
 {
+    using Player = global::Rewired.Player;
     /// <summary>
     /// Builds a hosted online session from the chosen visibility, region and lobby name, then
     /// authenticates, connects to the cloud and joins.

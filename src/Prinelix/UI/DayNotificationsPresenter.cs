@@ -1,4 +1,4 @@
-using Prinelix.Player;
+using static Prinelix.Player;
 
 namespace Prinelix.UI
 {

@@ -3,6 +3,7 @@ using Rewired;
 
 namespace Prinelix.UI
 {
+	using Player = global::Rewired.Player;
 	/// <summary>
 	/// Panel reads input from one Rewired Player, swapped through SetInput.
 	/// </summary>

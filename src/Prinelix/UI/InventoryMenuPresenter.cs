@@ -2,7 +2,7 @@ using Prinelix.Events;
 using Prinelix.Utilities;
 using System.Collections.Generic;
 using UnityEngine;
-using Options;
+using static Options;
 
 namespace Prinelix.UI
 {
@@ -94,7 +94,7 @@ namespace Prinelix.UI
 
 			// Rebuilt on every options apply, so the old handler is detached first to avoid double
 			// Close calls.
-			if (InputSettings.ToggleRadialMenus == ToggleRadialMenus.Yes)
+			if (Options.InputSettings.ToggleRadialMenus == ToggleRadialMenus.Yes)
 			{
 				_input = new ToggleRadialMenuInput(this, input);
 				_input.OpenKeyUp += RadialMenuInput_OpenKeyUp;

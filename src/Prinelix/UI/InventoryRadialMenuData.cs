@@ -1,5 +1,5 @@
 using Prinelix.Utilities.Reflection;
-using Options;
+using static Options;
 
 namespace Prinelix.UI
 {

@@ -9,6 +9,7 @@ using Rewired;
 
 namespace Prinelix.UI
 {
+    using Player = global::Rewired.Player;
     /// <summary>
     /// Subscribes to view, leaderboard and input events on Show and unsubscribes on Hide, so each
     /// subscription only lasts while the menu is visible.

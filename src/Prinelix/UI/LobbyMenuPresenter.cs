@@ -18,6 +18,7 @@ using ExtensionMethods = global::ExtensionMethods;
 using Input = UnityEngine.Input;
 
 namespace Prinelix.UI {
+    using Player = global::Rewired.Player;
     public class LobbyMenuPresenter : GlobalEventListener {
         /// <summary>
         /// All four timings are in seconds. The session-list timeout and the join timeout run as

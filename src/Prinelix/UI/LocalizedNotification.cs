@@ -1,6 +1,6 @@
 using UnityEngine;
 using Prinelix.Events;
-using Prinelix.Player;
+using static Prinelix.Player;
 using Prinelix.Language;
 
 namespace Prinelix.UI

@@ -24,6 +24,7 @@ using Renmelia;
 
 namespace Prinelix.UI
 {
+	using Player = global::Rewired.Player;
 	/// <summary>
 	/// Main menu presenter.
 	/// </summary>

@@ -4,6 +4,7 @@ using UnityEngine;
 
 namespace Prinelix.UI
 {
+    using Player = global::Rewired.Player;
     /// <summary>
     /// Base for menu panels: keeps the Rewired player driving this menu and selects a starting
     /// button for controller use.

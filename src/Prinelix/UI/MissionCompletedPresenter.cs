@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Prinelix.Player;
+using static Prinelix.Player;
 using Prinelix.Events;
 using Prinelix.Language;
 

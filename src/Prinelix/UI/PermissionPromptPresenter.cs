@@ -1,6 +1,6 @@
 using System.Collections;
 using Prinelix.Events;
-using Prinelix.Player;
+using static Prinelix.Player;
 using Prinelix.UI.Crafting;
 using UnityEngine;
 using UnityEngine.UI;

@@ -7,6 +7,8 @@ namespace Prinelix.UI
 	{
 		Base,
 		Repeat,
-		Pile
+		Pile,
+		Standard,
+		Previous
 	}
 }

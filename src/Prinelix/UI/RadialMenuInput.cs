@@ -3,6 +3,7 @@ using Prinelix.Utilities;
 
 namespace Prinelix.UI
 {
+    using Player = global::Rewired.Player;
     /// <summary>
     /// Turns the open button (action 12) into Show and Hide calls on the radial menu; OpenKeyUp
     /// fires just before each Hide.

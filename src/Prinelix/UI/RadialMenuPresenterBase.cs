@@ -8,6 +8,7 @@ using UnityEngine.Events;
 
 namespace Prinelix.UI
 {
+    using Player = global::Rewired.Player;
     /// <summary>
     /// Lays out pooled elements on a circle, tracks which one the menu stick points at, and raises
     /// click, secondary and hold events for it. Call Initialize before Show, and assign Input

@@ -6,6 +6,7 @@ namespace Prinelix.UI
 	public enum RefreshUIMode
 	{
 		Clear,
-		Refresh
+		Refresh,
+		Destroy
 	}
 }

@@ -7,7 +7,7 @@ namespace Prinelix.UI
         [SerializeField]
         private StorageLabelViewAdapter _view;
         [SerializeField]
-        private Crafting.Interactive_STORAGE _storage;
+        private Prinelix.Crafting.Interactive_STORAGE _storage;
 
         private void Start()
         {

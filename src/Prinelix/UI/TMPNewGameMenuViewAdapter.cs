@@ -1,4 +1,4 @@
-using Options;
+using static Options;
 using UnityEngine;
 
 namespace Prinelix.UI

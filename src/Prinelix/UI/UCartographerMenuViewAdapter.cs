@@ -11,6 +11,7 @@ using Prinelix.Utilities;
 
 namespace Prinelix.UI
 {
+	using Player = global::Rewired.Player;
 	/// <summary>
 	/// Cartographer map browser view exposing its serialized widgets through the base class's
 	/// interface properties.

@@ -3,7 +3,7 @@ using TMPro;
 using UdpKit;
 using UnityEngine;
 using Renmelia;
-using Renmelia.MultiplayerTokens;
+using static Renmelia.MultiplayerTokens;
 using BinaryConverter;
 
 namespace Prinelix.UI

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Prinelix.Utilities;
 using Renmelia;
-using Renmelia.MultiplayerTokens;
+using static Renmelia.MultiplayerTokens;
 using Rewired;
 using TMPro;
 using UdpKit;

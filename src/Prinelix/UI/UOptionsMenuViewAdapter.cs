@@ -6,6 +6,7 @@ using UnityEngine.UI;
 
 namespace Prinelix.UI
 {
+	using Player = global::Rewired.Player;
 	/// <summary>
 	/// View of the options menu: it holds the panel tab buttons, the category headers and a tooltip
 	/// that fades.

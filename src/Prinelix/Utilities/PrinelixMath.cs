@@ -13,7 +13,7 @@ namespace Prinelix.Utilities
 			return (float)(value - System.Math.Truncate(value));
 		}
 
-		public static float Sqr(float value)
+		public static float Sqr(this float value)
 		{
 			return value * value;
 		}
@@ -21,7 +21,7 @@ namespace Prinelix.Utilities
 		/// <summary>
 		/// Returns value between 0 and 1 for a value between min and max.
 		/// </summary>
-		public static float Normalize(float value, float min, float max)
+		public static float Normalize(this float value, float min, float max)
 		{
 			// Not clamped, e.g. 15 in 0..10 gives 1.5. min equal to max divides by zero.
 			return (value - min) / (max - min);

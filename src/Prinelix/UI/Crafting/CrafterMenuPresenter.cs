@@ -2,7 +2,6 @@ namespace Prinelix.UI.Crafting
 {
     using Prinelix.Crafting;
     using Prinelix.Events;
-    using Prinelix.Input;
     using Prinelix.Language;
     using Prinelix.PostEffects;
     using Prinelix.Utilities;
@@ -17,7 +16,7 @@ namespace Prinelix.UI.Crafting
     /// combinations, auto-selects the tool a category needs, and keeps one pinned combination's
     /// material counts live while materials are polled.
     /// </summary>
-    public class CrafterMenuPresenter : Prinelix.ControllerBase, INeedPlayerComponent, ICloseOnFallthrough
+    public class CrafterMenuPresenter : Prinelix.UI.ControllerBase, INeedPlayerComponent, ICloseOnFallthrough
     {
         /// <summary>
         /// Duration in seconds of each half of a category or subcategory cross-fade; FadeIn adds a

@@ -6,7 +6,7 @@ namespace Prinelix.UI.Crafting
     /// Shows the placement hint while the crafter is placing, unless the HUD information option is
     /// Off.
     /// </summary>
-    public class CraftingOSDController : Prinelix.ControllerBase, INeedPlayerComponent
+    public class CraftingOSDController : Prinelix.UI.ControllerBase, INeedPlayerComponent
     {
         private CraftingOSDView _view = null;
         private IPlayer _player = null;
@@ -40,7 +40,7 @@ namespace Prinelix.UI.Crafting
 
         private void Crafter_StartedPlacing()
         {
-            if (Options.GeneralSettings.HudInformation == Options.Option.HudInformation.Off)
+            if (Options.GeneralSettings.HudInformation == Quality_HUDInformation.OFF)
             {
                 return;
             }

@@ -161,7 +161,7 @@ namespace Prinelix.UI.MapEditor
 
         private void QuitButton_Click(object sender)
         {
-            DialogueBox dialogueBox = DialogueBox.Show(ReInput.players.GetPlayer(0), "MAP_EDITOR_MENU_DB_QUIT_TITLE", "MAP_EDITOR_MENU_DB_QUIT_DESC", DialogueButton.YesNo, DialogueIcon.Warning, DialogueType.Base);
+            var dialogueBox = DialogueBox.Show(ReInput.players.GetPlayer(0), "MAP_EDITOR_MENU_DB_QUIT_TITLE", "MAP_EDITOR_MENU_DB_QUIT_DESC", DialogueButton.YesNo, DialogueIcon.Warning, DialogueType.Base);
             dialogueBox.Accept += delegate
             {
                 // Blocks further clicks during the fade-out so the quit cannot be triggered twice.

@@ -1,0 +1,98 @@
+// The start: boots the game on the engine stand-in and takes the user's lines (click, key, quit, console commands).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Prinelix.Developer;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+namespace Host
+{
+    /// <summary>
+    /// Does the engine's part: registers the scene builders, loads the boot scene and runs the frame loop. A line is
+    /// `click NAME` (clicks the UI button of that GameObject), `key NAME` (presses that key for one frame), `quit`, or a
+    /// developer console command whose answer is returned.
+    /// </summary>
+    public class GameHost
+    {
+        /// <summary>Frames run after each line, so what it started can go on (2 s of game time).</summary>
+        public const int FramesPerLine = 120;
+
+        readonly List<string> _answers = new List<string>();
+
+        public bool Quit => Application.isQuitting;
+
+        public void Start()
+        {
+            Scenes.Register();
+            EngineLoop.RunInitializeOnLoadMethods(RuntimeInitializeLoadType.BeforeSceneLoad);
+            SceneManager.LoadScene(0);
+            EngineLoop.Step();
+            EngineLoop.RunInitializeOnLoadMethods(RuntimeInitializeLoadType.AfterSceneLoad);
+            if (DeveloperConsole.Instance != null) DeveloperConsole.Instance.Log += log => _answers.Add(log.Message);
+            EngineLoop.Step(FramesPerLine);
+        }
+
+        /// <summary>Runs one line and the frames after it; returns what it answered.</summary>
+        public string Run(string line)
+        {
+            line = line.Trim();
+            string answer = "";
+            if (line.Length == 0) { }
+            else if (line == "quit") { Application.Quit(); return "bye"; }
+            else if (line.StartsWith("click ")) answer = Click(line.Substring(6).Trim());
+            else if (line.StartsWith("key ")) answer = Key(line.Substring(4).Trim());
+            else answer = Console(line);
+            EngineLoop.Step(FramesPerLine);
+            return answer;
+        }
+
+        string Click(string name)
+        {
+            var button = Object.FindObjectsOfType<Button>()
+                .Where(b => b.isActiveAndEnabled && (b.gameObject.name == name || b.transform.parent != null && b.transform.parent.name == name))
+                .FirstOrDefault();
+            if (button == null) return "no active button named " + name;
+            button.onClick.Invoke();
+            return "clicked " + name;
+        }
+
+        static string Key(string name)
+        {
+            if (!Enum.TryParse(name, true, out KeyCode key)) return "no key named " + name;
+            Input.Press(key);
+            return "pressed " + key;
+        }
+
+        string Console(string line)
+        {
+            if (DeveloperConsole.Instance == null) return "the developer console is not loaded";
+            _answers.Clear();
+            DeveloperConsole.Instance.Execute(line);
+            return Plain(string.Join("\n", _answers));
+        }
+
+        /// <summary>The console's rich text tags, as a terminal shows them: left out.</summary>
+        public static string Plain(string text) => Regex.Replace(text ?? "", "<[^<>]+>", "").TrimEnd();
+    }
+
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            var host = new GameHost();
+            host.Start();
+            System.Console.WriteLine("Scene: " + SceneManager.GetActiveScene().name + ". Type click NAME, key NAME, a console command, or quit.");
+            string line;
+            while (!host.Quit && (line = System.Console.ReadLine()) != null)
+            {
+                string answer = host.Run(line);
+                if (answer.Length > 0) System.Console.WriteLine(answer);
+            }
+            if (!host.Quit) Application.Quit();
+            return 0;
+        }
+    }
+}

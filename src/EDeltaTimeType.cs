@@ -1,0 +1,7 @@
+// Which frame time scales an absolute input axis (see RewiredUtilities.GetAxisRelative).
+public enum EDeltaTimeType
+{
+    Regular,
+    Smoothed,
+    Unscaled
+}

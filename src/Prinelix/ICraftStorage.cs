@@ -1,0 +1,7 @@
+// A storage that crafting and the hotkey bar take items from.
+namespace Prinelix
+{
+    public interface ICraftStorage
+    {
+    }
+}

@@ -1,0 +1,43 @@
+// More of RewiredUtilities: turning all map categories of a player but the current one on or off at
+// once, and the map category of the developer console.
+using System.Collections.Generic;
+using Rewired;
+using Player = Rewired.Player;
+
+public static partial class RewiredUtilities
+{
+	/// <summary>
+	/// Map categories that only the game's own tools use.
+	/// </summary>
+	public enum ControlMap
+	{
+		/// <summary>The developer console's input field and history.</summary>
+		DevConsole = 12
+	}
+
+	/// <summary>
+	/// Sets every map category of each player but the current map on or off (on when no state is
+	/// given), caching each state as the three-argument overload does.
+	/// </summary>
+	public static void SetAndCacheMapsEnabled(this IEnumerable<Player> inputs, bool state = true)
+	{
+		foreach (var input in inputs)
+			SetAndCacheMapsEnabled(input, state);
+	}
+
+	/// <summary>
+	/// Sets every map category of the player but the current map (the one last enabled) on or off,
+	/// on when no state is given, caching each state. Enabling one category and then disabling
+	/// "the rest" this way leaves only that category on; calling it again with no state undoes it.
+	/// </summary>
+	public static void SetAndCacheMapsEnabled(this Player input, bool state = true)
+	{
+		int current = _currentMapId;
+		foreach (InputMapCategory category in ReInput.mapping.MapCategories)
+		{
+			if (category.id != current)
+				SetAndCacheMapsEnabled(input, state, category.id);
+		}
+		_currentMapId = current;
+	}
+}
