@@ -5,6 +5,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Prinelix.Developer;
 using UnityEngine;
+using Object = UnityEngine.Object;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 

@@ -116,4 +116,14 @@ public static partial class ExtensionMethods
     /// The attribute of type T on an enum value, or null.
     /// </summary>
     public static T GetAttribute<T>(this System.Enum value) where T : System.Attribute => Prinelix.Utilities.Reflection.Reflection.GetAttribute<T>(value);
+
+    /// <summary>
+    /// True while the level that holds the object is still loading (see LevelLoader.IsLoading).
+    /// </summary>
+    public static bool IsLoading(this GameObject gameObject) => LevelLoader.IsLoading(gameObject);
+
+    /// <summary>
+    /// True for a prefab (an asset), which belongs to no scene.
+    /// </summary>
+    public static bool IsPrefab(this GameObject gameObject) => gameObject != null && !gameObject.scene.IsValid();
 }

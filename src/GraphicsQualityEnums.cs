@@ -119,3 +119,15 @@ public enum Quality_HUDInformation
 	[Description("QUALITY_HUD_INFORMATION_ITEM_NAMES", "")]
 	ITEM_NAMES
 }
+
+public static class QualityPresetExtensions
+{
+	/// <summary>
+	/// True when the preset is above the other in the LAPTOP..ULTRA order; CUSTOM counts as above
+	/// ULTRA.
+	/// </summary>
+	public static bool HigherThan(this Quality_Preset preset, Quality_Preset other)
+	{
+		return preset > other;
+	}
+}

@@ -20,7 +20,7 @@ public class InteractiveObject_LANTERN : InteractiveObject, IAttachable
     [SerializeField]
     private bool _canAttach = false;
     [SerializeField]
-    private StaticAttachingAnchor _attachingAnchor = null;
+    private StaticAttachingAnchor _attachingAnchor = default;
     
     #endregion
 

@@ -32,7 +32,7 @@ public class Interactive_FIRE_TORCH : ConstructionObject, IIgnitable, IFlammable
     [SerializeField]
     private bool _canAttach = false;
     [SerializeField]
-    private StaticAttachingAnchor _attachingAnchor = null;
+    private StaticAttachingAnchor _attachingAnchor = default;
     
     #endregion
 

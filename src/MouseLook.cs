@@ -298,7 +298,7 @@ public class MouseLook : MonoBehaviour, IAimAssist, INeedPlayerComponent, IIdleU
 		}
 	}
 
-	public void ClampViewToPosUpdate(Vector3 rotationAngle, float xClamp, float yClamp, bool lerpAngles = false)
+	public void ClampViewToPosUpdate(Vector3 rotationAngle, float xClamp = 0f, float yClamp = 0f, bool lerpAngles = false)
 	{
 		ClampViewToPosUpdate(rotationAngle, 0f - xClamp, xClamp, 0f - yClamp, yClamp, lerpAngles);
 	}

@@ -1,5 +1,5 @@
 // More of RewiredUtilities: turning all map categories of a player but the current one on or off at
-// once, and the map category of the developer console.
+// once, the map category of the developer console, and map categories by purpose.
 using System.Collections.Generic;
 using Rewired;
 using Player = Rewired.Player;
@@ -13,6 +13,27 @@ public static partial class RewiredUtilities
 	{
 		/// <summary>The developer console's input field and history.</summary>
 		DevConsole = 12
+	}
+
+	/// <summary>
+	/// Map categories by what their actions are for (values are Rewired map category ids).
+	/// </summary>
+	public enum MapCategory
+	{
+		/// <summary>The actions shared by moving and interacting in the world.</summary>
+		CommonActions = Prinelix.RewiredMapCategory.Default,
+		/// <summary>The dialog the bed shows before sleeping.</summary>
+		BedDialog = Prinelix.RewiredMapCategory.Dialogue
+	}
+
+	public static void SetAndCacheMapsEnabled(this Player input, bool enabled, MapCategory mapCategory)
+	{
+		SetAndCacheMapsEnabled(input, enabled, (int)mapCategory);
+	}
+
+	public static void SetAndCacheMapsEnabled(this IEnumerable<Player> inputs, bool enabled, MapCategory mapCategory)
+	{
+		SetAndCacheMapsEnabled(inputs, enabled, (int)mapCategory);
 	}
 
 	/// <summary>
@@ -39,5 +60,21 @@ public static partial class RewiredUtilities
 				SetAndCacheMapsEnabled(input, state, category.id);
 		}
 		_currentMapId = current;
+	}
+
+	/// <summary>
+	/// Disables the maps of the other players (the player itself is left as it is).
+	/// </summary>
+	public static void DisableMaps(this Player input, IEnumerable<Player> others)
+	{
+		DisableMaps(others);
+	}
+
+	/// <summary>
+	/// Restores the cached maps of the other players (the player itself is left as it is).
+	/// </summary>
+	public static void RestoreMapsEnabled(this Player input, IEnumerable<Player> others)
+	{
+		RestoreMapsEnabled(others);
 	}
 }

@@ -143,15 +143,15 @@ public static partial class RewiredUtilities
 
 	private static int _currentMapId;
 	
-	public static void SetAndCacheMapsEnabled(this Player input, bool state, int mapCategoryId)
+	public static void SetAndCacheMapsEnabled(this Player input, bool enabled, int mapCategoryId)
 	{
-		if (state && mapCategoryId != 16)
+		if (enabled && mapCategoryId != 16)
 			_currentMapId = mapCategoryId;
 		
 		// The cache is written before the maps are applied, so RestoreMapsEnabled brings this
 		// state back. An unknown category id is added to the cache rather than rejected.
-		_playerInputData[input.id].MapCategoryStates[mapCategoryId] = state;
-		input.controllers.maps.SetMapsEnabled(state, mapCategoryId);
+		_playerInputData[input.id].MapCategoryStates[mapCategoryId] = enabled;
+		input.controllers.maps.SetMapsEnabled(enabled, mapCategoryId);
 	}
 
 	/// <summary>

@@ -213,7 +213,7 @@ public static class SaveManager
     {
         // Passes when the version is equal to or newer than BuildInformation.MinimumVersion.
         var versionStatus = (VersionStatus)version.CompareTo(BuildInformation.MinimumVersion);
-        return versionStatus == VersionStatus.Current || versionStatus == VersionStatus.Newer;
+        return versionStatus == VersionStatus.Equal || versionStatus == VersionStatus.Newer;
     }
     
     public static bool ValidateSaveFile(GameMode mode)

@@ -65,7 +65,7 @@ public class UStaticWorldSpaceAttributeView : WorldSpaceAttributeViewBase
         // This runs every frame until the attribute is destroyed or Hide kills it.
         while(!attribute.IsNullOrDestroyed())
         {
-            _radialBar.SmoothFill(Mathf.Max(0f, attribute.GetValue()));
+            _radialBar.SmoothFill(Mathf.Max(0f, attribute.GetValue()), 15f);
             yield return 0f;
         }
     }

@@ -11,8 +11,8 @@ using Prinelix.Utilities;
 using UnityEngine;
 
 /// <summary>
-/// A tile of the world, centred on its transform. It covers ZONE_SIZE square on the sea; its
-/// terrain (ZONE_TERRAIN_SIZE square, from TERRAIN_Y_POSITION up) sits in the middle. Objects
+/// A tile of the world, centred on its transform. It covers a disc of ZONE_SIZE across on the
+/// sea; its terrain (ZONE_TERRAIN_SIZE square, from TERRAIN_Y_POSITION up) sits in the middle. Objects
 /// that belong to the zone are kept under SaveContainer. While no player is near, the zone shows
 /// impostors of its objects instead (Billboarding).
 /// </summary>
@@ -162,23 +162,27 @@ public class Zone : MonoBehaviour
     #region Bounds
 
     /// <summary>
-    /// Inside the zone's square on the x and z axes; any height counts.
+    /// Within ZONE_SIZE_HALF of the zone's centre on the x and z axes; any height counts. Zone
+    /// centres lie at least ZONE_SIZE apart, so no two zones share a point; the sea between them
+    /// belongs to none.
     /// </summary>
     public bool InBounds(Vector3 worldPosition)
     {
-        Vector3 local = worldPosition - transform.position;
-        return Mathf.Abs(local.x) <= StrandedWorld.ZONE_SIZE_HALF && Mathf.Abs(local.z) <= StrandedWorld.ZONE_SIZE_HALF;
+        return SqrDistanceXZ(worldPosition) <= StrandedWorld.ZONE_SIZE_HALF * StrandedWorld.ZONE_SIZE_HALF;
     }
 
     /// <summary>
-    /// Where the zone saves objects: its square, with the far edges left out so that an object on
-    /// a shared edge is saved by one zone only.
+    /// Where the zone saves objects: inside its bounds, the rim left out.
     /// </summary>
     public bool InSaveBounds(Vector3 worldPosition)
     {
+        return SqrDistanceXZ(worldPosition) < StrandedWorld.ZONE_SIZE_HALF * StrandedWorld.ZONE_SIZE_HALF;
+    }
+
+    private float SqrDistanceXZ(Vector3 worldPosition)
+    {
         Vector3 local = worldPosition - transform.position;
-        return local.x >= -StrandedWorld.ZONE_SIZE_HALF && local.x < StrandedWorld.ZONE_SIZE_HALF &&
-               local.z >= -StrandedWorld.ZONE_SIZE_HALF && local.z < StrandedWorld.ZONE_SIZE_HALF;
+        return local.x * local.x + local.z * local.z;
     }
 
     #endregion

@@ -598,7 +598,7 @@ namespace Prinelix
                     // Subscribes before Load so the object is linked to the cell during loading.
                     // It is undone if Load fails.
                     cellObject.Subscribe( cell );
-                    if ( cellObject.Load( cellObjectData ) )
+                    if ( SavingUtilities.Load( cellObject, cellObjectData ) )
                     {
                         cell.Objects.Add( cellObject );
                     }

@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using MEC;
+using Prinelix.Utilities;
 using UnityEngine;
 
 namespace Prinelix
@@ -50,6 +51,11 @@ namespace Prinelix
         public Transform LadderHelperPosition => _ladderHelperPosition;
 
         public Transform AimTarget => _aimTarget;
+
+        /// <summary>
+        /// Where the watch sits: on the first-person model's wrist.
+        /// </summary>
+        public Transform WatchPosition => _characterFirstPerson != null ? _characterFirstPerson.WatchPosition : null;
 
         public Transform CurrentCharacterPosition
         {

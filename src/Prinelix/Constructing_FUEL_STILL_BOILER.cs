@@ -43,7 +43,7 @@ namespace Prinelix
         [HideInInspector] public FloatUnityEvent Boiled;
         [HideInInspector] public UnityEvent Refilled;
 
-        public global::IconType Type => IconType.Fuel;
+        public global::IconType Type => global::IconType.Fuel;
         public float GetValue()
         {
             // Fill ratio for the attribute icon, e.g. 3 of 4 mash gives 0.75.
@@ -335,7 +335,7 @@ namespace Prinelix
             // wired up there.
             var fireReferenceState = data.GetField("Fire").GetValue<string>().ToMiniGuid();
             
-            LevelLoader.CurrentLoader.DeferredLoading.Add(() =>
+            global::LevelLoader.CurrentLoader.DeferredLoading.Add(() =>
             {
                 var fire = ZoneUtilities.FindObject<Crafting.Construction_CAMPFIRE>(Structure.transform, fireReferenceState, false);
                 if (fire!= null)

@@ -49,7 +49,7 @@ namespace Prinelix
         /// <summary>
         /// Uses the fuel icon type here as it stands.
         /// </summary>
-        public global::IconType Type => IconType.Fuel;
+        public global::IconType Type => global::IconType.Fuel;
         public float GetValue()
         {
             return _fibre / (float)MAX_FIBRE;
@@ -375,7 +375,7 @@ namespace Prinelix
             
             // Catch-up runs after everything has loaded, so the collector and weather state are in
             // place.
-            LevelLoader.CurrentLoader.PostLoading.Add(() =>
+            global::LevelLoader.CurrentLoader.PostLoading.Add(() =>
             {
                 var timerData = data.GetField("TimeLeft");   
                 

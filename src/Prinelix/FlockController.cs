@@ -343,11 +343,11 @@ namespace Prinelix {
 			return new Vector3(a.x * axis.x, a.y * axis.y, a.z * axis.z);
 		}
 
-		public static float DistanceOnAxis(Vector3 a, Vector3 b, Vector3 axis) {
+		public static float DistanceOnAxis(this Vector3 a, Vector3 b, Vector3 axis) {
 			return (a - b).Mask(axis).magnitude;
 		}
 
-		public static float SqrDistanceOnAxis(Vector3 a, Vector3 b, Vector3 axis) {
+		public static float SqrDistanceOnAxis(this Vector3 a, Vector3 b, Vector3 axis) {
 			return (a - b).Mask(axis).sqrMagnitude;
 		}
 

@@ -79,7 +79,7 @@ namespace Prinelix
         {
             // While loading or not visible, the flock is frozen rather than simulated, and it does
             // not catch up afterwards.
-            if (LevelLoader.IsLoading(gameObject)) return;
+            if (global::LevelLoader.IsLoading(gameObject)) return;
             if (!FishRenderer.IsVisible()) return;
             UpdateBoids();
             FishRenderer.SetMatrices(_positions);

@@ -172,8 +172,40 @@ namespace Prinelix
 
         static Game()
         {
+            Hook();
+            EngineLoop.Resetting += EngineLoop_Resetting;
+        }
+
+        private static void Hook()
+        {
+            Application.quitting -= OnQuitting;
             Application.quitting += OnQuitting;
+            SceneManager.sceneUnloaded -= SceneManager_SceneUnloaded;
             SceneManager.sceneUnloaded += SceneManager_SceneUnloaded;
+        }
+
+        /// <summary>
+        /// The engine dropped every object and scene: back to a cold start (main menu state, single
+        /// player, not quitting), releasing the scene class instances.
+        /// </summary>
+        private static void EngineLoop_Resetting()
+        {
+            var released = new List<ISceneClassInstance>();
+            foreach (var pair in _sceneInstances)
+                released.Add(pair.Value);
+            _sceneInstances.Clear();
+            foreach (var instance in released)
+                instance.OnSceneDestroy();
+
+            _state = GameState.None;
+            _previousState = GameState.None;
+            _mode = GameMode.SinglePlayer;
+            MultiplayerSessionName = string.Empty;
+            MultiplayerSessionRegionIndex = 0;
+            MultiplayerSessionPrivate = false;
+            IsQuitting = false;
+            Quitting = null;
+            Hook();
         }
 
         private static void OnQuitting()

@@ -43,7 +43,9 @@ namespace Prinelix
             BRICK_STATION,
             CONTAINER_SHELF,
             FUEL_STILL,
-            LIGHT_HOOK
+            LIGHT_HOOK,
+            Custom,
+            Universal
         }
         
         [SerializeField]

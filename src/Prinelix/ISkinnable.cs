@@ -32,6 +32,7 @@ namespace Prinelix
     public enum InteractiveObjectClassification
     {
         NONE,
+        Undefined = NONE,
         [Description("ITEM_DISPLAY_CLASSIFICATION_TOOL")]
         Tool,
         [Description("ITEM_DISPLAY_CLASSIFICATION_CRAFTABLE")]

@@ -140,14 +140,14 @@ namespace Prinelix
 		public DateTime TimePicked { get; set; }
 
 		[SerializeField]
-		MeatProvenance _provenance = MeatProvenance.Default;
+		MeatProvenance _provenance = MeatProvenance.Other;
 		public MeatProvenance Provenance
 		{
 			get { return _provenance; }
 			set
 			{
 				_provenance = value;
-				if (_provenance != MeatProvenance.Default)
+				if (_provenance != MeatProvenance.Other)
 				{
 					// Display name is built as attribute text, provenance text, item name; Trim
 					// drops the outer spaces when the first part is empty.

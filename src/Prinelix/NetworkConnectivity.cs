@@ -11,6 +11,9 @@ namespace Prinelix
     /// </summary>
     public static class NetworkConnectivity
     {
+        /// <summary>What the checks return: 0 when the service answered, 1 when it did not.</summary>
+        public enum EStatus { Reachable = 0, Unreachable = 1 }
+
         /// <summary>
         /// A static instance whose finalizer disposes the shared client when the static data is
         /// collected.

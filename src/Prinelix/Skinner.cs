@@ -234,7 +234,7 @@ namespace Prinelix
             knifeProxy.SetActive(false);
             // Uses the leather state taken before the waits, so the shown proxy matches the reward
             // Skin grants below.
-            InteractiveType proxyType = rawhideAvailable ? InteractiveType.LEATHER : InteractiveType.FOOD_RAW_MEAT;
+            InteractiveType proxyType = rawhideAvailable ? InteractiveType.CRAFTING_RAWHIDE : InteractiveType.FOOD_MEAT;
             GameObject rewardProxy = _player.Holder.Proxies.GetProxy(new CraftingType(AttributeType.None, proxyType));
             rewardProxy.SetActive(true);
             yield return Timing.WaitUntilDone(PrinelixTiming.BreakedWait(1.2f, () =>

@@ -304,7 +304,7 @@ namespace Prinelix
         {
             _player = player;
             _controller = _player.Movement.CharacterController;
-            _speech = _player.PlayerSpeech ?? NullObject<NullPlayerSpeech>.Instance;
+            _speech = (IPlayerSpeech)_player.PlayerSpeech ?? NullObject<NullPlayerSpeech>.Instance;
             ClampClientVitals();
         }
 

@@ -10,32 +10,51 @@ namespace Prinelix
     /// durations in game hours (-1: until removed). STARVING is another name for STARVATION.
     /// CreateEffects builds them anew for the current difficulty: on Hard the harmful rates double.
     /// Effects are equal by name, so one applied before a rebuild is still found and removed.
+    /// Each read gives a fresh copy, so every application keeps its own start time.
     /// </summary>
     public static class StatusEffect
     {
         #region positive
-        public static PlayerEffect HEALTH_REGENERATION { get; private set; }
-        public static PlayerEffect SUNBLOCK { get; private set; }
-        public static PlayerEffect SHARK_REPELLENT { get; private set; }
-        public static PlayerEffect BOOST_BREATH { get; private set; }
-        public static PlayerEffect SPLINT { get; private set; }
+        public static PlayerEffect HEALTH_REGENERATION => Copy(_health_regeneration);
+        public static PlayerEffect SUNBLOCK => Copy(_sunblock);
+        public static PlayerEffect SHARK_REPELLENT => Copy(_shark_repellent);
+        public static PlayerEffect BOOST_BREATH => Copy(_boost_breath);
+        public static PlayerEffect SPLINT => Copy(_splint);
         #endregion
 
         #region negative
-        public static PlayerEffect TIRED { get; private set; }
-        public static PlayerEffect BLEEDING { get; private set; }
-        public static PlayerEffect STARVATION { get; private set; }
+        public static PlayerEffect TIRED => Copy(_tired);
+        public static PlayerEffect BLEEDING => Copy(_bleeding);
+        public static PlayerEffect STARVATION => Copy(_starvation);
         public static PlayerEffect STARVING => STARVATION;
-        public static PlayerEffect DEHYDRATION { get; private set; }
-        public static PlayerEffect BROKEN_BONES { get; private set; }
-        public static PlayerEffect ILLNESS { get; private set; }
-        public static PlayerEffect HYPOTHERMIA { get; private set; }
-        public static PlayerEffect POISON { get; private set; }
-        public static PlayerEffect DROWNING { get; private set; }
-        public static PlayerEffect SUNSTROKE { get; private set; }
-        public static PlayerEffect DIARRHOEA { get; private set; }
-        public static PlayerEffect MALNUTRITION { get; private set; }
+        public static PlayerEffect DEHYDRATION => Copy(_dehydration);
+        public static PlayerEffect BROKEN_BONES => Copy(_broken_bones);
+        public static PlayerEffect ILLNESS => Copy(_illness);
+        public static PlayerEffect HYPOTHERMIA => Copy(_hypothermia);
+        public static PlayerEffect POISON => Copy(_poison);
+        public static PlayerEffect DROWNING => Copy(_drowning);
+        public static PlayerEffect SUNSTROKE => Copy(_sunstroke);
+        public static PlayerEffect DIARRHOEA => Copy(_diarrhoea);
+        public static PlayerEffect MALNUTRITION => Copy(_malnutrition);
         #endregion
+
+        private static PlayerEffect _health_regeneration;
+        private static PlayerEffect _sunblock;
+        private static PlayerEffect _shark_repellent;
+        private static PlayerEffect _boost_breath;
+        private static PlayerEffect _splint;
+        private static PlayerEffect _tired;
+        private static PlayerEffect _bleeding;
+        private static PlayerEffect _starvation;
+        private static PlayerEffect _dehydration;
+        private static PlayerEffect _broken_bones;
+        private static PlayerEffect _illness;
+        private static PlayerEffect _hypothermia;
+        private static PlayerEffect _poison;
+        private static PlayerEffect _drowning;
+        private static PlayerEffect _sunstroke;
+        private static PlayerEffect _diarrhoea;
+        private static PlayerEffect _malnutrition;
 
         static StatusEffect()
         {
@@ -54,24 +73,30 @@ namespace Prinelix
         private static void CreateEffects(float harm)
         {
             // name, display name, positive, fluids/h, calories/h, temperature/h, health/h, duration h
-            HEALTH_REGENERATION = new PlayerEffect(StatusEffectName.HEALTH_REGENERATION, LocalizationTerms.PLAYER_STATUS_EFFECT_HEALTHY, true, 0f, 0f, 0f, 50f);
-            SUNBLOCK = new PlayerEffect(StatusEffectName.SUNBLOCK, LocalizationTerms.PLAYER_STATUS_EFFECT_SUNBLOCK, true, 0f, 0f, 0f, 0f, 8f);
-            SHARK_REPELLENT = new PlayerEffect(StatusEffectName.SHARK_REPELLENT, LocalizationTerms.PLAYER_STATUS_EFFECT_SHARK_REPELLENT, true, 0f, 0f, 0f, 0f, 4f);
-            BOOST_BREATH = new PlayerEffect(StatusEffectName.BOOST_BREATH, LocalizationTerms.PLAYER_STATUS_EFFECT_BREATH_BOOST, true, 0f, 0f, 0f, 0f, 4f);
-            SPLINT = new PlayerEffect(StatusEffectName.SPLINT, LocalizationTerms.PLAYER_STATUS_EFFECT_SPLINT, true, 0f, 0f, 0f, 0f, 24f);
+            _health_regeneration = new PlayerEffect(StatusEffectName.HEALTH_REGENERATION, LocalizationTerms.PLAYER_STATUS_EFFECT_HEALTHY, true, 0f, 0f, 0f, 50f);
+            _sunblock = new PlayerEffect(StatusEffectName.SUNBLOCK, LocalizationTerms.PLAYER_STATUS_EFFECT_SUNBLOCK, true, 0f, 0f, 0f, 0f, 8f);
+            _shark_repellent = new PlayerEffect(StatusEffectName.SHARK_REPELLENT, LocalizationTerms.PLAYER_STATUS_EFFECT_SHARK_REPELLENT, true, 0f, 0f, 0f, 0f, 4f);
+            _boost_breath = new PlayerEffect(StatusEffectName.BOOST_BREATH, LocalizationTerms.PLAYER_STATUS_EFFECT_BREATH_BOOST, true, 0f, 0f, 0f, 0f, 4f);
+            _splint = new PlayerEffect(StatusEffectName.SPLINT, LocalizationTerms.PLAYER_STATUS_EFFECT_SPLINT, true, 0f, 0f, 0f, 0f, 24f);
 
-            TIRED = new PlayerEffect(StatusEffectName.TIRED, LocalizationTerms.PLAYER_STATUS_EFFECT_TIRED, false, 0f, -10f * harm, 0f, 0f);
-            BLEEDING = new PlayerEffect(StatusEffectName.BLEEDING, LocalizationTerms.PLAYER_STATUS_EFFECT_BLEEDING, false, 0f, 0f, 0f, -50f * harm, 6f);
-            STARVATION = new PlayerEffect(StatusEffectName.STARVING, LocalizationTerms.PLAYER_STATUS_EFFECT_STARVATION, false, 0f, 0f, 0f, -25f * harm);
-            DEHYDRATION = new PlayerEffect(StatusEffectName.DEHYDRATION, LocalizationTerms.PLAYER_STATUS_EFFECT_DEHYDRATION, false, 0f, 0f, 0f, -50f * harm);
-            BROKEN_BONES = new PlayerEffect(StatusEffectName.BROKEN_BONES, LocalizationTerms.PLAYER_STATUS_EFFECT_BROKEN_BONES, false, 0f, 0f, 0f, -5f * harm, 48f);
-            ILLNESS = new PlayerEffect(StatusEffectName.ILLNESS, LocalizationTerms.PLAYER_STATUS_EFFECT_ILLNESS, false, -25f * harm, -25f * harm, 0f, 0f);
-            HYPOTHERMIA = new PlayerEffect(StatusEffectName.HYPOTHERMIA, LocalizationTerms.PLAYER_STATUS_EFFECT_ILLNESS, false, 0f, -25f * harm, -1f * harm, -10f * harm);
-            POISON = new PlayerEffect(StatusEffectName.POISON, LocalizationTerms.PLAYER_STATUS_EFFECT_POISONING, false, -25f * harm, 0f, 0f, -50f * harm, 3f);
-            DROWNING = new PlayerEffect(StatusEffectName.DROWNING, LocalizationTerms.PLAYER_STATUS_EFFECT_DROWNING, false, 0f, 0f, 0f, 0f);
-            SUNSTROKE = new PlayerEffect(StatusEffectName.SUNSTROKE, LocalizationTerms.PLAYER_STATUS_EFFECT_SUNSTROKE, false, -50f * harm, 0f, 0f, 0f);
-            DIARRHOEA = new PlayerEffect(StatusEffectName.DIARRHOEA, LocalizationTerms.PLAYER_STATUS_EFFECT_DIARRHOEA, false, -50f * harm, 0f, 0f, 0f, 2f);
-            MALNUTRITION = new PlayerEffect(StatusEffectName.MALNUTRITION, LocalizationTerms.PLAYER_STATUS_EFFECT_MALNUTRITION, false, 0f, 0f, 0f, -10f * harm);
+            _tired = new PlayerEffect(StatusEffectName.TIRED, LocalizationTerms.PLAYER_STATUS_EFFECT_TIRED, false, 0f, -10f * harm, 0f, 0f);
+            _bleeding = new PlayerEffect(StatusEffectName.BLEEDING, LocalizationTerms.PLAYER_STATUS_EFFECT_BLEEDING, false, 0f, 0f, 0f, -50f * harm, 6f);
+            _starvation = new PlayerEffect(StatusEffectName.STARVING, LocalizationTerms.PLAYER_STATUS_EFFECT_STARVATION, false, 0f, 0f, 0f, -25f * harm);
+            _dehydration = new PlayerEffect(StatusEffectName.DEHYDRATION, LocalizationTerms.PLAYER_STATUS_EFFECT_DEHYDRATION, false, 0f, 0f, 0f, -50f * harm);
+            _broken_bones = new PlayerEffect(StatusEffectName.BROKEN_BONES, LocalizationTerms.PLAYER_STATUS_EFFECT_BROKEN_BONES, false, 0f, 0f, 0f, -5f * harm, 48f);
+            _illness = new PlayerEffect(StatusEffectName.ILLNESS, LocalizationTerms.PLAYER_STATUS_EFFECT_ILLNESS, false, -25f * harm, -25f * harm, 0f, 0f);
+            _hypothermia = new PlayerEffect(StatusEffectName.HYPOTHERMIA, LocalizationTerms.PLAYER_STATUS_EFFECT_ILLNESS, false, 0f, -25f * harm, -1f * harm, -10f * harm);
+            _poison = new PlayerEffect(StatusEffectName.POISON, LocalizationTerms.PLAYER_STATUS_EFFECT_POISONING, false, -25f * harm, 0f, 0f, -50f * harm, 3f);
+            _drowning = new PlayerEffect(StatusEffectName.DROWNING, LocalizationTerms.PLAYER_STATUS_EFFECT_DROWNING, false, 0f, 0f, 0f, 0f);
+            _sunstroke = new PlayerEffect(StatusEffectName.SUNSTROKE, LocalizationTerms.PLAYER_STATUS_EFFECT_SUNSTROKE, false, -50f * harm, 0f, 0f, 0f);
+            _diarrhoea = new PlayerEffect(StatusEffectName.DIARRHOEA, LocalizationTerms.PLAYER_STATUS_EFFECT_DIARRHOEA, false, -50f * harm, 0f, 0f, 0f, 2f);
+            _malnutrition = new PlayerEffect(StatusEffectName.MALNUTRITION, LocalizationTerms.PLAYER_STATUS_EFFECT_MALNUTRITION, false, 0f, 0f, 0f, -10f * harm);
         }
-    }
+    
+        private static PlayerEffect Copy(PlayerEffect effect)
+        {
+            return new PlayerEffect(effect.Name, effect.DisplayName, effect.PositiveEffect, effect.FluidsPerHour, effect.CaloriesPerHour,
+                effect.TemperaturePerHour, effect.HealthPerHour, effect.Duration);
+        }
+}
 }

@@ -32,7 +32,7 @@ namespace Prinelix
         /// OtherOwnerID keeps any earlier value, because it is only written when other is an
         /// InteractiveObject.
         /// </summary>
-        public static void Populate(this BaseActionEventData data, IBase owner, IBase other)
+        public static void Populate(this BaseActionEventData data, IBase owner, IBase other = null)
         {
             data.Position = owner.transform.position;
             data.Value = 0f;

@@ -12,7 +12,7 @@ namespace Prinelix
             EventManager.RaiseEvent(new ExperienceEvent(playerId, PlayerSkills.Skills.HUNTING, PlayerSkills.ExpSource.ANIMAL_HIT));
         }
 
-        public static void DoPlayerDamageExperience_Hunting(IPickupable damager)
+        public static void DoPlayerDamageExperience_Hunting(this IPickupable damager)
         {
             if (damager.IsNullOrDestroyed())
             {

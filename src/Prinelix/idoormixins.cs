@@ -2,7 +2,7 @@ using UnityEngine;
 
 namespace Prinelix
 {
-    public static class IDoorMixins
+    public static partial class IDoorMixins
     {
         /// <summary>
         /// Finishes an opening or closing action by flipping the open state. Child door parts take

@@ -12,7 +12,7 @@ namespace Prinelix
     /// Per-player camera. It follows in first or third person, keeps out of walls, raises
     /// underwater, running and breath notices, and supplies the aiming ray.
     /// </summary>
-    public class PlayerCamera : MultiplayerBehaviour, IGameCamera, INeedPlayerComponent, IIdleUntilInitialized
+    public partial class PlayerCamera : MultiplayerBehaviour, IGameCamera, INeedPlayerComponent, IIdleUntilInitialized
     {
         const float CAMERA_DISTANCE_THIRD_PERSON = 2.23f;
         const float CAMERA_OFFSET_THIRD_PERSON = 0.44f;

@@ -216,9 +216,9 @@ namespace Renmelia
                 packet.WriteCollider(target);
                 return;
             }
-            if (typeof(Prinelix.Crafting.ProjectileObject).IsAssignableFrom(type))
+            if (typeof(global::ProjectileObject).IsAssignableFrom(type))
             {
-                var target = @object as Prinelix.Crafting.ProjectileObject;
+                var target = @object as global::ProjectileObject;
                 packet.WriteSaveablePrefab(target?.gameObject.GetComponent<ISaveablePrefab>());
                 return;
             }
@@ -337,9 +337,9 @@ namespace Renmelia
             {
                 return packet.ReadCollider();
             }
-            if (typeof(Prinelix.Crafting.ProjectileObject).IsAssignableFrom(type))
+            if (typeof(global::ProjectileObject).IsAssignableFrom(type))
             {
-                return packet.ReadSaveablePrefab<SaveablePrefab>()?.GetComponent<Prinelix.Crafting.ProjectileObject>();
+                return packet.ReadSaveablePrefab<SaveablePrefab>()?.GetComponent<global::ProjectileObject>();
             }
 
             throw new Exception("Type not supported");

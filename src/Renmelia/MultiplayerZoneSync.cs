@@ -54,6 +54,7 @@ namespace Renmelia
             LootContainerSpawner,
             ZoneGeneration,
             ZoneLoading,
+            Attachment,
         }
 
         public static MultiplayerZoneSync Instance { get; private set; }

@@ -274,8 +274,8 @@ namespace Photon.Bolt
         /// <summary>The connection the entity came from; null, as every entity here is this process's own.</summary>
         public BoltConnection Source => null;
 
-        /// <summary>The state as the interface the caller names.</summary>
-        public TState GetState<TState>() => (TState)(object)_state;
+        /// <summary>The state as the interface the caller names; it exists from the first ask, as the entity's scripts may read it before the entity is attached.</summary>
+        public TState GetState<TState>() => (TState)(object)(_state ??= new GeneratedState());
     }
 
     /// <summary>Base of the scripts that live on an entity.</summary>

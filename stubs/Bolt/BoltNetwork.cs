@@ -155,7 +155,7 @@ namespace Photon.Bolt
             entity.PrefabId = prefabId;
             entity.AttachToken = token;
             entity.NetworkId = new NetworkId(_nextNetworkId++);
-            entity._state = new GeneratedState();
+            entity._state ??= new GeneratedState();
             entity.IsAttached = true;
             Entities.Add(entity);
             foreach (var behaviour in entity.GetComponentsInChildren<EntityBehaviour>(true))

@@ -8,7 +8,7 @@ namespace Prinelix.Crafting
     /// </summary>
     public class ConnectorCheck : MonoBehaviour
     {
-        public virtual bool Check(Placement placement, Connector connector)
+        public virtual bool Check(Placement placement, Connector connector = null)
         {
             return true;
         }

@@ -85,7 +85,7 @@ namespace Prinelix.Crafting
 
             // Falls back to a null object when no world is present, so later bounds checks never
             // need a null test.
-            _boundsChecker       = Singleton<StrandedWorld>.Instance	?? NullObject<NullCheckBounds>.Instance;
+            _boundsChecker       = (ICheckBounds)Singleton<StrandedWorld>.Instance	?? NullObject<NullCheckBounds>.Instance;
 
             // Set back by the minimum gap so that the first sleep is allowed at once; every bed's
             // Start rewrites this shared value, and Load replaces it with the saved time.

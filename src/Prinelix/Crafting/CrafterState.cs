@@ -10,6 +10,8 @@ namespace Prinelix.Crafting
 	{
 		CRAFTING,
 		BUILDING,
-		FARMING
+		FARMING,
+		DEFAULT,
+		HOLD_HOE
 	}
 }

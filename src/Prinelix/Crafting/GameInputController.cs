@@ -1,4 +1,4 @@
-// The player's game input controller: owns the input handlers (raycaster, selecter, interacter, user, dragger, fire lighter, skinner, holder) and polls them each frame.
+// The player's game input controller: owns the input handlers (raycaster, selecter, interacter, user, dragger, fire lighter, skinner), takes the ones that subscribe (the holder) and polls them each frame.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -36,8 +36,8 @@ namespace Prinelix.Crafting
         IPlayer INeedPlayerComponent.Player { get { return _player; } }
 
         /// <summary>
-        /// Finds the handlers that were not assigned, hands the player to each and initializes
-        /// them with this controller. The player's holder and skinner live elsewhere and join here.
+        /// Finds the handlers of this controller that were not assigned, hands the player to each
+        /// and initializes them, and the handlers that subscribed themselves, with this controller.
         /// </summary>
         public void SetPlayer(IPlayer player)
         {
@@ -50,33 +50,38 @@ namespace Prinelix.Crafting
             if (!_dragger) _dragger = GetComponentInChildren<Dragger>(true);
             if (!_fireLighter) _fireLighter = GetComponentInChildren<FireLighter>(true);
 
-            _handlers.Clear();
-            Add(_raycaster);
-            Add(_selecter);
-            Add(_interacter);
-            Add(_user);
-            Add(_dragger);
-            Add(_fireLighter);
+            List<IGameInputHandler> own = new List<IGameInputHandler>();
+            AddTo(own, _raycaster);
+            AddTo(own, _selecter);
+            AddTo(own, _interacter);
+            AddTo(own, _user);
+            AddTo(own, _dragger);
+            AddTo(own, _fireLighter);
             if (player != null)
             {
-                Add(player.Skinner);
-                Add(player.Holder);
+                AddTo(own, player.Skinner);
             }
             foreach (IGameInputHandler handler in GetComponentsInChildren<IGameInputHandler>(true))
             {
-                Add(handler);
+                AddTo(own, handler);
             }
 
-            foreach (IGameInputHandler handler in _handlers)
+            foreach (IGameInputHandler handler in own)
             {
                 if (handler is INeedPlayerComponent needPlayer)
-                {
-                    // The holder gets its player from the player itself.
-                    if (!ReferenceEquals(handler, player?.Holder))
-                        needPlayer.SetPlayer(player);
-                }
+                    needPlayer.SetPlayer(player);
             }
             if (_selecter) _selecter.SetPlayer(player);
+
+            // The own handlers come first, in the order above; handlers that subscribed keep
+            // their place after them.
+            List<IGameInputHandler> subscribed = new List<IGameInputHandler>(_handlers);
+            _handlers.Clear();
+            _handlers.AddRange(own);
+            foreach (IGameInputHandler handler in subscribed)
+            {
+                AddTo(_handlers, handler);
+            }
 
             foreach (IGameInputHandler handler in _handlers)
             {
@@ -84,12 +89,33 @@ namespace Prinelix.Crafting
             }
         }
 
-        private void Add(IGameInputHandler handler)
+        /// <summary>
+        /// A handler that lives outside this controller (the holder) joins the polling. Once the
+        /// player is set it is initialized at once; before that, SetPlayer initializes it.
+        /// </summary>
+        public void Subscribe(IGameInputHandler handler)
+        {
+            if (handler == null || _handlers.Contains(handler))
+                return;
+
+            _handlers.Add(handler);
+            if (_player != null)
+                handler.Initialize(this);
+        }
+
+        public void Unsubscribe(IGameInputHandler handler)
+        {
+            _handlers.Remove(handler);
+            if (ReferenceEquals(CurrentHandler, handler))
+                CurrentHandler = null;
+        }
+
+        private static void AddTo(List<IGameInputHandler> list, IGameInputHandler handler)
         {
             if (handler == null || (handler is Object unityObject && !unityObject))
                 return;
-            if (!_handlers.Contains(handler))
-                _handlers.Add(handler);
+            if (!list.Contains(handler))
+                list.Add(handler);
         }
 
         private void Update()

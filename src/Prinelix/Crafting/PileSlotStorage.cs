@@ -36,7 +36,7 @@ namespace Prinelix.Crafting
 	/// Provides a unique storage that keeps the same interaction for one resource.
 	/// </summary>
 	[Serializable]
-	public class PileSlotStorage : ISlotStorage<IPickupable>
+	public class PileSlotStorage : ISlotStorage<IPickupable>, ISaveable
 	{
 		/// <summary>
 		/// Defines all the possible results on push attempts.

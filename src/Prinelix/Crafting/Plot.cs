@@ -279,7 +279,7 @@ namespace Prinelix.Crafting
 		{
 			JObject data = new JObject();
 
-            PlantType type = _plant != null ? _plant.PlantType : PlantType.None;
+            PlantType type = _plant != null ? _plant.PlantType : PlantType.NONE;
             data.AddField("PlantType", JSerializer.Serialize(type));
 
 			// An empty plot stores only its plant type; Load returns on None before reading any
@@ -303,7 +303,7 @@ namespace Prinelix.Crafting
 		{
 			PlantType type = JSerializer.Deserialize<PlantType>(data.GetField("PlantType"));
 
-			if (type == PlantType.None)
+			if (type == PlantType.NONE)
 			{
 				return;
 			}

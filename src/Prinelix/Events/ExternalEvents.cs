@@ -88,7 +88,9 @@ namespace Prinelix.Events
 	public class RewiredControllerChangedEvent : IEvent
 	{
 		public readonly int Index;
+		public enum Control_t { Available }
 
+		public RewiredControllerChangedEvent(Control_t state) : this((int)state) { }
 		public RewiredControllerChangedEvent(int index)
 		{
 			Index = index;

@@ -139,7 +139,7 @@ namespace Prinelix.Intro
             AudioTools.FixMixerGroups(_throttledEngineAudio);
 
             // Speech falls back to a null object, so later Play calls need no null check.
-            _player1Speech = _player1.PlayerSpeech ?? NullObject<NullPlayerSpeech>.Instance;
+            _player1Speech = (IPlayerSpeech)_player1.PlayerSpeech ?? NullObject<NullPlayerSpeech>.Instance;
 
             // The crash props, the cockpit prompt and the lights start hidden. Later steps of the
             // sequence turn each of them on.

@@ -2,6 +2,7 @@ using Prinelix;
 using Prinelix.Crafting;
 using Prinelix.Language;
 using Prinelix.Serialization.Json;
+using JToken = Prinelix.Serialization.Json.JObject;
 using Renmelia;
 using Sirenix.OdinInspector;
 using UnityEngine;

@@ -9,7 +9,7 @@ namespace Prinelix.Language
 		{
 			var result = SceneLocalization.Instance.GetLocalization();
 			// Callers always get a handler and never need to check for null.
-			return result ?? NullObject<NullLocalizationHandler>.Instance;
+			return (ILocalizationHandler)result ?? NullObject<NullLocalizationHandler>.Instance;
 		}
 	}
 }

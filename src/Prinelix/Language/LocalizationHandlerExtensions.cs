@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace Prinelix.Language
 {
-	public static class LocalizationHandlerExtensions
+	public static partial class LocalizationHandlerExtensions
 	{
 		/// <summary>
 		/// One builder is shared by every call, so these methods are not reentrant or thread-safe.

@@ -76,7 +76,7 @@ namespace Prinelix.Language
         /// <returns>The terms translate text in the current language.</returns>
         public virtual string GetLocalizedText()
         {
-            return Localization.Localization.GetLanguageHandler().Localize(_term, _args);
+            return Localization.GetLanguageHandler().Localize(_term, _args);
         }
 
         public override string ToString()
@@ -85,7 +85,7 @@ namespace Prinelix.Language
         }
     }
 
-    public class PlatformLocalizedText : LocalizedText, ISerializationCallbackReceiver
+    public partial class PlatformLocalizedText : LocalizedText, ISerializationCallbackReceiver
     {
        /// <summary>
        /// The inspector wrapper list. Actions are kept as plain ids in the serialized field below.

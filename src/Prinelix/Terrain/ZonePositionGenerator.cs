@@ -7,9 +7,10 @@ namespace Prinelix.Terrain
 {
     /// <summary>
     /// Scatters points over a region so that every two points are at least radius apart. The
-    /// first point is the centre of the region; each new point is tried around an active point up
-    /// to numSamplesBeforeRejection times before that point is retired. The same seed gives the
-    /// same points.
+    /// first point is the centre of the region; each new point is tried at radius to 1.2 radius
+    /// around an active point, up to numSamplesBeforeRejection times before that point is retired.
+    /// The narrow ring packs the points closely: the world's 4375 square with radius 500 always
+    /// holds well over the 49 zones. The same seed gives the same points.
     /// </summary>
     public static class ZonePositionGenerator
     {
@@ -39,7 +40,7 @@ namespace Prinelix.Terrain
                 for (int i = 0; i < numSamplesBeforeRejection; i++)
                 {
                     float angle = (float)(random.NextDouble() * Math.PI * 2.0);
-                    float distance = radius * (1f + (float)random.NextDouble());
+                    float distance = radius * (1f + 0.2f * (float)random.NextDouble());
                     Vector2 candidate = centre + new Vector2(Mathf.Cos(angle), Mathf.Sin(angle)) * distance;
 
                     if (IsValid(candidate, regionSize, cellSize, radius, points, grid))

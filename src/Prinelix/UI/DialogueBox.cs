@@ -92,10 +92,10 @@ namespace Prinelix.UI
             }
         }
 
-        public static DialogueBoxViewAdapter Show(Rewired.Player input, string title, string message, DialogueButton buttons, DialogueIcon icon = DialogueIcon.None, DialogueType type = DialogueType.Base)
+        public static DialogueBoxViewAdapter Show(Rewired.Player inputId, string titleStringKey, string descriptionStringKey, DialogueButton buttons, DialogueIcon icon = DialogueIcon.None, DialogueType type = DialogueType.Base)
         {
             // Returns null when no DialogueBox is in the scene.
-            return _Instance?._Show(input, title, message, buttons, icon, type, false);
+            return _Instance?._Show(inputId, titleStringKey, descriptionStringKey, buttons, icon, type, false);
         }
 
         public static DialogueBoxViewAdapter Show(Rewired.Player input, string title, string message, string action1, string action2, string action3, DialogueIcon icon = DialogueIcon.None, DialogueType type = DialogueType.Base)

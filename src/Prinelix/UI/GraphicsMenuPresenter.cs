@@ -183,7 +183,7 @@ namespace Prinelix.UI
 				return result;
 			})).Distinct().OrderBy(((int Width, int Height) res) => res.Width)
 				.ThenBy(((int Width, int Height) res) => res.Height)
-				select new OptionElementData($"{res.Width} x {res.Height}", "")).ToList();
+				select new OptionElementData($"{res.Item1} x {res.Item2}", "")).ToList();
 			_view.ResolutionButton.Initialize(resolutions);
 
 			_view.FixedFrameRateButton.Initialize(global::Prinelix.Utilities.Reflection.Reflection.GetAttributes<DescriptionAttribute>(typeof(Quality_FixedFrameRate)));

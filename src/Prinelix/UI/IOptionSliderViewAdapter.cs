@@ -9,6 +9,8 @@ namespace Prinelix.UI
 
 		void Refresh();
 
+		new string Text { get; set; }
+
 		#endregion
 	}
 }

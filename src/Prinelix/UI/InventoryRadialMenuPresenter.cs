@@ -1,6 +1,7 @@
 using static Options;
 using System.Collections.Generic;
 using UnityEngine;
+using Prinelix.Utilities;
 
 namespace Prinelix.UI
 {
@@ -34,7 +35,7 @@ namespace Prinelix.UI
 		{
 			_player = player;
 			Input = _player.Input;
-			_menuEffects = _player.PlayerCamera.Camera.GetComponent<PostEffects.MainMenuEffectsController>() ?? NullObject<PostEffects.NullMenuEffectsController>.Instance;
+			_menuEffects = (PostEffects.IMenuEffectsController)_player.PlayerCamera.Camera.GetComponent<PostEffects.MainMenuEffectsController>() ?? NullObject<PostEffects.NullMenuEffectsController>.Instance;
 		}
 
 		[SerializeField]

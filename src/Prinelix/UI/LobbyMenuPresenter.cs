@@ -704,7 +704,7 @@ namespace Prinelix.UI {
         }
         
         private void ButtonSession_Selected(ISelectableViewAdapter obj) {
-            ExtensionMethods.FocusElement(_view.Scrollview, obj.transform);
+            global::ExtensionMethods.FocusElement(_view.Scrollview, obj.transform);
 
             var entry = obj.transform.GetComponent<ULobbyEntryElement>();
 

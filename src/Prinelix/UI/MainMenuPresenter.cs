@@ -1356,9 +1356,9 @@ namespace Prinelix.UI
 			
 			Options.CustomSettings = settings;
 			
-			// Pangea, or a random world already made here, starts directly; any other random world
+			// An existing world, or a random world already made here, starts directly; any other random world
 			// needs the dialog first.
-			if (settings.World == EGameWorldMode.Pangea || (settings.World == EGameWorldMode.Random && NEW_RANDOM_WORLD_CREATED))
+			if (settings.World == EGameWorldMode.Existing || (settings.World == EGameWorldMode.Random && NEW_RANDOM_WORLD_CREATED))
 				ReplicatedStartGame(mode, state, scene);
 			
 			else if (settings.World == EGameWorldMode.Random)
@@ -1661,7 +1661,7 @@ namespace Prinelix.UI
 		public async void CheckOnlineAvailable(Action onAvailable, Action onNotAvailableDialogueDismissed, System.Action onNotAvailable = null)
 		{
 			_view.CanvasGroup.Interactable = false;
-			if (await NetworkConnectivity.CheckHttpConnectivityAsync() != NetworkConnectivity.EStatus.Reachable)
+			if ((NetworkConnectivity.EStatus)await NetworkConnectivity.CheckHttpConnectivityAsync() != NetworkConnectivity.EStatus.Reachable)
 			{
 				_view.CanvasGroup.Interactable = true;
 				// Runs at once, before the dialog is dismissed.

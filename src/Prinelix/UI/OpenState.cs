@@ -6,6 +6,7 @@ namespace Prinelix.UI
 	public enum OpenState
 	{
 		Close = 0,
+		Closed = Close,
 		Open = 1,
 		Reserved = 2
 	}

@@ -31,7 +31,7 @@ namespace Prinelix.UI
 
 			// A camera without MainMenuEffectsController gets the null controller, so Show and
 			// Hide can call it unconditionally.
-			_menuEffects = _player.PlayerCamera.Camera.GetComponent<MainMenuEffectsController>() ?? NullObject<NullMenuEffectsController>.Instance;
+			_menuEffects = (IMenuEffectsController)_player.PlayerCamera.Camera.GetComponent<MainMenuEffectsController>() ?? NullObject<NullMenuEffectsController>.Instance;
 		}
 
 		/// <summary>

@@ -47,7 +47,7 @@ namespace Prinelix.Utilities
             return output;
         }
 
-        public static IList<T> GetComponentsInSphere<T>(Vector3 position, float radius, int layermask) where T : Component
+        public static IList<T> GetComponentsInSphere<T>(this Vector3 position, float radius, int layermask) where T : Component
         {
             // UseGlobal follows the project's setting for hitting triggers.
             var overlaps = Physics.OverlapSphere(position, radius, layermask, QueryTriggerInteraction.UseGlobal);

@@ -84,7 +84,7 @@ namespace Prinelix.Utilities
 
     public static class string_safemethods
     {
-        public static string Format(string str, params object[] args)
+        public static string Format(this string str, params object[] args)
         {
             try
             {

@@ -5,29 +5,17 @@ using UnityEngine.Audio;
 
 namespace UnityEngine
 {
-    public enum AudioRolloffMode { Logarithmic = 0, Linear = 1, Custom = 2 }
 
     public enum AudioSourceCurveType { CustomRolloff = 0, SpatialBlend = 1, ReverbZoneMix = 2, Spread = 3 }
-
-    public enum AudioVelocityUpdateMode { Auto = 0, Fixed = 1, Dynamic = 2 }
-
-    public enum AudioDataLoadState { Unloaded = 0, Loading = 1, Loaded = 2, Failed = 3 }
-
-    public enum AudioClipLoadType { DecompressOnLoad = 0, CompressedInMemory = 1, Streaming = 2 }
 
     public sealed class AudioClip : Object
     {
         private float[] m_Data;
 
-        public int samples { get; private set; }
-        public int channels { get; private set; } = 1;
-        public int frequency { get; private set; } = 44100;
+        internal int samples { get; private set; }
+        internal int channels { get; private set; } = 1;
+        internal int frequency { get; private set; } = 44100;
         public float length => frequency > 0 ? (float)samples / frequency : 0f;
-        public bool preloadAudioData => true;
-        public bool loadInBackground => false;
-        public AudioDataLoadState loadState => AudioDataLoadState.Loaded;
-        public AudioClipLoadType loadType => AudioClipLoadType.DecompressOnLoad;
-        public bool ambisonic => false;
 
         private AudioClip() { }
 
@@ -39,12 +27,7 @@ namespace UnityEngine
             return Create(name, lengthSamples, channels, frequency, stream, null, null);
         }
 
-        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream, PCMReaderCallback pcmreadercallback)
-        {
-            return Create(name, lengthSamples, channels, frequency, stream, pcmreadercallback, null);
-        }
-
-        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream, PCMReaderCallback pcmreadercallback, PCMSetPositionCallback pcmsetpositioncallback)
+        internal static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream, PCMReaderCallback pcmreadercallback, PCMSetPositionCallback pcmsetpositioncallback)
         {
             var clip = new AudioClip
             {
@@ -57,25 +40,6 @@ namespace UnityEngine
             if (pcmreadercallback != null) pcmreadercallback(clip.m_Data);
             return clip;
         }
-
-        public bool GetData(float[] data, int offsetSamples)
-        {
-            if (m_Data == null || data == null) return false;
-            int start = offsetSamples * channels;
-            for (int i = 0; i < data.Length; i++) data[i] = start + i < m_Data.Length ? m_Data[start + i] : 0f;
-            return true;
-        }
-
-        public bool SetData(float[] data, int offsetSamples)
-        {
-            if (m_Data == null || data == null) return false;
-            int start = offsetSamples * channels;
-            for (int i = 0; i < data.Length && start + i < m_Data.Length; i++) m_Data[start + i] = data[i];
-            return true;
-        }
-
-        public bool LoadAudioData() => true;
-        public bool UnloadAudioData() => true;
     }
 
     public class AudioSource : Behaviour, ISerializationCallbackReceiver
@@ -106,21 +70,9 @@ namespace UnityEngine
             set => m_Pitch = value;
         }
         public bool loop { get; set; }
-        public bool mute { get; set; }
         public bool playOnAwake { get; set; } = true;
-        public bool bypassEffects { get; set; }
-        public bool bypassListenerEffects { get; set; }
-        public bool bypassReverbZones { get; set; }
-        public bool ignoreListenerPause { get; set; }
-        public bool ignoreListenerVolume { get; set; }
-        public bool spatialize { get; set; }
         public float spatialBlend { get; set; }
         public float panStereo { get; set; }
-        public float reverbZoneMix { get; set; } = 1f;
-        public float minDistance { get; set; } = 1f;
-        public float maxDistance { get; set; } = 500f;
-        public AudioRolloffMode rolloffMode { get; set; } = AudioRolloffMode.Logarithmic;
-        public AudioVelocityUpdateMode velocityUpdateMode { get; set; }
         public AudioMixerGroup outputAudioMixerGroup { get; set; }
         public int priority { get; set; } = 128;
         public float dopplerLevel { get; set; } = 1f;
@@ -143,31 +95,6 @@ namespace UnityEngine
             }
         }
 
-        public float time
-        {
-            get
-            {
-                if (m_Clip == null || m_Clip.length <= 0f) return 0f;
-                if (!m_Playing) return 0f;
-                float now = m_Paused ? m_PausedAt : Time.time;
-                float t = Mathf.Max(0f, now - m_StartTime) * Rate;
-                if (loop) return t % m_Clip.length;
-                return Mathf.Min(t, m_Clip.length);
-            }
-            set
-            {
-                float rate = Rate > 0f ? Rate : 1f;
-                float now = m_Paused ? m_PausedAt : Time.time;
-                m_StartTime = now - value / rate;
-            }
-        }
-
-        public int timeSamples
-        {
-            get => m_Clip != null ? (int)(time * m_Clip.frequency) : 0;
-            set { if (m_Clip != null) time = (float)value / m_Clip.frequency; }
-        }
-
         public void Play()
         {
             m_Playing = true;
@@ -175,29 +102,7 @@ namespace UnityEngine
             m_StartTime = Time.time;
         }
 
-        public void Play(ulong delay) { PlayDelayed(delay / 44100f); }
-
-        public void PlayDelayed(float delay)
-        {
-            Play();
-            m_StartTime = Time.time + Mathf.Max(0f, delay);
-        }
-
-        public void PlayScheduled(double time)
-        {
-            Play();
-            float delay = (float)(time - AudioSettingsClock.dspTime);
-            m_StartTime = Time.time + Mathf.Max(0f, delay);
-        }
-
-        public void SetScheduledStartTime(double time) { PlayScheduled(time); }
-        public void SetScheduledEndTime(double time) { }
-
         public void PlayOneShot(AudioClip clip) { }
-        public void PlayOneShot(AudioClip clip, float volumeScale) { }
-
-        public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { }
-        public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume) { }
 
         public void Stop()
         {
@@ -218,20 +123,7 @@ namespace UnityEngine
             m_StartTime += Time.time - m_PausedAt;
             m_Paused = false;
         }
-
-        public void SetCustomCurve(AudioSourceCurveType type, AnimationCurve curve) { m_Curves[type] = curve; }
-
-        public AnimationCurve GetCustomCurve(AudioSourceCurveType type)
-        {
-            AnimationCurve c;
-            return m_Curves.TryGetValue(type, out c) ? c : null;
-        }
-
-        public void GetOutputData(float[] samples, int channel) { if (samples != null) Array.Clear(samples, 0, samples.Length); }
-        public void GetSpectrumData(float[] samples, int channel, FFTWindow window) { if (samples != null) Array.Clear(samples, 0, samples.Length); }
     }
-
-    public enum FFTWindow { Rectangular = 0, Triangle = 1, Hamming = 2, Hanning = 3, Blackman = 4, BlackmanHarris = 5 }
 
     /// <summary>The DSP clock that PlayScheduled counts against: game time here.</summary>
     internal static class AudioSettingsClock
@@ -254,31 +146,18 @@ namespace UnityEngine
             set => s_Volume = Mathf.Clamp01(value);
         }
 
-        public static bool pause { get; set; }
-
-        public AudioVelocityUpdateMode velocityUpdateMode { get; set; }
-
-        public static void GetOutputData(float[] samples, int channel) { if (samples != null) Array.Clear(samples, 0, samples.Length); }
-        public static void GetSpectrumData(float[] samples, int channel, FFTWindow window) { if (samples != null) Array.Clear(samples, 0, samples.Length); }
+        internal static bool pause { get; set; }
     }
 
     public class AudioLowPassFilter : Behaviour
     {
         public float cutoffFrequency { get; set; } = 5000f;
         public float lowpassResonanceQ { get; set; } = 1f;
-        public AnimationCurve customCutoffCurve { get; set; }
-    }
-
-    public class AudioHighPassFilter : Behaviour
-    {
-        public float cutoffFrequency { get; set; } = 5000f;
-        public float highpassResonanceQ { get; set; } = 1f;
     }
 }
 
 namespace UnityEngine.Audio
 {
-    public enum AudioMixerUpdateMode { Normal = 0, UnscaledTime = 1 }
 
     /// <summary>A mixer whose exposed parameters live in a dictionary; groups and snapshots are found by name.</summary>
     public class AudioMixer : Object
@@ -286,12 +165,7 @@ namespace UnityEngine.Audio
         private readonly Dictionary<string, float> m_Values = new Dictionary<string, float>();
         private readonly List<AudioMixerGroup> m_Groups = new List<AudioMixerGroup>();
         private readonly List<AudioMixerSnapshot> m_Snapshots = new List<AudioMixerSnapshot>();
-
-        public AudioMixerGroup outputAudioMixerGroup { get; set; }
-        public AudioMixerUpdateMode updateMode { get; set; }
         internal AudioMixerSnapshot CurrentSnapshot { get; set; }
-
-        public AudioMixer() { }
 
         /// <summary>Adds a group (by its name) to this mixer; the start uses it to lay out a mixer.</summary>
         public AudioMixerGroup AddGroup(string name)
@@ -316,15 +190,6 @@ namespace UnityEngine.Audio
             return true;
         }
 
-        public bool GetFloat(string name, out float value)
-        {
-            if (name != null && m_Values.TryGetValue(name, out value)) return true;
-            value = 0f;
-            return false;
-        }
-
-        public bool ClearFloat(string name) => name != null && m_Values.Remove(name);
-
         /// <summary>Groups whose path contains the sub-path; "Master" is the root of every mixer.</summary>
         public AudioMixerGroup[] FindMatchingGroups(string subPath)
         {
@@ -333,36 +198,16 @@ namespace UnityEngine.Audio
                 if (string.IsNullOrEmpty(subPath) || g.name.IndexOf(subPath, StringComparison.OrdinalIgnoreCase) >= 0) found.Add(g);
             return found.ToArray();
         }
-
-        public AudioMixerSnapshot FindSnapshot(string name)
-        {
-            foreach (AudioMixerSnapshot s in m_Snapshots)
-                if (string.Equals(s.name, name, StringComparison.OrdinalIgnoreCase)) return s;
-            return null;
-        }
-
-        public void TransitionToSnapshots(AudioMixerSnapshot[] snapshots, float[] weights, float timeToReach)
-        {
-            if (snapshots == null || snapshots.Length == 0) return;
-            int best = 0;
-            for (int i = 1; i < snapshots.Length && weights != null && i < weights.Length; i++)
-                if (weights[i] > weights[best]) best = i;
-            CurrentSnapshot = snapshots[best];
-        }
     }
 
     public class AudioMixerGroup : Object
     {
         internal AudioMixer m_Mixer;
-
-        public AudioMixer audioMixer => m_Mixer;
     }
 
     public class AudioMixerSnapshot : Object
     {
         internal AudioMixer m_Mixer;
-
-        public AudioMixer audioMixer => m_Mixer;
 
         public void TransitionTo(float timeToReach)
         {

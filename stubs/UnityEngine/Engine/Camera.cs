@@ -4,14 +4,9 @@ using UnityEngine.Rendering;
 
 namespace UnityEngine
 {
-    public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
 
     [System.Flags]
     public enum DepthTextureMode { None = 0, Depth = 1, DepthNormals = 2, MotionVectors = 4 }
-
-    public enum RenderingPath { UsePlayerSettings = -1, VertexLit = 0, Forward = 1, DeferredLighting = 2, DeferredShading = 3 }
-
-    public enum OpaqueSortMode { Default = 0, FrontToBack = 1, NoDistanceSort = 2 }
 
     public class Camera : Behaviour, ISerializationCallbackReceiver
     {
@@ -19,7 +14,7 @@ namespace UnityEngine
 
         public static CameraCallback onPreCull;
         public static CameraCallback onPreRender;
-        public static CameraCallback onPostRender;
+        internal static CameraCallback onPostRender;
 
         private static readonly List<Camera> s_All = new List<Camera>();
         private static Camera s_Current;
@@ -81,39 +76,17 @@ namespace UnityEngine
         }
 
         public static Camera current => s_Current;
-        public static Camera[] allCameras => Live().ToArray();
-        public static int allCamerasCount => Live().Count;
-
-        public static int GetAllCameras(Camera[] cameras)
-        {
-            List<Camera> live = Live();
-            int n = System.Math.Min(cameras.Length, live.Count);
-            for (int i = 0; i < n; i++) cameras[i] = live[i];
-            return n;
-        }
 
         public float fieldOfView { get; set; } = 60f;
         public float nearClipPlane { get; set; } = 0.3f;
         public float farClipPlane { get; set; } = 1000f;
-        public float depth { get; set; }
         public int cullingMask { get; set; } = -1;
-        public int eventMask { get; set; } = -1;
-        public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
-        public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
         public RenderTexture targetTexture { get; set; }
         public bool orthographic { get; set; }
-        public float orthographicSize { get; set; } = 5f;
+        internal float orthographicSize { get; set; } = 5f;
         public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
         public DepthTextureMode depthTextureMode { get; set; }
-        public RenderingPath renderingPath { get; set; } = RenderingPath.UsePlayerSettings;
-        public RenderingPath actualRenderingPath => renderingPath == RenderingPath.UsePlayerSettings ? RenderingPath.Forward : renderingPath;
-        public bool allowHDR { get; set; } = true;
-        public bool allowMSAA { get; set; } = true;
-        public bool useOcclusionCulling { get; set; } = true;
         public bool layerCullSpherical { get; set; }
-        public OpaqueSortMode opaqueSortMode { get; set; }
-        public int targetDisplay { get; set; }
-        public bool stereoEnabled => false;
 
         public float[] layerCullDistances
         {
@@ -140,8 +113,6 @@ namespace UnityEngine
 
         public int pixelWidth => Mathf.Max(1, (int)pixelRect.width);
         public int pixelHeight => Mathf.Max(1, (int)pixelRect.height);
-        public int scaledPixelWidth => pixelWidth;
-        public int scaledPixelHeight => pixelHeight;
 
         private float m_Aspect = -1f;
 
@@ -151,24 +122,12 @@ namespace UnityEngine
             set => m_Aspect = value;
         }
 
-        public void ResetAspect() { m_Aspect = -1f; }
-
-        public Vector3 velocity => Vector3.zero;
-
         // ---- matrices ----
         public Matrix4x4 projectionMatrix
         {
             get => m_CustomProjection ? m_Projection : BuildProjection();
             set { m_Projection = value; m_CustomProjection = true; }
         }
-
-        public Matrix4x4 nonJitteredProjectionMatrix
-        {
-            get => projectionMatrix;
-            set => projectionMatrix = value;
-        }
-
-        public void ResetProjectionMatrix() { m_CustomProjection = false; }
 
         public Matrix4x4 worldToCameraMatrix
         {
@@ -180,12 +139,6 @@ namespace UnityEngine
             }
             set { m_WorldToCamera = value; m_CustomWorldToCamera = true; }
         }
-
-        public void ResetWorldToCameraMatrix() { m_CustomWorldToCamera = false; }
-
-        public Matrix4x4 cameraToWorldMatrix => worldToCameraMatrix.inverse;
-
-        public Matrix4x4 previousViewProjectionMatrix => projectionMatrix * worldToCameraMatrix;
 
         private Matrix4x4 BuildProjection()
         {
@@ -228,55 +181,6 @@ namespace UnityEngine
             return new Vector3(local.x / hw * 0.5f + 0.5f, local.y / hh * 0.5f + 0.5f, z);
         }
 
-        public Vector3 ViewportToWorldPoint(Vector3 position)
-        {
-            float z = position.z;
-            float hh = HalfHeightAt(z);
-            float hw = hh * aspect;
-            Vector3 local = new Vector3((position.x - 0.5f) * 2f * hw, (position.y - 0.5f) * 2f * hh, z);
-            return ToWorld(local);
-        }
-
-        public Vector3 WorldToScreenPoint(Vector3 position)
-        {
-            Vector3 v = WorldToViewportPoint(position);
-            return ViewportToScreenPoint(v);
-        }
-
-        public Vector3 ScreenToWorldPoint(Vector3 position)
-        {
-            return ViewportToWorldPoint(ScreenToViewportPoint(position));
-        }
-
-        public Vector3 ViewportToScreenPoint(Vector3 position)
-        {
-            Rect r = pixelRect;
-            return new Vector3(r.x + position.x * r.width, r.y + position.y * r.height, position.z);
-        }
-
-        public Vector3 ScreenToViewportPoint(Vector3 position)
-        {
-            Rect r = pixelRect;
-            return new Vector3((position.x - r.x) / r.width, (position.y - r.y) / r.height, position.z);
-        }
-
-        public Ray ViewportPointToRay(Vector3 position)
-        {
-            if (orthographic)
-            {
-                Vector3 origin = ViewportToWorldPoint(new Vector3(position.x, position.y, nearClipPlane));
-                return new Ray(origin, transform.forward);
-            }
-            Vector3 p = ViewportToWorldPoint(new Vector3(position.x, position.y, 1f));
-            Vector3 dir = (p - transform.position).normalized;
-            return new Ray(transform.position + dir * nearClipPlane / Mathf.Max(1e-6f, Vector3.Dot(dir, transform.forward)), dir);
-        }
-
-        public Ray ScreenPointToRay(Vector3 position)
-        {
-            return ViewportPointToRay(ScreenToViewportPoint(position));
-        }
-
         // ---- command buffers and rendering (held, not drawn) ----
         public void AddCommandBuffer(CameraEvent evt, CommandBuffer buffer)
         {
@@ -289,25 +193,6 @@ namespace UnityEngine
         {
             List<CommandBuffer> list;
             if (m_Buffers.TryGetValue(evt, out list)) list.Remove(buffer);
-        }
-
-        public void RemoveCommandBuffers(CameraEvent evt) { m_Buffers.Remove(evt); }
-        public void RemoveAllCommandBuffers() { m_Buffers.Clear(); }
-
-        public CommandBuffer[] GetCommandBuffers(CameraEvent evt)
-        {
-            List<CommandBuffer> list;
-            return m_Buffers.TryGetValue(evt, out list) ? list.ToArray() : new CommandBuffer[0];
-        }
-
-        public int commandBufferCount
-        {
-            get
-            {
-                int n = 0;
-                foreach (List<CommandBuffer> list in m_Buffers.Values) n += list.Count;
-                return n;
-            }
         }
 
         /// <summary>Runs the render callbacks (pre-cull, pre-render, post-render) and draws nothing.</summary>
@@ -328,45 +213,5 @@ namespace UnityEngine
                 s_Current = previous;
             }
         }
-
-        public void RenderWithShader(Shader shader, string replacementTag) { Render(); }
-        public void SetReplacementShader(Shader shader, string replacementTag) { }
-        public void ResetReplacementShader() { }
-
-        public void CopyFrom(Camera other)
-        {
-            if (other == null) return;
-            fieldOfView = other.fieldOfView;
-            nearClipPlane = other.nearClipPlane;
-            farClipPlane = other.farClipPlane;
-            depth = other.depth;
-            cullingMask = other.cullingMask;
-            clearFlags = other.clearFlags;
-            backgroundColor = other.backgroundColor;
-            orthographic = other.orthographic;
-            orthographicSize = other.orthographicSize;
-            rect = other.rect;
-            depthTextureMode = other.depthTextureMode;
-            renderingPath = other.renderingPath;
-            allowHDR = other.allowHDR;
-            allowMSAA = other.allowMSAA;
-            m_LayerCullDistances = (float[])other.m_LayerCullDistances.Clone();
-            layerCullSpherical = other.layerCullSpherical;
-            transform.position = other.transform.position;
-            transform.rotation = other.transform.rotation;
-        }
-
-        public void CalculateFrustumCorners(Rect viewport, float z, MonoOrStereoscopicEye eye, Vector3[] outCorners)
-        {
-            float hh = HalfHeightAt(z), hw = hh * aspect;
-            float x0 = (viewport.x - 0.5f) * 2f * hw, x1 = (viewport.x + viewport.width - 0.5f) * 2f * hw;
-            float y0 = (viewport.y - 0.5f) * 2f * hh, y1 = (viewport.y + viewport.height - 0.5f) * 2f * hh;
-            outCorners[0] = new Vector3(x0, y0, z);
-            outCorners[1] = new Vector3(x0, y1, z);
-            outCorners[2] = new Vector3(x1, y1, z);
-            outCorners[3] = new Vector3(x1, y0, z);
-        }
-
-        public enum MonoOrStereoscopicEye { Left = 0, Right = 1, Mono = 2 }
     }
 }

@@ -33,58 +33,16 @@ namespace UnityEngine
             return m;
         }
 
-        public int vertexCount => m_Vertices.Length;
-        public bool isReadable => true;
-
         public Vector3[] vertices
         {
             get => (Vector3[])m_Vertices.Clone();
             set { m_Vertices = value != null ? (Vector3[])value.Clone() : new Vector3[0]; RecalculateBounds(); }
         }
 
-        public Vector3[] normals
-        {
-            get => (Vector3[])m_Normals.Clone();
-            set => m_Normals = value != null ? (Vector3[])value.Clone() : new Vector3[0];
-        }
-
-        public Vector4[] tangents
-        {
-            get => (Vector4[])m_Tangents.Clone();
-            set => m_Tangents = value != null ? (Vector4[])value.Clone() : new Vector4[0];
-        }
-
         public Vector2[] uv
         {
             get => (Vector2[])m_Uv.Clone();
             set => m_Uv = value != null ? (Vector2[])value.Clone() : new Vector2[0];
-        }
-
-        public Vector2[] uv2
-        {
-            get => (Vector2[])m_Uv2.Clone();
-            set => m_Uv2 = value != null ? (Vector2[])value.Clone() : new Vector2[0];
-        }
-
-        public Color[] colors
-        {
-            get => (Color[])m_Colors.Clone();
-            set => m_Colors = value != null ? (Color[])value.Clone() : new Color[0];
-        }
-
-        public Color32[] colors32
-        {
-            get
-            {
-                var c = new Color32[m_Colors.Length];
-                for (int i = 0; i < c.Length; i++) c[i] = m_Colors[i];
-                return c;
-            }
-            set
-            {
-                m_Colors = new Color[value != null ? value.Length : 0];
-                for (int i = 0; i < m_Colors.Length; i++) m_Colors[i] = value[i];
-            }
         }
 
         public int[] triangles
@@ -118,45 +76,9 @@ namespace UnityEngine
             set => m_Bounds = value;
         }
 
-        public int[] GetTriangles(int submesh) => (int[])m_SubMeshes[submesh].Clone();
-        public int[] GetIndices(int submesh) => GetTriangles(submesh);
-
-        public void SetTriangles(int[] triangles, int submesh, bool calculateBounds = true)
-        {
-            subMeshCount = System.Math.Max(subMeshCount, submesh + 1);
-            m_SubMeshes[submesh] = (int[])triangles.Clone();
-            if (calculateBounds) RecalculateBounds();
-        }
-
-        public void SetTriangles(List<int> triangles, int submesh, bool calculateBounds = true) { SetTriangles(triangles.ToArray(), submesh, calculateBounds); }
-
-        public void SetVertices(List<Vector3> inVertices) { vertices = inVertices.ToArray(); }
-        public void SetVertices(Vector3[] inVertices) { vertices = inVertices; }
-        public void SetNormals(List<Vector3> inNormals) { normals = inNormals.ToArray(); }
-        public void SetNormals(Vector3[] inNormals) { normals = inNormals; }
-        public void SetTangents(List<Vector4> inTangents) { tangents = inTangents.ToArray(); }
-        public void SetColors(List<Color> inColors) { colors = inColors.ToArray(); }
-        public void SetColors(Color[] inColors) { colors = inColors; }
-
-        public void SetUVs(int channel, List<Vector2> uvs)
-        {
-            if (channel == 0) uv = uvs.ToArray();
-            else if (channel == 1) uv2 = uvs.ToArray();
-        }
-
-        public void SetUVs(int channel, Vector2[] uvs)
-        {
-            if (channel == 0) uv = uvs;
-            else if (channel == 1) uv2 = uvs;
-        }
-
-        public void GetVertices(List<Vector3> vertices) { vertices.Clear(); vertices.AddRange(m_Vertices); }
-        public void GetNormals(List<Vector3> normals) { normals.Clear(); normals.AddRange(m_Normals); }
-        public void GetTriangles(List<int> triangles, int submesh) { triangles.Clear(); triangles.AddRange(m_SubMeshes[submesh]); }
-
         public void Clear() { Clear(true); }
 
-        public void Clear(bool keepVertexLayout)
+        internal void Clear(bool keepVertexLayout)
         {
             m_Vertices = new Vector3[0];
             m_Normals = new Vector3[0];
@@ -210,9 +132,5 @@ namespace UnityEngine
             for (int i = 0; i < t.Length; i++) t[i] = new Vector4(1f, 0f, 0f, 1f);
             m_Tangents = t;
         }
-
-        public void MarkDynamic() { }
-        public void UploadMeshData(bool markNoLongerReadable) { }
-        public void Optimize() { }
     }
 }

@@ -6,21 +6,13 @@ namespace UnityEngine
 {
     public static class Physics
     {
-        public const int IgnoreRaycastLayer = 1 << 2;
-        public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-        public const int AllLayers = -1;
+        internal const int IgnoreRaycastLayer = 1 << 2;
+        internal const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
+        internal const int AllLayers = -1;
 
         public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
         public static bool autoSimulation { get; set; } = true;
-        public static bool autoSyncTransforms { get; set; }
-        public static bool queriesHitTriggers { get; set; } = true;
-        public static bool queriesHitBackfaces { get; set; }
-        public static float defaultContactOffset { get; set; } = 0.01f;
-        public static float bounceThreshold { get; set; } = 2f;
-        public static float sleepThreshold { get; set; } = 0.005f;
-        public static int defaultSolverIterations { get; set; } = 6;
-        public static int defaultSolverVelocityIterations { get; set; } = 1;
-        public static float defaultMaxAngularSpeed { get; set; } = 7f;
+        internal static bool queriesHitTriggers { get; set; } = true;
 
         static Physics()
         {
@@ -99,7 +91,7 @@ namespace UnityEngine
         }
 
         // ---- simulation ----
-        public static void Simulate(float step)
+        internal static void Simulate(float step)
         {
             if (s_Stepping) return;
             s_Stepping = true;
@@ -126,8 +118,6 @@ namespace UnityEngine
                 s_Stepping = false;
             }
         }
-
-        public static void SyncTransforms() { }
 
         /// <summary>The live colliders with their bounds; false when no collider moves by a body or a controller (nothing to report).</summary>
         private static bool CollectLive()
@@ -346,25 +336,6 @@ namespace UnityEngine
             if (ignore) s_IgnoredPairs.Add(key); else s_IgnoredPairs.Remove(key);
         }
 
-        public static bool GetIgnoreCollision(Collider collider1, Collider collider2)
-        {
-            return collider1 != null && collider2 != null && s_IgnoredPairs.Contains(PairKey(collider1, collider2));
-        }
-
-        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
-        {
-            if (ignore)
-            {
-                s_LayerIgnore[layer1] |= 1u << layer2;
-                s_LayerIgnore[layer2] |= 1u << layer1;
-            }
-            else
-            {
-                s_LayerIgnore[layer1] &= ~(1u << layer2);
-                s_LayerIgnore[layer2] &= ~(1u << layer1);
-            }
-        }
-
         public static bool GetIgnoreLayerCollision(int layer1, int layer2)
         {
             if (layer1 < 0 || layer1 > 31 || layer2 < 0 || layer2 > 31) return false;
@@ -495,22 +466,6 @@ namespace UnityEngine
             return n;
         }
 
-        internal static bool SweepBody(Rigidbody body, Vector3 direction, float maxDistance, QueryTriggerInteraction q, out RaycastHit hitInfo)
-        {
-            hitInfo = default(RaycastHit);
-            Collider own = body.GetComponentInChildren<Collider>();
-            if (own == null) return false;
-            Bounds b = own.bounds;
-            Ray ray = new Ray(b.center, direction);
-            foreach (RaycastHit hit in CastAll(ray, b.extents.magnitude, maxDistance, AllLayers, q))
-            {
-                if (hit.collider.attachedRigidbody == body) continue;
-                hitInfo = hit;
-                return true;
-            }
-            return false;
-        }
-
         // ---- Raycast ----
         public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
@@ -539,27 +494,6 @@ namespace UnityEngine
             return CastAll(ray, 0f, maxDistance, layerMask, queryTriggerInteraction).ToArray();
         }
 
-        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            return CastAll(new Ray(origin, direction), 0f, maxDistance, layerMask, queryTriggerInteraction).ToArray();
-        }
-
-        public static int RaycastNonAlloc(Ray ray, RaycastHit[] results, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            return Fill(CastAll(ray, 0f, maxDistance, layerMask, queryTriggerInteraction), results);
-        }
-
-        public static int RaycastNonAlloc(Vector3 origin, Vector3 direction, RaycastHit[] results, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            return Fill(CastAll(new Ray(origin, direction), 0f, maxDistance, layerMask, queryTriggerInteraction), results);
-        }
-
-        public static bool Linecast(Vector3 start, Vector3 end, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            RaycastHit hit;
-            return Linecast(start, end, out hit, layerMask, queryTriggerInteraction);
-        }
-
         public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
             Vector3 d = end - start;
@@ -583,11 +517,6 @@ namespace UnityEngine
             return CastFirst(ray, radius, maxDistance, layerMask, queryTriggerInteraction, out hitInfo);
         }
 
-        public static RaycastHit[] SphereCastAll(Vector3 origin, float radius, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            return CastAll(new Ray(origin, direction), radius, maxDistance, layerMask, queryTriggerInteraction).ToArray();
-        }
-
         public static RaycastHit[] SphereCastAll(Ray ray, float radius, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
             return CastAll(ray, radius, maxDistance, layerMask, queryTriggerInteraction).ToArray();
@@ -596,11 +525,6 @@ namespace UnityEngine
         public static int SphereCastNonAlloc(Vector3 origin, float radius, Vector3 direction, RaycastHit[] results, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
             return Fill(CastAll(new Ray(origin, direction), radius, maxDistance, layerMask, queryTriggerInteraction), results);
-        }
-
-        public static int SphereCastNonAlloc(Ray ray, float radius, RaycastHit[] results, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            return Fill(CastAll(ray, radius, maxDistance, layerMask, queryTriggerInteraction), results);
         }
 
         // ---- overlaps ----
@@ -653,7 +577,7 @@ namespace UnityEngine
             return Candidates(layerMask, queryTriggerInteraction).FindAll(c => CapsuleTouches(c, point0, point1, radius)).ToArray();
         }
 
-        public static Collider[] OverlapBox(Vector3 center, Vector3 halfExtents, Quaternion orientation, int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+        internal static Collider[] OverlapBox(Vector3 center, Vector3 halfExtents, Quaternion orientation, int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
             return Candidates(layerMask, queryTriggerInteraction).FindAll(c => BoxTouches(c, center, halfExtents, orientation)).ToArray();
         }
@@ -671,11 +595,6 @@ namespace UnityEngine
         public static bool CheckCapsule(Vector3 start, Vector3 end, float radius, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
             return Candidates(layerMask, queryTriggerInteraction).Exists(c => CapsuleTouches(c, start, end, radius));
-        }
-
-        public static bool CheckBox(Vector3 center, Vector3 halfExtents, Quaternion orientation = default(Quaternion), int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            return Candidates(layerMask, queryTriggerInteraction).Exists(c => BoxTouches(c, center, halfExtents, orientation));
         }
     }
 }

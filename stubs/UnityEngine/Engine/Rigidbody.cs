@@ -3,9 +3,9 @@ namespace UnityEngine
 {
     public class PhysicMaterial : Object
     {
-        public float dynamicFriction { get; set; } = 0.6f;
-        public float staticFriction { get; set; } = 0.6f;
-        public float bounciness { get; set; }
+        internal float dynamicFriction { get; set; } = 0.6f;
+        internal float staticFriction { get; set; } = 0.6f;
+        internal float bounciness { get; set; }
 
         public PhysicMaterial() { }
         public PhysicMaterial(string name) { this.name = name; }
@@ -50,24 +50,15 @@ namespace UnityEngine
         public RigidbodyInterpolation interpolation { get; set; }
         public CollisionDetectionMode collisionDetectionMode { get; set; }
         public RigidbodyConstraints constraints { get; set; }
-        public float maxAngularVelocity { get; set; } = 7f;
-        public float maxDepenetrationVelocity { get; set; } = float.MaxValue;
-        public float sleepThreshold { get; set; } = 0.005f;
-        public int solverIterations { get; set; } = 6;
-        public int solverVelocityIterations { get; set; } = 1;
-        public Vector3 inertiaTensor { get; set; } = Vector3.one;
-        public Quaternion inertiaTensorRotation { get; set; } = Quaternion.identity;
+        internal float maxAngularVelocity { get; set; } = 7f;
 
-        public Vector3 centerOfMass
+        internal Vector3 centerOfMass
         {
             get => m_CenterOfMassSet ? m_CenterOfMass : Vector3.zero;
             set { m_CenterOfMass = value; m_CenterOfMassSet = true; }
         }
 
-        public Vector3 worldCenterOfMass => transform.TransformPoint(centerOfMass);
-
-        public void ResetCenterOfMass() { m_CenterOfMassSet = false; }
-        public void ResetInertiaTensor() { inertiaTensor = Vector3.one; }
+        internal Vector3 worldCenterOfMass => transform.TransformPoint(centerOfMass);
 
         public Vector3 position
         {
@@ -83,10 +74,7 @@ namespace UnityEngine
 
         public void MovePosition(Vector3 position) { transform.position = position; }
         public void MoveRotation(Quaternion rot) { transform.rotation = rot; }
-
-        public void Sleep() { m_Sleeping = true; m_Velocity = Vector3.zero; m_AngularVelocity = Vector3.zero; }
         public void WakeUp() { m_Sleeping = false; }
-        public bool IsSleeping() => m_Sleeping;
 
         private Vector3 VelocityChange(Vector3 force, ForceMode mode)
         {
@@ -106,8 +94,6 @@ namespace UnityEngine
             velocity += VelocityChange(force, mode);
         }
 
-        public void AddForce(float x, float y, float z, ForceMode mode = ForceMode.Force) { AddForce(new Vector3(x, y, z), mode); }
-
         public void AddRelativeForce(Vector3 force, ForceMode mode = ForceMode.Force) { AddForce(transform.TransformDirection(force), mode); }
 
         public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
@@ -115,10 +101,6 @@ namespace UnityEngine
             if (isKinematic) return;
             angularVelocity += VelocityChange(torque, mode);
         }
-
-        public void AddTorque(float x, float y, float z, ForceMode mode = ForceMode.Force) { AddTorque(new Vector3(x, y, z), mode); }
-
-        public void AddRelativeTorque(Vector3 torque, ForceMode mode = ForceMode.Force) { AddTorque(transform.TransformDirection(torque), mode); }
 
         public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode = ForceMode.Force)
         {
@@ -142,19 +124,6 @@ namespace UnityEngine
         public Vector3 GetPointVelocity(Vector3 worldPoint)
         {
             return m_Velocity + Vector3.Cross(m_AngularVelocity, worldPoint - worldCenterOfMass);
-        }
-
-        public Vector3 GetRelativePointVelocity(Vector3 relativePoint) => GetPointVelocity(transform.TransformPoint(relativePoint));
-
-        public Vector3 ClosestPointOnBounds(Vector3 position)
-        {
-            Collider c = GetComponentInChildren<Collider>();
-            return c != null ? c.ClosestPointOnBounds(position) : transform.position;
-        }
-
-        public bool SweepTest(Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            return Physics.SweepBody(this, direction, maxDistance, queryTriggerInteraction, out hitInfo);
         }
 
         internal bool IsLive

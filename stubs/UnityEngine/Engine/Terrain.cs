@@ -4,7 +4,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum TerrainRenderFlags { Heightmap = 1, Trees = 2, Details = 4, All = 7 }
 
     public sealed class TerrainData : Object
     {
@@ -22,24 +21,11 @@ namespace UnityEngine
             }
         }
 
-        public int heightmapWidth => m_Resolution;
-        public int heightmapHeight => m_Resolution;
-        public Vector3 heightmapScale => new Vector3(m_Size.x / (m_Resolution - 1), m_Size.y, m_Size.z / (m_Resolution - 1));
-
         public Vector3 size
         {
             get => m_Size;
             set => m_Size = value;
         }
-
-        public Bounds bounds => new Bounds(m_Size * 0.5f, m_Size);
-        public int alphamapResolution { get; set; } = 512;
-        public int baseMapResolution { get; set; } = 1024;
-        public int detailResolution { get; private set; } = 1024;
-        public float wavingGrassStrength { get; set; } = 0.5f;
-        public float wavingGrassAmount { get; set; } = 0.5f;
-        public float wavingGrassSpeed { get; set; } = 0.5f;
-        public Color wavingGrassTint { get; set; } = Color.white;
 
         internal float MaxHeight
         {
@@ -75,19 +61,8 @@ namespace UnityEngine
                 }
         }
 
-        public void SetHeightsDelayLOD(int xBase, int yBase, float[,] heights) { SetHeights(xBase, yBase, heights); }
-        public void SyncHeightmap() { }
-
-        /// <summary>World height (above the terrain's origin) at a sample.</summary>
-        public float GetHeight(int x, int y)
-        {
-            x = Mathf.Clamp(x, 0, m_Resolution - 1);
-            y = Mathf.Clamp(y, 0, m_Resolution - 1);
-            return m_Heights[y, x] * m_Size.y;
-        }
-
         /// <summary>Height (above the terrain's origin) at normalized coordinates, interpolated.</summary>
-        public float GetInterpolatedHeight(float x, float y)
+        internal float GetInterpolatedHeight(float x, float y)
         {
             float fx = Mathf.Clamp01(x) * (m_Resolution - 1), fy = Mathf.Clamp01(y) * (m_Resolution - 1);
             int x0 = (int)fx, y0 = (int)fy;
@@ -110,13 +85,6 @@ namespace UnityEngine
 
         /// <summary>Slope in degrees at normalized coordinates.</summary>
         public float GetSteepness(float x, float y) => Vector3.Angle(Vector3.up, GetInterpolatedNormal(x, y));
-
-        public float[,,] GetAlphamaps(int x, int y, int width, int height) => new float[height, width, 1];
-        public void SetAlphamaps(int x, int y, float[,,] map) { }
-        public int[,] GetDetailLayer(int xBase, int yBase, int width, int height, int layer) => new int[height, width];
-        public void SetDetailLayer(int xBase, int yBase, int layer, int[,] details) { }
-        public void SetDetailResolution(int detailResolution, int resolutionPerPatch) { this.detailResolution = detailResolution; }
-        public void RefreshPrototypes() { }
     }
 
     public sealed class Terrain : Behaviour
@@ -143,33 +111,9 @@ namespace UnityEngine
             }
         }
 
-        public static Terrain[] activeTerrains => Live().ToArray();
-
-        public static void SetConnectivityDirty() { }
-
         public TerrainData terrainData { get; set; }
         public float heightmapPixelError { get; set; } = 5f;
-        public int heightmapMaximumLOD { get; set; }
         public float basemapDistance { get; set; } = 1000f;
-        public float treeDistance { get; set; } = 5000f;
-        public float treeBillboardDistance { get; set; } = 50f;
-        public float treeCrossFadeLength { get; set; } = 5f;
-        public int treeMaximumFullLODCount { get; set; } = 50;
-        public float detailObjectDistance { get; set; } = 80f;
-        public float detailObjectDensity { get; set; } = 1f;
-        public bool drawHeightmap { get; set; } = true;
-        public bool drawTreesAndFoliage { get; set; } = true;
-        public bool drawInstanced { get; set; }
-        public bool allowAutoConnect { get; set; }
-        public int groupingID { get; set; }
-        public Material materialTemplate { get; set; }
-        public Rendering.ShadowCastingMode shadowCastingMode { get; set; } = Rendering.ShadowCastingMode.TwoSided;
-        public bool collectDetailPatches { get; set; } = true;
-        public TerrainRenderFlags editorRenderFlags { get; set; } = TerrainRenderFlags.All;
-        public Terrain leftNeighbor { get; private set; }
-        public Terrain rightNeighbor { get; private set; }
-        public Terrain topNeighbor { get; private set; }
-        public Terrain bottomNeighbor { get; private set; }
 
         /// <summary>World height of the terrain surface under a world position (its own height when outside).</summary>
         public float SampleHeight(Vector3 worldPosition)
@@ -179,21 +123,6 @@ namespace UnityEngine
             Vector3 size = terrainData.size;
             float u = size.x > 0f ? local.x / size.x : 0f, v = size.z > 0f ? local.z / size.z : 0f;
             return transform.position.y + terrainData.GetInterpolatedHeight(u, v);
-        }
-
-        public Vector3 GetPosition() => transform.position;
-        public void Flush() { }
-        public void SetNeighbors(Terrain left, Terrain top, Terrain right, Terrain bottom)
-        {
-            leftNeighbor = left; topNeighbor = top; rightNeighbor = right; bottomNeighbor = bottom;
-        }
-
-        public static GameObject CreateTerrainGameObject(TerrainData assignTerrain)
-        {
-            var go = new GameObject("Terrain");
-            go.AddComponent<Terrain>().terrainData = assignTerrain;
-            go.AddComponent<TerrainCollider>().terrainData = assignTerrain;
-            return go;
         }
     }
 }

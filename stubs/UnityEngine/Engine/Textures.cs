@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine textures (Texture, Texture2D, Texture3D, RenderTexture) and Sprite: pixels live in arrays; PNG is written and read for 8-bit images.
+// Stand-in for UnityEngine textures (Texture, Texture2D, Texture3D, RenderTexture) and Sprite: pixels live in arrays; LoadImage reads 8-bit PNG.
 using System;
 using System.IO;
 using System.IO.Compression;
@@ -49,29 +49,17 @@ namespace UnityEngine
         }
 
         public TextureWrapMode wrapMode { get; set; }
-        public TextureWrapMode wrapModeU { get => wrapMode; set => wrapMode = value; }
-        public TextureWrapMode wrapModeV { get => wrapMode; set => wrapMode = value; }
-        public TextureWrapMode wrapModeW { get => wrapMode; set => wrapMode = value; }
         public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
         public int anisoLevel { get; set; } = 1;
-        public float mipMapBias { get; set; }
-        public virtual int mipmapCount => 1;
-        public TextureDimension dimension { get; protected set; } = TextureDimension.Tex2D;
-        public Vector2 texelSize => new Vector2(m_Width > 0 ? 1f / m_Width : 0f, m_Height > 0 ? 1f / m_Height : 0f);
-        public IntPtr GetNativeTexturePtr() => IntPtr.Zero;
-
-        public static AnisotropicFiltering anisotropicFiltering { get; set; } = AnisotropicFiltering.Enable;
-        public static int masterTextureLimit { get; set; }
+        internal TextureDimension dimension { get; set; } = TextureDimension.Tex2D;
     }
 
     public sealed class Texture2D : Texture
     {
         private Color[] m_Pixels;
-        private static Texture2D s_White, s_Black, s_Gray;
+        private static Texture2D s_White, s_Black;
 
-        public TextureFormat format { get; private set; }
-        public bool isReadable => true;
-        public bool alphaIsTransparency { get; set; }
+        internal TextureFormat format { get; private set; }
         private readonly bool m_Mips;
 
         private Texture2D() : this(1, 1) { }
@@ -89,8 +77,6 @@ namespace UnityEngine
             dimension = TextureDimension.Tex2D;
         }
 
-        public override int mipmapCount => m_Mips ? 1 + (int)Math.Floor(Math.Log(Math.Max(m_Width, m_Height), 2)) : 1;
-
         private static Texture2D Filled(Color c, string name)
         {
             var t = new Texture2D(4, 4);
@@ -101,23 +87,14 @@ namespace UnityEngine
 
         public static Texture2D whiteTexture => s_White != null ? s_White : (s_White = Filled(Color.white, "UnityWhite"));
         public static Texture2D blackTexture => s_Black != null ? s_Black : (s_Black = Filled(new Color(0f, 0f, 0f, 0f), "UnityBlack"));
-        public static Texture2D grayTexture => s_Gray != null ? s_Gray : (s_Gray = Filled(new Color(0.5f, 0.5f, 0.5f, 0.5f), "UnityGrey"));
 
-        public bool Resize(int width, int height)
+        internal bool Resize(int width, int height)
         {
             m_Width = Math.Max(1, width);
             m_Height = Math.Max(1, height);
             m_Pixels = new Color[m_Width * m_Height];
             return true;
         }
-
-        public bool Resize(int width, int height, TextureFormat format, bool hasMipMap)
-        {
-            this.format = format;
-            return Resize(width, height);
-        }
-
-        public bool Reinitialize(int width, int height) => Resize(width, height);
 
         public void SetPixel(int x, int y, Color color)
         {
@@ -134,34 +111,7 @@ namespace UnityEngine
 
         public Color GetPixel(int x, int y) => m_Pixels[Wrap(y, m_Height) * m_Width + Wrap(x, m_Width)];
 
-        public Color GetPixelBilinear(float u, float v)
-        {
-            float x = u * m_Width - 0.5f, y = v * m_Height - 0.5f;
-            int x0 = (int)Math.Floor(x), y0 = (int)Math.Floor(y);
-            float fx = x - x0, fy = y - y0;
-            Color a = Color.Lerp(GetPixel(x0, y0), GetPixel(x0 + 1, y0), fx);
-            Color b = Color.Lerp(GetPixel(x0, y0 + 1), GetPixel(x0 + 1, y0 + 1), fx);
-            return Color.Lerp(a, b, fy);
-        }
-
         public Color[] GetPixels() => (Color[])m_Pixels.Clone();
-        public Color[] GetPixels(int miplevel) => GetPixels();
-
-        public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
-        {
-            var result = new Color[blockWidth * blockHeight];
-            for (int j = 0; j < blockHeight; j++)
-                for (int i = 0; i < blockWidth; i++)
-                    result[j * blockWidth + i] = GetPixel(x + i, y + j);
-            return result;
-        }
-
-        public Color32[] GetPixels32()
-        {
-            var result = new Color32[m_Pixels.Length];
-            for (int i = 0; i < result.Length; i++) result[i] = m_Pixels[i];
-            return result;
-        }
 
         public void SetPixels(Color[] colors)
         {
@@ -169,24 +119,8 @@ namespace UnityEngine
             Array.Copy(colors, m_Pixels, n);
         }
 
-        public void SetPixels(Color[] colors, int miplevel) { if (miplevel == 0) SetPixels(colors); }
-
-        public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors)
-        {
-            for (int j = 0; j < blockHeight; j++)
-                for (int i = 0; i < blockWidth; i++)
-                    SetPixel(x + i, y + j, colors[j * blockWidth + i]);
-        }
-
-        public void SetPixels32(Color32[] colors)
-        {
-            int n = Math.Min(colors.Length, m_Pixels.Length);
-            for (int i = 0; i < n; i++) m_Pixels[i] = colors[i];
-        }
-
         public void Apply() { }
         public void Apply(bool updateMipmaps, bool makeNoLongerReadable = false) { }
-        public void Compress(bool highQuality) { }
 
         /// <summary>Reads from the screen, which is blank here: the block turns black.</summary>
         public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps = true)
@@ -196,31 +130,10 @@ namespace UnityEngine
                     SetPixel(destX + i, destY + j, new Color(0f, 0f, 0f, 1f));
         }
 
-        public byte[] GetRawTextureData()
-        {
-            var data = new byte[m_Pixels.Length * 4];
-            for (int i = 0; i < m_Pixels.Length; i++)
-            {
-                Color32 c = m_Pixels[i];
-                data[i * 4] = c.r; data[i * 4 + 1] = c.g; data[i * 4 + 2] = c.b; data[i * 4 + 3] = c.a;
-            }
-            return data;
-        }
-
-        public void LoadRawTextureData(byte[] data)
-        {
-            int n = Math.Min(m_Pixels.Length, data.Length / 4);
-            for (int i = 0; i < n; i++) m_Pixels[i] = new Color32(data[i * 4], data[i * 4 + 1], data[i * 4 + 2], data[i * 4 + 3]);
-        }
-
-        public byte[] EncodeToPNG() => Png.Encode(m_Pixels, m_Width, m_Height);
-        public byte[] EncodeToJPG() => EncodeToPNG();
-        public byte[] EncodeToJPG(int quality) => EncodeToPNG();
-
         /// <summary>Loads a PNG (8-bit, not interlaced); false when the data can't be read.</summary>
         public bool LoadImage(byte[] data) => LoadImage(data, false);
 
-        public bool LoadImage(byte[] data, bool markNonReadable)
+        internal bool LoadImage(byte[] data, bool markNonReadable)
         {
             int w, h;
             Color[] pixels = Png.Decode(data, out w, out h);
@@ -241,71 +154,6 @@ namespace UnityEngine
     internal static class Png
     {
         private static readonly byte[] Signature = { 137, 80, 78, 71, 13, 10, 26, 10 };
-        private static uint[] s_Crc;
-
-        private static uint Crc(byte[] data, int start, int length)
-        {
-            if (s_Crc == null)
-            {
-                var table = new uint[256];
-                for (uint n = 0; n < 256; n++)
-                {
-                    uint c = n;
-                    for (int k = 0; k < 8; k++) c = (c & 1) != 0 ? 0xEDB88320u ^ (c >> 1) : c >> 1;
-                    table[n] = c;
-                }
-                s_Crc = table;
-            }
-            uint crc = 0xFFFFFFFFu;
-            for (int i = start; i < start + length; i++) crc = s_Crc[(crc ^ data[i]) & 0xFF] ^ (crc >> 8);
-            return crc ^ 0xFFFFFFFFu;
-        }
-
-        private static void WriteBE(Stream s, uint v)
-        {
-            s.WriteByte((byte)(v >> 24)); s.WriteByte((byte)(v >> 16)); s.WriteByte((byte)(v >> 8)); s.WriteByte((byte)v);
-        }
-
-        private static void Chunk(Stream s, string type, byte[] data)
-        {
-            WriteBE(s, (uint)data.Length);
-            var buf = new byte[4 + data.Length];
-            for (int i = 0; i < 4; i++) buf[i] = (byte)type[i];
-            Array.Copy(data, 0, buf, 4, data.Length);
-            s.Write(buf, 0, buf.Length);
-            WriteBE(s, Crc(buf, 0, buf.Length));
-        }
-
-        public static byte[] Encode(Color[] pixels, int width, int height)
-        {
-            var raw = new MemoryStream();
-            // PNG rows run top to bottom; the texture's run bottom to top.
-            for (int y = height - 1; y >= 0; y--)
-            {
-                raw.WriteByte(0);
-                for (int x = 0; x < width; x++)
-                {
-                    Color32 c = pixels[y * width + x];
-                    raw.WriteByte(c.r); raw.WriteByte(c.g); raw.WriteByte(c.b); raw.WriteByte(c.a);
-                }
-            }
-            var packed = new MemoryStream();
-            using (var z = new ZLibStream(packed, CompressionLevel.Fastest, true))
-            {
-                raw.Position = 0;
-                raw.CopyTo(z);
-            }
-            var output = new MemoryStream();
-            output.Write(Signature, 0, Signature.Length);
-            var header = new MemoryStream();
-            WriteBE(header, (uint)width);
-            WriteBE(header, (uint)height);
-            header.WriteByte(8); header.WriteByte(6); header.WriteByte(0); header.WriteByte(0); header.WriteByte(0);
-            Chunk(output, "IHDR", header.ToArray());
-            Chunk(output, "IDAT", packed.ToArray());
-            Chunk(output, "IEND", new byte[0]);
-            return output.ToArray();
-        }
 
         private static uint ReadBE(byte[] d, int at) => (uint)(d[at] << 24 | d[at + 1] << 16 | d[at + 2] << 8 | d[at + 3]);
 
@@ -415,8 +263,8 @@ namespace UnityEngine
     {
         private Color[] m_Pixels;
 
-        public int depth { get; private set; }
-        public TextureFormat format { get; private set; }
+        internal int depth { get; private set; }
+        internal TextureFormat format { get; private set; }
 
         private Texture3D() : this(1, 1, 1, TextureFormat.RGBA32, false) { }
 
@@ -429,37 +277,18 @@ namespace UnityEngine
             m_Pixels = new Color[m_Width * m_Height * this.depth];
             dimension = TextureDimension.Tex3D;
         }
-
-        public Color[] GetPixels() => (Color[])m_Pixels.Clone();
-        public Color[] GetPixels(int miplevel) => GetPixels();
         public void SetPixels(Color[] colors) { Array.Copy(colors, m_Pixels, Math.Min(colors.Length, m_Pixels.Length)); }
-        public void SetPixels(Color[] colors, int miplevel) { if (miplevel == 0) SetPixels(colors); }
-        public Color GetPixel(int x, int y, int z) => m_Pixels[(z * m_Height + y) * m_Width + x];
-        public void SetPixel(int x, int y, int z, Color color) { m_Pixels[(z * m_Height + y) * m_Width + x] = color; }
         public void Apply() { }
-        public void Apply(bool updateMipmaps, bool makeNoLongerReadable = false) { }
     }
 
     public class RenderTexture : Texture
     {
         private static RenderTexture s_Active;
-        private bool m_Created;
 
-        public static RenderTexture active
-        {
-            get => s_Active;
-            set => s_Active = value;
-        }
-
-        public int depth { get; set; }
-        public RenderTextureFormat format { get; set; }
+        internal int depth { get; set; }
+        internal RenderTextureFormat format { get; set; }
         public bool useMipMap { get; set; }
         public bool autoGenerateMips { get; set; } = true;
-        public bool enableRandomWrite { get; set; }
-        public int antiAliasing { get; set; } = 1;
-        public int volumeDepth { get; set; } = 1;
-        public bool sRGB { get; private set; }
-        public new TextureDimension dimension { get => base.dimension; set => base.dimension = value; }
 
         private RenderTexture() : this(1, 1, 0) { }
 
@@ -473,45 +302,16 @@ namespace UnityEngine
             this.format = format;
         }
 
-        public RenderTexture(int width, int height, int depth, RenderTextureFormat format, RenderTextureReadWrite readWrite)
-            : this(width, height, depth, format)
-        {
-            sRGB = readWrite == RenderTextureReadWrite.sRGB;
-        }
-
-        public RenderTexture(RenderTexture other) : this(other.width, other.height, other.depth, other.format) { }
-
-        public bool Create() { m_Created = true; return true; }
-        public void Release() { m_Created = false; }
-        public bool IsCreated() => m_Created;
-        public void DiscardContents() { }
-        public void MarkRestoreExpected() { }
-        public void GenerateMips() { }
-
-        public static RenderTexture GetTemporary(int width, int height, int depthBuffer = 0, RenderTextureFormat format = RenderTextureFormat.Default, RenderTextureReadWrite readWrite = RenderTextureReadWrite.Default, int antiAliasing = 1)
-        {
-            var rt = new RenderTexture(width, height, depthBuffer, format, readWrite);
-            rt.antiAliasing = antiAliasing;
-            rt.Create();
-            return rt;
-        }
-
-        public static void ReleaseTemporary(RenderTexture temp)
-        {
-            if (temp != null) temp.Release();
-        }
+        public bool Create() => true;
     }
 
     public sealed class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-        public Rect textureRect => rect;
-        public Vector2 pivot { get; private set; }
-        public float pixelsPerUnit { get; private set; } = 100f;
-        public Vector4 border { get; private set; }
-        public Bounds bounds => new Bounds(new Vector3((rect.width * 0.5f - pivot.x) / pixelsPerUnit, (rect.height * 0.5f - pivot.y) / pixelsPerUnit, 0f), new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0f));
-        public bool packed => false;
+        internal Texture2D texture { get; private set; }
+        internal Rect rect { get; private set; }
+        internal Vector2 pivot { get; private set; }
+        internal float pixelsPerUnit { get; private set; } = 100f;
+        internal Vector4 border { get; private set; }
 
         private Sprite() { }
 
