@@ -46,7 +46,9 @@ namespace Host
             else if (line.StartsWith("click ")) answer = Click(line.Substring(6).Trim());
             else if (line.StartsWith("key ")) answer = Key(line.Substring(4).Trim());
             else answer = Console(line);
+            string scene = SceneManager.GetActiveScene().name;
             EngineLoop.Step(FramesPerLine);
+            if (SceneManager.GetActiveScene().name != scene) answer += (answer.Length > 0 ? "\n" : "") + "Scene: " + SceneManager.GetActiveScene().name;
             return answer;
         }
 

@@ -38,17 +38,36 @@ namespace Host
         public static void Wire(Component component, int depth)
         {
             if (component == null || depth > MaxDepth) return;
+            // A view adapter of a UI component (LabelViewAdapterBase<TextMeshProUGUI>) finds it on its own object.
             for (Type t = component.GetType(); t != null && !EngineType(t); t = t.BaseType)
+                if (t.IsGenericType)
+                    foreach (Type a in t.GetGenericArguments())
+                        if (typeof(Component).IsAssignableFrom(a) && !a.IsAbstract && component.GetComponent(a) == null)
+                            component.gameObject.AddComponent(a);
+            WireFields(component, component, depth);
+        }
+
+        static void WireFields(object target, Component owner, int depth)
+        {
+            for (Type t = target.GetType(); t != null && !EngineType(t); t = t.BaseType)
             {
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly))
                 {
                     if (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) continue;
-                    if (f.IsInitOnly || f.IsLiteral || f.GetValue(component) != null && !(f.GetValue(component) is Object o && o == null)) continue;
-                    object value = Make(f.FieldType, Name(f.Name), component, depth);
-                    if (value != null) f.SetValue(component, value);
+                    if (f.IsInitOnly || f.IsLiteral || f.GetValue(target) != null && !(f.GetValue(target) is Object o && o == null)) continue;
+                    object value = Make(f.FieldType, Name(f.Name), owner, depth);
+                    if (value != null) f.SetValue(target, value);
                 }
             }
         }
+
+        /// <summary>A plain class the scene file holds by value: [Serializable] with a parameterless constructor, in the game's code.</summary>
+        static bool Serialized(Type t) =>
+            t.IsClass && t.IsSerializable && t.GetConstructor(Type.EmptyTypes) != null && !EngineType(t) && t.Assembly == Game && !typeof(Delegate).IsAssignableFrom(t);
+
+        /// <summary>What an interface field of a SerializedMonoBehaviour may hold: a class of the game's made with no arguments.</summary>
+        static bool Plain(Type t) =>
+            t.IsClass && t.GetConstructor(Type.EmptyTypes) != null && !EngineType(t) && t.Assembly == Game && !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t);
 
         static bool EngineType(Type t) =>
             t == typeof(object) || t.Namespace != null && (t.Namespace == "UnityEngine" || t.Namespace.StartsWith("UnityEngine.") || t.Namespace == "TMPro");
@@ -62,6 +81,8 @@ namespace Host
 
         static object Make(Type type, string name, Component owner, int depth)
         {
+            if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(type);
             if (type == typeof(GameObject))
                 return Child(owner, name).gameObject;
             if (type == typeof(Transform) || type == typeof(RectTransform))
@@ -77,7 +98,15 @@ namespace Host
                 var existing = Object.FindObjectOfType(concrete, true);
                 if (existing != null) return existing;
             }
-            if (!typeof(Component).IsAssignableFrom(concrete)) return null;
+            if (!typeof(Component).IsAssignableFrom(concrete))
+            {
+                // An asset (a mixer, a settings object) or a plain serialized class (a clips player): a blank one.
+                if (typeof(ScriptableObject).IsAssignableFrom(concrete)) return ScriptableObject.CreateInstance(concrete);
+                if (concrete.GetConstructor(Type.EmptyTypes) == null || concrete.IsGenericTypeDefinition) return null;
+                object plain = Activator.CreateInstance(concrete);
+                if (!typeof(Object).IsAssignableFrom(concrete)) WireFields(plain, owner, depth + 1);
+                return plain;
+            }
             Transform child = Child(owner, name);
             Component c = child.gameObject.GetComponent(concrete) ?? child.gameObject.AddComponent(concrete);
             Wire(c, depth + 1);
@@ -109,11 +138,11 @@ namespace Host
         /// (the engine-UI view, prefixed U or TMP, is taken before a Null one).</summary>
         static Type ConcreteOf(Type type)
         {
-            if (!type.IsAbstract && !type.IsInterface) return typeof(Component).IsAssignableFrom(type) ? type : null;
+            if (!type.IsAbstract && !type.IsInterface) return typeof(Object).IsAssignableFrom(type) || Serialized(type) ? type : null;
             if (Concrete.TryGetValue(type, out Type c)) return c;
             c = Game.GetTypes()
-                .Where(t => !t.IsAbstract && !t.IsGenericTypeDefinition && type.IsAssignableFrom(t) && typeof(Component).IsAssignableFrom(t))
-                .OrderBy(t => t.Name.StartsWith("TMP") ? 0 : t.Name.StartsWith("U") ? 1 : t.Name.StartsWith("Null") ? 3 : 2)
+                .Where(t => !t.IsAbstract && !t.IsGenericTypeDefinition && type.IsAssignableFrom(t) && (typeof(Component).IsAssignableFrom(t) || Plain(t)))
+                .OrderBy(t => typeof(Component).IsAssignableFrom(t) ? 0 : 1).ThenBy(t => t.Name.StartsWith("TMP") ? 0 : t.Name.StartsWith("U") ? 1 : t.Name.StartsWith("Null") ? 3 : 2)
                 .ThenBy(t => t.Name.Length)
                 .FirstOrDefault();
             Concrete[type] = c;

@@ -16,7 +16,7 @@ namespace UnityEngine
             if (writeToConsole)
             {
                 var w = type == LogType.Log ? Console.Out : Console.Error;
-                w.WriteLine(type == LogType.Log ? text : type + ": " + text);
+                w.WriteLine(type == LogType.Log ? text : type + ": " + text + (type == LogType.Exception && !string.IsNullOrEmpty(stack) ? "\n" + stack : ""));
             }
             Application.RaiseLog(text, stack ?? "", type);
         }

@@ -42,7 +42,7 @@ namespace UnityEngine
         internal AnimationState Copy() => (AnimationState)MemberwiseClone();
 
         internal AnimationClip clip { get; set; }
-        public string name { get; set; }
+        internal string name { get; set; }
         internal float weight { get; set; }
         public WrapMode wrapMode { get; set; }
         public int layer { get; set; }
@@ -82,7 +82,7 @@ namespace UnityEngine
             m_Stamp = now;
         }
 
-        public bool enabled
+        internal bool enabled
         {
             get { Advance(); return m_Enabled; }
             set { Advance(); m_Enabled = value; }
@@ -130,15 +130,6 @@ namespace UnityEngine
         private AnimationClip m_Clip;
 
         public WrapMode wrapMode { get; set; }
-
-        public bool isPlaying
-        {
-            get
-            {
-                foreach (AnimationState s in m_States) if (s.enabled) return true;
-                return false;
-            }
-        }
 
         public AnimationState this[string name] => GetState(name);
 
@@ -287,7 +278,5 @@ namespace UnityEngine
 
         /// <summary>The state a layer plays; with no clips in the controller its length is 0.</summary>
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo { m_Length = 0f };
-
-        public void Update(float deltaTime) { }
     }
 }

@@ -54,6 +54,5 @@ namespace UnityEngine.Analytics
     /// <summary>Analytics are off: nothing is recorded or sent.</summary>
     public static class Analytics
     {
-        public static bool enabled { get; set; }
     }
 }

@@ -146,7 +146,6 @@ namespace UnityEngine
         }
 
         public static Color color { get; set; } = Color.white;
-        public static bool enabled { get; set; } = true;
 
         public static void Label(Rect position, string text) { }
         public static void Box(Rect position, string text) { }

@@ -19,7 +19,6 @@ namespace UnityEngine
 
     public class ReflectionProbe : Behaviour
     {
-        public ReflectionProbeMode mode { get; set; } = ReflectionProbeMode.Baked;
         public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
 
     }
@@ -36,8 +35,6 @@ namespace UnityEngine
     {
         private LOD[] m_Lods = new LOD[0];
         private int m_Forced = -1;
-
-        public bool enabled { get; set; } = true;
         public void ForceLOD(int index) { m_Forced = index; }
     }
 

@@ -251,7 +251,6 @@ namespace UnityEngine
         public static void SetGlobalFloat(string name, float value) { s_Globals.Floats[PropertyToID(name)] = value; }
         public static void SetGlobalColor(string name, Color value) { s_Globals.SetColor(PropertyToID(name), value); }
         public static void SetGlobalVector(string name, Vector4 value) { s_Globals.SetVector(PropertyToID(name), value); }
-        internal static void SetGlobalVector(int nameID, Vector4 value) { s_Globals.SetVector(nameID, value); }
         public static void SetGlobalTexture(string name, Texture value) { s_Globals.Textures[PropertyToID(name)] = value; }
     }
 }

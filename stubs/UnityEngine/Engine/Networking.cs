@@ -8,8 +8,6 @@ namespace UnityEngine.Networking
         public virtual void Dispose() { }
     }
 
-    public sealed class DownloadHandlerBuffer : DownloadHandler { }
-
     public sealed class DownloadHandlerAssetBundle : DownloadHandler
     {
         internal DownloadHandlerAssetBundle(string url, uint crc) { }
@@ -23,11 +21,6 @@ namespace UnityEngine.Networking
         public virtual void Dispose() { }
     }
 
-    public sealed class UploadHandlerRaw : UploadHandler
-    {
-        internal UploadHandlerRaw(byte[] data) { this.data = data; }
-    }
-
     public class UnityWebRequestAsyncOperation : AsyncOperation
     {
         internal UnityWebRequest webRequest { get; set; }
@@ -38,7 +31,6 @@ namespace UnityEngine.Networking
         public enum Result { InProgress = 0, Success = 1, ConnectionError = 2, ProtocolError = 3, DataProcessingError = 4 }
 
         internal const string kHttpVerbGET = "GET";
-        internal const string kHttpVerbPOST = "POST";
 
         internal string url { get; set; }
         internal string method { get; set; } = kHttpVerbGET;
@@ -46,7 +38,7 @@ namespace UnityEngine.Networking
         internal bool disposeUploadHandlerOnDispose { get; set; } = true;
         internal DownloadHandler downloadHandler { get; set; }
         internal UploadHandler uploadHandler { get; set; }
-        public Result result { get; private set; } = Result.InProgress;
+        internal Result result { get; private set; } = Result.InProgress;
         internal bool isDone { get; private set; }
         public bool isNetworkError => result == Result.ConnectionError;
         public bool isHttpError => result == Result.ProtocolError;
@@ -60,9 +52,6 @@ namespace UnityEngine.Networking
             this.downloadHandler = downloadHandler;
             this.uploadHandler = uploadHandler;
         }
-
-        public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, kHttpVerbGET, new DownloadHandlerBuffer(), null);
-        public static UnityWebRequest Post(string uri, string postData) => new UnityWebRequest(uri, kHttpVerbPOST, new DownloadHandlerBuffer(), new UploadHandlerRaw(System.Text.Encoding.UTF8.GetBytes(postData ?? "")));
 
         /// <summary>Ends at once: no network, so the result is a connection error.</summary>
         public UnityWebRequestAsyncOperation SendWebRequest()

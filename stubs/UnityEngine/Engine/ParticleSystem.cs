@@ -7,7 +7,7 @@ namespace UnityEngine
     {
         public struct MinMaxCurve
         {
-            public ParticleSystemCurveMode mode { get; set; }
+            internal ParticleSystemCurveMode mode { get; set; }
             public float constantMax { get; set; }
 
             public static implicit operator MinMaxCurve(float constant) => new MinMaxCurve { mode = ParticleSystemCurveMode.Constant, constantMax = constant };

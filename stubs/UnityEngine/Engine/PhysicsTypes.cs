@@ -63,7 +63,6 @@ namespace UnityEngine
         internal Collider m_Collider;
         internal Vector3 m_RelativeVelocity;
         internal ContactPoint[] m_Contacts = new ContactPoint[0];
-        public GameObject gameObject => m_Collider != null ? m_Collider.gameObject : null;
         public Transform transform => rigidbody != null ? rigidbody.transform : (m_Collider != null ? m_Collider.transform : null);
         internal Rigidbody rigidbody => m_Collider != null ? m_Collider.attachedRigidbody : null;
         public Vector3 relativeVelocity => m_RelativeVelocity;
@@ -78,7 +77,6 @@ namespace UnityEngine
         internal Vector3 m_Normal;
         internal Vector3 m_MoveDirection;
         internal float m_MoveLength;
-        public GameObject gameObject => m_Collider != null ? m_Collider.gameObject : null;
         public Transform transform => m_Collider != null ? m_Collider.transform : null;
         public Vector3 normal => m_Normal;
     }

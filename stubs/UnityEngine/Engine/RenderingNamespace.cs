@@ -24,8 +24,6 @@ namespace UnityEngine.Rendering
 
     public enum AmbientMode { Skybox = 0, Trilight = 1, Flat = 3, Custom = 4 }
 
-    public enum ReflectionProbeMode { Baked = 0, Realtime = 1, Custom = 2 }
-
     public struct RenderTargetIdentifier : IEquatable<RenderTargetIdentifier>
     {
         private readonly BuiltinRenderTextureType m_Type;
@@ -65,7 +63,7 @@ namespace UnityEngine.Rendering
 
         private void Add() { commandCount++; }
 
-        public void Clear() { commandCount = 0; m_Temporaries.Clear(); }
+        internal void Clear() { commandCount = 0; m_Temporaries.Clear(); }
         public void Release() { Clear(); }
         public void Dispose() { Release(); }
 
@@ -86,8 +84,6 @@ namespace UnityEngine.Rendering
         public void ClearRenderTarget(bool clearDepth, bool clearColor, Color backgroundColor, float depth = 1f) { Add(); }
 
         public void SetGlobalTexture(string name, RenderTargetIdentifier value) { Add(); }
-        public void SetGlobalVector(string name, Vector4 value) { Shader.SetGlobalVector(name, value); Add(); }
-        public void SetGlobalVector(int nameID, Vector4 value) { Shader.SetGlobalVector(nameID, value); Add(); }
 
         public void DrawMesh(Mesh mesh, Matrix4x4 matrix, Material material, int submeshIndex = 0, int shaderPass = -1, MaterialPropertyBlock properties = null) { Add(); }
         public void DrawMeshInstanced(Mesh mesh, int submeshIndex, Material material, int shaderPass, Matrix4x4[] matrices, int count = -1, MaterialPropertyBlock properties = null) { Add(); }
@@ -115,8 +111,6 @@ namespace UnityEngine
             this.stride = stride;
             m_Data = new byte[Math.Max(0, count * stride)];
         }
-
-        public bool IsValid() => m_Data != null;
 
         private static int ByteSize(Array data) => data.Length * System.Runtime.InteropServices.Marshal.SizeOf(data.GetType().GetElementType());
 

@@ -301,8 +301,6 @@ namespace UnityEngine
             this.depth = depth;
             this.format = format;
         }
-
-        public bool Create() => true;
     }
 
     public sealed class Sprite : Object

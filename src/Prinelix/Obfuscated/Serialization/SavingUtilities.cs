@@ -121,7 +121,7 @@ namespace Prinelix.Obfuscated.Serialization
 				{
 					foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 					{
-						if ((field.Attributes & FieldAttributes.NotSerialized) != 0)
+						if (field.IsDefined(typeof(NonSerializedAttribute), false))
 							continue;
 						if (field.IsPublic || field.IsDefined(typeof(SerializeField), true))
 							members.Add(field);
