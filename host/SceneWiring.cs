@@ -22,16 +22,21 @@ namespace Host
 
         public static GameObject Create(string name, Transform parent, params Type[] components)
         {
-            var go = new GameObject(name);
-            if (parent != null) go.transform.SetParent(parent, false);
-            foreach (Type t in components) Wire(go.AddComponent(t), 0);
+            GameObject go = null;
+            // As a scene load does: the references are set before Awake and OnEnable run.
+            EngineLoop.Build(() =>
+            {
+                go = new GameObject(name);
+                if (parent != null) go.transform.SetParent(parent, false);
+                foreach (Type t in components) Wire(go.AddComponent(t), 0);
+            });
             return go;
         }
 
         public static T Add<T>(GameObject go) where T : Component
         {
-            var c = go.AddComponent<T>();
-            Wire(c, 0);
+            T c = null;
+            EngineLoop.Build(() => { c = go.AddComponent<T>(); Wire(c, 0); });
             return c;
         }
 

@@ -1,27 +1,18 @@
-// Stand-in for UnityEngine asset containers: TextAsset (text and bytes), AssetBundle and its requests (no bundle can be loaded here: loads answer null), UnityEngine.Analytics (no-op).
-using System;
-using System.Text;
-
+// Stand-in for UnityEngine asset containers: TextAsset (its text), AssetBundle and its requests (no bundle can be loaded here: loads answer null), UnityEngine.Analytics (no-op).
 namespace UnityEngine
 {
     public class TextAsset : Object
     {
-        private readonly byte[] m_Bytes;
+        private readonly string m_Text;
 
         public TextAsset() : this("") { }
 
         public TextAsset(string text)
         {
-            m_Bytes = Encoding.UTF8.GetBytes(text ?? "");
+            m_Text = text ?? "";
         }
 
-        /// <summary>A text asset over raw bytes (binary assets are TextAssets in the engine too).</summary>
-        public TextAsset(byte[] bytes)
-        {
-            m_Bytes = bytes != null ? (byte[])bytes.Clone() : new byte[0];
-        }
-
-        public string text => Encoding.UTF8.GetString(m_Bytes);
+        public string text => m_Text;
 
         public override string ToString() => text;
     }
@@ -50,7 +41,6 @@ namespace UnityEngine
 
 namespace UnityEngine.Analytics
 {
-
     /// <summary>Analytics are off: nothing is recorded or sent.</summary>
     public static class Analytics
     {

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Video: a VideoPlayer prepares at once and "plays" its clip for the clip's length in game time, showing nothing.
-using System;
+using System.Collections.Generic;
 
 namespace UnityEngine.Video
 {
@@ -12,97 +12,55 @@ namespace UnityEngine.Video
 
     public sealed class VideoPlayer : Behaviour, ISerializationCallbackReceiver
     {
-        public delegate void EventHandler(VideoPlayer source);
-        public delegate void ErrorEventHandler(VideoPlayer source, string message);
-
         private VideoClip m_Clip;
         private bool m_Prepared;
         private bool m_Playing;
-        private bool m_Paused;
         private float m_StartTime;
-        private float m_PausedAt;
-
-        internal event EventHandler prepareCompleted;
-        internal event EventHandler started;
-        internal event EventHandler loopPointReached;
-        internal event ErrorEventHandler errorReceived;
-
-        public VideoClip clip
-        {
-            get => m_Clip;
-            set { m_Clip = value; m_Prepared = false; m_Playing = false; m_Paused = false; }
-        }
-        internal string url { get; set; }
-        public VideoAudioOutputMode audioOutputMode { get; set; } = VideoAudioOutputMode.AudioSource;
-        internal bool isLooping { get; set; }
-        internal float playbackSpeed { get; set; } = 1f;
-        public bool isPrepared => m_Prepared;
-        internal double length => m_Clip != null ? m_Clip.length : 0.0;
-
-        private System.Collections.Generic.Dictionary<ushort, AudioSource> m_Targets = new System.Collections.Generic.Dictionary<ushort, AudioSource>();
-        private System.Collections.Generic.HashSet<ushort> m_EnabledTracks = new System.Collections.Generic.HashSet<ushort>();
+        private Dictionary<ushort, AudioSource> m_Targets = new Dictionary<ushort, AudioSource>();
+        private HashSet<ushort> m_EnabledTracks = new HashSet<ushort>();
 
         void ISerializationCallbackReceiver.OnBeforeSerialize() { }
 
         // Instantiate copies a built-in component's fields one to one; this gives the copy its own state instead of the original's.
         void ISerializationCallbackReceiver.OnAfterDeserialize()
         {
-            m_Targets = new System.Collections.Generic.Dictionary<ushort, AudioSource>(m_Targets);
-            m_EnabledTracks = new System.Collections.Generic.HashSet<ushort>(m_EnabledTracks);
-            prepareCompleted = null;
-            started = null;
-            loopPointReached = null;
-            errorReceived = null;
+            m_Targets = new Dictionary<ushort, AudioSource>(m_Targets);
+            m_EnabledTracks = new HashSet<ushort>(m_EnabledTracks);
         }
 
-        private double Elapsed => (m_Paused ? m_PausedAt : Time.time) - m_StartTime;
+        public VideoClip clip
+        {
+            get => m_Clip;
+            set { m_Clip = value; m_Prepared = false; m_Playing = false; }
+        }
 
-        /// <summary>Plays until the clip's length has passed in game time (a looping player plays on).</summary>
+        public VideoAudioOutputMode audioOutputMode { get; set; } = VideoAudioOutputMode.AudioSource;
+        public bool isPrepared => m_Prepared;
+
+        /// <summary>Plays until the clip's length has passed in game time.</summary>
         public bool isPlaying
         {
             get
             {
-                if (!m_Playing || m_Paused) return false;
-                if (!isLooping && Elapsed * playbackSpeed >= length)
-                {
-                    m_Playing = false;
-                    loopPointReached?.Invoke(this);
-                    return false;
-                }
-                return true;
+                if (m_Playing && (m_Clip == null || Time.time - m_StartTime >= m_Clip.length)) m_Playing = false;
+                return m_Playing;
             }
         }
 
-        public void Prepare()
-        {
-            if (m_Clip == null && string.IsNullOrEmpty(url))
-            {
-                errorReceived?.Invoke(this, "No clip to prepare");
-                return;
-            }
-            m_Prepared = true;
-            prepareCompleted?.Invoke(this);
-        }
+        /// <summary>Ready at once when there is a clip.</summary>
+        public void Prepare() { m_Prepared = m_Clip != null; }
 
         public void Play()
         {
             if (!m_Prepared) Prepare();
             if (!m_Prepared) return;
-            if (m_Paused)
-            {
-                m_StartTime += Time.time - m_PausedAt;
-                m_Paused = false;
-                return;
-            }
             m_Playing = true;
             m_StartTime = Time.time;
-            started?.Invoke(this);
         }
 
         public void Stop()
         {
             m_Playing = false;
-            m_Paused = false;
             m_Prepared = false;
         }
 
