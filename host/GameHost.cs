@@ -28,6 +28,7 @@ namespace Host
         public void Start()
         {
             Scenes.Register();
+            Scenes.RegisterData();
             EngineLoop.RunInitializeOnLoadMethods(RuntimeInitializeLoadType.BeforeSceneLoad);
             SceneManager.LoadScene(0);
             EngineLoop.Step();
@@ -57,7 +58,9 @@ namespace Host
             var button = Object.FindObjectsOfType<Button>()
                 .Where(b => b.isActiveAndEnabled && (b.gameObject.name == name || b.transform.parent != null && b.transform.parent.name == name))
                 .FirstOrDefault();
-            if (button == null) return "no active button named " + name;
+            if (button == null)
+                return "no active button named " + name + "; active: " + string.Join(", ", Object.FindObjectsOfType<Button>()
+                    .Where(b => b.isActiveAndEnabled).Select(b => b.gameObject.name).Distinct().OrderBy(n => n));
             button.onClick.Invoke();
             return "clicked " + name;
         }
@@ -77,14 +80,16 @@ namespace Host
             return Plain(string.Join("\n", _answers));
         }
 
-        /// <summary>The console's rich text tags, as a terminal shows them: left out.</summary>
-        public static string Plain(string text) => Regex.Replace(text ?? "", "<[^<>]+>", "").TrimEnd();
+        /// <summary>The console's rich text tags (color, b, i, size), as a terminal shows them: left out.</summary>
+        public static string Plain(string text) => Regex.Replace(text ?? "", @"</?(color|b|i|u|size)(=[^<>]*)?>", "").TrimEnd();
     }
 
     public static class Program
     {
         public static int Main(string[] args)
         {
+            // The game's own log is quiet unless GAME_LOG=1: the user sees the answers and the scene changes.
+            Debug.writeToConsole = Environment.GetEnvironmentVariable("GAME_LOG") == "1";
             var host = new GameHost();
             host.Start();
             System.Console.WriteLine("Scene: " + SceneManager.GetActiveScene().name + ". Type click NAME, key NAME, a console command, or quit.");

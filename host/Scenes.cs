@@ -27,6 +27,7 @@ namespace Host
         {
             var managers = SceneWiring.Create("Managers", null, typeof(DontDestroy), typeof(EventManager), typeof(DeveloperConsole),
                 typeof(AudioManager), typeof(Fader), typeof(SoundtrackManager), typeof(LevelLoader), typeof(ControllerFocus));
+            SceneWiring.Create("UserInterface", null, typeof(PersistentUserInterfaceProvider));
             SceneWiring.Create("Multiplayer", null, typeof(Renmelia.MultiplayerMng));
             SceneWiring.Create("BootSequence", null, typeof(BootSequence));
         }

@@ -1,48 +1,27 @@
-// Stand-in for UnityEngine audio (AudioSource, AudioClip, AudioListener, filters) and UnityEngine.Audio (AudioMixer, groups, snapshots): settings are held, nothing is heard; a clip "plays" for its length in game time.
+// Stand-in for UnityEngine audio (AudioSource, AudioClip, AudioListener, AudioLowPassFilter) and UnityEngine.Audio (AudioMixer, groups, snapshots): settings are held, nothing is heard; a clip "plays" for its length in game time.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Audio;
 
 namespace UnityEngine
 {
-
-    public enum AudioSourceCurveType { CustomRolloff = 0, SpatialBlend = 1, ReverbZoneMix = 2, Spread = 3 }
-
     public sealed class AudioClip : Object
     {
-        private float[] m_Data;
-
-        internal int samples { get; private set; }
-        internal int channels { get; private set; } = 1;
-        internal int frequency { get; private set; } = 44100;
-        public float length => frequency > 0 ? (float)samples / frequency : 0f;
+        private int m_Samples;
+        private int m_Frequency = 44100;
 
         private AudioClip() { }
 
-        public delegate void PCMReaderCallback(float[] data);
-        public delegate void PCMSetPositionCallback(int position);
+        public float length => (float)m_Samples / m_Frequency;
 
+        /// <summary>A silent clip of that many samples.</summary>
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {
-            return Create(name, lengthSamples, channels, frequency, stream, null, null);
-        }
-
-        internal static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream, PCMReaderCallback pcmreadercallback, PCMSetPositionCallback pcmsetpositioncallback)
-        {
-            var clip = new AudioClip
-            {
-                name = name,
-                samples = Math.Max(0, lengthSamples),
-                channels = Math.Max(1, channels),
-                frequency = Math.Max(1, frequency)
-            };
-            clip.m_Data = new float[clip.samples * clip.channels];
-            if (pcmreadercallback != null) pcmreadercallback(clip.m_Data);
-            return clip;
+            return new AudioClip { name = name, m_Samples = Math.Max(0, lengthSamples), m_Frequency = Math.Max(1, frequency) };
         }
     }
 
-    public class AudioSource : Behaviour, ISerializationCallbackReceiver
+    public class AudioSource : Behaviour
     {
         private AudioClip m_Clip;
         private bool m_Playing;
@@ -50,12 +29,6 @@ namespace UnityEngine
         private float m_StartTime;      // Time.time at which time 0 of the clip was (or will be) heard
         private float m_PausedAt;
         private float m_Pitch = 1f;
-        private Dictionary<AudioSourceCurveType, AnimationCurve> m_Curves = new Dictionary<AudioSourceCurveType, AnimationCurve>();
-
-        void ISerializationCallbackReceiver.OnBeforeSerialize() { }
-
-        // Instantiate copies a built-in component's fields one to one; this gives the copy its own state instead of the original's.
-        void ISerializationCallbackReceiver.OnAfterDeserialize() { m_Curves = new Dictionary<AudioSourceCurveType, AnimationCurve>(m_Curves); }
 
         public AudioClip clip
         {
@@ -125,19 +98,13 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>The DSP clock that PlayScheduled counts against: game time here.</summary>
-    internal static class AudioSettingsClock
-    {
-        public static double dspTime => Time.time;
-    }
-
     public class AudioListener : Behaviour
     {
         private static float s_Volume = 1f;
 
         static AudioListener()
         {
-            EngineLoop.Resetting += () => { s_Volume = 1f; pause = false; };
+            EngineLoop.Resetting += () => s_Volume = 1f;
         }
 
         public static float volume
@@ -145,8 +112,6 @@ namespace UnityEngine
             get => s_Volume;
             set => s_Volume = Mathf.Clamp01(value);
         }
-
-        internal static bool pause { get; set; }
     }
 
     public class AudioLowPassFilter : Behaviour
@@ -158,7 +123,6 @@ namespace UnityEngine
 
 namespace UnityEngine.Audio
 {
-
     /// <summary>A mixer whose exposed parameters live in a dictionary; groups and snapshots are found by name.</summary>
     public class AudioMixer : Object
     {
@@ -188,6 +152,13 @@ namespace UnityEngine.Audio
             if (string.IsNullOrEmpty(name)) return false;
             m_Values[name] = value;
             return true;
+        }
+
+        public bool GetFloat(string name, out float value)
+        {
+            if (name != null && m_Values.TryGetValue(name, out value)) return true;
+            value = 0f;
+            return false;
         }
 
         /// <summary>Groups whose path contains the sub-path; "Master" is the root of every mixer.</summary>
