@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Prinelix.Developer;
+using Prinelix.UI;
 using UnityEngine;
 using Object = UnityEngine.Object;
 using UnityEngine.SceneManagement;
@@ -20,6 +21,8 @@ namespace Host
     {
         /// <summary>Frames run after each line, so what it started can go on (2 s of game time).</summary>
         public const int FramesPerLine = 120;
+        /// <summary>At most 30 s of game time after a line.</summary>
+        public const int MaxFramesPerLine = 1800;
 
         readonly List<string> _answers = new List<string>();
 
@@ -37,7 +40,8 @@ namespace Host
             EngineLoop.Step(FramesPerLine);
         }
 
-        /// <summary>Runs one line and the frames after it; returns what it answered.</summary>
+        /// <summary>Runs one line and the frames after it (at least FramesPerLine, then on while a fade or a level load goes
+        /// on, up to MaxFramesPerLine); returns what it answered and the scenes that loaded meanwhile.</summary>
         public string Run(string line)
         {
             line = line.Trim();
@@ -47,11 +51,20 @@ namespace Host
             else if (line.StartsWith("click ")) answer = Click(line.Substring(6).Trim());
             else if (line.StartsWith("key ")) answer = Key(line.Substring(4).Trim());
             else answer = Console(line);
-            string scene = SceneManager.GetActiveScene().name;
-            EngineLoop.Step(FramesPerLine);
-            if (SceneManager.GetActiveScene().name != scene) answer += (answer.Length > 0 ? "\n" : "") + "Scene: " + SceneManager.GetActiveScene().name;
-            return answer;
+            var loaded = new List<string>();
+            Action<Scene, LoadSceneMode> onLoaded = (scene, mode) => loaded.Add("Scene: " + scene.name);
+            SceneManager.sceneLoaded += onLoaded;
+            try
+            {
+                EngineLoop.Step(FramesPerLine);
+                for (int i = FramesPerLine; i < MaxFramesPerLine && Busy(); i++) EngineLoop.Step();
+            }
+            finally { SceneManager.sceneLoaded -= onLoaded; }
+            return string.Join("\n", new[] { answer }.Concat(loaded).Where(a => a.Length > 0));
         }
+
+        /// <summary>A fade or a level load is going on: what the user typed has not had its full effect yet.</summary>
+        static bool Busy() => Prinelix.Singleton<Fader>.Instance != null && Prinelix.Singleton<Fader>.Instance.IsFading || LevelLoader.IsLoading();
 
         string Click(string name)
         {
@@ -61,6 +74,7 @@ namespace Host
             if (button == null)
                 return "no active button named " + name + "; active: " + string.Join(", ", Object.FindObjectsOfType<Button>()
                     .Where(b => b.isActiveAndEnabled).Select(b => b.gameObject.name).Distinct().OrderBy(n => n));
+            if (!button.IsInteractable()) return name + " is not interactable now";
             button.onClick.Invoke();
             return "clicked " + name;
         }

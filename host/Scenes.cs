@@ -1,5 +1,6 @@
 // The start: the scenes the game loads, built as the scene files would hold them (objects, components, references).
 using System;
+using System.IO;
 using Prinelix;
 using Prinelix.Developer;
 using Prinelix.Events;
@@ -20,6 +21,19 @@ namespace Host
             SceneManager.RegisterScene(Intro, "Intro", BuildWorld);
             SceneManager.RegisterScene(World, "World", BuildWorld);
             SceneManager.RegisterScene(MapEditor, "MapEditor", BuildMapEditor);
+        }
+
+        /// <summary>The game's data files (src/Resources, copied next to the start): each is loadable as a TextAsset at its
+        /// path under Resources without the extension, as the game's loaders name it.</summary>
+        public static void RegisterData()
+        {
+            string root = Path.Combine(AppContext.BaseDirectory, "Resources");
+            if (!Directory.Exists(root)) return;
+            foreach (string file in Directory.GetFiles(root, "*", SearchOption.AllDirectories))
+            {
+                string path = Path.ChangeExtension(Path.GetRelativePath(root, file), null).Replace('\\', '/');
+                Resources.Register(path, new TextAsset(File.ReadAllText(file)) { name = Path.GetFileNameWithoutExtension(file) });
+            }
         }
 
         /// <summary>Scene 0: the managers that live for the whole run, the developer console and the boot sequence.</summary>

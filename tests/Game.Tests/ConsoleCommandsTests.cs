@@ -20,7 +20,7 @@ namespace Game.Tests
 
         public ConsoleCommandsTests()
         {
-            Game.State = GameState.MainMenu;
+            Prinelix.Game.State = GameState.MainMenu;
             _console = Host.SceneWiring.Create("Managers", null, typeof(DeveloperConsole)).GetComponent<DeveloperConsole>();
         }
 
@@ -131,7 +131,7 @@ namespace Game.Tests
         {
             Assert.Equal("Success.", Run("dev.timescale 72"));
             Assert.Equal(72, GameTime.TIME_SCALE);
-            Game.State = GameState.Playing;
+            Prinelix.Game.State = GameState.Playing;
             Assert.Equal("Failed. Time scale can only be set at main menu.", Run("dev.timescale 36"));
             Assert.Equal(72, GameTime.TIME_SCALE);
         }

@@ -32,12 +32,14 @@ namespace Game.Tests
             World.SaveWorld(r => saved = r);
             Assert.True(saved.Succeeded, saved.Message);
 
+            var log = new System.Collections.Generic.List<string>();
+            Application.logMessageReceived += (m, st, t) => { if (t != LogType.Log && t != LogType.Warning) log.Add(m + "\n" + st); };
             var world = BuildWorld();
             bool generated = false;
             world.WorldGenerated += () => generated = true;
             world.CreateWorld();
             EngineLoop.Step(60);
-            Assert.True(generated);
+            Assert.True(generated, string.Join("\n", log));
         }
     }
 }

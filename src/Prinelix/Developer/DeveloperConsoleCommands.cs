@@ -301,6 +301,8 @@ namespace Prinelix.Developer
 			try
 			{ 
 				string path = DeveloperConsole.Instance.LogToFile();
+				if(path == null)
+					return "Failed. Error writing log file to desktop.";
 				return "Success. Log file saved to: " + path;
 			}
 			catch(Exception e)

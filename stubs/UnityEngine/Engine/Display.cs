@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine screen and device state (Screen, Resolution, Cursor, SystemInfo), immediate drawing (GL, Graphics, GUI, Gizmos: no-ops) and GeometryUtility (real frustum math).
+// Stand-in for UnityEngine screen and device state (Screen, Resolution, Cursor, SystemInfo), immediate drawing (Graphics, GUI, Gizmos: no-ops) and GeometryUtility (real plane test).
 using System;
 using System.Collections.Generic;
 using UnityEngine.Rendering;
@@ -24,12 +24,11 @@ namespace UnityEngine
 
         static Screen()
         {
-            EngineLoop.Resetting += () => { s_Width = 1920; s_Height = 1080; s_Mode = FullScreenMode.FullScreenWindow; sleepTimeout = -1; };
+            EngineLoop.Resetting += () => { s_Width = 1920; s_Height = 1080; s_Mode = FullScreenMode.FullScreenWindow; };
         }
 
         public static int width => s_Width;
         public static int height => s_Height;
-        internal static int sleepTimeout { get; set; } = -1;
 
         public static bool fullScreen
         {
@@ -48,14 +47,9 @@ namespace UnityEngine
 
         public static void SetResolution(int width, int height, bool fullscreen)
         {
-            SetResolution(width, height, fullscreen ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed);
-        }
-
-        internal static void SetResolution(int width, int height, FullScreenMode fullscreenMode)
-        {
             s_Width = Math.Max(1, width);
             s_Height = Math.Max(1, height);
-            s_Mode = fullscreenMode;
+            s_Mode = fullscreen ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed;
         }
     }
 
@@ -92,6 +86,7 @@ namespace UnityEngine
                 return s_DeviceId;
             }
         }
+
         public static string operatingSystem => Environment.OSVersion.VersionString;
         public static int processorCount => Environment.ProcessorCount;
         public static string processorType => System.Runtime.InteropServices.RuntimeInformation.ProcessArchitecture.ToString() + " processor";
@@ -115,15 +110,7 @@ namespace UnityEngine
 
     public static class GeometryUtility
     {
-
-        private static Plane Make(Vector4 v)
-        {
-            Vector3 n = new Vector3(v.x, v.y, v.z);
-            float len = n.magnitude;
-            if (len <= 0f) return new Plane(Vector3.up, 0f);
-            return new Plane(n / len, v.w / len);
-        }
-
+        /// <summary>Whether the box is inside or crosses every plane (normals point inside).</summary>
         public static bool TestPlanesAABB(Plane[] planes, Bounds bounds)
         {
             Vector3 c = bounds.center, e = bounds.extents;
@@ -139,7 +126,6 @@ namespace UnityEngine
 
     public static class GUI
     {
-
         static GUI()
         {
             StaticState.Track(typeof(GUI));

@@ -1,9 +1,8 @@
-// Stand-in for UnityEngine lights and scene render state: Light, ReflectionProbe, Projector, LODGroup, RenderSettings, QualitySettings (all held, nothing lit).
+// Stand-in for UnityEngine lights and scene render state: Light, ReflectionProbe, Projector, LODGroup, RenderSettings, QualitySettings (held, nothing lit).
 using UnityEngine.Rendering;
 
 namespace UnityEngine
 {
-
     public enum ShadowProjection { CloseFit = 0, StableFit = 1 }
 
     public enum ShadowResolution { Low = 0, Medium = 1, High = 2, VeryHigh = 3 }
@@ -20,22 +19,16 @@ namespace UnityEngine
     public class ReflectionProbe : Behaviour
     {
         public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
-
     }
 
     public class Projector : Behaviour
     {
     }
 
-    public struct LOD
-    {
-    }
-
     public class LODGroup : Component
     {
-        private LOD[] m_Lods = new LOD[0];
-        private int m_Forced = -1;
-        public void ForceLOD(int index) { m_Forced = index; }
+        /// <summary>The level shown, forced (-1: chosen by distance); nothing is drawn either way.</summary>
+        public void ForceLOD(int index) { }
     }
 
     public static class RenderSettings
@@ -67,9 +60,7 @@ namespace UnityEngine
 
         public static string[] names => (string[])s_Names.Clone();
 
-        public static void SetQualityLevel(int index) { SetQualityLevel(index, true); }
-
-        internal static void SetQualityLevel(int index, bool applyExpensiveChanges)
+        public static void SetQualityLevel(int index)
         {
             s_Level = Mathf.Clamp(index, 0, s_Names.Length - 1);
         }

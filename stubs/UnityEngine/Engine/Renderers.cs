@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine renderers (Renderer, MeshRenderer, SkinnedMeshRenderer, LineRenderer, TrailRenderer, ParticleSystemRenderer) and MeshFilter: they hold what is set and draw nothing.
-using System.Collections.Generic;
 using UnityEngine.Rendering;
 
 namespace UnityEngine
@@ -120,15 +119,9 @@ namespace UnityEngine
     {
     }
 
-    public class SkinnedMeshRenderer : Renderer, ISerializationCallbackReceiver
+    public class SkinnedMeshRenderer : Renderer
     {
         public Mesh sharedMesh { get; set; }
-        private Dictionary<int, float> m_BlendShapes = new Dictionary<int, float>();
-
-        void ISerializationCallbackReceiver.OnBeforeSerialize() { }
-
-        // Instantiate copies a built-in component's fields one to one; this gives the copy its own state instead of the original's.
-        void ISerializationCallbackReceiver.OnAfterDeserialize() { m_BlendShapes = new Dictionary<int, float>(m_BlendShapes); }
 
         internal override Mesh LocalMesh => sharedMesh;
     }
@@ -153,7 +146,7 @@ namespace UnityEngine
 
     public class TrailRenderer : Renderer
     {
-
+        /// <summary>Removes the trail's points; there are none here.</summary>
         public void Clear() { }
     }
 

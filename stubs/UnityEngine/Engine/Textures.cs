@@ -27,8 +27,6 @@ namespace UnityEngine
 
     public enum AnisotropicFiltering { Disable = 0, Enable = 1, ForceEnable = 2 }
 
-    public enum TextureDimension { Unknown = -1, None = 0, Any = 1, Tex2D = 2, Tex3D = 3, Cube = 4, Tex2DArray = 5, CubeArray = 6 }
-
     public enum SpriteMeshType { FullRect = 0, Tight = 1 }
 
     public class Texture : Object
@@ -51,7 +49,6 @@ namespace UnityEngine
         public TextureWrapMode wrapMode { get; set; }
         public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
         public int anisoLevel { get; set; } = 1;
-        internal TextureDimension dimension { get; set; } = TextureDimension.Tex2D;
     }
 
     public sealed class Texture2D : Texture
@@ -59,8 +56,6 @@ namespace UnityEngine
         private Color[] m_Pixels;
         private static Texture2D s_White, s_Black;
 
-        internal TextureFormat format { get; private set; }
-        private readonly bool m_Mips;
 
         private Texture2D() : this(1, 1) { }
 
@@ -71,10 +66,7 @@ namespace UnityEngine
         {
             m_Width = Math.Max(1, width);
             m_Height = Math.Max(1, height);
-            format = textureFormat;
-            m_Mips = mipChain;
             m_Pixels = new Color[m_Width * m_Height];
-            dimension = TextureDimension.Tex2D;
         }
 
         private static Texture2D Filled(Color c, string name)
@@ -263,8 +255,6 @@ namespace UnityEngine
     {
         private Color[] m_Pixels;
 
-        internal int depth { get; private set; }
-        internal TextureFormat format { get; private set; }
 
         private Texture3D() : this(1, 1, 1, TextureFormat.RGBA32, false) { }
 
@@ -272,10 +262,7 @@ namespace UnityEngine
         {
             m_Width = Math.Max(1, width);
             m_Height = Math.Max(1, height);
-            this.depth = Math.Max(1, depth);
-            this.format = format;
-            m_Pixels = new Color[m_Width * m_Height * this.depth];
-            dimension = TextureDimension.Tex3D;
+            m_Pixels = new Color[m_Width * m_Height * Math.Max(1, depth)];
         }
         public void SetPixels(Color[] colors) { Array.Copy(colors, m_Pixels, Math.Min(colors.Length, m_Pixels.Length)); }
         public void Apply() { }
@@ -283,10 +270,6 @@ namespace UnityEngine
 
     public class RenderTexture : Texture
     {
-        private static RenderTexture s_Active;
-
-        internal int depth { get; set; }
-        internal RenderTextureFormat format { get; set; }
         public bool useMipMap { get; set; }
         public bool autoGenerateMips { get; set; } = true;
 
@@ -298,32 +281,16 @@ namespace UnityEngine
         {
             m_Width = width;
             m_Height = height;
-            this.depth = depth;
-            this.format = format;
         }
     }
 
     public sealed class Sprite : Object
     {
-        internal Texture2D texture { get; private set; }
-        internal Rect rect { get; private set; }
-        internal Vector2 pivot { get; private set; }
-        internal float pixelsPerUnit { get; private set; } = 100f;
-        internal Vector4 border { get; private set; }
-
         private Sprite() { }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f, uint extrude = 0, SpriteMeshType meshType = SpriteMeshType.Tight, Vector4 border = default(Vector4))
         {
-            return new Sprite
-            {
-                texture = texture,
-                rect = rect,
-                pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height),
-                pixelsPerUnit = pixelsPerUnit,
-                border = border,
-                name = texture != null ? texture.name : ""
-            };
+            return new Sprite { name = texture != null ? texture.name : "" };
         }
     }
 }
