@@ -37,7 +37,7 @@ namespace Host
             EngineLoop.Step();
             EngineLoop.RunInitializeOnLoadMethods(RuntimeInitializeLoadType.AfterSceneLoad);
             if (DeveloperConsole.Instance != null) DeveloperConsole.Instance.Log += log => _answers.Add(log.Message);
-            EngineLoop.Step(FramesPerLine);
+            Settle();
         }
 
         /// <summary>Runs one line and the frames after it (at least FramesPerLine, then on while a fade or a level load goes
@@ -50,34 +50,67 @@ namespace Host
             else if (line == "quit") { Application.Quit(); return "bye"; }
             else if (line.StartsWith("click ")) answer = Click(line.Substring(6).Trim());
             else if (line.StartsWith("key ")) answer = Key(line.Substring(4).Trim());
+            else if (line == "#dump") { foreach (var go in Object.FindObjectsOfType<Transform>(true).Where(t => t.parent == null)) DumpTmp(go, 0); }
             else answer = Console(line);
             var loaded = new List<string>();
             Action<Scene, LoadSceneMode> onLoaded = (scene, mode) => loaded.Add("Scene: " + scene.name);
             SceneManager.sceneLoaded += onLoaded;
+            try { Settle(); }
+            finally { SceneManager.sceneLoaded -= onLoaded; }
+            return string.Join("\n", new[] { answer }.Concat(loaded).Where(a => a.Length > 0));
+        }
+
+        /// <summary>Runs FramesPerLine frames, then on while a fade or a level load goes on and until no scene has loaded for
+        /// a second (a load starts a frame after a fade ends), up to MaxFramesPerLine.</summary>
+        static void Settle()
+        {
+            int loads = 0, quiet = 0;
+            Action<Scene, LoadSceneMode> onLoaded = (scene, mode) => loads++;
+            SceneManager.sceneLoaded += onLoaded;
             try
             {
                 EngineLoop.Step(FramesPerLine);
-                for (int i = FramesPerLine; i < MaxFramesPerLine && Busy(); i++) EngineLoop.Step();
+                for (int i = FramesPerLine; i < MaxFramesPerLine && quiet < 60; i++)
+                {
+                    int before = loads;
+                    EngineLoop.Step();
+                    quiet = Busy() || loads != before ? 0 : quiet + 1;
+                }
             }
             finally { SceneManager.sceneLoaded -= onLoaded; }
-            return string.Join("\n", new[] { answer }.Concat(loaded).Where(a => a.Length > 0));
         }
 
         /// <summary>A fade or a level load is going on: what the user typed has not had its full effect yet.</summary>
         static bool Busy() => Prinelix.Singleton<Fader>.Instance != null && Prinelix.Singleton<Fader>.Instance.IsFading || LevelLoader.IsLoading();
 
+        static void DumpTmp(Transform t, int d)
+        {
+            System.Console.Error.WriteLine("#" + new string(' ', d * 2) + t.name + (t.gameObject.activeSelf ? "" : " [off]") + " : " + string.Join(",", t.GetComponents<Component>().Where(c => !(c is Transform)).Select(c => c.GetType().Name)));
+            for (int i = 0; i < t.childCount; i++) DumpTmp(t.GetChild(i), d + 1);
+        }
+
         string Click(string name)
         {
             var button = Object.FindObjectsOfType<Button>()
-                .Where(b => b.isActiveAndEnabled && (b.gameObject.name == name || b.transform.parent != null && b.transform.parent.name == name))
+                .Where(b => Shown(b) && (b.gameObject.name == name || b.transform.parent != null && b.transform.parent.name == name || Label(b) == name))
                 .FirstOrDefault();
             if (button == null)
                 return "no active button named " + name + "; active: " + string.Join(", ", Object.FindObjectsOfType<Button>()
-                    .Where(b => b.isActiveAndEnabled).Select(b => b.gameObject.name).Distinct().OrderBy(n => n));
+                    .Where(Shown).Select(b => b.gameObject.name.EndsWith("(Clone)") && Label(b) != "" ? Label(b) : b.gameObject.name).Distinct().OrderBy(n => n));
             if (!button.IsInteractable()) return name + " is not interactable now";
-            button.onClick.Invoke();
+            // As the engine does with a fault in an event handler: it is logged and the program goes on.
+            try { button.onClick.Invoke(); }
+            catch (Exception e) { Debug.LogException(e); return "clicked " + name + ": " + e.GetType().Name + ": " + e.Message; }
             return "clicked " + name;
         }
+
+        /// <summary>The text on a button (a dialogue's buttons are copies of one prefab, told apart by their labels).</summary>
+        static string Label(Button b) =>
+            b.GetComponentsInChildren<TMPro.TMP_Text>(true).Select(t => t.text).Concat(b.GetComponentsInChildren<Text>(true).Select(t => t.text))
+                .FirstOrDefault(t => !string.IsNullOrEmpty(t)) ?? "";
+
+        /// <summary>A button the user sees: active, and drawn by its canvas (a hidden menu disables its canvas).</summary>
+        static bool Shown(Button b) => b.isActiveAndEnabled && b.GetComponentsInParent<Canvas>(true).All(c => c.enabled);
 
         static string Key(string name)
         {
@@ -90,7 +123,8 @@ namespace Host
         {
             if (DeveloperConsole.Instance == null) return "the developer console is not loaded";
             _answers.Clear();
-            DeveloperConsole.Instance.Execute(line);
+            try { DeveloperConsole.Instance.Execute(line); }
+            catch (Exception e) { Debug.LogException(e); _answers.Add(e.GetType().Name + ": " + e.Message); }
             return Plain(string.Join("\n", _answers));
         }
 

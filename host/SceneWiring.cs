@@ -26,7 +26,7 @@ namespace Host
             // As a scene load does: the references are set before Awake and OnEnable run.
             EngineLoop.Build(() =>
             {
-                go = new GameObject(name);
+                go = parent is RectTransform || components.Any(Ui) ? new GameObject(name, typeof(RectTransform)) : new GameObject(name);
                 if (parent != null) go.transform.SetParent(parent, false);
                 foreach (Type t in components) Wire(go.AddComponent(t), 0);
             });
@@ -49,21 +49,98 @@ namespace Host
                     foreach (Type a in t.GetGenericArguments())
                         if (typeof(Component).IsAssignableFrom(a) && !a.IsAbstract && component.GetComponent(a) == null)
                             component.gameObject.AddComponent(a);
-            WireFields(component, component, depth);
+            WireFields(component, component.transform, depth);
+            // The placed objects stand in the order Place names them (the first button of a group is the one selected first).
+            foreach (var (type, fields) in Order)
+                if (type.IsInstanceOfType(component))
+                    foreach (string field in fields)
+                        ObjectOf(Field(component.GetType(), field)?.GetValue(component))?.transform.SetAsLastSibling();
+            foreach (string field in ClosedFields(component.GetType()))
+                ObjectOf(Field(component.GetType(), field)?.GetValue(component))?.SetActive(false);
         }
 
-        static void WireFields(object target, Component owner, int depth)
+        /// <summary>The scene object a field's value stands on (a GameObject, or a component's), else null.</summary>
+        static GameObject ObjectOf(object value) => value is GameObject go && go != null ? go : value is Component c && c != null ? c.gameObject : null;
+
+        /// <summary>Sets a [SerializeField] of a component to a value the scene holds (an array of objects, a number).</summary>
+        public static void Set(Component component, string field, object value) => Field(component.GetType(), field).SetValue(component, value);
+
+        /// <summary>Where the scene file puts the objects of these fields of a component: under the object of its container
+        /// field (a menu's buttons under its control group), not under the component's own object.</summary>
+        public static void Place(Type component, string container, params string[] fields)
+        {
+            foreach (string f in fields) Containers[(component, f)] = container;
+            Order.Add((component, fields));
+        }
+
+        /// <summary>A view whose Show and Hide switch its root object: every other object of the view goes under the root,
+        /// and the root is inactive while the view is closed.</summary>
+        public static void Root(Type view, string root)
+        {
+            var fields = new List<string>();
+            for (Type t = view; t != null && !EngineType(t); t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly))
+                    if (f.Name != root && (f.IsPublic || f.GetCustomAttribute<SerializeField>() != null)
+                        && (typeof(Object).IsAssignableFrom(f.FieldType) || f.FieldType.IsInterface))
+                        fields.Add(f.Name);
+            Place(view, root, fields.ToArray());
+            Closed(view, root);
+        }
+
+        /// <summary>Objects of these fields the scene file holds inactive (a menu that is closed until it is shown).</summary>
+        public static void Closed(Type component, params string[] fields)
+        {
+            if (!Inactive.TryGetValue(component, out var list)) Inactive[component] = list = new List<string>();
+            list.AddRange(fields);
+        }
+
+        static readonly Dictionary<(Type, string), string> Containers = new Dictionary<(Type, string), string>();
+        static readonly Dictionary<Type, List<string>> Inactive = new Dictionary<Type, List<string>>();
+        static readonly List<(Type component, string[] fields)> Order = new List<(Type, string[])>();
+
+        static IEnumerable<string> ClosedFields(Type t)
+        {
+            for (; t != null; t = t.BaseType)
+                if (Inactive.TryGetValue(t, out var list)) foreach (string f in list) yield return f;
+        }
+
+        static FieldInfo Field(Type t, string name)
+        {
+            for (; t != null; t = t.BaseType)
+            {
+                FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
+                if (f != null) return f;
+            }
+            return null;
+        }
+
+        static void WireFields(object target, Transform parent, int depth)
         {
             for (Type t = target.GetType(); t != null && !EngineType(t); t = t.BaseType)
             {
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly))
                 {
                     if (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) continue;
-                    if (f.IsInitOnly || f.IsLiteral || f.GetValue(target) != null && !(f.GetValue(target) is Object o && o == null)) continue;
-                    object value = Make(f.FieldType, Name(f.Name), owner, depth);
+                    if (f.IsInitOnly || f.IsLiteral || Set(f, target)) continue;
+                    object value = Make(f.FieldType, Name(f.Name), ContainerOf(target, f, parent, depth), depth);
                     if (value != null) f.SetValue(target, value);
                 }
             }
+        }
+
+        static bool Set(FieldInfo f, object target) => f.GetValue(target) != null && !(f.GetValue(target) is Object o && o == null);
+
+        /// <summary>The object a field's object goes under: its container's (Place), made first if need be, else the parent.</summary>
+        static Transform ContainerOf(object target, FieldInfo f, Transform parent, int depth)
+        {
+            string container = null;
+            for (Type t = target.GetType(); t != null && container == null; t = t.BaseType)
+                Containers.TryGetValue((t, f.Name), out container);
+            FieldInfo c = container == null ? null : Field(target.GetType(), container);
+            if (c == null) return parent;
+            if (!Set(c, target)) c.SetValue(target, Make(c.FieldType, Name(c.Name), ContainerOf(target, c, parent, depth), depth));
+            object value = c.GetValue(target);
+            return value is GameObject go ? go.transform : value is Component comp ? comp.transform : parent;
         }
 
         /// <summary>A plain class the scene file holds by value: [Serializable] with a parameterless constructor, in the game's code.</summary>
@@ -84,18 +161,21 @@ namespace Host
             return n.Length == 0 ? field : char.ToUpperInvariant(n[0]) + n.Substring(1);
         }
 
-        static object Make(Type type, string name, Component owner, int depth)
+        static object Make(Type type, string name, Transform owner, int depth)
         {
-            if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
+            if (type.IsArray) return Array.CreateInstance(type.GetElementType(), new int[type.GetArrayRank()]);
             if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(type);
             if (type == typeof(GameObject))
-                return Child(owner, name).gameObject;
+                return Child(owner, name, false).gameObject;
             if (type == typeof(Transform) || type == typeof(RectTransform))
-                return type == typeof(RectTransform) ? Child(owner, name).gameObject.AddComponent<RectTransform>() : Child(owner, name);
+                return Child(owner, name, type == typeof(RectTransform));
             if (type == typeof(AudioClip)) return AudioClip.Create(name, 1, 1, 44100, false);
             if (type == typeof(Texture2D) || type == typeof(Texture)) return new Texture2D(1, 1) { name = name };
             if (type == typeof(Sprite)) return Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
             if (type == typeof(Material)) return new Material((Shader)null) { name = name };
+            // An engine value the inspector holds (a gradient, a curve): a blank one.
+            if (EngineType(type) && type.IsClass && !typeof(Object).IsAssignableFrom(type) && !typeof(Delegate).IsAssignableFrom(type)
+                && type.GetConstructor(Type.EmptyTypes) != null) return Activator.CreateInstance(type);
             Type concrete = ConcreteOf(type);
             if (concrete == null) return null;
             if (Shared(concrete))
@@ -112,18 +192,29 @@ namespace Host
                 if (!typeof(Object).IsAssignableFrom(concrete)) WireFields(plain, owner, depth + 1);
                 return plain;
             }
-            Transform child = Child(owner, name);
+            Transform child = Child(owner, name, Ui(concrete));
             Component c = child.gameObject.GetComponent(concrete) ?? child.gameObject.AddComponent(concrete);
             Wire(c, depth + 1);
             return c;
         }
 
-        static Transform Child(Component owner, string name)
+        /// <summary>The object of a field: a child of that name (made once), or for a ...Prefab field a prefab outside the scene.</summary>
+        /// <summary>A UI object (a view, a UI component): it stands on a RectTransform, as do the objects under it.</summary>
+        static bool Ui(Type t) =>
+            typeof(UnityEngine.EventSystems.UIBehaviour).IsAssignableFrom(t) || typeof(Prinelix.UI.ViewAdapterBase).IsAssignableFrom(t)
+            || t == typeof(Canvas) || t == typeof(CanvasGroup) || t.Namespace != null && (t.Namespace.StartsWith("UnityEngine.UI") || t.Namespace == "TMPro");
+
+        static Transform Child(Transform owner, string name, bool ui)
         {
-            Transform found = owner.transform.Find(name);
-            if (found != null) return found;
-            var go = new GameObject(name);
-            go.transform.SetParent(owner.transform, false);
+            if (name.EndsWith("Prefab"))
+            {
+                GameObject prefab = EngineLoop.CreatePrefab(name);
+                return ui ? prefab.AddComponent<RectTransform>() : prefab.transform;
+            }
+            Transform found = owner.Find(name);
+            if (found != null) return ui ? found.gameObject.AddComponent<RectTransform>() : found;
+            var go = ui || owner is RectTransform ? new GameObject(name, typeof(RectTransform)) : new GameObject(name);
+            go.transform.SetParent(owner, false);
             return go.transform;
         }
 

@@ -7,6 +7,7 @@ using Prinelix.Events;
 using Prinelix.UI;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using Object = UnityEngine.Object;
 
 namespace Host
 {
@@ -16,6 +17,7 @@ namespace Host
 
         public static void Register()
         {
+            Layout();
             SceneManager.RegisterScene(Boot, "Boot", BuildBoot);
             SceneManager.RegisterScene(MainMenu, "MainMenu", BuildMainMenu);
             SceneManager.RegisterScene(Intro, "Intro", BuildWorld);
@@ -34,35 +36,120 @@ namespace Host
                 string path = Path.ChangeExtension(Path.GetRelativePath(root, file), null).Replace('\\', '/');
                 Resources.Register(path, new TextAsset(File.ReadAllText(file)) { name = Path.GetFileNameWithoutExtension(file) });
             }
+            // Art the game loads by path: blank.
+            var glyphs = ScriptableObject.CreateInstance<Prinelix.Language.ControllerGlyphs>();
+            glyphs._controllerGlyphSets = new System.Collections.Generic.List<Prinelix.Language.ControllerGlyphSet>();
+            Resources.Register("Localization/ControllerGlyphs", glyphs);
+            RegisterPrefabs();
         }
 
         /// <summary>Scene 0: the managers that live for the whole run, the developer console and the boot sequence.</summary>
         static void BuildBoot()
         {
-            var managers = SceneWiring.Create("Managers", null, typeof(DontDestroy), typeof(EventManager), typeof(DeveloperConsole),
+            var managers = SceneWiring.Create("Managers", null, typeof(DontDestroy), typeof(Prinelix.AccountServices.ModFolderContentProvider), typeof(EventManager), typeof(DeveloperConsole),
                 typeof(AudioManager), typeof(Fader), typeof(SoundtrackManager), typeof(LevelLoader), typeof(ControllerFocus));
+            SceneWiring.Create("Localization", null, typeof(Prinelix.Language.SceneLocalization), typeof(Prinelix.Language.ScenePlatformLocalization));
             SceneWiring.Create("UserInterface", null, typeof(PersistentUserInterfaceProvider));
             SceneWiring.Create("Multiplayer", null, typeof(Renmelia.MultiplayerMng));
             SceneWiring.Create("BootSequence", null, typeof(BootSequence));
+        }
+
+        /// <summary>The network prefabs the game instantiates through Bolt, built as their prefab files hold them.</summary>
+        static void RegisterPrefabs()
+        {
+            Prefab(Photon.Bolt.BoltPrefabs.Peer, typeof(Renmelia.Peer));
+        }
+
+        static void Prefab(Photon.Bolt.PrefabId id, params Type[] components)
+        {
+            GameObject prefab = EngineLoop.CreatePrefab(components[0].Name);
+            foreach (Type t in components) SceneWiring.Wire(prefab.AddComponent(t), 0);
+            Photon.Bolt.PrefabDatabase.Instance.Prefabs[id.Value] = prefab;
+        }
+
+        /// <summary>How the scene files nest the menus: each menu's controls under its own root, which is inactive while
+        /// the menu is closed (the views show and hide a menu by its root).</summary>
+        static void Layout()
+        {
+            Type main = typeof(UMainMenuViewAdapter);
+            SceneWiring.Place(main, "_canvas", "_mainMenuGameObject", "_backgroundTexture");
+            SceneWiring.Place(main, "_mainMenuGameObject", "_mainMenuControlGroup", "_pauseMenuControlGroup", "_playSubMenu", "_playOnlineSubMenu",
+                "_playOnlineHostSubMenu", "_userDetailsGroup", "_lobbyCodeGroup", "_versionNumberLabel", "_versionTypeLabel");
+            SceneWiring.Place(main, "_mainMenuControlGroup", "_playButton", "_playOnlineButton", "_changeSaveSlotButton", "_cartographerButton",
+                "_leaderboardsButton", "_optionsButton", "_quitToDesktopButton");
+            SceneWiring.Place(main, "_pauseMenuControlGroup", "_resumePauseButton", "_optionsPauseButton", "_quitGamePauseButton", "_quitToDesktopPauseButton");
+            SceneWiring.Place(main, "_playSubMenu", "_playSubMenuControlGroup");
+            SceneWiring.Place(main, "_playSubMenuControlGroup", "_continueGameButton", "_continueCoopButton", "_newGameButton", "_playSubMenuBackButton");
+            SceneWiring.Place(main, "_playOnlineSubMenu", "_playOnlineSubMenuControlGroup");
+            SceneWiring.Place(main, "_playOnlineSubMenuControlGroup", "_playOnlineHostButton", "_playOnlineJoinButton", "_playOnlineBackButton");
+            SceneWiring.Place(main, "_playOnlineHostSubMenu", "_playOnlineHostSubMenuControlGroup");
+            SceneWiring.Place(main, "_playOnlineHostSubMenuControlGroup", "_playOnlineContinueButton", "_playOnlineNewGameButton", "_playOnlineHostBackButton");
+            SceneWiring.Place(main, "_userDetailsGroup", "_userNameLabel", "_userDetailsDayLabel", "_userDetailsHoursLabel");
+            SceneWiring.Place(main, "_lobbyCodeGroup", "_lobbyCodeLabel", "_copyLobbyCodeButton");
+            SceneWiring.Root(typeof(TMPNewGameMenuViewAdapter), "_newGameViewGameObject");
+            SceneWiring.Place(typeof(TMPNewGameMenuViewAdapter), "_lobbyDetails", "_lobbyNameLabel", "_regionLabel", "_pingLabel", "_codeLabel");
+            SceneWiring.Root(typeof(TMPChangeSaveSlotView), "_changeSaveSlotViewGameObject");
+            SceneWiring.Root(typeof(TMPCreateSessionMenuViewAdapter), "_createSessionViewGameObject");
+            SceneWiring.Root(typeof(UOptionsMenuViewAdapter), "_optionsMenuPanel");
+            SceneWiring.Root(typeof(UGeneralMenuViewAdapter), "_generalMenuPanel");
+            SceneWiring.Root(typeof(UGraphicsMenuViewAdapter), "_graphicsMenuGameObject");
+            SceneWiring.Root(typeof(UAudioMenuViewAdapter), "_audioMenuGameObject");
+            SceneWiring.Root(typeof(UInputMenuViewAdapter), "_inputMenuGameObject");
+            SceneWiring.Root(typeof(UAboutView), "_panel");
+            SceneWiring.Root(typeof(UCartographerMenuViewAdapter), "_cartographerPanelGameObject");
+            SceneWiring.Root(typeof(ULobbyMenuViewAdapter), "_panel");
+            SceneWiring.Root(typeof(Prinelix.UI.MapEditor.UMapEditorViewAdapter), "_mapEditorCanvas");
+            SceneWiring.Root(typeof(Prinelix.UI.MapEditor.UMapEditorSaveMenuViewAdapter), "_savePanel");
+            SceneWiring.Root(typeof(ULeaderboardsMenuViewAdapter), "_panel");
+            // A prompt the host sees when a player asks to join: closed.
+            SceneWiring.Closed(typeof(Renmelia.MultiplayerMng), "_permisionPrompt");
+            SceneWiring.Closed(main, "_pauseMenuControlGroup", "_playSubMenu", "_playOnlineSubMenu", "_playOnlineHostSubMenu", "_lobbyCodeGroup");
         }
 
         /// <summary>Scene 1: the main menu, its presenters and their views.</summary>
         static void BuildMainMenu()
         {
             SceneWiring.Create("MainMenu", null, typeof(MainMenuPresenter));
+            SceneWiring.Create("DialogueBox", null, typeof(DialogueBox));
+            // The option panels' views, which find their presenters when they wake.
+            SceneWiring.Create("OptionPanels", null, typeof(UGeneralMenuViewAdapter), typeof(UGraphicsMenuViewAdapter), typeof(UAudioMenuViewAdapter),
+                typeof(UInputMenuViewAdapter));
+            SceneWiring.Create("CartographerTooltip", null, typeof(UCartographerWorldMapTooltipViewAdapter));
+            // The world map's slots sit in a zoomable area.
+            var cartographer = Object.FindObjectOfType<UCartographerMenuViewAdapter>(true);
+            SceneWiring.Add<Canvas>(cartographer.gameObject);
+            SceneWiring.Add<ZoomComponent>(cartographer.MapSlotsContainer.transform.parent.gameObject);
         }
 
         /// <summary>The game scenes: the world with its managers, the sea and the player.</summary>
         static void BuildWorld()
         {
             SceneWiring.Create("Ocean", null, typeof(Ceto.Ocean));
-            SceneWiring.Create("World", null, typeof(StrandedWorld), typeof(GameTime), typeof(GameCalendar), typeof(Atmosphere));
+            SceneWiring.Create("DialogueBox", null, typeof(DialogueBox));
+            var world = SceneWiring.Create("World", null, typeof(StrandedWorld), typeof(GameTime), typeof(GameCalendar), typeof(Atmosphere));
+            // The world's 7 x 7 zones.
+            var container = world.transform.Find("ZoneContainer");
+            var zones = new Zone[StrandedWorld.WORLD_ZONES_SQUARED];
+            for (int i = 0; i < zones.Length; i++)
+            {
+                zones[i] = SceneWiring.Create("Zone" + i, container, typeof(Zone)).GetComponent<Zone>();
+                // A zone makes its own terrain when it has none (Zone.CreateTerrain), sized as the world's maps are.
+                Object.DestroyImmediate(zones[i].transform.Find("Terrain").gameObject);
+                SceneWiring.Set(zones[i], "_terrain", null);
+            }
+            SceneWiring.Set(world.GetComponent<StrandedWorld>(), "_zones", zones);
+            // The sky's scattering table: a blank one of the size the sky reads (256 x 16).
+            SceneWiring.Set(world.GetComponent<Atmosphere>(), "_inscatter", new Texture2D(256, 16) { name = "Inscatter" });
         }
 
         static void BuildMapEditor()
         {
             SceneWiring.Create("Ocean", null, typeof(Ceto.Ocean));
-            SceneWiring.Create("MapEditor", null, typeof(LE_LevelEditor.LE_LevelEditorMain));
+            SceneWiring.Create("MapEditor", null, typeof(LE_LevelEditor.LE_LevelEditorMain), typeof(LE_LevelEditor.LE_ZoneTileGenerator));
+            SceneWiring.Create("MapEditorMenu", null, typeof(Prinelix.UI.MapEditor.MapEditorMenuPresenter));
+            SceneWiring.Create("DialogueBox", null, typeof(DialogueBox));
+            // The menu views, which find their presenters when they wake.
+            SceneWiring.Create("MapEditorViews", null, typeof(Prinelix.UI.MapEditor.UMapEditorViewAdapter), typeof(Prinelix.UI.MapEditor.UMapEditorSaveMenuViewAdapter));
         }
     }
 }

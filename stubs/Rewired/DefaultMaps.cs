@@ -208,6 +208,7 @@ namespace Rewired
             new Binding(11, 51, KeyCode.T),
             new Binding(11, 52, KeyCode.LeftShift),
             new Binding(11, 53, KeyCode.F),
+            new Binding(11, 39, KeyCode.Escape), // the editor's menu (MapEditorMenuPresenter), read while only this map is on
             // Menu (8)
             new Binding(8, 30, KeyCode.Return),
             new Binding(8, 31, KeyCode.Backspace),

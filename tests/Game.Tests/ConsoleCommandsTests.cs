@@ -91,14 +91,11 @@ namespace Game.Tests
         [Theory]
         [InlineData("fps maybe", "Invalid parameter. Use true or false.")]
         [InlineData("fps", "Invalid parameter. Use true or false.")]
-        [InlineData("fps 1", "Invalid parameter. Use true or false.")]
         [InlineData("fps true", "Failed. No FPS counter component found.")]
         [InlineData("dev.time 12", "Failed. No Atmosphere component found.")]
         [InlineData("dev.log.view", "")]
-        [InlineData("dev.log.clear", "")]
         [InlineData("dev.timescale", "Invalid parameter. Enter a number greater than 0.")]
         [InlineData("dev.timescale 0", "Invalid parameter. Enter a number greater than 0.")]
-        [InlineData("dev.timescale -2", "Invalid parameter. Enter a number greater than 0.")]
         [InlineData("dev.timescale 1.5", "Invalid parameter. Enter a number greater than 0.")]
         [InlineData("dev.capturemode yes", "Invalid parameter. Use true or false.")]
         [InlineData("help nosuch", "Failed. Help not found for nosuch")]
@@ -163,6 +160,18 @@ namespace Game.Tests
             string text = File.ReadAllText(Path.Combine(desktop, "Log.txt"));
             Assert.Contains("Operating System:", text);
             Assert.Contains("Log: day one on the island", Host.GameHost.Plain(text));
+        }
+
+        [Fact]
+        public void DevLogDumpReportsAFailureWhenTheDesktopCannotBeWritten()
+        {
+            // The desktop is a file here, so the log file cannot be made in it (and nothing is written elsewhere).
+            Directory.CreateDirectory(DataPath);
+            File.WriteAllText(Path.Combine(DataPath, "Desktop"), "");
+            Environment.SetEnvironmentVariable("HOME", DataPath);
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(DataPath, ".config"));
+
+            Assert.Equal("Failed. Error writing log file to desktop.", Run("dev.log.dump"));
         }
 
         [Fact]

@@ -1,13 +1,15 @@
 // The game's placement of zone positions in the world: Poisson disc sampling, so no two zones lie closer than the island spacing.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 namespace Prinelix.Terrain
 {
     /// <summary>
     /// Scatters points over a region so that every two points are at least radius apart. The
-    /// first point is the centre of the region; each new point is tried at radius to 1.2 radius
+    /// points are given around the region's centre, the first on it (the origin, where the starting island
+    /// lies); each new point is tried at radius to 1.2 radius
     /// around an active point, up to numSamplesBeforeRejection times before that point is retired.
     /// The narrow ring packs the points closely: the world's 4375 square with radius 500 always
     /// holds well over the 49 zones. The same seed gives the same points.
@@ -59,7 +61,7 @@ namespace Prinelix.Terrain
                 }
             }
 
-            return points.ToArray();
+            return points.Select(p => p - regionSize / 2f).ToArray();
         }
 
         private static bool IsValid(Vector2 candidate, Vector2 regionSize, float cellSize, float radius, List<Vector2> points, int[,] grid)

@@ -98,7 +98,8 @@ namespace UnityEngine
                 {
                     if (f.IsLiteral || f.IsDefined(typeof(CompilerGeneratedAttribute)) && !all) continue;
                     if (all) { f.SetValue(dst, Shallow(f.GetValue(src), map)); continue; }
-                    if (!IsSerialized(f)) continue;
+                    // Odin's serialized bases also keep the fields of interface type that hold a component of the copy.
+                    if (!IsSerialized(f)) { if (Odin(src) && f.FieldType.IsInterface && f.GetValue(src) is Object o && (f.IsPublic || f.IsDefined(typeof(SerializeField), true))) f.SetValue(dst, Remap(o, map)); continue; }
                     f.SetValue(dst, Copy(f.GetValue(src), f.FieldType, map, 0));
                 }
             }
@@ -111,6 +112,7 @@ namespace UnityEngine
             if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true) && !HasAttribute(f, "OdinSerializeAttribute")) return false;
             return IsSerializableType(f.FieldType, 0);
         }
+        static bool Odin(object o) { for (Type t = o.GetType(); t != null; t = t.BaseType) if (t.Name == "SerializedMonoBehaviour") return true; return false; }
         static bool HasAttribute(FieldInfo f, string name) { foreach (object a in f.GetCustomAttributes(true)) if (a.GetType().Name == name) return true; return false; }
 
         static bool IsSerializableType(Type t, int depth)

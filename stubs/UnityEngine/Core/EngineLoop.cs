@@ -229,7 +229,9 @@ namespace UnityEngine
             if (go.IsLive) Deactivate(go);
             go.m_Destroyed = true;
             foreach (Transform ch in go.m_Transform.m_Children.ToArray()) DestroyGameObject(ch.m_GameObject);
-            foreach (Component c in go.m_Components.ToArray()) DestroyComponent(c, false);
+            // Every script gets OnDestroy while the object's other components are still there, as in the engine.
+            foreach (Component c in go.m_Components.ToArray()) if (c is MonoBehaviour mb && !mb.m_Destroyed) Release(mb);
+            foreach (Component c in go.m_Components.ToArray()) if (!(c is Transform)) c.m_Destroyed = true;
             Transform t = go.m_Transform;
             t.m_Parent?.m_Children.Remove(t);
             t.m_Parent = null;
@@ -238,16 +240,17 @@ namespace UnityEngine
         static void DestroyComponent(Component c, bool detach)
         {
             if (c.m_Destroyed) return;
-            if (c is MonoBehaviour mb)
-            {
-                Disable(mb);
-                if (mb.m_Awoken) Messages.Call(mb, Messages.Of(mb).OnDestroy);
-                Coroutines.Stop(mb, _ => true);
-                Invokes.Cancel(mb, null);
-            }
+            if (c is MonoBehaviour mb) Release(mb);
             if (c is Transform) return;
             c.m_Destroyed = true;
             if (detach) c.m_GameObject.m_Components.Remove(c);
+        }
+        static void Release(MonoBehaviour mb)
+        {
+            Disable(mb);
+            if (mb.m_Awoken) Messages.Call(mb, Messages.Of(mb).OnDestroy);
+            Coroutines.Stop(mb, _ => true);
+            Invokes.Cancel(mb, null);
         }
 
         // ---- messages by name ----

@@ -4,7 +4,6 @@ using UnityEngine.Rendering;
 
 namespace UnityEngine
 {
-
     [System.Flags]
     public enum DepthTextureMode { None = 0, Depth = 1, DepthNormals = 2, MotionVectors = 4 }
 
@@ -14,7 +13,6 @@ namespace UnityEngine
 
         public static CameraCallback onPreCull;
         public static CameraCallback onPreRender;
-        internal static CameraCallback onPostRender;
 
         private static readonly List<Camera> s_All = new List<Camera>();
         private static Camera s_Current;
@@ -44,7 +42,6 @@ namespace UnityEngine
                 s_Current = null;
                 onPreCull = null;
                 onPreRender = null;
-                onPostRender = null;
             };
         }
 
@@ -195,7 +192,7 @@ namespace UnityEngine
             if (m_Buffers.TryGetValue(evt, out list)) list.Remove(buffer);
         }
 
-        /// <summary>Runs the render callbacks (pre-cull, pre-render, post-render) and draws nothing.</summary>
+        /// <summary>Runs the render callbacks (pre-cull, pre-render) and draws nothing.</summary>
         public void Render()
         {
             Camera previous = s_Current;
@@ -206,7 +203,6 @@ namespace UnityEngine
                 if (gameObject != null) gameObject.SendMessage("OnPreCull", SendMessageOptions.DontRequireReceiver);
                 if (onPreRender != null) onPreRender(this);
                 if (gameObject != null) gameObject.SendMessage("OnPreRender", SendMessageOptions.DontRequireReceiver);
-                if (onPostRender != null) onPostRender(this);
             }
             finally
             {

@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.Physics: queries test the colliders' world bounds; bodies move on EngineLoop.FixedStep; trigger and collision messages go out when bounds start or stop overlapping.
 using System.Collections.Generic;
-using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
@@ -53,7 +52,7 @@ namespace UnityEngine
             public bool Seen;
         }
 
-        private static long Id(object o) => (uint)RuntimeHelpers.GetHashCode(o);
+        private static long Id(Object o) => (uint)o.GetInstanceID();
 
         private static long PairKey(Collider a, Collider b)
         {
@@ -103,6 +102,7 @@ namespace UnityEngine
                 {
                     if (!body.IsLive) continue;
                     body.Integrate(step);
+                    body.m_StepVelocity = body.velocity;
                 }
                 List<Collider> solid = null;
                 foreach (Rigidbody body in bodies)
@@ -231,15 +231,7 @@ namespace UnityEngine
                 if (push.y > 0f) flags |= CollisionFlags.Below;
                 else if (push.y < 0f) flags |= CollisionFlags.Above;
                 else flags |= CollisionFlags.Sides;
-                ControllerColliderHit hit = new ControllerColliderHit
-                {
-                    m_Controller = controller,
-                    m_Collider = other,
-                    m_Point = other.ClosestPointOnBounds(self.position),
-                    m_Normal = push.normalized,
-                    m_MoveDirection = motion.normalized,
-                    m_MoveLength = motion.magnitude
-                };
+                ControllerColliderHit hit = new ControllerColliderHit { m_Collider = other, m_Normal = push.normalized };
                 controller.gameObject.SendMessage("OnControllerColliderHit", hit, SendMessageOptions.DontRequireReceiver);
             }
             return flags;
@@ -312,15 +304,8 @@ namespace UnityEngine
             else
             {
                 Rigidbody mine = self.attachedRigidbody, theirs = other.attachedRigidbody;
-                Vector3 rel = (theirs != null ? theirs.velocity : Vector3.zero) - (mine != null ? mine.velocity : Vector3.zero);
-                Vector3 point = other.ClosestPointOnBounds(self.bounds.center);
-                Vector3 normal = self.bounds.center - point;
-                arg = new Collision
-                {
-                    m_Collider = other,
-                    m_RelativeVelocity = rel,
-                    m_Contacts = new[] { new ContactPoint { m_Point = point, m_Normal = normal.sqrMagnitude > 0f ? normal.normalized : Vector3.up, m_This = self, m_Other = other } }
-                };
+                Vector3 rel = (theirs != null ? theirs.m_StepVelocity : Vector3.zero) - (mine != null ? mine.m_StepVelocity : Vector3.zero);
+                arg = new Collision { m_Collider = other, m_RelativeVelocity = rel };
             }
             go.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
             Rigidbody body = self.attachedRigidbody;

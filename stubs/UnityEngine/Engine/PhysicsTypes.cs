@@ -1,7 +1,4 @@
-// Stand-in for UnityEngine physics: the value types and enums (RaycastHit, Collision, ContactPoint, ForceMode, ...).
-using System.Collections;
-using System.Collections.Generic;
-
+// Stand-in for UnityEngine physics: the value types and enums (RaycastHit, Collision, ControllerColliderHit, ForceMode, ...).
 namespace UnityEngine
 {
     public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
@@ -50,33 +47,29 @@ namespace UnityEngine
         }
     }
 
-    public struct ContactPoint
-    {
-        internal Vector3 m_Point;
-        internal Vector3 m_Normal;
-        internal Collider m_This;
-        internal Collider m_Other;
-    }
-
-    public class Collision : IEnumerable
+    public class Collision
     {
         internal Collider m_Collider;
         internal Vector3 m_RelativeVelocity;
-        internal ContactPoint[] m_Contacts = new ContactPoint[0];
-        public Transform transform => rigidbody != null ? rigidbody.transform : (m_Collider != null ? m_Collider.transform : null);
-        internal Rigidbody rigidbody => m_Collider != null ? m_Collider.attachedRigidbody : null;
+
+        public Transform transform
+        {
+            get
+            {
+                Rigidbody body = m_Collider != null ? m_Collider.attachedRigidbody : null;
+                if (body != null) return body.transform;
+                return m_Collider != null ? m_Collider.transform : null;
+            }
+        }
+
         public Vector3 relativeVelocity => m_RelativeVelocity;
-        public IEnumerator GetEnumerator() => m_Contacts.GetEnumerator();
     }
 
     public class ControllerColliderHit
     {
-        internal CharacterController m_Controller;
         internal Collider m_Collider;
-        internal Vector3 m_Point;
         internal Vector3 m_Normal;
-        internal Vector3 m_MoveDirection;
-        internal float m_MoveLength;
+
         public Transform transform => m_Collider != null ? m_Collider.transform : null;
         public Vector3 normal => m_Normal;
     }

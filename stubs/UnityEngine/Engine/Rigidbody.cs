@@ -14,6 +14,7 @@ namespace UnityEngine
     public class Rigidbody : Component
     {
         private Vector3 m_Velocity;
+        internal Vector3 m_StepVelocity;   // the velocity of the last step before contacts stopped it (what a collision reports)
         private Vector3 m_AngularVelocity;
         private bool m_Sleeping;
         private Vector3 m_CenterOfMass;

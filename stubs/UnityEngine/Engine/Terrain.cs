@@ -4,7 +4,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-
     public sealed class TerrainData : Object
     {
         private int m_Resolution = 33;
