@@ -13,9 +13,10 @@ using UnityEngine.UI;
 namespace Host
 {
     /// <summary>
-    /// Does the engine's part: registers the scene builders, loads the boot scene and runs the frame loop. A line is
-    /// `click NAME` (clicks the UI button of that GameObject), `key NAME` (presses that key for one frame), `quit`, or a
-    /// developer console command whose answer is returned.
+    /// Does the engine's part: registers the scene builders and the game's data files, loads the boot scene and runs the
+    /// frame loop. A line is `click NAME` (clicks the shown UI button of that GameObject, or with that label; an unknown
+    /// name answers the buttons shown), `key NAME` (presses that key for one frame), `quit`, or a developer console
+    /// command whose answer is returned. After a line the frames run on until its fades and loads are done.
     /// </summary>
     public class GameHost
     {
@@ -47,10 +48,9 @@ namespace Host
             line = line.Trim();
             string answer = "";
             if (line.Length == 0) { }
-            else if (line == "quit") { Application.Quit(); return "bye"; }
+            else if (line == "quit") { Application.Quit(); return ""; }
             else if (line.StartsWith("click ")) answer = Click(line.Substring(6).Trim());
             else if (line.StartsWith("key ")) answer = Key(line.Substring(4).Trim());
-            else if (line == "#dump") { foreach (var go in Object.FindObjectsOfType<Transform>(true).Where(t => t.parent == null)) DumpTmp(go, 0); }
             else answer = Console(line);
             var loaded = new List<string>();
             Action<Scene, LoadSceneMode> onLoaded = (scene, mode) => loaded.Add("Scene: " + scene.name);
@@ -82,12 +82,6 @@ namespace Host
 
         /// <summary>A fade or a level load is going on: what the user typed has not had its full effect yet.</summary>
         static bool Busy() => Prinelix.Singleton<Fader>.Instance != null && Prinelix.Singleton<Fader>.Instance.IsFading || LevelLoader.IsLoading();
-
-        static void DumpTmp(Transform t, int d)
-        {
-            System.Console.Error.WriteLine("#" + new string(' ', d * 2) + t.name + (t.gameObject.activeSelf ? "" : " [off]") + " : " + string.Join(",", t.GetComponents<Component>().Where(c => !(c is Transform)).Select(c => c.GetType().Name)));
-            for (int i = 0; i < t.childCount; i++) DumpTmp(t.GetChild(i), d + 1);
-        }
 
         string Click(string name)
         {
@@ -147,7 +141,8 @@ namespace Host
                 string answer = host.Run(line);
                 if (answer.Length > 0) System.Console.WriteLine(answer);
             }
-            if (!host.Quit) Application.Quit();
+            if (host.Quit) System.Console.WriteLine("bye");
+            else Application.Quit();
             return 0;
         }
     }

@@ -3,20 +3,31 @@ using System;
 using System.Reflection;
 using Photon.Bolt;
 using Prinelix;
+using Prinelix.Crafting;
 using UnityEngine;
+using Object = UnityEngine.Object;
 
 namespace Host
 {
     public static class PlayerPrefabs
     {
         /// <summary>Makes the prefabs that PlayerRegistry.CreateLocalPlayers instantiates: the player and its camera through
-        /// Bolt's prefab database, the HUD and the peerless copies through Resources.</summary>
+        /// Bolt's prefab database with the ragdolls, the HUD and the peerless copies through Resources.</summary>
         public static void Register()
         {
-            GameObject player = Prefab("Player", typeof(BoltEntity), typeof(Player));
+            // The player's own parts sit on its root object (Statistics and PlayerSkills require the Movement beside them);
+            // the character rig and the rest are children.
+            GameObject player = Prefab("Player", typeof(BoltEntity), typeof(Player), typeof(Movement), typeof(Statistics), typeof(Inventory),
+                typeof(Holder), typeof(User), typeof(Interacter), typeof(Crafter), typeof(FireLighter), typeof(Skinner), typeof(Dragger),
+                typeof(GameInputController), typeof(PlayerSkills), typeof(PlayerExperience), typeof(HotkeyController), typeof(Achievements),
+                typeof(Audio), typeof(DeveloperMode), typeof(WatchController));
             var p = player.GetComponent<Player>();
-            // The hands hold what the backpack holds.
-            Set(p.Holder, "_storageProvider", p.Inventory);
+            // No ladder or ledge is being climbed in the prefab.
+            p.Movement.activeLadder = null;
+            p.Movement.activeLedge = null;
+            // Nor is a vehicle driven (the engine does not keep this field of interface type: the wiring's one goes).
+            if (p.Movement.Vehicle is Component vehicle) Object.DestroyImmediate(vehicle.gameObject, true);
+            p.Movement.Vehicle = null;
             Skills(p.PlayerSkills);
             PrefabDatabase.Instance.Prefabs[BoltPrefabs.Player.Value] = player;
             Resources.Register("Prefabs/Player/Player", player);
@@ -26,6 +37,10 @@ namespace Host
             Resources.Register("Prefabs/Player/PlayerCamera", camera);
 
             Resources.Register("Prefabs/Player/PlayerUI", Prefab("PlayerUI", typeof(PlayerUI)));
+
+            // What a knocked-out player leaves in the world.
+            PrefabDatabase.Instance.Prefabs[BoltPrefabs.Player_Ragdoll_Male.Value] = Prefab("Player_Ragdoll_Male", typeof(BoltEntity), typeof(InteractiveObject_PLAYER_RAGDOLL));
+            PrefabDatabase.Instance.Prefabs[BoltPrefabs.Player_Ragdoll_Female.Value] = Prefab("Player_Ragdoll_Female", typeof(BoltEntity), typeof(InteractiveObject_PLAYER_RAGDOLL));
         }
 
         /// <summary>The skill assets of the player prefab: one threshold table per difficulty (levels 1-7 at 100 experience
@@ -65,7 +80,15 @@ namespace Host
         static GameObject Prefab(string name, params Type[] components)
         {
             GameObject go = EngineLoop.CreatePrefab(name);
-            foreach (Type t in components) SceneWiring.Wire(go.AddComponent(t), 0);
+            foreach (Type t in components) go.AddComponent(t);
+            // A reference to a part on the same object points at it.
+            foreach (Component c in go.GetComponents<Component>())
+                for (Type t = c.GetType(); t != null && t.Assembly == typeof(Player).Assembly; t = t.BaseType)
+                    foreach (FieldInfo f in t.GetFields(Private | BindingFlags.DeclaredOnly))
+                        if (f.GetCustomAttribute<SerializeField>() != null && (typeof(Component).IsAssignableFrom(f.FieldType) || f.FieldType.IsInterface) && f.GetValue(c) == null
+                            && go.GetComponent(f.FieldType) is Component same && same != c)
+                            f.SetValue(c, same);
+            foreach (Component c in go.GetComponents<Component>()) SceneWiring.Wire(c, 0);
             return go;
         }
     }

@@ -62,6 +62,9 @@ namespace Host
         /// <summary>The scene object a field's value stands on (a GameObject, or a component's), else null.</summary>
         static GameObject ObjectOf(object value) => value is GameObject go && go != null ? go : value is Component c && c != null ? c.gameObject : null;
 
+        /// <summary>Reads a [SerializeField] of a component (an object the scene builder adds to).</summary>
+        public static T Get<T>(Component component, string field) => (T)Field(component.GetType(), field).GetValue(component);
+
         /// <summary>Sets a [SerializeField] of a component to a value the scene holds (an array of objects, a number).</summary>
         public static void Set(Component component, string field, object value) => Field(component.GetType(), field).SetValue(component, value);
 

@@ -4,6 +4,7 @@ using System.IO;
 using Prinelix;
 using Prinelix.Developer;
 using Prinelix.Events;
+using Prinelix.Intro;
 using Prinelix.UI;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -14,15 +15,18 @@ namespace Host
     public static class Scenes
     {
         public const int Boot = 0, MainMenu = 1, Intro = 2, World = 3, MapEditor = 4;
+        /// <summary>The save slots the slot picker offers.</summary>
+        public const int SaveSlots = 3;
 
         public static void Register()
         {
             Layout();
-            SceneManager.RegisterScene(Boot, "Boot", BuildBoot);
-            SceneManager.RegisterScene(MainMenu, "MainMenu", BuildMainMenu);
-            SceneManager.RegisterScene(Intro, "Intro", BuildWorld);
-            SceneManager.RegisterScene(World, "World", BuildWorld);
-            SceneManager.RegisterScene(MapEditor, "MapEditor", BuildMapEditor);
+            // The names are the game's (Prinelix.Intro.SceneIndex).
+            SceneManager.RegisterScene(Boot, nameof(SceneIndex.Boot), BuildBoot);
+            SceneManager.RegisterScene(MainMenu, nameof(SceneIndex.MainMenu), BuildMainMenu);
+            SceneManager.RegisterScene(Intro, nameof(SceneIndex.Intro), BuildIntro);
+            SceneManager.RegisterScene(World, nameof(SceneIndex.HomebaseV2), BuildWorld);
+            SceneManager.RegisterScene(MapEditor, nameof(SceneIndex.MapEditor), BuildMapEditor);
         }
 
         /// <summary>The game's data files (src/Resources, copied next to the start): each is loadable as a TextAsset at its
@@ -58,6 +62,7 @@ namespace Host
         static void RegisterPrefabs()
         {
             Prefab(Photon.Bolt.BoltPrefabs.Peer, typeof(Renmelia.Peer));
+            PlayerPrefabs.Register();
         }
 
         static void Prefab(Photon.Bolt.PrefabId id, params Type[] components)
@@ -115,15 +120,27 @@ namespace Host
             SceneWiring.Create("OptionPanels", null, typeof(UGeneralMenuViewAdapter), typeof(UGraphicsMenuViewAdapter), typeof(UAudioMenuViewAdapter),
                 typeof(UInputMenuViewAdapter));
             SceneWiring.Create("CartographerTooltip", null, typeof(UCartographerWorldMapTooltipViewAdapter));
+            // The save slot picker's slot buttons (a slot's number is its button's place in the group).
+            var slots = SceneWiring.Get<GameObject>(Object.FindObjectOfType<TMPChangeSaveSlotView>(true), "_slotButtonsGroup");
+            for (int i = 1; i <= SaveSlots; i++) SceneWiring.Create("Slot" + i, slots.transform, typeof(TMPLabelButtonViewAdapter));
             // The world map's slots sit in a zoomable area.
             var cartographer = Object.FindObjectOfType<UCartographerMenuViewAdapter>(true);
             SceneWiring.Add<Canvas>(cartographer.gameObject);
             SceneWiring.Add<ZoomComponent>(cartographer.MapSlotsContainer.transform.parent.gameObject);
         }
 
-        /// <summary>The game scenes: the world with its managers, the sea and the player.</summary>
+        /// <summary>Scene 2, a new game's start: the world, and the flight (PrivateJet, in the container it clears when it ends)
+        /// whose end loads scene 3.</summary>
+        static void BuildIntro()
+        {
+            BuildWorld();
+            SceneWiring.Create("PrivateJet", new GameObject("IntroScene").transform, typeof(PrivateJet));
+        }
+
+        /// <summary>Scene 3, the world: its managers, its zones, the sea, and the scene callbacks that put the players in.</summary>
         static void BuildWorld()
         {
+            SceneWiring.Create("SceneCallbacks", null, typeof(SceneCallbacks));
             SceneWiring.Create("Ocean", null, typeof(Ceto.Ocean));
             SceneWiring.Create("DialogueBox", null, typeof(DialogueBox));
             var world = SceneWiring.Create("World", null, typeof(StrandedWorld), typeof(GameTime), typeof(GameCalendar), typeof(Atmosphere));
@@ -145,7 +162,13 @@ namespace Host
         static void BuildMapEditor()
         {
             SceneWiring.Create("Ocean", null, typeof(Ceto.Ocean));
-            SceneWiring.Create("MapEditor", null, typeof(LE_LevelEditor.LE_LevelEditorMain), typeof(LE_LevelEditor.LE_ZoneTileGenerator));
+            var editor = SceneWiring.Create("MapEditor", null, typeof(LE_LevelEditor.LE_LevelEditorMain), typeof(LE_LevelEditor.LE_ZoneTileGenerator));
+            // The edited tile's terrain, sized as a world zone's (Zone.CreateTerrain).
+            editor.GetComponent<LE_LevelEditor.LE_ZoneTileGenerator>().terrain.terrainData = new TerrainData
+            {
+                heightmapResolution = StrandedWorld.ZONE_HEIGHTMAP_SIZE,
+                size = new Vector3(StrandedWorld.ZONE_TERRAIN_SIZE, StrandedWorld.ZONE_HEIGHTMAP_HEIGHT, StrandedWorld.ZONE_TERRAIN_SIZE)
+            };
             SceneWiring.Create("MapEditorMenu", null, typeof(Prinelix.UI.MapEditor.MapEditorMenuPresenter));
             SceneWiring.Create("DialogueBox", null, typeof(DialogueBox));
             // The menu views, which find their presenters when they wake.

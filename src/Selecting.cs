@@ -13,8 +13,6 @@ public class Selecting : MonoBehaviour
 
     private IPlayer _player;
 
-    public bool IsSelected => _player != null;
-
     public IPlayer Player => _player;
 
     public void Select(IPlayer player)

@@ -20,8 +20,6 @@ namespace IslandGen
 
         public float Size;
         public List<Center> Centers = new List<Center>();
-        public List<Corner> Corners = new List<Corner>();
-        public List<Edge> Edges = new List<Edge>();
 
         /// <summary>
         /// The edge that the two cells share, or null when they are not neighbours.
@@ -47,7 +45,6 @@ namespace IslandGen
         public string Biome;
         public List<Center> Neighbors = new List<Center>();
         public List<Edge> Borders = new List<Edge>();
-        public List<Corner> Corners = new List<Corner>();
     }
 
     /// <summary>

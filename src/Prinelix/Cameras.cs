@@ -43,14 +43,6 @@ namespace Prinelix
         }
 
         /// <summary>
-        /// Raises <see cref="OnPreCull"/> for a camera about to cull.
-        /// </summary>
-        public static void PreCull(Camera camera)
-        {
-            OnPreCull?.Invoke(camera);
-        }
-
-        /// <summary>
         /// The camera the post effects sit on: the first registered camera, else the main camera.
         /// </summary>
         public static Camera GetPostCamera()

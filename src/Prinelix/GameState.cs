@@ -20,9 +20,10 @@ namespace Prinelix
         /// <summary>A menu shown over the main menu's paused world.</summary>
         MenuPaused = 1,
 
-        /// <summary>A new single player game: the world is created, not loaded.</summary>
+        /// <summary>A new single player game: the world is created, not loaded; the intro scene waits in it.</summary>
         NewGame = 2,
         WORLDCREATION = NewGame,
+        Loaded = NewGame,
 
         /// <summary>A survival game going on from its save: the world is loaded from the save.</summary>
         ContinueGame = 3,
@@ -46,9 +47,6 @@ namespace Prinelix
         /// <summary>A game scene is loading.</summary>
         LOADING_GAME = 6,
         PRE_GAME = LOADING_GAME,
-
-        /// <summary>The game scene has loaded and waits for its intro to start.</summary>
-        Loaded = 7,
 
         /// <summary>The intro has ended and the next scene is loading.</summary>
         LoadingNextScene = 8,

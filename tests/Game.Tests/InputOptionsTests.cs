@@ -21,6 +21,8 @@ namespace Game.Tests
         {
             Application.logMessageReceived += (message, trace, type) => { if (type == LogType.Exception) _errors.Add(message); };
             Options.InputSettings = new InputSettings();
+            // Listeners of the objects that earlier tests dropped without OnDestroy: the game's own Unload lets them go.
+            typeof(Options).GetMethod("Unload", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, null);
         }
 
         /// <summary>The options menu as the main menu holds it, opened by player 0, on its input panel; the input rows' buttons.</summary>

@@ -2,10 +2,12 @@
 using System.Collections.Generic;
 using System.Reflection;
 using Prinelix;
+using Prinelix.AccountServices;
 using Prinelix.Developer;
 using Prinelix.Events;
 using Prinelix.UI;
 using UnityEngine;
+using Object = UnityEngine.Object;
 using Xunit;
 
 namespace Game.Tests
@@ -33,11 +35,29 @@ namespace Game.Tests
         MainMenuPresenter MainMenu()
         {
             Host.Scenes.RegisterData();
-            Host.SceneWiring.Create("Managers", null, typeof(DontDestroy), typeof(EventManager), typeof(DeveloperConsole), typeof(Prinelix.Language.SceneLocalization),
+            // The user content provider is read once, when first used: this run's one.
+            Host.SceneWiring.Create("UserContent", null, typeof(ModFolderContentProvider));
+            typeof(GUserContentProvider).GetField("m_provider", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, ModFolderContentProvider.Instance);
+            Host.SceneWiring.Create("Managers", null, typeof(DontDestroy), typeof(EventManager), typeof(DeveloperConsole), typeof(Prinelix.Language.SceneLocalization), typeof(Prinelix.Language.ScenePlatformLocalization),
                 typeof(AudioManager), typeof(Fader), typeof(SoundtrackManager), typeof(LevelLoader), typeof(ControllerFocus));
             Host.SceneWiring.Create("UserInterface", null, typeof(PersistentUserInterfaceProvider), typeof(DialogueBox));
             Host.SceneWiring.Create("Multiplayer", null, typeof(Renmelia.MultiplayerMng));
-            var menu = Host.SceneWiring.Create("MainMenu", null, typeof(MainMenuPresenter)).GetComponent<MainMenuPresenter>();
+            MainMenuPresenter menu = null;
+            EngineLoop.Build(() =>
+            {
+                menu = Host.SceneWiring.Create("MainMenu", null, typeof(Canvas), typeof(MainMenuPresenter)).GetComponent<MainMenuPresenter>();
+                // The scene holds four save slot buttons; the slot marker is part of the slots view.
+                var slotsView = Field<TMPChangeSaveSlotView>(Field<ChangeSaveSlotMenuPresenter>(menu, "_changeSaveSlotPresenter"), "_view");
+                var slots = Field<GameObject>(slotsView, "_slotButtonsGroup");
+                for (int i = 0; i < 4; i++) Host.SceneWiring.Create("Slot " + i, slots.transform, typeof(TMPLabelButtonViewAdapter));
+                Field<ButtonMarker>(slotsView, "_slotButtonMarker").transform.SetParent(Field<GameObject>(slotsView, "_changeSaveSlotViewGameObject").transform, false);
+                // Views that find their presenter themselves: the options panels and the world map tooltip.
+                foreach (var panel in new[] { typeof(UGeneralMenuViewAdapter), typeof(UAudioMenuViewAdapter), typeof(UGraphicsMenuViewAdapter), typeof(UInputMenuViewAdapter), typeof(UCartographerWorldMapTooltipViewAdapter) })
+                    Host.SceneWiring.Create(panel.Name, menu.transform, panel);
+                // The world map zooms the slots' container.
+                var map = Field<CartographerMenuViewAdapterBase>(Field<CartographerMenuPresenter>(menu, "_cartographerMenuPresenter"), "_view");
+                Host.SceneWiring.Add<ZoomComponent>(map.MapSlotsContainer.gameObject);
+            });
             EngineLoop.Step(5 * Second);
             return menu;
         }
@@ -71,6 +91,10 @@ namespace Game.Tests
             var options = Field<OptionsMenuViewAdapterBase>(Field<OptionsMenuPresenter>(menu, "_optionsMenuPresenter"), "_view");
             Click(view.OptionsButton);
             Assert.True(options.Visible);
+            // About (the credits) is a panel of the options menu.
+            var about = Field<AboutMenuView>(Field<AboutMenuPresenter>(Field<OptionsMenuPresenter>(menu, "_optionsMenuPresenter"), "_aboutMenuPresenter"), "_view");
+            Click(options.AboutButton);
+            Assert.True(about.Visible);
             Click(options.BackButton);
             Assert.False(options.Visible);
             Assert.True(view.MainMenuGameObject.activeSelf);
@@ -85,7 +109,10 @@ namespace Game.Tests
             // Quit asks first; yes quits.
             Click(view.QuitToDesktopButton);
             Assert.True(DialogueBox.Notifying);
-            Assert.Empty(_errors);
+            Assert.False(Application.isQuitting);
+            Click(Object.FindObjectOfType<DialogueBoxViewAdapter>().GetFirstButton());
+            Assert.True(Application.isQuitting);
+            Assert.True(_errors.Count == 0, string.Join("\n", _errors));
         }
     }
 }

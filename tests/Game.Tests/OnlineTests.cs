@@ -1,53 +1,335 @@
-// scratch
+// Jobs of the online services: the account service the game starts on (offline: NoOnlineServices), the achievements and
+// statistics that count and unlock through it, and hosting a session from the create-session menu on the Bolt stand-in.
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Net;
+using System.Net.Http;
 using System.Reflection;
+using Photon.Bolt;
+using Photon.Bolt.Matchmaking;
 using Prinelix;
-using Prinelix.UI;
 using Prinelix.AccountServices;
+using Prinelix.Events;
+using Prinelix.Obfuscated.Users;
+using Prinelix.UI;
+using Renmelia;
+using UdpKit;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
-using Xunit.Abstractions;
+using PGame = Prinelix.Game;
 
 namespace Game.Tests
 {
     public class OnlineTests : GameTest
     {
-        readonly ITestOutputHelper _out;
-        readonly System.Collections.Generic.List<string> _errors = new System.Collections.Generic.List<string>();
-        public OnlineTests(ITestOutputHelper o) { _out = o; Application.logMessageReceived += (m, t, ty) => { if (ty == LogType.Exception || ty == LogType.Error) _errors.Add(m + "\n" + t); }; }
+        readonly List<string> _errors = new List<string>();
 
-        [Fact]
-        public void Scratch2()
+        public OnlineTests()
         {
-            Prinelix.Game.Mode = GameMode.SinglePlayer;
-            Prinelix.Game.State = GameState.Survival;
-            Host.SceneWiring.Create("Managers", null, typeof(Prinelix.Events.EventManager));
-            Host.SceneWiring.Create("World", null, typeof(StrandedWorld), typeof(GameTime), typeof(GameCalendar), typeof(Atmosphere));
-            Host.SceneWiring.Create("Tutorial", null, typeof(Tutorial));
-            var go = Host.SceneWiring.Create("Player", null, typeof(Player));
-            var player = go.GetComponent<Player>();
-            _out.WriteLine("ach " + (player.Achievements != null) + " crafter " + (player.Crafter != null) + " stats " + (player.Statistics!=null));
-            player.Id = 0;
-            player.Achievements.SetPlayer(player);
-            EngineLoop.Step();
-            Prinelix.Events.EventManager.RaiseEvent(new Prinelix.Obfuscated.Users.AddStatsEvent(0, new Prinelix.Obfuscated.Users.Stats { FishFished = 1 }));
-            EngineLoop.Step();
-            _out.WriteLine("fish " + GAccountService.Get().LocalUser.UserStats.SessionStats.FishFished);
-            var arr = player.Achievements.Save().GetField("achieved"); for (int i = 0; i < arr.Children.Count; i++) if (arr.Children[i].GetValue<bool>()) _out.WriteLine("achieved " + (EAchievement)i); _out.WriteLine("cheat " + AchievementTools.IsCheating(player.transform.position) + " enabled " + player.Achievements.enabled);
-            foreach (var e in _errors) _out.WriteLine("ERR " + e);
+            // The menus' online check asks an HTTPS address; here every request is refused at once, as offline.
+            HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:9");
+            // The account service and its user live for the whole run: each test starts on the offline one, counting from 0.
+            GAccountService.Set(NoOnlineServices.Instance);
+            var stats = NoOnlineServices.Instance.LocalUser.UserStats;
+            stats.SessionStats = new Stats();
+            stats.Rebase();
+            stats.TotalStats = new Stats();
+            Options.GeneralSettings.LastSaveSlotUsed = 0;
+            PGame.Mode = GameMode.SinglePlayer;
+            PGame.State = GameState.None;
+            Application.logMessageReceived += (message, trace, type) => { if (type == LogType.Exception || type == LogType.Error) _errors.Add(message); };
         }
 
-        [Fact]
-        public void Scratch()
+        public override void Dispose()
+        {
+            GAccountService.Set(NoOnlineServices.Instance);
+            base.Dispose();
+        }
+
+        static T Field<T>(object target, string name)
+        {
+            for (Type t = target.GetType(); t != null; t = t.BaseType)
+            {
+                FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
+                if (f != null) return (T)f.GetValue(target);
+            }
+            throw new MissingFieldException(target.GetType().Name, name);
+        }
+
+        static string[] Dialogs() => UnityEngine.Object.FindObjectsOfType<DialogueBoxViewAdapter>().Select(d => d.Message.Text).ToArray();
+
+        /// <summary>The start: boot scene, a key on the title screen, the main menu.</summary>
+        static MainMenuPresenter MainMenu()
         {
             var host = new Host.GameHost();
             host.Start();
-            _out.WriteLine(host.Run("key Return"));
-            _out.WriteLine(SceneManager.GetActiveScene().name);
-            foreach (var b in UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Button>().Where(b => b.isActiveAndEnabled)) _out.WriteLine("button " + b.name);
-            foreach (var e in _errors) _out.WriteLine("ERR " + e);
+            host.Run("key Return");
+            return UnityEngine.Object.FindObjectOfType<MainMenuPresenter>();
+        }
+
+        /// <summary>Steps frames until the condition holds; an await on the network goes on in real time.</summary>
+        static void StepUntil(Func<bool> condition)
+        {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            while (!condition() && clock.ElapsedMilliseconds < 10000)
+            {
+                EngineLoop.Step();
+                System.Threading.Thread.Sleep(2);
+            }
+        }
+
+        /// <summary>The local player of a game in play, with the world's managers its achievements listen to.</summary>
+        static Player PlayerInGame(GameState state = GameState.Survival)
+        {
+            PGame.Mode = GameMode.SinglePlayer;
+            PGame.State = state;
+            Host.SceneWiring.Create("Managers", null, typeof(EventManager));
+            Host.SceneWiring.Create("World", null, typeof(StrandedWorld), typeof(GameTime), typeof(GameCalendar));
+            Host.SceneWiring.Create("Tutorial", null, typeof(Tutorial));
+            var player = Host.SceneWiring.Create("Player", null, typeof(Player)).GetComponent<Player>();
+            player.Id = 0;
+            // As Player.Initialize does for it.
+            player.Achievements.SetPlayer(player);
+            EngineLoop.Step();
+            return player;
+        }
+
+        static bool Achieved(Player player, EAchievement achievement) =>
+            player.Achievements.Save().GetField("achieved").Children[(int)achievement].GetValue<bool>();
+
+        static Stats Session => GAccountService.Get().LocalUser.UserStats.SessionStats;
+
+        // ---- the jobs ----
+
+        [Fact]
+        public void OfflineTheGameStartsOnTheLocalAccountAndOpensTheMainMenu()
+        {
+            var menu = MainMenu();
+
+            Assert.IsType<NoOnlineServices>(GAccountService.Get());
+            var view = Field<MainMenuViewAdapterBase>(menu, "_view");
+            Assert.True(view.Visible);
+            Assert.True(view.CanvasGroup.Interactable);
+            Assert.Equal("Player 1", view.UserNameLabel.Text);
+            Assert.Empty(Dialogs());
+            Assert.Empty(_errors);
+        }
+
+        [Fact]
+        public void AchievementsAndStatisticsCountAndUnlockThroughTheAccountService()
+        {
+            var player = PlayerInGame();
+            var trophy = new GameObject("Trophy").AddComponent<AchievementAwarder>();
+            typeof(AchievementAwarder).GetField("_achievement", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(trophy, EAchievement.CALL_ME_AHAB);
+
+            EventManager.RaiseEvent(new AddStatsEvent(0, new Stats { FishFished = 1 }));
+            trophy.AwardTrophy(player);
+            EngineLoop.Step();
+
+            Assert.Equal(1, Session.FishFished);
+            Assert.True(Achieved(player, EAchievement.FISHING_SEASON_IS_OPEN));
+            Assert.False(Achieved(player, EAchievement.THE_SEAS_HARVEST));
+            Assert.True(Achieved(player, EAchievement.CALL_ME_AHAB));
+
+            // Nine more reach the goal of ten.
+            EventManager.RaiseEvent(new AddStatsEvent(0, new Stats { FishFished = 9 }));
+            EngineLoop.Step();
+            Assert.Equal(10, Session.FishFished);
+            Assert.True(Achieved(player, EAchievement.THE_SEAS_HARVEST));
+        }
+
+        [Fact]
+        public void HostingFromTheCreateSessionMenuStartsTheOnePeerSessionAndTheLobbyListsIt()
+        {
+            var menu = MainMenu();
+            var create = Field<CreateSessionMenuPresenter>(menu, "_createSessionMenuPresenter");
+            var lobby = Field<LobbyMenuPresenter>(menu, "_lobbyMenuPresenter");
+            var view = Field<CreateSessionMenuViewAdapterBase>(create, "_view");
+            // What the main menu's host button opens once the online check passes.
+            create.Show(Rewired.ReInput.players.GetPlayer(0));
+            view.InputField.Text = "Castaways";
+
+            // Offline here, so the create button's check fails; what it runs when the check passes:
+            typeof(CreateSessionMenuPresenter).GetMethod("CreateSession", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(create, null);
+            EngineLoop.Step(30);
+
+            Assert.True(BoltNetwork.IsServer);
+            Assert.False(BoltNetwork.IsSinglePlayer);
+            Assert.Equal(GameMode.MultiplayerServer, PGame.Mode);
+            var token = MultiplayerMng.GetSessionToken();
+            Assert.Equal("Castaways", token.Name);
+            Assert.Equal(PGame.MultiplayerSessionName, token.SessionId);
+            Assert.NotNull(PlayerRegistry.LocalPeer);
+            Assert.Equal(0, PlayerRegistry.LocalPeer.Id);
+            Assert.False(view.Visible);
+            Assert.Empty(Dialogs());
+
+            // The lobby is a Bolt listener too: the session list reached it, and its filter lists the session.
+            var received = Field<Map<Guid, UdpSession>>(lobby, "_phothonSessionList");
+            var listed = lobby.FilterSessionList(received);
+            Assert.Equal("Castaways", Assert.Single(listed).GetToken().Name);
+            Assert.Empty(_errors);
+        }
+
+        // ---- the rules they rest on ----
+
+        [Fact]
+        public void OfflineTheCreateButtonShowsTheConnectionErrorAndStartsNoSession()
+        {
+            var menu = MainMenu();
+            var create = Field<CreateSessionMenuPresenter>(menu, "_createSessionMenuPresenter");
+            var view = Field<CreateSessionMenuViewAdapterBase>(create, "_view");
+            create.Show(Rewired.ReInput.players.GetPlayer(0));
+
+            view.CreateButton.PerformClick();
+            StepUntil(() => DialogueBox.Notifying);
+            EngineLoop.Step(60);
+
+            Assert.Equal(new[] { "PLAY_ONLINE_MENU_CREATE_SESSION_CREATING_ERROR_CONNECTING" }, Dialogs());
+            Assert.False(BoltNetwork.IsRunning);
+            Assert.Null(BoltMatchmaking.CurrentSession);
+            Assert.True(view.Visible);
+        }
+
+        /// <summary>An account service that is not ready, or whose login fails.</summary>
+        class FailingService : IAccountService, IAuthenticationHandler
+        {
+            public bool Initialized { get; set; }
+            public int LoginResult;
+            public string Name => "Test service";
+            public AccountUser LocalUser { get; } = new SimpleAccountUser("Someone");
+            public bool LoggedIn => false;
+            public void Login(Action<AuthCallbackInfo> callback) => callback(new AuthCallbackInfo { Result = LoginResult });
+            public IAuthenticationHandler GetAuthenticationHandler() => this;
+            public IAchievementsHandler GetAchievementsHandler() => NoAchievementsHandler.Instance;
+            public ILeaderboardHandler GetLeaderboardsHandler() => NoLeaderboardHandler.Instance;
+        }
+
+        [Theory]
+        [InlineData(false, 0, "MAIN_MENU_DB_ERROR_INITIALIZE_DRM_DESC")]
+        [InlineData(true, 0x2A, "MAIN_MENU_DB_ERROR_AUTHENTICATE_DESC")]
+        public void AnAccountServiceThatIsNotReadyOrRefusesTheLoginStopsTheStartWithAnError(bool initialized, int loginResult, string error)
+        {
+            GAccountService.Set(new FailingService { Initialized = initialized, LoginResult = loginResult });
+
+            var menu = MainMenu();
+
+            Assert.StartsWith(error, Assert.Single(Dialogs()));
+            Assert.False(Field<MainMenuViewAdapterBase>(menu, "_view").Visible);
+        }
+
+        [Theory]
+        [InlineData(1, GameState.Survival, false)]   // another player's stats
+        [InlineData(0, GameState.Survival, true)]    // on an island of a user's map: cheating
+        [InlineData(0, GameState.NewGame, false)]    // not in play: the achievements do not listen
+        public void StatsAreNotCountedForAnotherPlayerWhenCheatingOrOutOfPlay(int playerId, GameState state, bool onUserMap)
+        {
+            var player = PlayerInGame(state);
+            if (onUserMap)
+            {
+                var zone = new GameObject("UserIsland").AddComponent<Zone>();
+                zone.IsUserMap = true;
+                zone.transform.position = player.transform.position;
+                typeof(StrandedWorld).GetField("_zones", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(StrandedWorld.Instance, new[] { zone });
+            }
+
+            EventManager.RaiseEvent(new AddStatsEvent(playerId, new Stats { FishFished = 1, IslandsHopped = 1 }));
+            EngineLoop.Step();
+
+            Assert.Equal(0, Session.FishFished);
+            Assert.Equal(0, Session.IslandsHopped);
+            Assert.False(Achieved(player, EAchievement.FISHING_SEASON_IS_OPEN));
+            Assert.False(Achieved(player, EAchievement.ISLAND_HOPPER));
+        }
+
+        [Theory]
+        [InlineData(GameMode.SinglePlayer, 1)]       // any call counts offline, even without a player
+        [InlineData(GameMode.MultiplayerServer, 0)]  // online only the owning player's call counts
+        public void ATrophyAwardsItsAchievementOnceAndOnlineOnlyForItsOwner(GameMode mode, int unlocks)
+        {
+            PGame.Mode = mode;
+            new GameObject("Managers").AddComponent<EventManager>();
+            var trophy = new GameObject("Trophy").AddComponent<AchievementAwarder>();
+            int raised = 0;
+            EventManager.EventDelegate<AchievementUnlockEvent> count = e => raised++;
+            EventManager.AddListener(count);
+
+            trophy.AwardTrophy(null);
+            trophy.AwardTrophy(null);
+
+            EventManager.RemoveListener(count);
+            Assert.Equal(unlocks, raised);
+        }
+
+        [Fact]
+        public void SessionGainsReachTheTotalsOnceAndStayWithTheirSaveSlot()
+        {
+            var stats = GAccountService.Get().LocalUser.UserStats;
+            Options.GeneralSettings.LastSaveSlotUsed = 1;
+            stats.SessionStats.FishFished = 3;
+
+            // What a save does (RemoteStatsEventsListener on SaveManager.PreSave): save, rebase, push (rebases again).
+            RemoteStatsEventsListener.SaveSessionStats();
+            RemoteStatsEventsListener.SaveGlobalStats();
+            RemoteStatsEventsListener.PushGlobalStatsToRemotes();
+            Assert.Equal(3, stats.TotalStats.FishFished);
+
+            // The next run loads the slot: the loaded session is not added to the totals again.
+            var next = new AccountUserStats();
+            next.Load();
+            next.SessionStats.FishFished += 2;
+            next.Rebase();
+            Assert.Equal(5, next.TotalStats.FishFished);
+
+            Options.GeneralSettings.LastSaveSlotUsed = 2;
+            var otherSlot = new AccountUserStats();
+            otherSlot.Load();
+            Assert.Equal(0, otherSlot.TotalStats.FishFished);
+            Assert.Equal(0, otherSlot.SessionStats.FishFished);
+        }
+
+        /// <summary>Hosts a session with this token, as the create-session menu does after its online check.</summary>
+        static void HostSession(MultiplayerTokens.Session token)
+        {
+            Host.SceneWiring.Create("Multiplayer", null, typeof(MultiplayerMng));
+            PGame.Mode = GameMode.MultiplayerServer;
+            MultiplayerMng.ConnectToCloud(0, () => MultiplayerMng.ConnectToSession(token.SessionId, token));
+            EngineLoop.Step(10);
+        }
+
+        [Fact]
+        public void TheSessionTokenComesBackFromTheSessionAsTheHostWroteIt()
+        {
+            var token = new MultiplayerTokens.Session
+            {
+                SessionId = "4f1d", RegionIndex = 5, Name = "Castaways", IsPrivate = true, IsBusy = true, IsOccupied = false,
+                TimePlayed = 125.5f, DaysSurvived = 12, IslandsHopped = 3, IslandsExplored = 4, FishFished = 9, EnemiesKilled = 2,
+                ItemsCrafted = 40, QuickestScape = 7.25f, AnimalsTrapped = 1, HasUgc = true
+            };
+
+            HostSession(token);
+
+            var read = BoltMatchmaking.CurrentSession.GetToken();
+            Assert.NotSame(token, read);
+            Assert.Equal(Newtonsoft.Json.JsonConvert.SerializeObject(token), Newtonsoft.Json.JsonConvert.SerializeObject(read));
+            Assert.False(read.IsJoinable());
+        }
+
+        [Theory]
+        [InlineData(1, MultiplayerTokens.Session.SessionPlatform.PC)]    // another version of the game
+        [InlineData(0, MultiplayerTokens.Session.SessionPlatform.PS4)]   // another platform
+        public void TheLobbyLeavesOutSessionsOfAnotherVersionOrPlatform(int versionStep, MultiplayerTokens.Session.SessionPlatform platform)
+        {
+            HostSession(new MultiplayerTokens.Session
+            {
+                SessionId = "4f1d", Name = "Castaways", Platform = platform, Version = (ushort)(BuildInformation.MultiplayerVersion + versionStep)
+            });
+            var session = BoltMatchmaking.CurrentSession;
+            var lobby = Host.SceneWiring.Create("Lobby", null, typeof(LobbyMenuPresenter)).GetComponent<LobbyMenuPresenter>();
+
+            Assert.Null(session.GetToken());
+            Assert.Empty(lobby.FilterSessionList(new Map<Guid, UdpSession>().Add(session.Id, session)));
         }
     }
 }

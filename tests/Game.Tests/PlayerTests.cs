@@ -1,36 +1,178 @@
-// Jobs of the player: statistics over time, food and drink, status effects, inventory, skills, death.
+// Jobs of the player: statistics over time, food, status effects, picking up and dropping, skills, death and the game-over screen.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using Photon.Bolt;
 using Prinelix;
+using Prinelix.Crafting;
+using Prinelix.Events;
 using Prinelix.UI;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace Game.Tests
 {
     public class PlayerTests : GameTest
     {
-        readonly ITestOutputHelper _out;
-        public PlayerTests(ITestOutputHelper o) { _out = o; }
+        readonly int _timeScale = GameTime.TIME_SCALE;
 
-        [Fact]
-        public void Experiment()
+        readonly Xunit.Abstractions.ITestOutputHelper _out;
+        readonly Application.LogCallback _log;
+
+        public PlayerTests(Xunit.Abstractions.ITestOutputHelper o)
         {
-            var errors = new List<string>();
-            Application.logMessageReceived += (c, s, t) => { if (t != LogType.Log && t != LogType.Warning) errors.Add(c + "\n" + s); };
+            _out = o;
+            _log = (c, st, t) => { if (t == LogType.Exception || t == LogType.Error) _out.WriteLine(c + " @ " + st.Split('\n')[0]); };
+            Application.logMessageReceived += _log;
+        }
+
+        public override void Dispose()
+        {
+            Application.logMessageReceived -= _log;
+            GameTime.TIME_SCALE = _timeScale;
+            base.Dispose();
+        }
+
+        /// <summary>A single-player game's world with its player, made as PlayerRegistry.CreateLocalPlayers makes it.</summary>
+        internal static Player NewPlayer()
+        {
             Prinelix.Game.Mode = GameMode.Singleplayer;
             Prinelix.Game.State = GameState.NewGame;
+            Host.SceneWiring.Create("Managers", null, typeof(EventManager), typeof(Fader));
+            Host.SceneWiring.Create("Localization", null, typeof(Prinelix.Language.SceneLocalization));
             Host.SceneWiring.Create("UserInterface", null, typeof(PersistentUserInterfaceProvider));
-            WorldTests.BuildWorld();
+            Host.SceneWiring.Create("Ocean", null, typeof(Ceto.Ocean));
+            Host.SceneWiring.Create("World", null, typeof(StrandedWorld), typeof(GameTime), typeof(GameCalendar));
+            // No players or game over are left from an earlier run.
+            PlayerRegistry.Clear();
+            typeof(PlayerRegistry).GetField("_postGameOverTime", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, -10f);
             BoltLauncher.StartSinglePlayer();
             Host.PlayerPrefabs.Register();
             EngineLoop.Step();
             PlayerRegistry.CreateLocalPlayers();
+            EngineLoop.Step();
+            return (Player)PlayerRegistry.LocalPlayer;
+        }
+
+        static float Field(Statistics s, string name) => (float)typeof(Statistics).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(s);
+        static void SetField(object o, string name, object value)
+        {
+            for (Type t = o.GetType(); t != null; t = t.BaseType)
+                if (t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly) is FieldInfo f) { f.SetValue(o, value); return; }
+            throw new MissingFieldException(name);
+        }
+
+        /// <summary>An object of the world that can be picked up, of that crafting type.</summary>
+        internal static T Item<T>(string name, InteractiveType type) where T : InteractiveObject
+        {
+            GameObject go = null;
+            EngineLoop.Build(() =>
+            {
+                go = new GameObject(name);
+                var item = go.AddComponent<T>();
+                SetField(item, "_canPickup", true);
+                typeof(BaseObject).GetField("_craftingType", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(item, new CraftingType(AttributeType.None, type));
+                Host.SceneWiring.Wire(item, 0);
+            });
+            EngineLoop.Step();
+            return go.GetComponent<T>();
+        }
+
+        [Fact]
+        public void HungerAndThirstFallAsGameTimePasses()
+        {
+            var stats = NewPlayer().Statistics;
+            GameTime.TIME_SCALE = 3600;
+            float calories = Field(stats, "_calories"), fluids = Field(stats, "_fluids");
+            EngineLoop.Step(600);
+            Assert.True(Field(stats, "_calories") < calories);
+            Assert.True(Field(stats, "_fluids") < fluids);
+        }
+
+        [Fact]
+        public void EatingFoodGivesItsCaloriesAndDrinkGivesFluids()
+        {
+            var player = NewPlayer();
+            var stats = player.Statistics;
+            SetField(stats, "_calories", 100f);
+            SetField(stats, "_fluids", 100f);
+            var coconut = Item<InteractiveObject_FOOD>("Coconut", InteractiveType.FOOD_COCONUT_DRINKABLE);
+            SetField(coconut, "_caloriesPerServe", 50);
+            SetField(coconut, "_hydrationPerServe", 80);
+            SetField(coconut, "_servings", 1);
+            Assert.True(player.Holder.Pickup(coconut, false));
+            EngineLoop.Step();
+            coconut.Use();
+            Assert.Equal(150f, Field(stats, "_calories"), 0);
+            Assert.Equal(180f, Field(stats, "_fluids"), 0);
+        }
+
+        [Fact]
+        public void AStatusEffectHurtsUntilItsDurationEnds()
+        {
+            var stats = NewPlayer().Statistics;
+            GameTime.Instance.MilitaryTime_NoEvents = 8;
+            Assert.True(stats.ApplyStatusEffect(StatusEffect.BLEEDING));
+            float health = Field(stats, "_health");
             EngineLoop.Step(60);
-            foreach (var e in errors) { var l = e.Split('\n'); _out.WriteLine(l[0] + " @ " + (l.Length > 1 ? l[1].Trim() : "")); }
-            Assert.Empty(errors);
+            Assert.True(Field(stats, "_health") < health);
+            GameTime.Instance.MilitaryTime_NoEvents = 15;
+            EngineLoop.Step();
+            Assert.False(stats.HasStatusEffect(StatusEffect.BLEEDING));
+        }
+
+        [Fact]
+        public void PickingUpStoresTheObjectAndDroppingPutsItBackInTheWorld()
+        {
+            var player = NewPlayer();
+            var rock = Item<InteractiveObject>("Rock", InteractiveType.CRAFTING_ROCK);
+            var stick = Item<InteractiveObject>("Stick", InteractiveType.CRAFTING_STICK);
+            Assert.True(player.Holder.Pickup(rock, false));
+            EngineLoop.Step();
+            Assert.True(player.Holder.Pickup(stick, false));
+            EngineLoop.Step();
+            // The first goes into the hands, the next into the backpack.
+            var storage = player.Inventory.GetSlotStorage();
+            Assert.Same(rock, player.Holder.CurrentObject);
+            Assert.True(storage.Has(stick));
+            Assert.True(rock.IsPickedUp);
+
+            player.Holder.DropCurrent();
+            EngineLoop.Step();
+            Assert.False(rock.IsPickedUp);
+            Assert.True(rock.gameObject.activeInHierarchy);
+            Assert.False(rock.transform.IsChildOf(player.transform));
+        }
+
+        [Fact]
+        public void ExperienceRaisesASkillLevelAtItsThreshold()
+        {
+            var skills = NewPlayer().PlayerSkills;
+            int raised = 0;
+            skills.SkillLevelIncreased += (s, e) => raised++;
+            skills.ReplicatedAddCraftsmanship(60);
+            Assert.Equal(0, skills.CraftsmanshipLevel);
+            skills.ReplicatedAddCraftsmanship(60);
+            Assert.Equal(1, skills.CraftsmanshipLevel);
+            Assert.Equal(1, raised);
+        }
+
+        [Fact]
+        public void DeathEndsTheGameWithTheGameOverScreen()
+        {
+            var player = NewPlayer();
+            var view = Host.SceneWiring.Create("GameOver", null, typeof(UGameOverViewAdapter)).GetComponent<UGameOverViewAdapter>();
+            EngineLoop.Step(60);
+            GameOverEvent over = null;
+            EventManager.AddListener<GameOverEvent>(e => over = e);
+            player.Statistics.ApplyStatusEffect(StatusEffect.POISON);
+            player.Statistics.ApplyDamage(1000f);
+            EngineLoop.Step(10);
+            Assert.True(player.Statistics.KnockedOut);
+            Assert.NotNull(over);
+            EngineLoop.Step(60 * 8);
+            Assert.True(view.Visible);
+            Assert.NotEqual("", view.CauseOfDeathLabel.Text);
         }
     }
 }

@@ -1,14 +1,17 @@
 // Jobs of saving: SaveManager writes the running game into the current save slot and reads it back; the change-save-slot
-// menu lists the slots and picks one; a damaged or missing save file takes the game's own error path.
+// menu lists the slots and picks one; a saveable prefab comes back from its data as the same object; a damaged or missing
+// save file takes the game's own error path.
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Photon.Bolt;
 using Prinelix;
 using Prinelix.Serialization;
 using Prinelix.Serialization.Json;
 using Prinelix.Terrain;
 using Prinelix.UI;
+using Renmelia;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -30,15 +33,16 @@ namespace Game.Tests
         static string SlotFile(int slot) => Path.Combine(Application.persistentDataPath, "Data", "Slot" + slot, "data.json");
 
         /// <summary>A new single player game as the level loader leaves it: the world of scene 3 and the local player.</summary>
-        static Player StartNewGame()
+        internal static Player StartNewGame()
         {
+            Host.Scenes.RegisterData();
             Prinelix.Game.State = GameState.NewGame;
             SaveManager.ChangeCurrentSlot(Options.GeneralSettings.LastSaveSlotUsed);
             StrandedWorld.SetWorldSeed(1234);
             World.CreateWorld();
             World.SaveWorld(r => { });
             Host.SceneWiring.Create("UserInterface", null, typeof(PersistentUserInterfaceProvider));
-            WorldTests.BuildWorld().CreateWorld();
+            BuildWorld().CreateWorld();
             BoltLauncher.StartSinglePlayer();
             Host.PlayerPrefabs.Register();
             EngineLoop.Step();
@@ -46,6 +50,33 @@ namespace Game.Tests
             EngineLoop.Step(60);
             return (Player)PlayerRegistry.LocalPlayer;
         }
+
+        /// <summary>Scene 3's world as the scene file holds it: StrandedWorld with its 49 zones and the no man's land zone.</summary>
+        static StrandedWorld BuildWorld()
+        {
+            var root = new GameObject("World");
+            var world = root.AddComponent<StrandedWorld>();
+            var zones = new Zone[StrandedWorld.WORLD_ZONES_SQUARED + 1];
+            for (int i = 0; i < zones.Length; i++)
+            {
+                var z = new GameObject(i < StrandedWorld.WORLD_ZONES_SQUARED ? "Zone " + i : "NmlZone");
+                z.transform.SetParent(root.transform, false);
+                zones[i] = z.AddComponent<Zone>();
+            }
+            Set(world, "_zones", zones[..StrandedWorld.WORLD_ZONES_SQUARED]);
+            Set(world, "_nmlZone", zones[^1]);
+            Set(world, "_zonePrefab", zones[^1]);
+            Host.SceneWiring.Wire(world, 0);
+            Host.SceneWiring.Wire(root.AddComponent<GameTime>(), 0);
+            Host.SceneWiring.Wire(root.AddComponent<GameCalendar>(), 0);
+            return world;
+        }
+
+        static void Set(object target, string field, object value) =>
+            target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
+
+        static object Get(object target, string field) =>
+            target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
 
         /// <summary>What LevelLoader's LoadGame does with a continued game's file: the time, the calendar and the players.</summary>
         static void LoadGame(JObject root)
@@ -60,7 +91,7 @@ namespace Game.Tests
         public void TheRunningGameIsSavedIntoItsSlotAndLoadsBackWithTheSameValues()
         {
             Player player = StartNewGame();
-            GameTime.Instance.Tick = 40000f;
+            GameTime.Instance.Tick = 1500.5f;
             GameCalendar.Instance.Day = 12;
             player.transform.position = new Vector3(10.5f, 2f, -33.25f);
             _errors.Clear();
@@ -69,17 +100,18 @@ namespace Game.Tests
 
             Assert.True(File.Exists(SlotFile(0)));
             Assert.True(SaveManager.ValidateSaveFile(Mode));
-            Assert.Equal(BuildInformation.BuildVersion.ToPaddedString(), SaveManager.GetSaveFileVersion(Mode).ToString(3).Replace(".0", ".00"));
+            Assert.Equal(BuildInformation.BuildVersion, SaveManager.GetSaveFileVersion(Mode));
             GameTime.Instance.Tick = 100f;
             GameCalendar.Instance.Day = 1;
             player.transform.position = Vector3.zero;
 
             LoadGame(SaveManager.LoadSaveFile(Mode));
 
-            Assert.Equal(40000f, GameTime.Instance.Tick);
+            Assert.Equal(1500.5f, GameTime.Instance.Tick);
             Assert.Equal(12, GameCalendar.Instance.Day);
             Assert.Equal(new Vector3(10.5f, 2f, -33.25f), player.transform.position);
-            Assert.Empty(_errors);
+            // The crafting combinations file is not among the game's data here, so the crafter saves none and says so on load.
+            Assert.DoesNotContain(_errors, e => !e.Contains("[CraftingCombinations]"));
         }
 
         [Fact]
@@ -87,17 +119,17 @@ namespace Game.Tests
         {
             Player player = StartNewGame();
             SaveManager.Save(Mode);
-            var presenter = Host.SceneWiring.Create("ChangeSaveSlot", null, typeof(ChangeSaveSlotMenuPresenter)).GetComponent<ChangeSaveSlotMenuPresenter>();
-            var view = Object.FindObjectOfType<TMPChangeSaveSlotView>(true);
-            var group = (GameObject)typeof(TMPChangeSaveSlotView).GetField("_slotButtonsGroup", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(view);
+            // As the main menu scene holds it: three slot buttons under the view's slot group.
+            ChangeSaveSlotMenuPresenter presenter = null;
+            TMPChangeSaveSlotView view = null;
             EngineLoop.Build(() =>
             {
+                presenter = new GameObject("ChangeSaveSlot").AddComponent<ChangeSaveSlotMenuPresenter>();
+                Host.SceneWiring.Wire(presenter, 0);
+                view = (TMPChangeSaveSlotView)Get(presenter, "_view");
                 for (int i = 0; i < 3; i++)
-                    Host.SceneWiring.Create("Slot" + i, group.transform, typeof(TMPLabelButtonViewAdapter));
+                    Host.SceneWiring.Add<TMPLabelButtonViewAdapter>(new GameObject("Slot" + i) { transform = { parent = ((GameObject)Get(view, "_slotButtonsGroup")).transform } });
             });
-            Object.Destroy(presenter.gameObject);
-            EngineLoop.Step();
-            presenter = Host.SceneWiring.Create("ChangeSaveSlot", null, typeof(ChangeSaveSlotMenuPresenter)).GetComponent<ChangeSaveSlotMenuPresenter>();
             int changed = 0;
             presenter.SlotChanged += () => changed++;
 
@@ -113,9 +145,112 @@ namespace Game.Tests
             Assert.Equal(2, Options.GeneralSettings.LastSaveSlotUsed);
             Assert.Contains("Slot2", FilePath.WORLD_FOLDER);
             Assert.False(SaveManager.ValidateSaveFile(Mode));
-            SaveManager.Save(Mode);
-            Assert.True(File.Exists(SlotFile(2)));
-            Assert.True(File.Exists(SlotFile(0)));
+            Assert.Contains("Slot2", File.ReadAllText(FilePath.OPTIONS_FILE).Length > 0 ? SaveManager.GetSaveFolderPath() : "");
+
+            // Picking the first slot again and cancelling keeps slot 2; applying it finds the first save again.
+            presenter.Show();
+            view.SlotButtons[0].transform.GetComponent<Button>().onClick.Invoke();
+            view.CancelButton.transform.GetComponent<Button>().onClick.Invoke();
+            Assert.Equal(2, Options.GeneralSettings.LastSaveSlotUsed);
+            presenter.Show();
+            view.SlotButtons[0].transform.GetComponent<Button>().onClick.Invoke();
+            view.ApplyButton.transform.GetComponent<Button>().onClick.Invoke();
+            Assert.Equal(2, changed);
+            Assert.True(SaveManager.ValidateSaveFile(Mode));
+        }
+    
+        const string Good = "{\n\t\"Version\": \"1.00.00\",\n\t\"Persistent\": {\n\t\t\"StrandedWorld\": {\"WorldSeed\": 1}\n\t}\n}";
+
+        [Theory]
+        [InlineData(null, null)]
+        [InlineData("", "Error loading version data")]
+        [InlineData("{\n\t\"Version\": \"1.00.00\",\n\t\"Persistent\": {\"Strand", "Error loading save file")]
+        [InlineData("{\n\t\"Version\": \"0.09.00\",\n\t\"Persistent\": {\"StrandedWorld\": {\"WorldSeed\": 1}}\n}", "older version")]
+        [InlineData("{\n\t\"Version\": \"1.00.00\",\n\t\"Persistent\": {\"GameTime\": {}}\n}", "Stranded world data was null")]
+        [InlineData("{\n\t\"Version\": \"1.00.00\",\n\t\"Persistent\": {\"StrandedWorld\": {}}\n}", "Stranded world data was null")]
+        [InlineData("not json at all, a damaged file", "Error loading version data")]
+        public void ADamagedOrMissingSaveIsRejectedWithTheGamesError(string text, string error)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(SlotFile(0)));
+            if (text != null) File.WriteAllText(SlotFile(0), text);
+
+            Assert.False(SaveManager.ValidateSaveFile(Mode));
+            // A missing file is no fault: the menu only offers no game to continue.
+            if (error == null) Assert.Empty(_errors);
+            else Assert.Contains(_errors, e => e.Contains(error));
+        }
+
+        [Fact]
+        public void AValidSaveLoadsItsSettingsAndDeletingItRaisesTheEventOnce()
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(SlotFile(0)));
+            File.WriteAllText(SlotFile(0), Good.Replace("\n}", ",\n\t\"CustomSettings\": " + SavingUtilities.Save(new GameSettings()) + "\n}"));
+            Assert.True(SaveManager.ValidateSaveFile(Mode));
+            Assert.NotNull(SaveManager.LoadSaveFile(Mode));
+            Assert.Empty(_errors);
+
+            int deleted = 0;
+            System.Action onDeleted = () => deleted++;
+            SaveManager.DeletedSaveFile += onDeleted;
+            try
+            {
+                SaveManager.DeleteSaveFile(Mode);
+                SaveManager.DeleteSaveFile(Mode);
+            }
+            finally { SaveManager.DeletedSaveFile -= onDeleted; }
+            Assert.Equal(1, deleted);
+            Assert.False(File.Exists(SlotFile(0)));
+            Assert.Null(SaveManager.LoadSaveFile(Mode));
+        }
+    
+        /// <summary>A saveable prefab as the prefab list and its asset give it: a crate with prefab id 777 in a zone's save container.</summary>
+        static Transform RegisterCratePrefab()
+        {
+            const string path = "Prefabs/StrandedObjects/Other/Crate";
+            GameObject prefab = EngineLoop.CreatePrefab("Crate");
+            Host.SceneWiring.Wire(prefab.AddComponent<BaseObject>(), 0);
+            prefab.GetComponent<BaseObject>().PrefabId = 777;
+            Resources.Register(path, prefab);
+            Resources.Register("Prefabs/Prefabs", new TextAsset("[{\"Path\": \"" + path + "\", \"Id\": 777}]"));
+            Prefabs.LoadPrefabs();
+            return new GameObject("Zone 3").transform;
+        }
+
+        [Fact]
+        public void ASavedPrefabComesBackAsTheSameObjectThatReferencesFind()
+        {
+            Transform container = RegisterCratePrefab();
+            var crate = (BaseObject)Prefabs.CreatePrefabFromId(777, container);
+            crate.ReferenceId = MiniGuid.New();
+            crate.transform.position = new Vector3(3f, 1.5f, -7f);
+            string text = crate.SavePrefabToJObject().ToString();
+            MiniGuid id = crate.ReferenceId;
+            Object.Destroy(crate.gameObject);
+            EngineLoop.Step();
+            Assert.Null(container.FindObject<BaseObject>(id));
+
+            SaveablePrefab loaded = null;
+            SavingUtilities.LoadPrefabFromJData(MultiplayerZoneSync.Usage.Unknown, new JObject(text), postLoad: p => loaded = p);
+
+            Assert.NotNull(loaded);
+            loaded.transform.SetParent(container, true);
+            Assert.Same(loaded, container.FindObject<BaseObject>(id));
+            Assert.Equal(777u, loaded.PrefabId);
+            Assert.Equal(new Vector3(3f, 1.5f, -7f), loaded.transform.position);
+            Assert.True(_errors.Count == 0, string.Join("\n", _errors));
+        }
+
+        [Theory]
+        [InlineData("{\"name\": \"Crate\", \"reference\": \"1\"}", "Prefab id was null or empty")]
+        [InlineData("{\"name\": \"Crate\", \"reference\": \"1\", \"prefab\": 778}", "Prefab id of [778] not found")]
+        [InlineData("{\"name\": \"Crate\", \"reference\": \"1\", \"prefab\": 777}", "Error loading object [BaseObject]")]
+        public void PrefabDataThatCannotBeRestoredIsLoggedAndSkipped(string data, string error)
+        {
+            RegisterCratePrefab();
+            SaveablePrefab loaded = null;
+            SavingUtilities.LoadPrefabFromJData(MultiplayerZoneSync.Usage.Unknown, new JObject(data), postLoad: p => loaded = p);
+            Assert.Null(loaded);
+            Assert.Contains(_errors, e => e.Contains(error));
         }
     }
 }

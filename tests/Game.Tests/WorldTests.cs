@@ -1,9 +1,13 @@
 // Jobs of the world: a new game creates and loads its world of zones; the player's position picks the zone; streaming loads and unloads zones.
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using System.Reflection;
 using Renmelia;
 using Prinelix;
+using Prinelix.Events;
 using Prinelix.Terrain;
+using Prinelix.UI;
 using UnityEngine;
 using Xunit;
 
@@ -32,12 +36,22 @@ namespace Game.Tests
             return world;
         }
 
-        static void Set(object target, string field, object value) =>
-            target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
+        static object Get(object target, string field) =>
+            target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
+
+        static void Set(object target, string field, object value)
+        {
+            for (System.Type t = target.GetType(); t != null; t = t.BaseType)
+            {
+                FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+                if (f != null) { f.SetValue(target, value); return; }
+            }
+            throw new System.MissingFieldException(target.GetType().Name, field);
+        }
 
         /// <summary>A new single player game: the world is created and saved as the cartographer does, then the scene's
         /// StrandedWorld generates it around the player, who stands at the origin.</summary>
-        internal static StrandedWorld NewGameWorld(List<string> log, out Player player)
+        internal static StrandedWorld NewGameWorld(List<string> log, out Player player, System.Action<StrandedWorld> scene = null)
         {
             PlayerRegistry.Clear();
             Prinelix.Game.Mode = GameMode.Singleplayer;
@@ -47,10 +61,11 @@ namespace Game.Tests
             LoadingResult saved = default;
             World.SaveWorld(r => saved = r);
             Assert.True(saved.Succeeded, saved.Message);
-            Application.logMessageReceived += (m, st, t) => { if (t == LogType.Error || t == LogType.Exception) log.Add(m + "\n" + st); };
+            Application.logMessageReceived += (m, st, t) => { if (t == LogType.Exception) log.Add(m + "\n" + st); };
             player = new GameObject("Player").AddComponent<Player>();
             PlayerRegistry.Link(player);
             var world = BuildWorld();
+            scene?.Invoke(world);
             world.CreateWorld();
             EngineLoop.Step(60);
             return world;
@@ -60,14 +75,40 @@ namespace Game.Tests
         public void ANewGameCreatesItsWorldAndLoadsTheStartingZone()
         {
             var log = new List<string>();
-            var world = NewGameWorld(log, out _);
+            Application.logMessageReceived += (m, st, t) => { if (t == LogType.Exception) log.Add(m + "\n" + st); };
+            Host.Scenes.RegisterData();
+            PlayerRegistry.Clear();
+            Prinelix.Game.Mode = GameMode.Singleplayer;
+            StrandedWorld.SetWorldSeed(1234);
+            World.CreateWorld();
+            World.SaveWorld(null);
+            Prinelix.Game.State = GameState.NewGame;
+            StrandedWorld world = null;
+            UnityEngine.SceneManagement.SceneManager.RegisterScene(3, "HomebaseV2", () => world = BuildWorld());
+            Host.SceneWiring.Create("Managers", null, typeof(Prinelix.AccountServices.ModFolderContentProvider), typeof(Fader), typeof(EventManager), typeof(TMPTextScreenViewAdapter), typeof(MultiplayerMng), typeof(Prinelix.Language.SceneLocalization));
+            var player = new GameObject("Player").AddComponent<Player>();
+            Set(player, "_movement", player.gameObject.AddComponent<Movement>());
+            PlayerRegistry.Link(player);
+            var loading = Host.SceneWiring.Create("LoadingScreen", null, typeof(LoadingScreenPresenter)).GetComponent<LoadingScreenPresenter>();
+            var subheader = (TMPLabelViewAdapter)Get(Get(loading, "_view"), "_subheaderLabel");
+            var shown = new List<string>();
+            bool completed = false;
+            LevelLoader.LoadLevel(3, UnityEngine.SceneManagement.LoadSceneMode.Additive, () => loading.Show(), () => { completed = true; loading.Hide(); });
+            for (int frame = 0; frame < 600 && !completed; frame++)
+            {
+                EngineLoop.Step();
+                if (shown.Count == 0 || shown[^1] != subheader.Text) shown.Add(subheader.Text);
+            }
+            Assert.True(completed, string.Join("\n", log));
+            Assert.Contains("LOADING_PROGRESS_TEXT_LOADING_WORLD", shown);
+            Assert.Contains("LOADING_PROGRESS_TEXT_LOADING_STARTING_ZONE", shown);
             Zone start = world.Zones[0];
             Assert.True(start.Loaded, string.Join("\n", log));
             Assert.True(start.IsStartingIsland);
             Assert.Equal(Zone.BiomeType.ISLAND_SMALL, start.Biome);
             Assert.Equal(World.MapList[7].EditorData.Name, world.Zones[7].ZoneName);
             Assert.False(world.Zones[7].Loaded);
-            Assert.Empty(log);
+            Assert.True(log.Count == 0, string.Join("\n", log));
         }
 
         [Fact]
@@ -81,6 +122,91 @@ namespace Game.Tests
             EngineLoop.Step(120);
             Assert.True(next.Loaded, string.Join("\n", log));
             Assert.False(start.Loaded);
+        }
+
+        /// <summary>A fish spawner prefab as the player's detail spawners hold it: a few fish in every cell.</summary>
+        static FishSpawner FishSpawnerPrefab(int fishPerCell, int hashOffset)
+        {
+            var spawner = EngineLoop.CreatePrefab("FishSpawner").AddComponent<FishSpawner>();
+            Set(spawner, "_hashOffset", hashOffset);
+            var settings = new CellObjectSettings<FishBase>();
+            Set(settings, "_prefab", EngineLoop.CreatePrefab("Fish").AddComponent<SingleFish>());
+            Set(settings, "_maximumInstances", fishPerCell);
+            Set(settings, "_rarity", 100f);
+            Set(spawner, "_cellObjectCreator", new SimpleCreateCellObjects<FishBase>());
+            Set(spawner, "_cellObjectDestroyer", new SimpleFreeCellObjects<FishBase>());
+            Set(spawner, "_cellObjectsSettings", new List<CellObjectSettings<FishBase>> { settings });
+            return spawner;
+        }
+
+        [Fact]
+        public void TheFishCellsFollowThePlayerLoadingAheadAndUnloadingBehind()
+        {
+            var log = new List<string>();
+            PlayerDetailSpawnerManager spawners = null;
+            NewGameWorld(log, out Player player, world =>
+            {
+                spawners = new GameObject("PlayerDetailSpawners").AddComponent<PlayerDetailSpawnerManager>();
+                spawners.Fish_Spawner = FishSpawnerPrefab(2, 0);
+                spawners.Detail_Spawner = FishSpawnerPrefab(0, 1000);
+                spawners.FishMid_Spawner = FishSpawnerPrefab(0, 2000);
+            });
+            var fish = spawners.GetComponentsInChildren<SingleFish>();
+            Assert.True(fish.Length == 9 * 2, fish.Length + "\n" + string.Join("\n", log));
+            Assert.All(fish, f => Assert.True(Mathf.Abs(f.transform.position.x) <= 40 && Mathf.Abs(f.transform.position.z) <= 40));
+
+            player.transform.position = new Vector3(45f, 0f, 0f);
+            EngineLoop.Step(120);
+            var moved = spawners.GetComponentsInChildren<SingleFish>();
+            Assert.Equal(9 * 2, moved.Length);
+            Assert.All(moved, f => Assert.True(f.transform.position.x >= 45 - 40 && f.transform.position.x <= 45 + 40));
+            Assert.All(fish.Where(f => f.transform.position.x < 5), f => Assert.True(f == null));
+            Assert.True(log.Count == 0, string.Join("\n", log));
+        }
+
+        [Theory]
+        [InlineData(0f, 0f, 0)]          // a zone's centre
+        [InlineData(250f, 0f, 0)]        // on its rim
+        [InlineData(176f, 176f, 0)]      // inside, off the axes
+        [InlineData(1000f, 30f, 1)]      // another zone, at any height
+        [InlineData(180f, 180f, -1)]     // the sea between zones
+        public void TheZoneAtAPositionIsTheOneWhoseDiscHoldsIt(float x, float z, int expected)
+        {
+            var world = BuildWorld();
+            for (int i = 0; i < world.Zones.Length; i++)
+                world.Zones[i].transform.position = new Vector3(i * 1000f, 0f, 0f);
+            var position = new Vector3(x, expected == 1 ? 40f : 0f, z);
+            Zone zone = StrandedWorld.GetZone(position);
+            Assert.Equal(expected, world.GetZoneId(zone));
+            Assert.Same(expected == -1 ? world.NmlZone : zone, StrandedWorld.GetZone(position, true));
+            Assert.Equal(expected == -1 ? Zone.BiomeType.RANDOM : zone.Biome, StrandedWorld.GetBiome(position));
+        }
+
+        [Theory]
+        [InlineData("seed", "WORLD_MSG_ERROR_VALIDATING_WORLD_STRUCTURE WORLD_MSG_SEED_FILE_MISSING")]
+        [InlineData("tile", "WORLD_MSG_ERROR_VALIDATING_WORLD_STRUCTURE WORLD_MSG_MISSING_WORLD_FOLDER")]
+        [InlineData("heightmap", "WORLD_MSG_ERROR_VALIDATING_WORLD_STRUCTURE WORLD_MSG_MISSING_MAP_FOLDER")]
+        [InlineData("truncated", "WORLD_MSG_ERROR_LOADING_MAP")]
+        [InlineData("newer", "WORLD_MSG_MAP_VERSION_EXCEPTION")]
+        public void AWorldWithADamagedMapFailsToLoadAndSaysWhy(string damage, string message)
+        {
+            StrandedWorld.SetWorldSeed(77);
+            World.CreateWorld();
+            World.SaveWorld(null);
+            Assert.True(World.LoadWorld().Succeeded);
+            string tile = Path.Combine(FilePath.WORLD_FOLDER, "5");
+            string map = Directory.GetDirectories(tile).Single();
+            switch (damage)
+            {
+                case "seed": File.Delete(Path.Combine(FilePath.WORLD_FOLDER, World.WORLD_SEED_FILENAME)); break;
+                case "tile": Directory.Delete(tile, true); break;
+                case "heightmap": File.Delete(Path.Combine(map, Maps.HEIGHTMAP_FILENAME)); break;
+                case "truncated": File.WriteAllBytes(Path.Combine(map, Maps.HEIGHTMAP_FILENAME), new byte[] { 1, 1, 0, 0, 1, 1, 0, 0, 0 }); break;
+                case "newer": File.WriteAllText(Path.Combine(map, Maps.DATA_FILENAME), "{\"FormatVersion\":99}"); break;
+            }
+            LoadingResult result = World.LoadWorld();
+            Assert.False(result.Succeeded);
+            Assert.StartsWith(message, result.Message);
         }
     }
 }

@@ -10,7 +10,7 @@ namespace UnityEngine
     /// <summary>
     /// The engine's frame loop, driven by the start or the tests. Step() runs one frame of 1/60 s:
     /// scene loads asked for last frame, Start of new scripts, FixedUpdate (+ FixedStep event, WaitForFixedUpdate),
-    /// Update (+ Update event), Invoke and coroutines, LateUpdate (+ LateUpdate event), WaitForEndOfFrame, then the destroys.
+    /// Update (+ Update event), Invoke, what awaits posted back (FrameSynchronizationContext) and coroutines, LateUpdate (+ LateUpdate event), WaitForEndOfFrame, then the destroys.
     /// Messages that throw are logged with Debug.LogException and the loop goes on, as the engine does.
     /// </summary>
     public static class EngineLoop
@@ -34,6 +34,7 @@ namespace UnityEngine
         {
             if (s_InStep) throw new InvalidOperationException("EngineLoop.Step is already running.");
             s_InStep = true;
+            FrameSynchronizationContext.Install();
             try
             {
                 SceneManager.ProcessPending();
@@ -63,6 +64,7 @@ namespace UnityEngine
                 ForEachScript(m => m.Update);
                 Safe(Update);
                 Invokes.Run();
+                FrameSynchronizationContext.Run();
                 Coroutines.Run(Coroutines.Phase.Update);
                 RunStarts();
                 ForEachScript(m => m.LateUpdate);
@@ -75,14 +77,16 @@ namespace UnityEngine
             finally { s_InStep = false; }
         }
 
-        /// <summary>Drops every object, scene and static state of the stand-in (no messages are sent). Tests call it.</summary>
+        /// <summary>Drops every object, scene and static state of the stand-in (the scripts get OnDestroy, no other message). Tests call it.</summary>
         public static void Reset()
         {
+            // The scripts' own cleanup (OnDestroy lets go of static events) runs first, as when the engine unloads a scene.
+            foreach (MonoBehaviour mb in s_Behaviours.ToArray()) if (!mb.m_Destroyed && mb.m_Awoken) Messages.Call(mb, Messages.Of(mb).OnDestroy);
             foreach (GameObject go in s_Objects) { go.m_Destroyed = true; foreach (Component c in go.m_Components) c.m_Destroyed = true; }
             foreach (ScriptableObject so in s_ScriptableObjects) so.m_Destroyed = true;
             s_Objects.Clear(); s_Behaviours.Clear(); s_ScriptableObjects.Clear(); s_Destroys.Clear(); s_Deferred.Clear();
             s_DeferDepth = 0; s_InStep = false;
-            Coroutines.Clear(); Invokes.Clear();
+            Coroutines.Clear(); Invokes.Clear(); FrameSynchronizationContext.Clear(); FrameSynchronizationContext.Install();
             Time.Reset(); Input.Reset(); Random.InitState(0); LayerMask.ResetNames();
             Resources.Reset(); PlayerPrefs.Reset(); Application.Reset(); SceneManager.Reset();
             Safe(Resetting);

@@ -1,0 +1,110 @@
+// Jobs of the HUD on the player's canvas: the crosshair, the stamina bar, and the day, general and skill notifications.
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Photon.Bolt;
+using Prinelix;
+using Prinelix.Events;
+using Prinelix.UI;
+using UnityEngine;
+using Object = UnityEngine.Object;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class HudTests : GameTest
+    {
+        const int Second = 60;
+        readonly List<string> _errors = new List<string>();
+
+        public HudTests()
+        {
+            Application.logMessageReceived += (message, trace, type) => { if (type == LogType.Exception || type == LogType.Error) _errors.Add(message + "\n" + trace); };
+        }
+
+        internal static T Field<T>(object target, string name)
+        {
+            for (System.Type t = target.GetType(); t != null; t = t.BaseType)
+                if (t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly) is FieldInfo f) return (T)f.GetValue(target);
+            throw new System.MissingFieldException(name);
+        }
+
+        /// <summary>A single-player game's player (as PlayerTests.NewPlayer makes it), its UI prefab's canvas holding these
+        /// controllers with their views, as the PlayerUI prefab holds them.</summary>
+        internal static Player NewPlayer(params System.Type[] controllers)
+        {
+            Prinelix.Game.Mode = GameMode.Singleplayer;
+            Prinelix.Game.State = GameState.NewGame;
+            Host.Scenes.RegisterData();
+            // The user content provider is read once, when first used: this run's one.
+            Host.SceneWiring.Create("UserContent", null, typeof(Prinelix.AccountServices.ModFolderContentProvider));
+            typeof(Prinelix.AccountServices.GUserContentProvider).GetField("m_provider", BindingFlags.Static | BindingFlags.NonPublic)
+                .SetValue(null, Prinelix.AccountServices.ModFolderContentProvider.Instance);
+            Host.SceneWiring.Create("Managers", null, typeof(EventManager), typeof(Fader));
+            Host.SceneWiring.Create("Localization", null, typeof(Prinelix.Language.SceneLocalization), typeof(Prinelix.Language.ScenePlatformLocalization));
+            Host.SceneWiring.Create("UserInterface", null, typeof(PersistentUserInterfaceProvider), typeof(DialogueBox));
+            Host.SceneWiring.Create("Ocean", null, typeof(Ceto.Ocean));
+            Host.SceneWiring.Create("World", null, typeof(StrandedWorld), typeof(GameTime), typeof(GameCalendar));
+            BoltLauncher.StartSinglePlayer();
+            Host.PlayerPrefabs.Register();
+            var ui = Resources.Load<PlayerUI>("Prefabs/Player/PlayerUI");
+            ui.StoragePresenter.transform.SetParent(ui.Canvas.transform, false);
+            foreach (var c in controllers)
+            {
+                var go = Host.SceneWiring.Create(c.Name, ui.Canvas.transform, c);
+                // The wiring gives a notifications presenter its notification presenter type as well: not in the prefab.
+                foreach (var extra in go.GetComponents<MonoBehaviour>()) if (extra.GetType() != c) Object.DestroyImmediate(extra, true);
+            }
+            EngineLoop.Step();
+            PlayerRegistry.CreateLocalPlayers();
+            EngineLoop.Step();
+            return (Player)PlayerRegistry.LocalPlayer;
+        }
+
+        static T Hud<T>(Player player) where T : Component => player.PlayerUI.Canvas.GetComponentInChildren<T>();
+
+        static void SetField(object target, string name, object value) =>
+            target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
+
+        [Fact]
+        public void TheHudShowsTheCrosshairTheStaminaBarAndTheNotifications()
+        {
+            var player = NewPlayer(typeof(HudPresenter), typeof(StaminaHUDPresenter), typeof(DayNotificationsPresenter),
+                typeof(GeneralNotificationsPresenter), typeof(SkillNotificationsPresenter));
+            EngineLoop.Step(Second);
+
+            // The crosshair, shown by the default options.
+            Assert.True(Field<HudViewAdapterBase>(Hud<HudPresenter>(player), "_view").DefaultCursor.Enabled);
+
+            // The stamina bar follows the player's stamina.
+            var stamina = (TMPPlayerStaminaHudViewAdapter)Field<PlayerStaminaHudViewAdapterBase>(Hud<StaminaHUDPresenter>(player), "_view");
+            SetField(player.Statistics, "_stamina", 40f);
+            EngineLoop.Step();
+            Assert.InRange(Field<TMPSliderViewAdapter>(stamina, "_staminaSlider").NormalizedValue, 0.39f, 0.42f);
+
+            // A new day shows for 8 s.
+            var day = Field<DayNotificationPresenter>(Hud<DayNotificationsPresenter>(player), "_notificationPresenter");
+            var dayView = Field<UDayNotificationViewAdapter>(day, "_view");
+            Hud<DayNotificationsPresenter>(player).NewDayNotification(3);
+            EngineLoop.Step(Second);
+            var dn = Hud<DayNotificationsPresenter>(player);
+            System.Console.WriteLine("DBG em=" + EventManager.Instance + " dels=" + string.Join(",", Field<System.Collections.IDictionary>(EventManager.Instance, "delegates").Keys.Cast<System.Type>().Select(t => t.Name + (t.IsGenericType ? t.GetGenericArguments()[0].Name : ""))) + " id=" + player.Id + " pl=" + Field<IPlayer>(dn, "_player") + " susp=" + Field<bool>(dn, "_suspended") + " notifying=" + Field<bool>(dn, "_notifying") + " cur=" + Field<object>(dn, "_currentNotification") + " day=" + day + " " + day.GetInstanceID() + " view=" + dayView + " go=" + Field<GameObject>(dayView, "_notificationGameObject").activeSelf);
+            foreach (var d in Object.FindObjectsOfType<DayNotificationsPresenter>(true)) System.Console.WriteLine("DBG3 " + d.GetInstanceID() + " " + d.transform.parent?.parent?.name + " np=" + Field<object>(d, "_notificationPresenter"));
+            Assert.True(dayView.Visible);
+            Assert.Equal("3", dayView.MessageLabel.Text);
+            EngineLoop.Step(9 * Second);
+            Assert.False(dayView.Visible);
+
+            // A message to the player, and a skill's new level.
+            var general = Field<NotificationViewAdapterBase>(Field<GeneralNotificationPresenter>(Hud<GeneralNotificationsPresenter>(player), "_notificationPresenter"), "_view");
+            LocalizedNotification.Post(player, NotificationPriority.Normal, 3f, "TEXT_WELCOME");
+            EngineLoop.Step(Second);
+            Assert.True(general.Visible);
+
+            var skill = Field<NotificationViewAdapterBase>(Field<SkillNotificationPresenter>(Hud<SkillNotificationsPresenter>(player), "_notificationPresenter"), "_view");
+            player.PlayerSkills.ReplicatedAddHarvesting(150f);
+            EngineLoop.Step(Second);
+            Assert.True(skill.Visible);
+        }
+    }
+}
