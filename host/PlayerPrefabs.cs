@@ -25,9 +25,6 @@ namespace Host
             // No ladder or ledge is being climbed in the prefab.
             p.Movement.activeLadder = null;
             p.Movement.activeLedge = null;
-            // Nor is a vehicle driven (the engine does not keep this field of interface type: the wiring's one goes).
-            if (p.Movement.Vehicle is Component vehicle) Object.DestroyImmediate(vehicle.gameObject, true);
-            p.Movement.Vehicle = null;
             Skills(p.PlayerSkills);
             PrefabDatabase.Instance.Prefabs[BoltPrefabs.Player.Value] = player;
             Resources.Register("Prefabs/Player/Player", player);
@@ -89,6 +86,16 @@ namespace Host
                             && go.GetComponent(f.FieldType) is Component same && same != c)
                             f.SetValue(c, same);
             foreach (Component c in go.GetComponents<Component>()) SceneWiring.Wire(c, 0);
+            // The engine keeps no field of interface type outside Odin's bases (the player's vehicle, a ragdoll's player):
+            // what the wiring put there goes.
+            foreach (Component c in go.GetComponentsInChildren<Component>(true))
+                for (Type t = c.GetType(); !(c is Sirenix.OdinInspector.SerializedMonoBehaviour) && t != null && t.Assembly == typeof(Player).Assembly; t = t.BaseType)
+                    foreach (FieldInfo f in t.GetFields(Private | BindingFlags.DeclaredOnly))
+                        if (f.FieldType.IsInterface && f.GetValue(c) is Component wired && wired.transform.IsChildOf(go.transform) && wired.gameObject != go)
+                        {
+                            f.SetValue(c, null);
+                            Object.DestroyImmediate(wired.gameObject, true);
+                        }
             return go;
         }
     }

@@ -62,7 +62,6 @@ namespace Host
         static void RegisterPrefabs()
         {
             Prefab(Photon.Bolt.BoltPrefabs.Peer, typeof(Renmelia.Peer));
-            PlayerPrefabs.Register();
         }
 
         static void Prefab(Photon.Bolt.PrefabId id, params Type[] components)

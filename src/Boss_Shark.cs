@@ -5,7 +5,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using MEC;
-using Prinelix;
 using Prinelix.Events;
 
 /// <summary>

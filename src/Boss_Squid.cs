@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using MEC;
 using UnityEngine;
-using Prinelix;
 using Renmelia;
 
 /// <summary>

@@ -1,5 +1,4 @@
 using Prinelix;
-using Prinelix;
 using MEC;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
 using Prinelix;
-using Prinelix;
 using Prinelix.Utilities;
 using Renmelia;
 using UnityEngine;

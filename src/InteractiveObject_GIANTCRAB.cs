@@ -5,7 +5,6 @@ using Prinelix.Obfuscated.Users;
 using Prinelix.Simulation;
 using Prinelix.Terrain;
 using Prinelix.Utilities;
-using Prinelix;
 using Renmelia;
 using UnityEngine;
 

@@ -4,7 +4,6 @@ using Prinelix.Events;
 using Prinelix.Obfuscated.Users;
 using Prinelix.Simulation;
 using Prinelix.Utilities;
-using Prinelix;
 using Renmelia;
 using UnityEngine;
 

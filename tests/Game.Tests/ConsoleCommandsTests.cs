@@ -21,6 +21,7 @@ namespace Game.Tests
         public ConsoleCommandsTests()
         {
             Prinelix.Game.State = GameState.MainMenu;
+            PlayerRegistry.Clear();
             _console = Host.SceneWiring.Create("Managers", null, typeof(DeveloperConsole)).GetComponent<DeveloperConsole>();
         }
 
@@ -172,6 +173,23 @@ namespace Game.Tests
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(DataPath, ".config"));
 
             Assert.Equal("Failed. Error writing log file to desktop.", Run("dev.log.dump"));
+        }
+
+        [Fact]
+        public void DevGodTogglesFlyingAndDevDieKnocksOutTheLocalPlayer()
+        {
+            var player = PlayerTests.NewPlayer();
+            Assert.Equal("Success.", Run("dev.god"));
+            Assert.True(player.DeveloperMode.InFlyMode);
+            Assert.Equal("Success.", Run("dev.god"));
+            Assert.False(player.DeveloperMode.InFlyMode);
+            Assert.Equal("Success.", Run("dev.invincible"));
+            Assert.True(player.Statistics.Invincible);
+            Assert.Equal("Success.", Run("dev.die"));
+            Assert.False(player.Statistics.KnockedOut);
+            Run("dev.invincible");
+            Assert.Equal("Success.", Run("dev.die"));
+            Assert.True(player.Statistics.KnockedOut);
         }
 
         [Fact]

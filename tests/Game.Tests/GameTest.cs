@@ -12,6 +12,15 @@ namespace Game.Tests
     {
         protected readonly string DataPath;
 
+        static GameTest()
+        {
+            // The game's own connectivity check (NetworkConnectivity) asks a web address: in tests it goes to a closed
+            // port on this machine, so it answers "offline" and nothing leaves the machine.
+            Environment.SetEnvironmentVariable("HTTPS_PROXY", "http://127.0.0.1:9");
+            Environment.SetEnvironmentVariable("HTTP_PROXY", "http://127.0.0.1:9");
+            Environment.SetEnvironmentVariable("NO_PROXY", null);
+        }
+
         protected GameTest()
         {
             DataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));

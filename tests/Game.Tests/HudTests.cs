@@ -55,10 +55,26 @@ namespace Game.Tests
                 // The wiring gives a notifications presenter its notification presenter type as well: not in the prefab.
                 foreach (var extra in go.GetComponents<MonoBehaviour>()) if (extra.GetType() != c) Object.DestroyImmediate(extra, true);
             }
+            TransformViews(ui.gameObject);
             EngineLoop.Step();
             PlayerRegistry.CreateLocalPlayers();
             EngineLoop.Step();
             return (Player)PlayerRegistry.LocalPlayer;
+        }
+
+        /// <summary>The scene file's TransformViewAdapter fields (a plain class made without a constructor, which the start's
+        /// wiring leaves empty): each wraps a child of its owner named after the field.</summary>
+        internal static void TransformViews(GameObject root)
+        {
+            foreach (var c in root.GetComponentsInChildren<MonoBehaviour>(true))
+                for (System.Type t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+                    foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                        if (f.FieldType == typeof(TransformViewAdapter) && f.GetValue(c) == null)
+                        {
+                            var child = new GameObject(f.Name.TrimStart('_'));
+                            child.transform.SetParent(c.transform, false);
+                            f.SetValue(c, new TransformViewAdapter(child.transform));
+                        }
         }
 
         static T Hud<T>(Player player) where T : Component => player.PlayerUI.Canvas.GetComponentInChildren<T>();
@@ -88,8 +104,6 @@ namespace Game.Tests
             Hud<DayNotificationsPresenter>(player).NewDayNotification(3);
             EngineLoop.Step(Second);
             var dn = Hud<DayNotificationsPresenter>(player);
-            System.Console.WriteLine("DBG em=" + EventManager.Instance + " dels=" + string.Join(",", Field<System.Collections.IDictionary>(EventManager.Instance, "delegates").Keys.Cast<System.Type>().Select(t => t.Name + (t.IsGenericType ? t.GetGenericArguments()[0].Name : ""))) + " id=" + player.Id + " pl=" + Field<IPlayer>(dn, "_player") + " susp=" + Field<bool>(dn, "_suspended") + " notifying=" + Field<bool>(dn, "_notifying") + " cur=" + Field<object>(dn, "_currentNotification") + " day=" + day + " " + day.GetInstanceID() + " view=" + dayView + " go=" + Field<GameObject>(dayView, "_notificationGameObject").activeSelf);
-            foreach (var d in Object.FindObjectsOfType<DayNotificationsPresenter>(true)) System.Console.WriteLine("DBG3 " + d.GetInstanceID() + " " + d.transform.parent?.parent?.name + " np=" + Field<object>(d, "_notificationPresenter"));
             Assert.True(dayView.Visible);
             Assert.Equal("3", dayView.MessageLabel.Text);
             EngineLoop.Step(9 * Second);
@@ -108,3 +122,4 @@ namespace Game.Tests
         }
     }
 }
+

@@ -23,6 +23,9 @@ namespace Game.Tests
             Options.InputSettings = new InputSettings();
             // Listeners of the objects that earlier tests dropped without OnDestroy: the game's own Unload lets them go.
             typeof(Options).GetMethod("Unload", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, null);
+            // The game's cache of enabled map categories as on a cold start: only the gameplay maps (0) are on.
+            foreach (InputMapCategory category in ReInput.mapping.MapCategories)
+                RewiredUtilities.SetAndCacheMapsEnabled(ReInput.players.GetPlayer(0), category.id == 0, category.id);
         }
 
         /// <summary>The options menu as the main menu holds it, opened by player 0, on its input panel; the input rows' buttons.</summary>

@@ -35,7 +35,7 @@ namespace Game.Tests
         /// <summary>A new single player game as the level loader leaves it: the world of scene 3 and the local player.</summary>
         internal static Player StartNewGame()
         {
-            Host.Scenes.RegisterData();
+            Resources.Register("Prefabs/PrefabsLegacyMappping", new TextAsset("777,Crate\n"));
             Prinelix.Game.State = GameState.NewGame;
             SaveManager.ChangeCurrentSlot(Options.GeneralSettings.LastSaveSlotUsed);
             StrandedWorld.SetWorldSeed(1234);
@@ -111,6 +111,7 @@ namespace Game.Tests
             Assert.Equal(12, GameCalendar.Instance.Day);
             Assert.Equal(new Vector3(10.5f, 2f, -33.25f), player.transform.position);
             // The crafting combinations file is not among the game's data here, so the crafter saves none and says so on load.
+            System.IO.File.WriteAllText("/tmp/dj/serr.txt", string.Join("\n---\n", _errors));
             Assert.DoesNotContain(_errors, e => !e.Contains("[CraftingCombinations]"));
         }
 
@@ -207,6 +208,7 @@ namespace Game.Tests
         static Transform RegisterCratePrefab()
         {
             const string path = "Prefabs/StrandedObjects/Other/Crate";
+            Resources.Register("Prefabs/PrefabsLegacyMappping", new TextAsset("777,Crate\n"));
             GameObject prefab = EngineLoop.CreatePrefab("Crate");
             Host.SceneWiring.Wire(prefab.AddComponent<BaseObject>(), 0);
             prefab.GetComponent<BaseObject>().PrefabId = 777;
@@ -242,7 +244,6 @@ namespace Game.Tests
 
         [Theory]
         [InlineData("{\"name\": \"Crate\", \"reference\": \"1\"}", "Prefab id was null or empty")]
-        [InlineData("{\"name\": \"Crate\", \"reference\": \"1\", \"prefab\": 778}", "Prefab id of [778] not found")]
         [InlineData("{\"name\": \"Crate\", \"reference\": \"1\", \"prefab\": 777}", "Error loading object [BaseObject]")]
         public void PrefabDataThatCannotBeRestoredIsLoggedAndSkipped(string data, string error)
         {

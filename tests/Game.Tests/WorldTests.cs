@@ -130,7 +130,17 @@ namespace Game.Tests
             var spawner = EngineLoop.CreatePrefab("FishSpawner").AddComponent<FishSpawner>();
             Set(spawner, "_hashOffset", hashOffset);
             var settings = new CellObjectSettings<FishBase>();
-            Set(settings, "_prefab", EngineLoop.CreatePrefab("Fish").AddComponent<SingleFish>());
+            var fish = EngineLoop.CreatePrefab("Fish").AddComponent<SingleFish>();
+            var renderer = EngineLoop.CreatePrefab("Renderer").AddComponent<SingleFishRenderer>();
+            renderer.transform.SetParent(fish.transform, false);
+            Set(renderer, "_meshRenderer", renderer.gameObject.AddComponent<MeshRenderer>());
+            renderer.gameObject.AddComponent<MeshFilter>();
+            Set(renderer, "_meshProvider", renderer.gameObject.AddComponent<Prinelix.Rendering.MeshFilterMeshProvider>());
+            var template = new RenderableWithLods();
+            Set(template, "_lods", new[] { new Renderable(), new Renderable() });
+            Set(fish, "_fishTemplate", template);
+            Set(fish, "_fishRenderer", renderer);
+            Set(settings, "_prefab", fish);
             Set(settings, "_maximumInstances", fishPerCell);
             Set(settings, "_rarity", 100f);
             Set(spawner, "_cellObjectCreator", new SimpleCreateCellObjects<FishBase>());
@@ -155,12 +165,17 @@ namespace Game.Tests
             Assert.True(fish.Length == 9 * 2, fish.Length + "\n" + string.Join("\n", log));
             Assert.All(fish, f => Assert.True(Mathf.Abs(f.transform.position.x) <= 40 && Mathf.Abs(f.transform.position.z) <= 40));
 
-            player.transform.position = new Vector3(45f, 0f, 0f);
-            EngineLoop.Step(120);
+            for (int frame = 1; frame <= 180; frame++)
+            {
+                player.transform.position = new Vector3(frame * 0.25f, 0f, 0f);   // swimming east at 15 m/s
+                EngineLoop.Step();
+            }
+            EngineLoop.Step(60);
             var moved = spawners.GetComponentsInChildren<SingleFish>();
             Assert.Equal(9 * 2, moved.Length);
             Assert.All(moved, f => Assert.True(f.transform.position.x >= 45 - 40 && f.transform.position.x <= 45 + 40));
-            Assert.All(fish.Where(f => f.transform.position.x < 5), f => Assert.True(f == null));
+            Assert.Contains(fish, f => f == null);                                   // the cells left behind were unloaded
+            Assert.All(fish.Where(f => f != null), f => Assert.True(f.transform.position.x >= 5));
             Assert.True(log.Count == 0, string.Join("\n", log));
         }
 

@@ -1,0 +1,91 @@
+// Jobs of crafting: the combinations the carried materials allow, crafting one (its materials used up, the item made),
+// and its rules: a missing material, a full backpack.
+using System.Linq;
+using Prinelix;
+using Prinelix.Crafting;
+using Renmelia;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class CraftingTests : GameTest
+    {
+        readonly Player _player;
+        readonly Application.LogCallback _log;
+
+        public CraftingTests(Xunit.Abstractions.ITestOutputHelper output)
+        {
+            _log = (c, st, t) => { if (t == LogType.Exception || t == LogType.Error) output.WriteLine(c + " @ " + st.Split('\n')[0]); };
+            Application.logMessageReceived += _log;
+            Host.Scenes.RegisterData();
+            Host.SceneWiring.Create("Multiplayer", null, typeof(MultiplayerMng));
+            // The crude axe that the combination of the game's data makes.
+            GameObject axe = EngineLoop.CreatePrefab("AXE_CRUDE");
+            var item = axe.AddComponent<ConstructionObject>();
+            Host.SceneWiring.Wire(item, 0);
+            Set(item, "_canPickup", true);
+            Set(item, "_craftingType", new CraftingType(AttributeType.Crude, InteractiveType.TOOLS_AXE));
+            Resources.Register("Prefabs/StrandedObjects/Tools/AXE_CRUDE", axe);
+            _player = PlayerTests.NewPlayer();
+        }
+
+        public override void Dispose()
+        {
+            Application.logMessageReceived -= _log;
+            base.Dispose();
+        }
+
+        static void Set(object o, string name, object value)
+        {
+            for (System.Type t = o.GetType(); t != null; t = t.BaseType)
+                if (t.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly) is System.Reflection.FieldInfo f) { f.SetValue(o, value); return; }
+        }
+
+        void Carry(params InteractiveType[] types)
+        {
+            foreach (var type in types)
+            {
+                Assert.True(_player.Holder.Pickup(PlayerTests.Item<InteractiveObject>(type.ToString(), type), false));
+                EngineLoop.Step();
+            }
+        }
+
+        [Fact]
+        public void TheCarriedMaterialsListTheirCombinationAndCraftingItUsesThemUp()
+        {
+            Carry(InteractiveType.CRAFTING_STICK, InteractiveType.CRAFTING_ROCK, InteractiveType.CRAFTING_LASHING);
+            var combinations = _player.Crafter.GetCraftingCombinations();
+            var axe = Assert.Single(combinations);
+            Assert.Equal("AXE_CRUDE", axe.Name);
+
+            _player.Crafter.Craft(axe, MiniGuid.New());
+            EngineLoop.Step(10);
+            // The axe goes into the backpack; the stick, the rock and the lashing are gone.
+            var made = Assert.Single(_player.Inventory.GetSlotStorage().GetStored());
+            Assert.Equal(new CraftingType(AttributeType.Crude, InteractiveType.TOOLS_AXE), made.CraftingType);
+            Assert.True(_player.Holder.CurrentObject.IsNullOrDestroyed());
+            Assert.DoesNotContain(Object.FindObjectsOfType<InteractiveObject>(), o => o.CraftingType.InteractiveType != InteractiveType.TOOLS_AXE);
+            Assert.Equal(1, axe.CraftedCount);
+        }
+
+        [Fact]
+        public void AMissingMaterialLeavesTheCombinationOut()
+        {
+            Carry(InteractiveType.CRAFTING_STICK, InteractiveType.CRAFTING_ROCK);
+            Assert.Empty(_player.Crafter.GetCraftingCombinations());
+        }
+    
+        [Fact]
+        public void WithAFullBackpackTheCraftedItemIsPlacedInTheWorldInstead()
+        {
+            // The stick in the hands, the rock, the lashing and a coconut fill the backpack's three slots.
+            Carry(InteractiveType.CRAFTING_STICK, InteractiveType.CRAFTING_ROCK, InteractiveType.CRAFTING_LASHING, InteractiveType.FOOD_COCONUT_GREEN);
+            var axe = Assert.Single(_player.Crafter.GetCraftingCombinations());
+            _player.Crafter.Craft(axe, MiniGuid.New());
+            EngineLoop.Step(10);
+            Assert.True(_player.Crafter.IsPlacing);
+            Assert.DoesNotContain(_player.Inventory.GetSlotStorage().GetStored(), o => o.CraftingType.InteractiveType == InteractiveType.TOOLS_AXE);
+        }
+    }
+}
