@@ -26,6 +26,15 @@ namespace Host
             p.Movement.activeLadder = null;
             p.Movement.activeLedge = null;
             Skills(p.PlayerSkills);
+            // The building ghost's collider for craftables that fit a box to their size.
+            Ghost ghost = SceneWiring.Get<Ghost>(p.Crafter, "_ghost");
+            var universal = new GameObject("Universal");
+            universal.transform.SetParent(ghost.transform, false);
+            var ghostCollider = universal.AddComponent<GhostCollider>();
+            Set(ghostCollider, "_type", GhostCollider.ColliderType.Universal);
+            Set(ghostCollider, "_colliders", new Collider[] { universal.AddComponent<BoxCollider>() });
+            Set(ghostCollider, "_collisionModifiers", new GhostCollisionModifierBase[0]);
+            Set(ghost, "_universalCollider", universal.GetComponent<BoxCollider>());
             PrefabDatabase.Instance.Prefabs[BoltPrefabs.Player.Value] = player;
             Resources.Register("Prefabs/Player/Player", player);
 
@@ -74,7 +83,8 @@ namespace Host
         static void Set(object target, string field, object value) => target.GetType().GetField(field, Private).SetValue(target, value);
         static void Call(object target, string method) => target.GetType().GetMethod(method, Private).Invoke(target, null);
 
-        static GameObject Prefab(string name, params Type[] components)
+        /// <summary>A prefab of these components on one object, its references set as the prefab file holds them.</summary>
+        public static GameObject Prefab(string name, params Type[] components)
         {
             GameObject go = EngineLoop.CreatePrefab(name);
             foreach (Type t in components) go.AddComponent(t);
@@ -87,7 +97,8 @@ namespace Host
                             f.SetValue(c, same);
             foreach (Component c in go.GetComponents<Component>()) SceneWiring.Wire(c, 0);
             // The engine keeps no field of interface type outside Odin's bases (the player's vehicle, a ragdoll's player):
-            // what the wiring put there goes.
+            // what the wiring put there goes (the UI's views are left as the wiring makes them).
+            if (go.GetComponent<PlayerUI>() != null) return go;
             foreach (Component c in go.GetComponentsInChildren<Component>(true))
                 for (Type t = c.GetType(); !(c is Sirenix.OdinInspector.SerializedMonoBehaviour) && t != null && t.Assembly == typeof(Player).Assembly; t = t.BaseType)
                     foreach (FieldInfo f in t.GetFields(Private | BindingFlags.DeclaredOnly))

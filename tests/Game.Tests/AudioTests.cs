@@ -170,7 +170,7 @@ namespace Game.Tests
             Assert.False(far.IsValid());
             SpatialAudioActor actor = AudioActorFactory<SpatialAudioActor>.GetActiveActors().Single(a => a.Handle == near);
             Assert.True(actor.Source.IsPlaying);
-            Assert.True(System.Math.Abs(actor.Source.Level - 0.5f) < 1e-3, player.transform.position + " " + PlayerRegistry.AllPlayers.Count + " " + string.Join(",", PlayerRegistry.AllPlayers.Select(p => p.transform.position)) + " mode " + Prinelix.Game.Mode);
+            Assert.Equal(0.5f, actor.Source.Level, 3);
 
             // Out of the range of every player a looping sound pauses, and plays on when a player comes near again.
             player.transform.position = new Vector3(-40f, 0f, 0f);

@@ -18,10 +18,12 @@ namespace Game.Tests
             var log = new List<string>();
             Application.logMessageReceived += (m, st, t) => { if (t == LogType.Exception) log.Add(m + "\n" + st); };
             Host.Scenes.RegisterData();
+            PlayerRegistry.Clear();
             CartographerMenuPresenter cartographer = null;
             EngineLoop.Build(() =>
             {
                 Host.SceneWiring.Create("Managers", null, typeof(Prinelix.AccountServices.ModFolderContentProvider), typeof(Prinelix.Language.SceneLocalization), typeof(Fader));
+                Host.SceneWiring.Create("UserInterface", null, typeof(PersistentUserInterfaceProvider));
                 cartographer = Host.SceneWiring.Create("Cartographer", null, typeof(CartographerMenuPresenter)).GetComponent<CartographerMenuPresenter>();
                 var container = Object.FindObjectOfType<UCartographerMenuViewAdapter>().MapSlotsContainer;
                 Host.SceneWiring.Add<ZoomComponent>(container.transform.parent.gameObject);

@@ -26,6 +26,7 @@ namespace Game.Tests
             Host.SceneWiring.Wire(item, 0);
             Set(item, "_canPickup", true);
             Set(item, "_craftingType", new CraftingType(AttributeType.Crude, InteractiveType.TOOLS_AXE));
+            Set(item, "_colliderType", GhostCollider.ColliderType.Universal);
             Resources.Register("Prefabs/StrandedObjects/Tools/AXE_CRUDE", axe);
             _player = PlayerTests.NewPlayer();
         }
@@ -77,7 +78,7 @@ namespace Game.Tests
         }
     
         [Fact]
-        public void WithAFullBackpackTheCraftedItemIsPlacedInTheWorldInstead()
+        public void WithAFullBackpackTheCraftedItemIsPlacedAndBuiltInTheWorld()
         {
             // The stick in the hands, the rock, the lashing and a coconut fill the backpack's three slots.
             Carry(InteractiveType.CRAFTING_STICK, InteractiveType.CRAFTING_ROCK, InteractiveType.CRAFTING_LASHING, InteractiveType.FOOD_COCONUT_GREEN);
@@ -86,6 +87,15 @@ namespace Game.Tests
             EngineLoop.Step(10);
             Assert.True(_player.Crafter.IsPlacing);
             Assert.DoesNotContain(_player.Inventory.GetSlotStorage().GetStored(), o => o.CraftingType.InteractiveType == InteractiveType.TOOLS_AXE);
+
+            // Confirming the placement builds it where the ghost stands, from the materials.
+            Input.Press(KeyCode.Return);
+            EngineLoop.Step(10);
+            Assert.False(_player.Crafter.IsPlacing);
+            var built = Assert.Single(Object.FindObjectsOfType<ConstructionObject>());
+            Assert.True(built.gameObject.activeInHierarchy);
+            Assert.Equal(1, axe.CraftedCount);
+            Assert.DoesNotContain(Object.FindObjectsOfType<InteractiveObject>(), o => o.CraftingType.InteractiveType == InteractiveType.CRAFTING_ROCK);
         }
     }
 }

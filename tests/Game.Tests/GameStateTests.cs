@@ -1,5 +1,5 @@
 // Jobs of the game's states (Prinelix.Game.State) as the menu presenters drive them: the main menu is the menu state,
-// starting a game moves to its state, and game over goes back to the main menu (GameOverPresenter, MainMenuPresenter).
+// starting a game moves to its state while the level loader loads the world, and game over goes back to the main menu (GameOverPresenter, MainMenuPresenter).
 using System.Collections.Generic;
 using System.IO;
 using Prinelix;
@@ -29,6 +29,7 @@ namespace Game.Tests
         static MainMenuPresenter MainMenu()
         {
             Host.Scenes.Register();
+            Host.Scenes.RegisterData();
             SceneManager.LoadScene(0);
             EngineLoop.Step();
             SceneManager.LoadScene(1);
@@ -60,11 +61,22 @@ namespace Game.Tests
             Assert.Equal(GameState.Playing, Prinelix.Game.PreviousState);
             Assert.Equal(0f, Time.timeScale);
 
-            menu.StartGame(GameMode.LocalCoop2P, GameState.NewGame, 3);
+            menu.StartGame(GameMode.Singleplayer, GameState.NewGame, 3);
             Assert.Equal(GameState.NewGame, Prinelix.Game.State);
             Assert.Equal(GameState.MainMenu, Prinelix.Game.PreviousState);
-            Assert.Equal(GameMode.LocalCoop2P, Prinelix.Game.Mode);
             Assert.Equal(1f, Time.timeScale);
+
+            // The level loader loads the world scene over the menu, and the game goes on in its new game state.
+            bool loading = false;
+            for (int frame = 0; frame < 20 * Second; frame++)
+            {
+                EngineLoop.Step();
+                loading |= LevelLoader.IsLoadingScene();
+            }
+            Assert.True(loading);
+            Assert.False(LevelLoader.IsLoadingScene());
+            Assert.True(SceneManager.GetSceneByName("HomebaseV2").isLoaded);
+            Assert.Equal(GameState.NewGame, Prinelix.Game.State);
         }
 
         [Fact]

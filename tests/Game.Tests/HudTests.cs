@@ -31,7 +31,9 @@ namespace Game.Tests
 
         /// <summary>A single-player game's player (as PlayerTests.NewPlayer makes it), its UI prefab's canvas holding these
         /// controllers with their views, as the PlayerUI prefab holds them.</summary>
-        internal static Player NewPlayer(params System.Type[] controllers)
+        internal static Player NewPlayer(params System.Type[] controllers) => NewPlayer(null, controllers);
+
+        internal static Player NewPlayer(System.Action<PlayerUI> prefab, params System.Type[] controllers)
         {
             Prinelix.Game.Mode = GameMode.Singleplayer;
             Prinelix.Game.State = GameState.NewGame;
@@ -48,14 +50,23 @@ namespace Game.Tests
             BoltLauncher.StartSinglePlayer();
             Host.PlayerPrefabs.Register();
             var ui = Resources.Load<PlayerUI>("Prefabs/Player/PlayerUI");
+            // The storage menu sits on the canvas, and the inventory menu refers to it (not to one of its own).
             ui.StoragePresenter.transform.SetParent(ui.Canvas.transform, false);
+            var inventory = Field<InventoryMenuPresenter>(ui.StoragePresenter, "_inventoryMenuPresenter");
+            Object.DestroyImmediate(Field<StorageMenuPresenter>(inventory, "_storagePresenter").gameObject, true);
+            typeof(InventoryMenuPresenter).GetField("_storagePresenter", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(inventory, ui.StoragePresenter);
+            // The prefab's list of controllers (their views already in place): the inventory's radial menu and these.
+            var things = Field<List<UiThing>>(ui, "_controllerViews");
+            things.Add(new UiThing { Controller = Field<InventoryRadialMenuPresenter>(inventory, "_radialPresenter") });
             foreach (var c in controllers)
             {
                 var go = Host.SceneWiring.Create(c.Name, ui.Canvas.transform, c);
                 // The wiring gives a notifications presenter its notification presenter type as well: not in the prefab.
                 foreach (var extra in go.GetComponents<MonoBehaviour>()) if (extra.GetType() != c) Object.DestroyImmediate(extra, true);
+                if (go.GetComponent(c) is ControllerBase controller) things.Add(new UiThing { Controller = controller });
             }
             TransformViews(ui.gameObject);
+            prefab?.Invoke(ui);
             EngineLoop.Step();
             PlayerRegistry.CreateLocalPlayers();
             EngineLoop.Step();
@@ -119,6 +130,33 @@ namespace Game.Tests
             player.PlayerSkills.ReplicatedAddHarvesting(150f);
             EngineLoop.Step(Second);
             Assert.True(skill.Visible);
+        }
+
+        /// <summary>A notification on screen drops an Immediate one; a High one takes over, and the one it displaced
+        /// comes back after it only if that was above Normal.</summary>
+        [Theory]
+        [InlineData(NotificationPriority.Normal, false)]
+        [InlineData(NotificationPriority.High, true)]
+        public void ANotificationOnScreenDropsAnImmediateOneAndYieldsToAHigherOne(NotificationPriority first, bool firstReturns)
+        {
+            var player = NewPlayer(typeof(GeneralNotificationsPresenter));
+            EngineLoop.Step();
+            var presenter = Hud<GeneralNotificationsPresenter>(player);
+            LocalizedNotification Current() => Field<LocalizedNotification>(presenter, "_currentNotification");
+
+            LocalizedNotification.Post(player, first, 5f, "FIRST");
+            EngineLoop.Step();
+            var shown = Current();
+            Assert.NotNull(shown);
+            LocalizedNotification.Post(player, NotificationPriority.Immediate, 5f, "IMMEDIATE");
+            EngineLoop.Step();
+            Assert.Same(shown, Current());
+
+            LocalizedNotification.Post(player, NotificationPriority.High, 2f, "SECOND");
+            EngineLoop.Step(Second);
+            Assert.NotSame(shown, Current());
+            EngineLoop.Step(3 * Second);
+            Assert.Equal(firstReturns, ReferenceEquals(shown, Current()));
         }
     }
 }

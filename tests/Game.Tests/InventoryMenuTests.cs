@@ -33,12 +33,16 @@ namespace Game.Tests
             Assert.False(inventoryView.Visible);
 
             var storageView = RadialView(storage);
-            storage.Show(new SlotStorage());
+            var crate = new SlotStorage();
+            crate.Initialize();
+            // The key held on a storage (the rocker input: open while held).
+            Input.Hold(KeyCode.I);
+            storage.Show(crate);
             EngineLoop.Step(10);
             Assert.True(storage.Open.IsOpen());
             Assert.True(storageView.Visible);
-            storage.Close();
-            storage.Hide();
+            Assert.False(inventory.Open.IsOpen());
+            Input.Release(KeyCode.I);
             EngineLoop.Step(10);
             Assert.False(storage.Open.IsOpen());
             Assert.False(storageView.Visible);

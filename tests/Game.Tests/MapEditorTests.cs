@@ -34,7 +34,10 @@ namespace Game.Tests
         [Fact]
         public void ANewMapIsSavedFromTheSaveMenuAndListedWithTheUsersMaps()
         {
+            var log = new System.Collections.Generic.List<string>();
+            Application.logMessageReceived += (m, st, t) => { if (t == LogType.Exception || t == LogType.Error) log.Add(m + "\n" + st); };
             Host.Scenes.RegisterData();
+            PlayerRegistry.Clear();
             var menu = BuildMapEditor();
             Assert.Equal(GameState.MapEditor, Prinelix.Game.State);
             var tile = LE_ZoneTileGenerator.Instance.terrain.terrainData;
@@ -43,7 +46,7 @@ namespace Game.Tests
             var view = Object.FindObjectOfType<UMapEditorViewAdapter>();
             ((TMPLabelButtonViewAdapter)view.SaveButton).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
             var saveView = Object.FindObjectOfType<UMapEditorSaveMenuViewAdapter>();
-            Assert.True(saveView.Visible);
+            Assert.True(saveView.Visible, string.Join("\n", log));
             saveView.NameInputField.Text = "  Driftwood Reef ";
             saveView.DescriptionInputField.Text = "Two coves";
             ((TMPLabelButtonViewAdapter)saveView.SaveButton).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();

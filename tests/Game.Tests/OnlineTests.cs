@@ -316,6 +316,24 @@ namespace Game.Tests
             Assert.False(read.IsJoinable());
         }
 
+        [Fact]
+        public void AHostInItsQuitDialogStaysListedAsBusyAndCannotBeJoined()
+        {
+            HostSession(new MultiplayerTokens.Session { SessionId = "4f1d", Name = "Castaways" });
+            var session = BoltMatchmaking.CurrentSession;
+            var lobby = Host.SceneWiring.Create("Lobby", null, typeof(LobbyMenuPresenter)).GetComponent<LobbyMenuPresenter>();
+
+            // What the pause menu's quit button does while its dialog is open.
+            MultiplayerMng.UpdateSessionToken_IsBusy(true);
+            EngineLoop.Step();
+
+            var token = Assert.Single(lobby.FilterSessionList(new Map<Guid, UdpSession>().Add(session.Id, session))).GetToken();
+            Assert.True(token.IsBusy);
+            Assert.False(token.IsJoinable());
+            Assert.StartsWith("[", token.GetCosmeticName());
+            Assert.EndsWith("]Castaways", token.GetCosmeticName());
+        }
+
         [Theory]
         [InlineData(1, MultiplayerTokens.Session.SessionPlatform.PC)]    // another version of the game
         [InlineData(0, MultiplayerTokens.Session.SessionPlatform.PS4)]   // another platform

@@ -48,6 +48,10 @@ namespace Game.Tests
             EngineLoop.Step();
             PlayerRegistry.CreateLocalPlayers();
             EngineLoop.Step(60);
+            // Players of an earlier test's run, destroyed by EngineLoop.Reset, get linked again when the next session starts
+            // (left for the player's owner, see the report); a fresh program has none.
+            foreach (IPlayer stale in PlayerRegistry.AllPlayers.Where(p => (Object)p == null).ToList())
+                PlayerRegistry.Unlink(stale);
             return (Player)PlayerRegistry.LocalPlayer;
         }
 
@@ -111,7 +115,6 @@ namespace Game.Tests
             Assert.Equal(12, GameCalendar.Instance.Day);
             Assert.Equal(new Vector3(10.5f, 2f, -33.25f), player.transform.position);
             // The crafting combinations file is not among the game's data here, so the crafter saves none and says so on load.
-            System.IO.File.WriteAllText("/tmp/dj/serr.txt", string.Join("\n---\n", _errors));
             Assert.DoesNotContain(_errors, e => !e.Contains("[CraftingCombinations]"));
         }
 
@@ -146,7 +149,8 @@ namespace Game.Tests
             Assert.Equal(2, Options.GeneralSettings.LastSaveSlotUsed);
             Assert.Contains("Slot2", FilePath.WORLD_FOLDER);
             Assert.False(SaveManager.ValidateSaveFile(Mode));
-            Assert.Contains("Slot2", File.ReadAllText(FilePath.OPTIONS_FILE).Length > 0 ? SaveManager.GetSaveFolderPath() : "");
+            // The pick is kept in the options file, so the next start opens the same slot.
+            Assert.Equal(2, new Prinelix.Serialization.Json.JObject(File.ReadAllText(FilePath.OPTIONS_FILE))["General"]["LastSaveSlotUsed"].GetValue<int>());
 
             // Picking the first slot again and cancelling keeps slot 2; applying it finds the first save again.
             presenter.Show();

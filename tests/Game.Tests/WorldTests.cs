@@ -15,6 +15,12 @@ namespace Game.Tests
 {
     public class WorldTests : GameTest
     {
+        public override void Dispose()
+        {
+            PlayerRegistry.Clear();   // the players linked here are gone with the engine
+            base.Dispose();
+        }
+
         /// <summary>Scene 3's world as the scene file holds it: StrandedWorld with its 49 zones.</summary>
         internal static StrandedWorld BuildWorld()
         {

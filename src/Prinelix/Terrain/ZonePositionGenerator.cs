@@ -8,8 +8,8 @@ namespace Prinelix.Terrain
 {
     /// <summary>
     /// Scatters points over a region so that every two points are at least radius apart. The
-    /// points are given around the region's centre, the first on it (the origin, where the starting island
-    /// lies); each new point is tried at radius to 1.2 radius
+    /// points are given around the region's centre, the first on it (the origin, where the game
+    /// starts); each new point is tried at radius to 1.2 radius
     /// around an active point, up to numSamplesBeforeRejection times before that point is retired.
     /// The narrow ring packs the points closely: the world's 4375 square with radius 500 always
     /// holds well over the 49 zones. The same seed gives the same points.

@@ -1,0 +1,50 @@
+// Job of the hotkeys (HotkeyController with its view on the player's canvas): a long press puts the held object on a
+// number key; a short press of that key takes it into the hands again.
+using System.Reflection;
+using Prinelix;
+using Prinelix.Crafting;
+using Prinelix.UI;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class HotkeyTests : GameTest
+    {
+        /// <summary>Key 1 is locked until the first toolbelt is made (toolbelt level 1): a locked key assigns nothing.</summary>
+        [Theory]
+        [InlineData(0, false)]
+        [InlineData(1, true)]
+        public void ALongPressAssignsTheHeldObjectAndAShortPressTakesItBack(int toolbelt, bool assigned)
+        {
+            // The view's layout asset: the keyboard's row of ten keys.
+            var player = HudTests.NewPlayer(ui =>
+            {
+                var layout = ScriptableObject.CreateInstance<KeyboardHotkeyLayout>();
+                typeof(HotkeyLayout).GetField("_elements", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(layout, 10);
+                typeof(UHotkeyView).GetField("_layout", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(ui.Canvas.GetComponentInChildren<UHotkeyView>(true), layout);
+            }, typeof(UHotkeyView));
+            var rock = PlayerTests.Item<InteractiveObject>("Rock", InteractiveType.CRAFTING_ROCK);
+            var stick = PlayerTests.Item<InteractiveObject>("Stick", InteractiveType.CRAFTING_STICK);
+            Assert.True(player.Holder.Pickup(rock, false));
+            Assert.True(player.Holder.Pickup(stick, false));
+            EngineLoop.Step();
+            Assert.Same(rock, player.Holder.CurrentObject);
+
+            Prinelix.Events.EventManager.RaiseEvent(new QuickAccessSlotUnlockedEvent(player.Id, toolbelt));
+            Input.Hold(KeyCode.Alpha1);
+            EngineLoop.Step(90);
+            Input.Release(KeyCode.Alpha1);
+            EngineLoop.Step(10);
+
+            player.Holder.ReplicatedSelect(stick);
+            EngineLoop.Step(10);
+            Assert.Same(stick, player.Holder.CurrentObject);
+
+            Input.Press(KeyCode.Alpha1);
+            EngineLoop.Step(10);
+            Assert.Same(assigned ? rock : stick, player.Holder.CurrentObject);
+        }
+    }
+}
+
