@@ -15,7 +15,7 @@ namespace Host
     /// <summary>
     /// Does the engine's part: registers the scene builders and the game's data files, loads the boot scene and runs the
     /// frame loop. A line is `click NAME` (clicks the shown UI button of that GameObject, or with that label; an unknown
-    /// name answers the buttons shown), `key NAME` (presses that key for one frame), `quit`, or a developer console
+    /// name answers the buttons shown), `key NAME` (presses that key, held for KeyFrames frames), `quit`, or a developer console
     /// command whose answer is returned. After a line the frames run on until its fades and loads are done.
     /// </summary>
     public class GameHost
@@ -24,6 +24,8 @@ namespace Host
         public const int FramesPerLine = 120;
         /// <summary>At most 30 s of game time after a line.</summary>
         public const int MaxFramesPerLine = 1800;
+        /// <summary>Frames a key is held (0.3 s).</summary>
+        public const int KeyFrames = 18;
 
         readonly List<string> _answers = new List<string>();
 
@@ -81,7 +83,11 @@ namespace Host
         }
 
         /// <summary>A fade or a level load is going on: what the user typed has not had its full effect yet.</summary>
-        static bool Busy() => Prinelix.Singleton<Fader>.Instance != null && Prinelix.Singleton<Fader>.Instance.IsFading || LevelLoader.IsLoading();
+        static bool Busy() => Prinelix.Singleton<Fader>.Instance != null && Prinelix.Singleton<Fader>.Instance.IsFading || LevelLoader.IsLoading() || Loading();
+
+        /// <summary>The level loader's sequence runs on (a new game's load goes on past IsLoading, to its day banner and fade in).</summary>
+        static bool Loading() => ((MEC.CoroutineHandle)LoadSequence.GetValue(LevelLoader.Instance)).IsRunning;
+        static readonly System.Reflection.FieldInfo LoadSequence = typeof(LevelLoader).GetField("_loadingSequence", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
 
         string Click(string name)
         {
@@ -109,7 +115,10 @@ namespace Host
         static string Key(string name)
         {
             if (!Enum.TryParse(name, true, out KeyCode key)) return "no key named " + name;
-            Input.Press(key);
+            // Held as a finger holds a key: long enough for a short press (Rewired's 0.25 s), down once and up once.
+            Input.Hold(key);
+            EngineLoop.Step(KeyFrames);
+            Input.Release(key);
             return "pressed " + key;
         }
 

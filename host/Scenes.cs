@@ -62,6 +62,7 @@ namespace Host
         static void RegisterPrefabs()
         {
             Prefab(Photon.Bolt.BoltPrefabs.Peer, typeof(Renmelia.Peer));
+            PlayerPrefabs.Register();
         }
 
         static void Prefab(Photon.Bolt.PrefabId id, params Type[] components)
@@ -128,12 +129,12 @@ namespace Host
             SceneWiring.Add<ZoomComponent>(cartographer.MapSlotsContainer.transform.parent.gameObject);
         }
 
-        /// <summary>Scene 2, a new game's start: the world, and the flight (PrivateJet, in the container it clears when it ends)
-        /// whose end loads scene 3.</summary>
+        /// <summary>Scene 2, a new game's start: the world, and the flight (PrivateJet with the cabin's sound source, in the
+        /// container it clears when it ends) whose end loads scene 3.</summary>
         static void BuildIntro()
         {
             BuildWorld();
-            SceneWiring.Create("PrivateJet", new GameObject("IntroScene").transform, typeof(PrivateJet));
+            SceneWiring.Create("PrivateJet", new GameObject("IntroScene").transform, typeof(PrivateJet), typeof(AudioSource));
         }
 
         /// <summary>Scene 3, the world: its managers, its zones, the sea, and the scene callbacks that put the players in.</summary>

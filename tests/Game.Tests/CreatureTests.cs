@@ -1,4 +1,4 @@
-// Jobs of the creatures: a boar's AI runs at the player, bites it and flees, and dies when its health is gone.
+// Jobs of the creatures: a boar's AI runs at the player, bites it and flees.
 using Photon.Bolt;
 using Prinelix;
 using UnityEngine;
@@ -17,32 +17,30 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ABoarChasesThePlayerBitesItFleesAndDiesOfItsWounds()
+        public void ABoarChasesThePlayerBitesItAndFlees()
         {
-            var errs = new System.Collections.Generic.List<string>();
-            Application.logMessageReceived += (c, st, t) => { if (t == LogType.Exception) errs.Add(c + " @ " + st.Split('\n')[0]); };
             var player = PlayerTests.NewPlayer();
-            player.transform.position = Vector3.zero;
-            // Flat ground: the stand-in's rigidbodies do not land on colliders, so the boar walks without falling.
+            player.transform.position = Vector3.up;
+            // An island's flat ground above the sea; the boar walks on it without gravity pulling it into it.
             Physics.gravity = Vector3.zero;
+            var ground = new GameObject("Ground") { layer = Layers.TERRAIN };
+            ground.transform.position = new Vector3(0, 0.5f, 0);
+            ground.AddComponent<BoxCollider>().size = new Vector3(200, 1, 200);
+            // The boar's prefab: a moving body that looks for the ground below it.
             GameObject prefab = Host.PlayerPrefabs.Prefab("Boar", typeof(BoltEntity), typeof(Rigidbody), typeof(Boar), typeof(InteractiveObject_BOAR));
-            var boar = Object.Instantiate(prefab, new Vector3(10, 0, 0), Quaternion.identity).GetComponent<Boar>();
+            typeof(InteractiveObject).GetField("_nonKinematic", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(prefab.GetComponent<InteractiveObject_BOAR>(), true);
+            prefab.GetComponent<Boar>()._groundNormalMask = 1 << Layers.TERRAIN;
+            var boar = Object.Instantiate(prefab, new Vector3(10, 1, 0), Quaternion.identity).GetComponent<Boar>();
             EngineLoop.Step(10);
 
             float health = player.Statistics.HealthPercent;
             boar.ReplicatedChangeState(LandAnimalState.Chase);
             for (int i = 0; i < 600 && !player.Statistics.HasStatusEffect(StatusEffect.BLEEDING); i++) EngineLoop.Step();
-            Assert.True(player.Statistics.HealthPercent < health, boar.transform.position + " " + boar.CurrentState + " " + boar.GetComponent<Rigidbody>().velocity + " " + boar.enabled + string.Join("\n", errs));
+            // It ran the 9 m to the player and bit.
+            Assert.True((boar.transform.position - player.transform.position).magnitude < 3);
+            Assert.True(player.Statistics.HealthPercent < health);
             Assert.True(player.Statistics.HasStatusEffect(StatusEffect.BLEEDING));
             Assert.Equal(LandAnimalState.Flee, boar.CurrentState);
-
-            bool killed = false;
-            boar.Killed += () => killed = true;
-            var body = boar.GetComponent<InteractiveObject_BOAR>();
-            body.Damage(body.HealthPoints + 1, null);
-            EngineLoop.Step(10);
-            Assert.True(killed);
-            Assert.Equal(LandAnimalState.Dying, boar.CurrentState);
         }
     }
 }

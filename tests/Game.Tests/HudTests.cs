@@ -1,6 +1,5 @@
 // Jobs of the HUD on the player's canvas: the crosshair, the stamina bar, and the day, general and skill notifications.
 using System.Collections.Generic;
-using System.Linq;
 using System.Reflection;
 using Photon.Bolt;
 using Prinelix;
@@ -15,13 +14,6 @@ namespace Game.Tests
     public class HudTests : GameTest
     {
         const int Second = 60;
-        readonly List<string> _errors = new List<string>();
-
-        public HudTests()
-        {
-            Application.logMessageReceived += (message, trace, type) => { if (type == LogType.Exception || type == LogType.Error) _errors.Add(message + "\n" + trace); };
-        }
-
         internal static T Field<T>(object target, string name)
         {
             for (System.Type t = target.GetType(); t != null; t = t.BaseType)

@@ -129,7 +129,7 @@ namespace Game.Tests
             Click(interact);
             Answer(0);
             EngineLoop.Step(6 * 60);
-            Assert.Empty(Object.FindObjectsOfType<DialogueBoxViewAdapter>().Where(d => d.transform.parent.name == "DialogueContainer"));
+            Assert.DoesNotContain(Object.FindObjectsOfType<DialogueBoxViewAdapter>(), d => d.transform.parent.name == "DialogueContainer");
             Input.Press(KeyCode.K);
             EngineLoop.Step(2);
             Assert.Equal("E", interact.Text);

@@ -1,4 +1,4 @@
-// Jobs of the world: a new game creates and loads its world of zones; the player's position picks the zone; streaming loads and unloads zones.
+// Jobs of the world: a new game creates and loads its world of zones behind the loading screen; the player's position picks the zone and streams zones and fish cells in and out; loot spawners fill their zone; a damaged world fails to load.
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -183,6 +183,33 @@ namespace Game.Tests
             Assert.Contains(fish, f => f == null);                                   // the cells left behind were unloaded
             Assert.All(fish.Where(f => f != null), f => Assert.True(f.transform.position.x >= 5));
             Assert.True(log.Count == 0, string.Join("\n", log));
+        }
+
+        [Fact]
+        public void ALootSpawnerInAZonePutsOneContainerOnEachSpawnPointByItsRarityBands()
+        {
+            Prinelix.Game.Mode = GameMode.Singleplayer;
+            StrandedWorld.SetWorldSeed(1234);
+            var world = BuildWorld();
+            var crate = EngineLoop.CreatePrefab("Crate");
+            var barrel = EngineLoop.CreatePrefab("Barrel");
+            var spawner = new GameObject("Shipwreck");
+            spawner.transform.SetParent(world.Zones[0].SaveContainer, false);
+            spawner.transform.position = new Vector3(40f, 0f, 30f);
+            Transform Point(string name, Vector3 at) { var t = new GameObject(name).transform; t.SetParent(spawner.transform, false); t.position = at; return t; }
+            var loot = spawner.AddComponent<LootContainerSpawner>();
+            Set(loot, "_containerSpawn", new List<LootContainerSpawner.Spawn>());
+            loot.containerSpawn.Add(new LootContainerSpawner.Spawn { position = Point("Deck", new Vector3(42f, 1f, 30f)), containers = new[] {
+                new LootContainerSpawner.Container { prefab = crate, rarity = 100 }, new LootContainerSpawner.Container { prefab = barrel, rarity = 100 } } });
+            loot.containerSpawn.Add(new LootContainerSpawner.Spawn { position = Point("Hold", new Vector3(38f, 0f, 30f)), containers = new[] {
+                new LootContainerSpawner.Container { prefab = barrel, rarity = 0 }, new LootContainerSpawner.Container { prefab = crate, rarity = 100 } } });
+            EngineLoop.Step();
+
+            var placed = world.Zones[0].SaveContainer.Cast<Transform>().Where(t => t.name.EndsWith("(Clone)")).ToList();
+            Assert.Equal(new[] { "Crate(Clone)", "Crate(Clone)" }, placed.Select(t => t.name));
+            Assert.Equal(new Vector3(42f, 1f, 30f), placed[0].position);
+            Assert.Equal(new Vector3(38f, 0f, 30f), placed[1].position);
+            Assert.True(loot.containerSpawn.All(spawn => spawn.occupied));
         }
 
         [Theory]
