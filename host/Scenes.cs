@@ -133,17 +133,21 @@ namespace Host
         /// container it clears when it ends) whose end loads scene 3.</summary>
         static void BuildIntro()
         {
-            BuildWorld();
-            SceneWiring.Create("PrivateJet", new GameObject("IntroScene").transform, typeof(PrivateJet), typeof(AudioSource));
+            // The intro's world goes with the container when the flight ends, before scene 3 brings its own (one SceneCallbacks at a time).
+            var container = new GameObject("IntroScene").transform;
+            BuildWorld(container);
+            SceneWiring.Create("PrivateJet", container, typeof(PrivateJet), typeof(AudioSource));
         }
 
+        static void BuildWorld() => BuildWorld(null);
+
         /// <summary>Scene 3, the world: its managers, its zones, the sea, and the scene callbacks that put the players in.</summary>
-        static void BuildWorld()
+        static void BuildWorld(Transform parent)
         {
-            SceneWiring.Create("SceneCallbacks", null, typeof(SceneCallbacks));
-            SceneWiring.Create("Ocean", null, typeof(Ceto.Ocean));
-            SceneWiring.Create("DialogueBox", null, typeof(DialogueBox));
-            var world = SceneWiring.Create("World", null, typeof(StrandedWorld), typeof(GameTime), typeof(GameCalendar), typeof(Atmosphere));
+            SceneWiring.Create("SceneCallbacks", parent, typeof(SceneCallbacks));
+            SceneWiring.Create("Ocean", parent, typeof(Ceto.Ocean));
+            SceneWiring.Create("DialogueBox", parent, typeof(DialogueBox));
+            var world = SceneWiring.Create("World", parent, typeof(StrandedWorld), typeof(GameTime), typeof(GameCalendar), typeof(Atmosphere));
             // The world's 7 x 7 zones.
             var container = world.transform.Find("ZoneContainer");
             var zones = new Zone[StrandedWorld.WORLD_ZONES_SQUARED];

@@ -7,7 +7,7 @@ namespace Prinelix.Language
 		/// </summary>
 		public static ILocalizationHandler GetLanguageHandler()
 		{
-			var result = SceneLocalization.Instance.GetLocalization();
+			var result = SceneLocalization.Instance?.GetLocalization();
 			// Callers always get a handler and never need to check for null.
 			return (ILocalizationHandler)result ?? NullObject<NullLocalizationHandler>.Instance;
 		}
