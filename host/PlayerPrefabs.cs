@@ -35,6 +35,12 @@ namespace Host
             Set(ghostCollider, "_colliders", new Collider[] { universal.AddComponent<BoxCollider>() });
             Set(ghostCollider, "_collisionModifiers", new GhostCollisionModifierBase[0]);
             Set(ghost, "_universalCollider", universal.GetComponent<BoxCollider>());
+            // Each character rig aims its spine and neck (two bones) from its aim transform.
+            foreach (var aim in player.GetComponentsInChildren<RootMotion.FinalIK.AimIK>(true))
+            {
+                aim.solver.transform = aim.transform;
+                aim.solver.bones = new[] { new RootMotion.FinalIK.IKSolver.Bone(), new RootMotion.FinalIK.IKSolver.Bone() };
+            }
             PrefabDatabase.Instance.Prefabs[BoltPrefabs.Player.Value] = player;
             Resources.Register("Prefabs/Player/Player", player);
 

@@ -18,7 +18,6 @@ namespace Game.Tests
         {
             _log = (c, st, t) => { if (t == LogType.Exception || t == LogType.Error) output.WriteLine(c + " @ " + st.Split('\n')[0]); };
             Application.logMessageReceived += _log;
-            Host.Scenes.RegisterData();
             Host.SceneWiring.Create("Multiplayer", null, typeof(MultiplayerMng));
             // The crude axe that the combination of the game's data makes.
             GameObject axe = EngineLoop.CreatePrefab("AXE_CRUDE");

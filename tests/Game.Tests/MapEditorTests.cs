@@ -46,7 +46,6 @@ namespace Game.Tests
             var view = Object.FindObjectOfType<UMapEditorViewAdapter>();
             ((TMPLabelButtonViewAdapter)view.SaveButton).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
             var saveView = Object.FindObjectOfType<UMapEditorSaveMenuViewAdapter>();
-            if (!saveView.Visible) System.IO.File.WriteAllText("/tmp/worldjobs_mapeditor.log", string.Join("\n", log));
             Assert.True(saveView.Visible, string.Join("\n", log));
             saveView.NameInputField.Text = "  Driftwood Reef ";
             saveView.DescriptionInputField.Text = "Two coves";

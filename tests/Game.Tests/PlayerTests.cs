@@ -1,6 +1,5 @@
 // Jobs of the player: statistics over time, food, status effects, picking up and dropping, skills, death and the game-over screen.
 using System;
-using System.Collections.Generic;
 using System.Reflection;
 using Photon.Bolt;
 using Prinelix;
@@ -38,6 +37,8 @@ namespace Game.Tests
         {
             Prinelix.Game.Mode = GameMode.Singleplayer;
             Prinelix.Game.State = GameState.NewGame;
+            // The game's data files and prefabs, as the start registers them.
+            Host.Scenes.RegisterData();
             Host.SceneWiring.Create("Managers", null, typeof(EventManager), typeof(Fader));
             Host.SceneWiring.Create("Localization", null, typeof(Prinelix.Language.SceneLocalization));
             Host.SceneWiring.Create("UserInterface", null, typeof(PersistentUserInterfaceProvider));
@@ -47,7 +48,6 @@ namespace Game.Tests
             PlayerRegistry.Clear();
             typeof(PlayerRegistry).GetField("_postGameOverTime", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, -10f);
             BoltLauncher.StartSinglePlayer();
-            Host.PlayerPrefabs.Register();
             EngineLoop.Step();
             PlayerRegistry.CreateLocalPlayers();
             EngineLoop.Step();
