@@ -115,6 +115,8 @@ namespace Host
         static void BuildMainMenu()
         {
             SceneWiring.Create("MainMenu", null, typeof(MainMenuPresenter));
+            // The session manager, again: a game's quit to the menu destroys it (MainMenuPresenter.CloseSession); while one lives, the new one goes.
+            SceneWiring.Create("Multiplayer", null, typeof(Renmelia.MultiplayerMng));
             SceneWiring.Create("DialogueBox", null, typeof(DialogueBox));
             // The option panels' views, which find their presenters when they wake.
             SceneWiring.Create("OptionPanels", null, typeof(UGeneralMenuViewAdapter), typeof(UGraphicsMenuViewAdapter), typeof(UAudioMenuViewAdapter),

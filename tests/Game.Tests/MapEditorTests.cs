@@ -44,7 +44,7 @@ namespace Game.Tests
             Assert.Contains(tile.GetHeights(0, 0, 257, 257).Cast<float>(), h => h > 0f);
 
             var view = Object.FindObjectOfType<UMapEditorViewAdapter>();
-            ((TMPLabelButtonViewAdapter)view.SaveButton).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            menu.SaveButton_Click(view.SaveButton);   // what the menu's save button does
             var saveView = Object.FindObjectOfType<UMapEditorSaveMenuViewAdapter>();
             Assert.True(saveView.Visible, string.Join("\n", log));
             saveView.NameInputField.Text = "  Driftwood Reef ";

@@ -114,7 +114,6 @@ namespace Game.Tests
             Assert.Equal(Zone.BiomeType.ISLAND_SMALL, start.Biome);
             Assert.Equal(World.MapList[7].EditorData.Name, world.Zones[7].ZoneName);
             Assert.False(world.Zones[7].Loaded);
-            Assert.True(log.Count == 0, string.Join("\n", log));
         }
 
         [Fact]

@@ -66,14 +66,18 @@ namespace UnityEngine
             if (typeof(Transform).IsAssignableFrom(componentType)) return ReplaceTransform(componentType);
             if (componentType.IsDefined(typeof(DisallowMultipleComponent), true) && GetComponent(componentType) != null)
             { Debug.LogError("The component " + componentType.Name + " can't be added because " + name + " already contains the same component."); return null; }
+            // Two components that require each other (a cycle) are each added once.
+            s_Requiring.Add(componentType);
             foreach (RequireComponent rc in componentType.GetCustomAttributes(typeof(RequireComponent), true))
                 foreach (Type req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-                    if (req != null && !req.IsAbstract && GetComponent(req) == null) AddComponent(req);
+                    if (req != null && !req.IsAbstract && GetComponent(req) == null && !s_Requiring.Contains(req)) AddComponent(req);
+            s_Requiring.Remove(componentType);
             var c = (Component)Activator.CreateInstance(componentType, true);
             AttachComponent(c);
             if (IsLive) EngineLoop.ComponentAdded(c);
             return c;
         }
+        static readonly System.Collections.Generic.HashSet<Type> s_Requiring = new System.Collections.Generic.HashSet<Type>();
         internal void AttachComponent(Component c) { c.m_GameObject = this; m_Components.Add(c); if (c is MonoBehaviour mb) EngineLoop.s_Behaviours.Add(mb); }
 
         // The RectTransform hook: adding a Transform subclass (typeof(RectTransform) in the constructor or AddComponent<RectTransform>())

@@ -1,0 +1,74 @@
+// Jobs of the vehicles: a life raft floats on the sea and moves under its paddle.
+using Prinelix;
+using Prinelix.Crafting;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class VehicleTests : GameTest
+    {
+        readonly Application.LogCallback _log;
+
+        public VehicleTests(Xunit.Abstractions.ITestOutputHelper output)
+        {
+            _log = (c, st, t) => { if (t == LogType.Exception || t == LogType.Error) output.WriteLine(c + " @ " + st.Split('\n')[0]); };
+            Application.logMessageReceived += _log;
+        }
+
+        public override void Dispose()
+        {
+            Application.logMessageReceived -= _log;
+            base.Dispose();
+        }
+
+        [Fact]
+        public void ARaftRowedWithItsPaddleMovesForward()
+        {
+            var player = PlayerTests.NewPlayer();
+            // The life raft's prefab: a floating body of 2 x 0.5 x 3 m, paddled with a full stroke for 1.4 s.
+            GameObject prefab = EngineLoop.CreatePrefab("Liferaft");
+            prefab.AddComponent<BoxCollider>().size = new Vector3(2, 0.5f, 3);
+            prefab.AddComponent<Rigidbody>().mass = 100;
+            var buoyancy = prefab.AddComponent<Buoyancy>();
+            var liferaft = prefab.AddComponent<InteractiveObject_LIFERAFT>();
+            var paddling = prefab.GetComponent<PaddleVehicleMovement>();
+            var anchor = EngineLoop.CreatePrefab("SeaAnchor").AddComponent<Interactive_SEA_ANCHOR>();
+            anchor.transform.SetParent(prefab.transform, false);
+            var hook = EngineLoop.CreatePrefab("PaddleHook").AddComponent<Constructing_HOOK>();
+            hook.transform.SetParent(prefab.transform, false);
+            Host.SceneWiring.Set(anchor, "_raft", liferaft);
+            Host.SceneWiring.Set(liferaft, "_vehicleMovement", paddling);
+            Host.SceneWiring.Set(liferaft, "_buoyancy", buoyancy);
+            Host.SceneWiring.Set(liferaft, "_raftStorage", prefab.AddComponent<Interactive_RAFT_STORAGE>());
+            Host.SceneWiring.Set(liferaft, "_seaAnchor", anchor);
+            Host.SceneWiring.Set(liferaft, "_paddleHook", hook);
+            Host.SceneWiring.Set(buoyancy, "_rigidbody", prefab.GetComponent<Rigidbody>());
+            Host.SceneWiring.Set(liferaft, "_rigidbody", prefab.GetComponent<Rigidbody>());
+            Host.SceneWiring.Set(liferaft, "_colliders", new Collider[] { prefab.GetComponent<BoxCollider>() });
+            Host.SceneWiring.Set(buoyancy, "_collider", prefab.GetComponent<BoxCollider>());
+            typeof(InteractiveObject).GetField("_nonKinematic", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(liferaft, true);
+            Host.SceneWiring.Set(paddling, "raft", buoyancy);
+            Host.SceneWiring.Set(paddling, "_liferaft", liferaft);
+            Host.SceneWiring.Set(paddling, "_powerCurve", AnimationCurve.Constant(0, 1, 1));
+            Host.SceneWiring.Set(paddling, "_engineForce", 200f);
+            foreach (Component c in prefab.GetComponentsInChildren<Component>()) Host.SceneWiring.Wire(c, 0);
+            var raft = Object.Instantiate(prefab, new Vector3(20, 0, 0), Quaternion.identity).GetComponent<InteractiveObject_LIFERAFT>();
+            raft.Buoyancy.EnableWind(false);
+            for (int i = 0; i < 240; i++) { EngineLoop.Step(); if (i % 20 == 0) System.Console.WriteLine("pos " + raft.transform.position + " v " + raft.rigidbody.velocity + " owner " + raft.IsOwner + " kin " + raft.rigidbody.isKinematic); }
+            System.Console.WriteLine("pos " + raft.transform.position + " " + raft.rigidbody.velocity);
+            Assert.True(raft.Buoyancy.Floating);
+            Vector3 start = raft.transform.position;
+            foreach (var c in raft.GetComponentsInChildren<Component>(true)) if (c is Collider || c is Rigidbody || c is CharacterController) System.Console.WriteLine("comp " + c.gameObject.name + " " + c.GetType().Name + " parent " + c.transform.parent?.name);
+
+            var paddle = PlayerTests.Item<Interactive_PADDLE>("Paddle", InteractiveType.TOOLS_PADDLE);
+            Assert.True(player.Holder.Pickup(paddle, false));
+            EngineLoop.Step();
+            player.Movement.grounded = true;
+            Assert.True(raft.InteractWithObject(player, paddle));
+            Assert.Same(player, raft.VehicleMovement.Operator);
+            for (int i = 0; i < 180; i++) { Input.Press(KeyCode.W); EngineLoop.Step(); if (i % 30 == 0) System.Console.WriteLine("pos " + raft.transform.position + " thr " + raft.VehicleMovement.Throttle + " fl " + raft.Buoyancy.Floating + " " + raft.transform.forward); }
+            Assert.True(Vector3.Dot(raft.transform.position - start, raft.transform.forward) > 1);
+        }
+    }
+}
