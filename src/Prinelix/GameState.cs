@@ -25,8 +25,10 @@ namespace Prinelix
         WORLDCREATION = NewGame,
         Loaded = NewGame,
 
-        /// <summary>A survival game going on from its save: the world is loaded from the save.</summary>
+        /// <summary>A survival game going on from its save: the world is loaded from the save. The intro's end
+        /// loads the next scene in this state, so the players wake at the raft.</summary>
         ContinueGame = 3,
+        LoadingNextScene = ContinueGame,
         GameSurvival = ContinueGame,
         LoadGame = ContinueGame,
         PLAYING = ContinueGame,
@@ -47,9 +49,6 @@ namespace Prinelix
         /// <summary>A game scene is loading.</summary>
         LOADING_GAME = 6,
         PRE_GAME = LOADING_GAME,
-
-        /// <summary>The intro has ended and the next scene is loading.</summary>
-        LoadingNextScene = 8,
 
         /// <summary>The intro cutscene plays.</summary>
         Intro = 9,

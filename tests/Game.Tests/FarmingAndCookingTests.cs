@@ -97,7 +97,8 @@ namespace Game.Tests
             EngineLoop.Step(60 * 2);
             Assert.Equal(2, System.Linq.Enumerable.Count(Potatoes()));
         }
-            [Fact]
+
+        [Fact]
         public void RawMeatOnABurningCampfireCooksAndTheCookGainsExperience()
         {
             var player = PlayerTests.NewPlayer();

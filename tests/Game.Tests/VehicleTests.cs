@@ -54,12 +54,11 @@ namespace Game.Tests
             Host.SceneWiring.Set(paddling, "_engineForce", 200f);
             foreach (Component c in prefab.GetComponentsInChildren<Component>()) Host.SceneWiring.Wire(c, 0);
             var raft = Object.Instantiate(prefab, new Vector3(20, 0, 0), Quaternion.identity).GetComponent<InteractiveObject_LIFERAFT>();
+            // A calm sea: no current carries the raft, it settles where it was put.
             raft.Buoyancy.EnableWind(false);
-            for (int i = 0; i < 240; i++) { EngineLoop.Step(); if (i % 20 == 0) System.Console.WriteLine("pos " + raft.transform.position + " v " + raft.rigidbody.velocity + " owner " + raft.IsOwner + " kin " + raft.rigidbody.isKinematic); }
-            System.Console.WriteLine("pos " + raft.transform.position + " " + raft.rigidbody.velocity);
+            EngineLoop.Step(240);
             Assert.True(raft.Buoyancy.Floating);
             Vector3 start = raft.transform.position;
-            foreach (var c in raft.GetComponentsInChildren<Component>(true)) if (c is Collider || c is Rigidbody || c is CharacterController) System.Console.WriteLine("comp " + c.gameObject.name + " " + c.GetType().Name + " parent " + c.transform.parent?.name);
 
             var paddle = PlayerTests.Item<Interactive_PADDLE>("Paddle", InteractiveType.TOOLS_PADDLE);
             Assert.True(player.Holder.Pickup(paddle, false));
@@ -67,8 +66,9 @@ namespace Game.Tests
             player.Movement.grounded = true;
             Assert.True(raft.InteractWithObject(player, paddle));
             Assert.Same(player, raft.VehicleMovement.Operator);
-            for (int i = 0; i < 180; i++) { Input.Press(KeyCode.W); EngineLoop.Step(); if (i % 30 == 0) System.Console.WriteLine("pos " + raft.transform.position + " thr " + raft.VehicleMovement.Throttle + " fl " + raft.Buoyancy.Floating + " " + raft.transform.forward); }
-            Assert.True(Vector3.Dot(raft.transform.position - start, raft.transform.forward) > 1);
+            for (int i = 0; i < 180; i++) { Input.Press(KeyCode.W); EngineLoop.Step(); }
+            // Held forward, the strokes push it metres ahead.
+            Assert.True(Vector3.Dot(raft.transform.position - start, raft.transform.forward) > 2);
         }
     }
 }
