@@ -42,42 +42,18 @@ namespace Game.Tests
             World.CreateWorld();
             World.SaveWorld(r => { });
             Host.SceneWiring.Create("UserInterface", null, typeof(PersistentUserInterfaceProvider));
-            BuildWorld().CreateWorld();
+            WorldTests.BuildWorld().CreateWorld();
             BoltLauncher.StartSinglePlayer();
             Host.PlayerPrefabs.Register();
             EngineLoop.Step();
             PlayerRegistry.CreateLocalPlayers();
             EngineLoop.Step(60);
-            // Players of an earlier test's run, destroyed by EngineLoop.Reset, get linked again when the next session starts
-            // (left for the player's owner, see the report); a fresh program has none.
+            // Players of an earlier test, destroyed by EngineLoop.Reset, can be linked again when the next session starts;
+            // a fresh program has none.
             foreach (IPlayer stale in PlayerRegistry.AllPlayers.Where(p => (Object)p == null).ToList())
                 PlayerRegistry.Unlink(stale);
             return (Player)PlayerRegistry.LocalPlayer;
         }
-
-        /// <summary>Scene 3's world as the scene file holds it: StrandedWorld with its 49 zones and the no man's land zone.</summary>
-        static StrandedWorld BuildWorld()
-        {
-            var root = new GameObject("World");
-            var world = root.AddComponent<StrandedWorld>();
-            var zones = new Zone[StrandedWorld.WORLD_ZONES_SQUARED + 1];
-            for (int i = 0; i < zones.Length; i++)
-            {
-                var z = new GameObject(i < StrandedWorld.WORLD_ZONES_SQUARED ? "Zone " + i : "NmlZone");
-                z.transform.SetParent(root.transform, false);
-                zones[i] = z.AddComponent<Zone>();
-            }
-            Set(world, "_zones", zones[..StrandedWorld.WORLD_ZONES_SQUARED]);
-            Set(world, "_nmlZone", zones[^1]);
-            Set(world, "_zonePrefab", zones[^1]);
-            Host.SceneWiring.Wire(world, 0);
-            Host.SceneWiring.Wire(root.AddComponent<GameTime>(), 0);
-            Host.SceneWiring.Wire(root.AddComponent<GameCalendar>(), 0);
-            return world;
-        }
-
-        static void Set(object target, string field, object value) =>
-            target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
 
         static object Get(object target, string field) =>
             target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine: GameObject, the holder of components in the Transform hierarchy.
-// It is partial so that the engine helper can add CreatePrimitive (it needs the mesh and collider stand-ins).
+// It is partial so that the engine stand-in's rendering part can add CreatePrimitive (it needs the mesh and collider stand-ins).
 using System;
 using System.Collections.Generic;
 using System.Linq;

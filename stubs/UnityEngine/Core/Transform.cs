@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine: Transform, the hierarchy with local and world position, rotation and scale.
-// RectTransform hook: a subclass of Transform (the ui helper's RectTransform) derives from this class and keeps the
+// RectTransform hook: a subclass of Transform (the UI stand-in's RectTransform) derives from this class and keeps the
 // parameterless constructor; `new GameObject(name, typeof(RectTransform))` or `go.AddComponent<RectTransform>()` swaps the
 // object's Transform for an instance of the subclass (GameObject.ReplaceTransform), keeping parent, children and local values.
 using System;
