@@ -1,6 +1,8 @@
 // Job of the cartographer menu: it loads the saved world and shows its 49 maps on the world map.
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using Prinelix.AccountServices;
 using Prinelix;
 using Prinelix.Terrain;
 using Prinelix.UI;
@@ -22,12 +24,14 @@ namespace Game.Tests
             CartographerMenuPresenter cartographer = null;
             EngineLoop.Build(() =>
             {
-                Host.SceneWiring.Create("Managers", null, typeof(Prinelix.AccountServices.ModFolderContentProvider), typeof(Prinelix.Language.SceneLocalization), typeof(Fader));
+                Host.SceneWiring.Create("Managers", null, typeof(ModFolderContentProvider), typeof(Prinelix.Language.SceneLocalization), typeof(Fader));
                 Host.SceneWiring.Create("UserInterface", null, typeof(PersistentUserInterfaceProvider));
                 cartographer = Host.SceneWiring.Create("Cartographer", null, typeof(CartographerMenuPresenter)).GetComponent<CartographerMenuPresenter>();
                 var container = Object.FindObjectOfType<UCartographerMenuViewAdapter>().MapSlotsContainer;
                 Host.SceneWiring.Add<ZoomComponent>(container.transform.parent.gameObject);
             });
+            // The user content provider is read once, when first used: this run's one.
+            typeof(GUserContentProvider).GetField("m_provider", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, ModFolderContentProvider.Instance);
             EngineLoop.Step();
             cartographer.CreateRandomWorld();
 
