@@ -36,12 +36,6 @@ namespace Game.Tests
             base.Dispose();
         }
 
-        static void Set(object o, string name, object value)
-        {
-            for (System.Type t = o.GetType(); t != null; t = t.BaseType)
-                if (t.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly) is System.Reflection.FieldInfo f) { f.SetValue(o, value); return; }
-        }
-
         void Carry(params InteractiveType[] types)
         {
             foreach (var type in types)

@@ -30,13 +30,6 @@ namespace Game.Tests
             base.Dispose();
         }
 
-        static void Set(object o, string name, object value)
-        {
-            for (System.Type t = o.GetType(); t != null; t = t.BaseType)
-                if (t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly) is FieldInfo f) { f.SetValue(o, value); return; }
-            throw new System.MissingFieldException(name);
-        }
-
         static IEnumerable<InteractiveObject_FOOD> Potatoes() =>
             System.Linq.Enumerable.Where(Object.FindObjectsOfType<InteractiveObject_FOOD>(), f => f.CraftingType.InteractiveType == InteractiveType.FOOD_POTATO);
 

@@ -28,13 +28,6 @@ namespace Game.Tests
             base.Dispose();
         }
 
-        static void Set(object o, string name, object value)
-        {
-            for (System.Type t = o.GetType(); t != null; t = t.BaseType)
-                if (t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly) is FieldInfo f) { f.SetValue(o, value); return; }
-            throw new System.MissingFieldException(name);
-        }
-
         [Fact]
         public void ACastBobberHooksAFishThatIsReeledInToTheInventory()
         {

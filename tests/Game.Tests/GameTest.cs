@@ -1,6 +1,7 @@
 // Test helper: each test starts from an empty engine, with its own data folder.
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -28,6 +29,14 @@ namespace Game.Tests
             Environment.SetEnvironmentVariable("GAME_LOG", "0");
             Debug.writeToConsole = false;
             EngineLoop.Reset();
+        }
+
+        /// <summary>Sets a field as the scene file would (private ones too, declared on the type or a base).</summary>
+        protected static void Set(object target, string field, object value)
+        {
+            for (Type t = target.GetType(); t != null; t = t.BaseType)
+                if (t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly) is FieldInfo f) { f.SetValue(target, value); return; }
+            throw new MissingFieldException(field);
         }
 
         public virtual void Dispose()

@@ -48,16 +48,6 @@ namespace Game.Tests
         static object Get(object target, string field) =>
             target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
 
-        static void Set(object target, string field, object value)
-        {
-            for (System.Type t = target.GetType(); t != null; t = t.BaseType)
-            {
-                FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (f != null) { f.SetValue(target, value); return; }
-            }
-            throw new System.MissingFieldException(target.GetType().Name, field);
-        }
-
         /// <summary>A new single player game: the world is created and saved as the cartographer does, then the scene's
         /// StrandedWorld generates it around the player, who stands at the origin.</summary>
         internal static StrandedWorld NewGameWorld(List<string> log, out Player player, System.Action<StrandedWorld> scene = null)
