@@ -39,13 +39,7 @@ namespace Game.Tests
             var player = PlayerTests.NewPlayer();
             Host.SceneWiring.Create("Multiplayer", null, typeof(MultiplayerMng));
             // The farming data of the scene: a potato plant that bears a fruit every 2 game hours.
-            GameObject fruit = EngineLoop.CreatePrefab("Potato");
-            var food = fruit.AddComponent<InteractiveObject_FOOD>();
-            Host.SceneWiring.Wire(food, 0);
-            Set(food, "_canPickup", true);
-            Set(food, "_craftingType", new CraftingType(AttributeType.None, InteractiveType.FOOD_POTATO));
-            food.PrefabId = FruitId;
-            Prefabs.PrefabReferences.Add(new PrefabReference { Id = FruitId, Path = "Prefabs/StrandedObjects/Food/Potato", Prefab = food });
+            var food = PlayerTests.ItemPrefab<InteractiveObject_FOOD>("Potato", InteractiveType.FOOD_POTATO, FruitId, "Prefabs/StrandedObjects/Food/Potato");
             GameObject plantPrefab = EngineLoop.CreatePrefab("PotatoPlant");
             var plant = plantPrefab.AddComponent<Plant>();
             Host.SceneWiring.Wire(plant, 0);

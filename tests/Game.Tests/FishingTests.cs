@@ -34,13 +34,7 @@ namespace Game.Tests
             var player = PlayerTests.NewPlayer();
             Host.SceneWiring.Create("Multiplayer", null, typeof(MultiplayerMng));
             // The fish item the catch makes.
-            GameObject item = EngineLoop.CreatePrefab("Fish");
-            var fishItem = item.AddComponent<Interactive_FISH>();
-            Host.SceneWiring.Wire(fishItem, 0);
-            Set(fishItem, "_canPickup", true);
-            Set(fishItem, "_craftingType", new CraftingType(AttributeType.None, InteractiveType.ANIMALS_FISH));
-            fishItem.PrefabId = FishId;
-            Prefabs.PrefabReferences.Add(new PrefabReference { Id = FishId, Path = "Prefabs/StrandedObjects/Animals/Fish", Prefab = fishItem });
+            var fishItem = PlayerTests.ItemPrefab<Interactive_FISH>("Fish", InteractiveType.ANIMALS_FISH, FishId, "Prefabs/StrandedObjects/Animals/Fish");
 
             // The player stands still on the shore, out of the water; the bobber lands on a flat surface 1 m below.
             var ground = new GameObject("Ground") { layer = Layers.TERRAIN };

@@ -5,6 +5,7 @@ using Photon.Bolt;
 using Prinelix;
 using Prinelix.Crafting;
 using Prinelix.Events;
+using Prinelix.Serialization;
 using Prinelix.UI;
 using UnityEngine;
 using Xunit;
@@ -63,6 +64,18 @@ namespace Game.Tests
         }
 
         /// <summary>An object of the world that can be picked up, of that crafting type.</summary>
+        /// <summary>A pickupable item prefab in the game's prefab registry under its numeric id, as the prefab list holds it.</summary>
+        internal static T ItemPrefab<T>(string name, InteractiveType type, uint id, string path) where T : InteractiveObject
+        {
+            var item = EngineLoop.CreatePrefab(name).AddComponent<T>();
+            Host.SceneWiring.Wire(item, 0);
+            Set(item, "_canPickup", true);
+            Set(item, "_craftingType", new CraftingType(AttributeType.None, type));
+            item.PrefabId = id;
+            Prefabs.PrefabReferences.Add(new PrefabReference { Id = id, Path = path, Prefab = item });
+            return item;
+        }
+
         internal static T Item<T>(string name, InteractiveType type) where T : InteractiveObject
         {
             GameObject go = null;
