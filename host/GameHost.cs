@@ -5,6 +5,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Prinelix.Developer;
 using Prinelix.UI;
+using Renmelia;
 using UnityEngine;
 using Object = UnityEngine.Object;
 using UnityEngine.SceneManagement;
@@ -83,7 +84,12 @@ namespace Host
         }
 
         /// <summary>A fade or a level load is going on: what the user typed has not had its full effect yet.</summary>
-        static bool Busy() => Prinelix.Singleton<Fader>.Instance != null && Prinelix.Singleton<Fader>.Instance.IsFading || LevelLoader.IsLoading() || Loading();
+        static bool Busy() => Prinelix.Singleton<Fader>.Instance != null && Prinelix.Singleton<Fader>.Instance.IsFading || LevelLoader.IsLoading() || Loading() || Connecting();
+
+        /// <summary>A single player game that was started waits for its local session (after an earlier game, the game
+        /// first shuts the old one down and waits 3 s).</summary>
+        static bool Connecting() => !Prinelix.Game.Mode.IsMultiplayer() && (Prinelix.Game.State == Prinelix.GameState.NewGame
+            || Prinelix.Game.State.IsGame()) && !Photon.Bolt.BoltNetwork.IsRunning;
 
         /// <summary>The level loader's sequence runs on (a new game's load goes on past IsLoading, to its day banner and fade in).</summary>
         static bool Loading() => ((MEC.CoroutineHandle)LoadSequence.GetValue(LevelLoader.Instance)).IsRunning;

@@ -276,6 +276,12 @@ namespace Photon.Bolt
 
         /// <summary>The state as the interface the caller names; it exists from the first ask, as the entity's scripts may read it before the entity is attached.</summary>
         public TState GetState<TState>() => (TState)(object)(_state ??= new GeneratedState());
+
+        /// <summary>An entity destroyed without BoltNetwork.Destroy (its scene unloading) is detached too.</summary>
+        private void OnDestroy()
+        {
+            if (IsAttached) BoltRuntime.Detach(this);
+        }
     }
 
     /// <summary>Base of the scripts that live on an entity.</summary>

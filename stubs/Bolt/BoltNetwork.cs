@@ -124,7 +124,10 @@ namespace Photon.Bolt
         internal static void Shutdown()
         {
             if (Mode == BoltMode.None) return;
-            if (Running)
+            // An immediate shutdown has stopped the run before its listeners hear of it.
+            bool wasRunning = Running;
+            Running = false;
+            if (wasRunning)
             {
                 Raise(l => l.BoltShutdownBegin(done => done?.Invoke(), UdpConnectionDisconnectReason.Disconnected));
             }

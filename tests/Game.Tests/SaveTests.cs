@@ -1,4 +1,4 @@
-// Jobs of saving: SaveManager writes the running game into the current save slot and reads it back; the change-save-slot
+// Jobs of saving: the console's dev.save (SaveManager) writes the running game into the current save slot and reads it back; the change-save-slot
 // menu lists the slots and picks one; a saveable prefab comes back from its data as the same object; a damaged or missing
 // save file takes the game's own error path.
 using System.Collections.Generic;
@@ -76,7 +76,9 @@ namespace Game.Tests
             player.transform.position = new Vector3(10.5f, 2f, -33.25f);
             _errors.Clear();
 
-            SaveManager.Save(Mode);
+            // The developer console's dev.save, as the start types it.
+            Host.SceneWiring.Create("Managers", null, typeof(Prinelix.Developer.DeveloperConsole))
+                .GetComponent<Prinelix.Developer.DeveloperConsole>().Execute("dev.save");
 
             Assert.True(File.Exists(SlotFile(0)));
             Assert.True(SaveManager.ValidateSaveFile(Mode));

@@ -99,6 +99,8 @@ namespace Prinelix.Developer
                 DeveloperConsoleCommands.ToggleGodMode, "", hidden: true);
             AddCommand("dev.invincible", "",
                 DeveloperConsoleCommands.ToggleInvincibility, "", hidden: true);
+            AddCommand("dev.save", "",
+                DeveloperConsoleCommands.Save, "");
             AddCommand("dev.die", "",
                 DeveloperConsoleCommands.Die, parameters: "[bool [i]enabled[/i]]");
             AddCommand("dev.time", "",
