@@ -12,12 +12,9 @@ namespace Game.Tests
     public class CraftingTests : GameTest
     {
         readonly Player _player;
-        readonly Application.LogCallback _log;
 
-        public CraftingTests(Xunit.Abstractions.ITestOutputHelper output)
+        public CraftingTests(Xunit.Abstractions.ITestOutputHelper output) : base(output)
         {
-            _log = (c, st, t) => { if (t == LogType.Exception || t == LogType.Error) output.WriteLine(c + " @ " + st.Split('\n')[0]); };
-            Application.logMessageReceived += _log;
             Host.SceneWiring.Create("Multiplayer", null, typeof(MultiplayerMng));
             // The crude axe that the combination of the game's data makes.
             GameObject axe = EngineLoop.CreatePrefab("AXE_CRUDE");
@@ -32,7 +29,6 @@ namespace Game.Tests
 
         public override void Dispose()
         {
-            Application.logMessageReceived -= _log;
             base.Dispose();
         }
 

@@ -14,17 +14,13 @@ namespace Game.Tests
     {
         const uint FruitId = 0x7A7A0001;
         readonly int _timeScale = GameTime.TIME_SCALE;
-        readonly Application.LogCallback _log;
 
-        public FarmingAndCookingTests(Xunit.Abstractions.ITestOutputHelper output)
+        public FarmingAndCookingTests(Xunit.Abstractions.ITestOutputHelper output) : base(output)
         {
-            _log = (c, st, t) => { if (t == LogType.Exception || t == LogType.Error) output.WriteLine(c + " @ " + st.Split('\n')[0]); };
-            Application.logMessageReceived += _log;
         }
 
         public override void Dispose()
         {
-            Application.logMessageReceived -= _log;
             GameTime.TIME_SCALE = _timeScale;
             ((List<PrefabReference>)Prefabs.PrefabReferences).RemoveAll(r => r.Id == FruitId);
             base.Dispose();

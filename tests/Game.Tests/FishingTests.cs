@@ -13,17 +13,13 @@ namespace Game.Tests
     public class FishingTests : GameTest
     {
         const uint FishId = 0x7A7A0011;
-        readonly Application.LogCallback _log;
 
-        public FishingTests(Xunit.Abstractions.ITestOutputHelper output)
+        public FishingTests(Xunit.Abstractions.ITestOutputHelper output) : base(output)
         {
-            _log = (c, st, t) => { if (t == LogType.Exception || t == LogType.Error) output.WriteLine(c + " @ " + st.Split('\n')[0]); };
-            Application.logMessageReceived += _log;
         }
 
         public override void Dispose()
         {
-            Application.logMessageReceived -= _log;
             ((List<PrefabReference>)Prefabs.PrefabReferences).RemoveAll(r => r.Id == FishId);
             base.Dispose();
         }

@@ -12,6 +12,7 @@ namespace Game.Tests
     public abstract class GameTest : IDisposable
     {
         protected readonly string DataPath;
+        readonly Application.LogCallback _log;
 
         static GameTest()
         {
@@ -31,6 +32,13 @@ namespace Game.Tests
             EngineLoop.Reset();
         }
 
+        /// <summary>Also writes the game's errors and exceptions to the test's output.</summary>
+        protected GameTest(Xunit.Abstractions.ITestOutputHelper output) : this()
+        {
+            _log = (c, st, t) => { if (t == LogType.Exception || t == LogType.Error) output.WriteLine(c + " @ " + st.Split('\n')[0]); };
+            Application.logMessageReceived += _log;
+        }
+
         /// <summary>Sets a field as the scene file would (private ones too, declared on the type or a base).</summary>
         protected static void Set(object target, string field, object value)
         {
@@ -41,6 +49,7 @@ namespace Game.Tests
 
         public virtual void Dispose()
         {
+            Application.logMessageReceived -= _log;
             EngineLoop.Reset();
             try { Directory.Delete(DataPath, true); } catch (IOException) { }
         }

@@ -16,19 +16,12 @@ namespace Game.Tests
     {
         readonly int _timeScale = GameTime.TIME_SCALE;
 
-        readonly Xunit.Abstractions.ITestOutputHelper _out;
-        readonly Application.LogCallback _log;
-
-        public PlayerTests(Xunit.Abstractions.ITestOutputHelper o)
+        public PlayerTests(Xunit.Abstractions.ITestOutputHelper output) : base(output)
         {
-            _out = o;
-            _log = (c, st, t) => { if (t == LogType.Exception || t == LogType.Error) _out.WriteLine(c + " @ " + st.Split('\n')[0]); };
-            Application.logMessageReceived += _log;
         }
 
         public override void Dispose()
         {
-            Application.logMessageReceived -= _log;
             GameTime.TIME_SCALE = _timeScale;
             base.Dispose();
         }

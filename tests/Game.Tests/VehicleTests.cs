@@ -8,18 +8,8 @@ namespace Game.Tests
 {
     public class VehicleTests : GameTest
     {
-        readonly Application.LogCallback _log;
-
-        public VehicleTests(Xunit.Abstractions.ITestOutputHelper output)
+        public VehicleTests(Xunit.Abstractions.ITestOutputHelper output) : base(output)
         {
-            _log = (c, st, t) => { if (t == LogType.Exception || t == LogType.Error) output.WriteLine(c + " @ " + st.Split('\n')[0]); };
-            Application.logMessageReceived += _log;
-        }
-
-        public override void Dispose()
-        {
-            Application.logMessageReceived -= _log;
-            base.Dispose();
         }
 
         // A life raft floating at rest on a calm sea; extra parts (a sail...) are added to its prefab by setUp.
