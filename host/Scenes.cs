@@ -63,6 +63,7 @@ namespace Host
         {
             Prefab(Photon.Bolt.BoltPrefabs.Peer, typeof(Renmelia.Peer));
             PlayerPrefabs.Register();
+            WorldPrefabs.Register();
         }
 
         static void Prefab(Photon.Bolt.PrefabId id, params Type[] components)

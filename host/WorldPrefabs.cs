@@ -1,0 +1,35 @@
+// The start: the world's objects (items, tools, food, plants, buildings, animals, the raft and the crates) as their prefab
+// files hold them, each at its path under Prefabs/StrandedObjects/ and listed with its id in Resources/Prefabs/Prefabs.json.
+using System;
+using System.Linq;
+using UnityEngine;
+
+namespace Host
+{
+    public static partial class WorldPrefabs
+    {
+        /// <summary>Registers every world prefab where Prefabs.LoadPrefabs loads it from (Resources, at its listed path).</summary>
+        public static void Register()
+        {
+            Items();
+            Objects();
+        }
+
+        /// <summary>The items a player picks up, crafts, eats, plants and cooks.</summary>
+        static partial void Items();
+
+        /// <summary>The raft and its gear, the crates, the fishing gear, the animals and the trees.</summary>
+        static partial void Objects();
+
+        /// <summary>A prefab of these components on one object (the first one the saveable prefab), its references set as
+        /// the prefab file holds them, with the id that Prefabs.json lists for its path, registered at that path.</summary>
+        public static T Listed<T>(string path, uint id, params Type[] more) where T : SaveablePrefab
+        {
+            GameObject go = PlayerPrefabs.Prefab(path.Substring(path.LastIndexOf('/') + 1), new[] { typeof(T) }.Concat(more).ToArray());
+            T prefab = go.GetComponent<T>();
+            prefab.PrefabId = id;
+            Resources.Register(path, prefab);
+            return prefab;
+        }
+    }
+}
