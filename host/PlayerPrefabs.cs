@@ -1,9 +1,11 @@
 // The start: the player's prefabs (Player, PlayerCamera, PlayerUI) as the prefab files hold them, put where the game loads them from.
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 using Photon.Bolt;
 using Prinelix;
 using Prinelix.Crafting;
+using Prinelix.UI;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
@@ -11,6 +13,13 @@ namespace Host
 {
     public static class PlayerPrefabs
     {
+        /// <summary>How the prefab files nest the player's screen: the storage menu on the canvas; the speech bubble hidden.</summary>
+        static PlayerPrefabs()
+        {
+            SceneWiring.Place(typeof(PlayerUI), "_canvas", "_storagePresenter");
+            SceneWiring.Closed(typeof(PlayerSpeechViewAdapter), "_canvasGroup");
+        }
+
         /// <summary>Makes the prefabs that PlayerRegistry.CreateLocalPlayers instantiates: the player and its camera through
         /// Bolt's prefab database with the ragdolls, the HUD and the peerless copies through Resources.</summary>
         public static void Register()
@@ -48,11 +57,34 @@ namespace Host
             PrefabDatabase.Instance.Prefabs[BoltPrefabs.PlayerCamera.Value] = camera;
             Resources.Register("Prefabs/Player/PlayerCamera", camera);
 
-            Resources.Register("Prefabs/Player/PlayerUI", Prefab("PlayerUI", typeof(PlayerUI)));
+            Resources.Register("Prefabs/Player/PlayerUI", PlayerUI());
+            // The speech bubble the owner puts on its canvas (SetSpeechUI), shown by its canvas group.
+            GameObject speech = Prefab("PlayerSpeechView", typeof(PlayerSpeechViewAdapter));
+            Set(p, "PlayerSpeechControllerView", new UiThing { Controller = player.GetComponentInChildren<PlayerSpeech>(true), ViewPrefab = speech.GetComponent<PlayerSpeechViewAdapter>() });
 
             // What a knocked-out player leaves in the world.
             PrefabDatabase.Instance.Prefabs[BoltPrefabs.Player_Ragdoll_Male.Value] = Prefab("Player_Ragdoll_Male", typeof(BoltEntity), typeof(InteractiveObject_PLAYER_RAGDOLL));
             PrefabDatabase.Instance.Prefabs[BoltPrefabs.Player_Ragdoll_Female.Value] = Prefab("Player_Ragdoll_Female", typeof(BoltEntity), typeof(InteractiveObject_PLAYER_RAGDOLL));
+        }
+
+        /// <summary>The HUD's controllers on the player's canvas, in PlayerUI's list (their views in place under them).</summary>
+        static readonly Type[] Hud = { typeof(HudPresenter), typeof(StaminaHUDPresenter), typeof(DayNotificationsPresenter), typeof(GeneralNotificationsPresenter),
+            typeof(SkillNotificationsPresenter), typeof(Prinelix.UI.Crafting.CrafterMenuPresenter) };
+
+        /// <summary>The player's screen: on its canvas the storage menu with the inventory menu (each refers to the other), the
+        /// HUD, the crafting menu and the hotkey bar (the keyboard's row of ten keys); PlayerUI's list holds the controllers.</summary>
+        static GameObject PlayerUI()
+        {
+            GameObject prefab = Prefab("PlayerUI", typeof(PlayerUI));
+            var ui = prefab.GetComponent<PlayerUI>();
+            var things = SceneWiring.Get<List<UiThing>>(ui, "_controllerViews");
+            var inventory = SceneWiring.Get<InventoryMenuPresenter>(ui.StoragePresenter, "_inventoryMenuPresenter");
+            things.Add(new UiThing { Controller = SceneWiring.Get<InventoryRadialMenuPresenter>(inventory, "_radialPresenter") });
+            foreach (Type t in Hud) things.Add(new UiThing { Controller = (ControllerBase)SceneWiring.Create(t.Name, ui.Canvas.transform, t).GetComponent(t) });
+            var layout = ScriptableObject.CreateInstance<KeyboardHotkeyLayout>();
+            Set(layout, "_elements", 10);
+            Set(SceneWiring.Create("HotkeyView", ui.Canvas.transform, typeof(UHotkeyView)).GetComponent<UHotkeyView>(), "_layout", layout);
+            return prefab;
         }
 
         /// <summary>The skill assets of the player prefab: one threshold table per difficulty (levels 1-7 at 100 experience
@@ -86,7 +118,11 @@ namespace Host
         }
 
         const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
-        static void Set(object target, string field, object value) => target.GetType().GetField(field, Private).SetValue(target, value);
+        static void Set(object target, string field, object value)
+        {
+            for (Type t = target.GetType(); t != null; t = t.BaseType)
+                if (t.GetField(field, Private | BindingFlags.DeclaredOnly) is FieldInfo f) { f.SetValue(target, value); return; }
+        }
         static void Call(object target, string method) => target.GetType().GetMethod(method, Private).Invoke(target, null);
 
         /// <summary>A prefab of these components on one object, its references set as the prefab file holds them.</summary>

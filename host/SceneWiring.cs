@@ -47,7 +47,7 @@ namespace Host
             for (Type t = component.GetType(); t != null && !EngineType(t); t = t.BaseType)
                 if (t.IsGenericType)
                     foreach (Type a in t.GetGenericArguments())
-                        if (typeof(Component).IsAssignableFrom(a) && !a.IsAbstract && component.GetComponent(a) == null)
+                        if (typeof(Component).IsAssignableFrom(a) && EngineType(a) && !a.IsAbstract && component.GetComponent(a) == null)
                             component.gameObject.AddComponent(a);
             WireFields(component, component.transform, depth);
             // The placed objects stand in the order Place names them (the first button of a group is the one selected first).
@@ -179,11 +179,14 @@ namespace Host
             // An engine value the inspector holds (a gradient, a curve): a blank one.
             if (EngineType(type) && type.IsClass && !typeof(Object).IsAssignableFrom(type) && !typeof(Delegate).IsAssignableFrom(type)
                 && type.GetConstructor(Type.EmptyTypes) != null) return Activator.CreateInstance(type);
+            // A view's transform (a plain class the scene file holds without a constructor): a child named after the field.
+            if (type == typeof(Prinelix.UI.TransformViewAdapter)) return new Prinelix.UI.TransformViewAdapter(Child(owner, name, owner is RectTransform));
             Type concrete = ConcreteOf(type);
             if (concrete == null) return null;
-            if (Shared(concrete))
+            // One in the scene, or in the prefab being built (which the scene's search does not see).
+            if (Shared(concrete) && !name.EndsWith("Prefab"))
             {
-                var existing = Object.FindObjectOfType(concrete, true);
+                var existing = Object.FindObjectOfType(concrete, true) ?? owner.root.GetComponentInChildren(concrete, true);
                 if (existing != null) return existing;
             }
             if (!typeof(Component).IsAssignableFrom(concrete))

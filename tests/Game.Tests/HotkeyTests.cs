@@ -1,6 +1,5 @@
 // Job of the hotkeys (HotkeyController with its view on the player's canvas): a long press puts the held object on a
 // number key; a short press of that key takes it into the hands again.
-using System.Reflection;
 using Prinelix;
 using Prinelix.Crafting;
 using Prinelix.UI;
@@ -17,13 +16,7 @@ namespace Game.Tests
         [InlineData(1, true)]
         public void ALongPressAssignsTheHeldObjectAndAShortPressTakesItBack(int toolbelt, bool assigned)
         {
-            // The view's layout asset: the keyboard's row of ten keys.
-            var player = HudTests.NewPlayer(ui =>
-            {
-                var layout = ScriptableObject.CreateInstance<KeyboardHotkeyLayout>();
-                typeof(HotkeyLayout).GetField("_elements", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(layout, 10);
-                typeof(UHotkeyView).GetField("_layout", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(ui.Canvas.GetComponentInChildren<UHotkeyView>(true), layout);
-            }, typeof(UHotkeyView));
+            var player = HudTests.NewPlayer();
             var rock = PlayerTests.Item<InteractiveObject>("Rock", InteractiveType.CRAFTING_ROCK);
             var stick = PlayerTests.Item<InteractiveObject>("Stick", InteractiveType.CRAFTING_STICK);
             Assert.True(player.Holder.Pickup(rock, false));

@@ -1,12 +1,10 @@
 // Jobs of the HUD on the player's canvas: the crosshair, the stamina bar, and the day, general and skill notifications.
-using System.Collections.Generic;
 using System.Reflection;
 using Photon.Bolt;
 using Prinelix;
 using Prinelix.Events;
 using Prinelix.UI;
 using UnityEngine;
-using Object = UnityEngine.Object;
 using Xunit;
 
 namespace Game.Tests
@@ -21,11 +19,8 @@ namespace Game.Tests
             throw new System.MissingFieldException(name);
         }
 
-        /// <summary>A single-player game's player (as PlayerTests.NewPlayer makes it), its UI prefab's canvas holding these
-        /// controllers with their views, as the PlayerUI prefab holds them.</summary>
-        internal static Player NewPlayer(params System.Type[] controllers) => NewPlayer(null, controllers);
-
-        internal static Player NewPlayer(System.Action<PlayerUI> prefab, params System.Type[] controllers)
+        /// <summary>A single-player game's player (as PlayerTests.NewPlayer makes it), with the start's PlayerUI prefab.</summary>
+        internal static Player NewPlayer()
         {
             Prinelix.Game.Mode = GameMode.Singleplayer;
             Prinelix.Game.State = GameState.NewGame;
@@ -40,44 +35,10 @@ namespace Game.Tests
             Host.SceneWiring.Create("Ocean", null, typeof(Ceto.Ocean));
             Host.SceneWiring.Create("World", null, typeof(StrandedWorld), typeof(GameTime), typeof(GameCalendar));
             BoltLauncher.StartSinglePlayer();
-            Host.PlayerPrefabs.Register();
-            var ui = Resources.Load<PlayerUI>("Prefabs/Player/PlayerUI");
-            // The storage menu sits on the canvas, and the inventory menu refers to it (not to one of its own).
-            ui.StoragePresenter.transform.SetParent(ui.Canvas.transform, false);
-            var inventory = Field<InventoryMenuPresenter>(ui.StoragePresenter, "_inventoryMenuPresenter");
-            Object.DestroyImmediate(Field<StorageMenuPresenter>(inventory, "_storagePresenter").gameObject, true);
-            typeof(InventoryMenuPresenter).GetField("_storagePresenter", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(inventory, ui.StoragePresenter);
-            // The prefab's list of controllers (their views already in place): the inventory's radial menu and these.
-            var things = Field<List<UiThing>>(ui, "_controllerViews");
-            things.Add(new UiThing { Controller = Field<InventoryRadialMenuPresenter>(inventory, "_radialPresenter") });
-            foreach (var c in controllers)
-            {
-                var go = Host.SceneWiring.Create(c.Name, ui.Canvas.transform, c);
-                // The wiring gives a notifications presenter its notification presenter type as well: not in the prefab.
-                foreach (var extra in go.GetComponents<MonoBehaviour>()) if (extra.GetType() != c) Object.DestroyImmediate(extra, true);
-                if (go.GetComponent(c) is ControllerBase controller) things.Add(new UiThing { Controller = controller });
-            }
-            TransformViews(ui.gameObject);
-            prefab?.Invoke(ui);
             EngineLoop.Step();
             PlayerRegistry.CreateLocalPlayers();
             EngineLoop.Step();
             return (Player)PlayerRegistry.LocalPlayer;
-        }
-
-        /// <summary>The scene file's TransformViewAdapter fields (a plain class made without a constructor, which the start's
-        /// wiring leaves empty): each wraps a child of its owner named after the field.</summary>
-        internal static void TransformViews(GameObject root)
-        {
-            foreach (var c in root.GetComponentsInChildren<MonoBehaviour>(true))
-                for (System.Type t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-                    foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                        if (f.FieldType == typeof(TransformViewAdapter) && f.GetValue(c) == null)
-                        {
-                            var child = new GameObject(f.Name.TrimStart('_'));
-                            child.transform.SetParent(c.transform, false);
-                            f.SetValue(c, new TransformViewAdapter(child.transform));
-                        }
         }
 
         static T Hud<T>(Player player) where T : Component => player.PlayerUI.Canvas.GetComponentInChildren<T>();
@@ -88,8 +49,7 @@ namespace Game.Tests
         [Fact]
         public void TheHudShowsTheCrosshairTheStaminaBarAndTheNotifications()
         {
-            var player = NewPlayer(typeof(HudPresenter), typeof(StaminaHUDPresenter), typeof(DayNotificationsPresenter),
-                typeof(GeneralNotificationsPresenter), typeof(SkillNotificationsPresenter));
+            var player = NewPlayer();
             EngineLoop.Step(Second);
 
             // The crosshair, shown by the default options.
@@ -131,7 +91,7 @@ namespace Game.Tests
         [InlineData(NotificationPriority.High, true)]
         public void ANotificationOnScreenDropsAnImmediateOneAndYieldsToAHigherOne(NotificationPriority first, bool firstReturns)
         {
-            var player = NewPlayer(typeof(GeneralNotificationsPresenter));
+            var player = NewPlayer();
             EngineLoop.Step();
             var presenter = Hud<GeneralNotificationsPresenter>(player);
             LocalizedNotification Current() => Field<LocalizedNotification>(presenter, "_currentNotification");
