@@ -54,6 +54,12 @@ namespace Host
             Resources.Register("Prefabs/Player/Player", player);
 
             GameObject camera = Prefab("PlayerCamera", typeof(BoltEntity), typeof(PlayerCamera));
+            // The camera's post effects: the blur that the menus fade in (MainMenuEffectsController, over a profile with blur settings).
+            Camera lens = camera.GetComponent<PlayerCamera>().Camera;
+            var profile = ScriptableObject.CreateInstance<UnityEngine.Rendering.PostProcessing.PostProcessProfile>();
+            profile.settings.Add(ScriptableObject.CreateInstance<Prinelix.PostEffects.BlurSettings>());
+            Set(lens.GetComponent<Prinelix.PostEffects.PrinelixPfxLayer>() ?? lens.gameObject.AddComponent<Prinelix.PostEffects.PrinelixPfxLayer>(), "_profile", profile);
+            Set(lens.gameObject.AddComponent<Prinelix.PostEffects.MainMenuEffectsController>(), "_camera", lens);
             PrefabDatabase.Instance.Prefabs[BoltPrefabs.PlayerCamera.Value] = camera;
             Resources.Register("Prefabs/Player/PlayerCamera", camera);
 
@@ -69,7 +75,7 @@ namespace Host
 
         /// <summary>The HUD's controllers on the player's canvas, in PlayerUI's list (their views in place under them).</summary>
         static readonly Type[] Hud = { typeof(HudPresenter), typeof(StaminaHUDPresenter), typeof(DayNotificationsPresenter), typeof(GeneralNotificationsPresenter),
-            typeof(SkillNotificationsPresenter), typeof(Prinelix.UI.Crafting.CrafterMenuPresenter) };
+            typeof(SkillNotificationsPresenter), typeof(ChecklistNotificationsPresenter), typeof(Prinelix.UI.Crafting.CrafterMenuPresenter) };
 
         /// <summary>The player's screen: on its canvas the storage menu with the inventory menu (each refers to the other), the
         /// HUD, the crafting menu and the hotkey bar (the keyboard's row of ten keys); PlayerUI's list holds the controllers.</summary>

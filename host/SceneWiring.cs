@@ -66,7 +66,7 @@ namespace Host
         public static T Get<T>(Component component, string field) => (T)Field(component.GetType(), field).GetValue(component);
 
         /// <summary>Sets a [SerializeField] of a component to a value the scene holds (an array of objects, a number).</summary>
-        public static void Set(Component component, string field, object value) => Field(component.GetType(), field).SetValue(component, value);
+        public static void Set(object target, string field, object value) => Field(target.GetType(), field).SetValue(target, value);
 
         /// <summary>Where the scene file puts the objects of these fields of a component: under the object of its container
         /// field (a menu's buttons under its control group), not under the component's own object.</summary>

@@ -110,6 +110,9 @@ namespace Host
             // A prompt the host sees when a player asks to join: closed.
             SceneWiring.Closed(typeof(Renmelia.MultiplayerMng), "_permisionPrompt");
             SceneWiring.Closed(main, "_pauseMenuControlGroup", "_playSubMenu", "_playOnlineSubMenu", "_playOnlineHostSubMenu", "_lobbyCodeGroup");
+            // The game-over screen: its labels on its panel, hidden until a game ends.
+            SceneWiring.Place(typeof(UGameOverViewAdapter), "_gameOverPanel", "_causeOfDeathLabel", "_daysSurvivedLabel", "_permadeathLabel");
+            SceneWiring.Closed(typeof(UGameOverViewAdapter), "_gameOverPanel");
         }
 
         /// <summary>Scene 1: the main menu, its presenters and their views.</summary>
@@ -164,6 +167,51 @@ namespace Host
             SceneWiring.Set(world.GetComponent<StrandedWorld>(), "_zones", zones);
             // The sky's scattering table: a blank one of the size the sky reads (256 x 16).
             SceneWiring.Set(world.GetComponent<Atmosphere>(), "_inscatter", new Texture2D(256, 16) { name = "Inscatter" });
+            WorldScreens(parent);
+        }
+
+        /// <summary>The world scene's game-over screen, its tutorial's objectives (the tutorial is the scene callbacks') and
+        /// its managers.</summary>
+        static void WorldScreens(Transform parent)
+        {
+            GameOver(parent);
+            TutorialObjectives(parent != null ? parent.GetComponentInChildren<Tutorial>(true) : Object.FindObjectOfType<Tutorial>(true));
+            WorldManagers(parent);
+        }
+
+        /// <summary>The game-over screen: its presenter and view on a canvas of its own.</summary>
+        public static UGameOverViewAdapter GameOver(Transform parent) =>
+            SceneWiring.Create("GameOver", parent, typeof(Canvas), typeof(GameOverPresenter), typeof(UGameOverViewAdapter)).GetComponent<UGameOverViewAdapter>();
+
+        /// <summary>The tutorial's sequence in its plainest form: one checklist notification of one objective (id 0), shown
+        /// until the objective is done; the objective is the tutorial's last.</summary>
+        public static void TutorialObjectives(Tutorial tutorial)
+        {
+            var objective = new Objective(0);
+            SceneWiring.Set(objective, "_description", "TUTORIAL_OBJECTIVE_0");
+            var checklist = new ChecklistNotification(new Prinelix.UI.Notification());
+            checklist.SetObjectives(objective);
+            var node = new ChecklistNotificationSequenceNode();
+            SceneWiring.Set(node, "_notification", checklist);
+            SceneWiring.Set(tutorial, "_sequenceNodes", new System.Collections.Generic.List<SequenceNodeBase> { node });
+            SceneWiring.Set(tutorial, "_objectives", new System.Collections.Generic.List<ObjectiveBase> { objective });
+        }
+
+        /// <summary>The managers that the world's objects find in their scene (FindObjectOfType, Instance): weather, buoyancy, trees, impostors and levels of detail, fish inspection, zone sync, and farming with the plants
+        /// the world's prefabs register.</summary>
+        public static GameObject WorldManagers(Transform parent)
+        {
+            GameObject managers = null;
+            EngineLoop.Build(() =>
+            {
+                managers = SceneWiring.Create("WorldManagers", parent, typeof(AtmosphereStorm), typeof(BuoyancyManager), typeof(TreeManager),
+                    typeof(Prinelix.Rendering.DynamicImposterManager), typeof(Prinelix.Rendering.LodManager), typeof(PiscusInspectionManager), typeof(Renmelia.MultiplayerZoneSync));
+                var farming = SceneWiring.Add<FarmingManager>(managers);
+                SceneWiring.Set(farming, "_keys", new System.Collections.Generic.List<Prinelix.PlantType>(WorldPrefabs.Plants.Keys));
+                SceneWiring.Set(farming, "_values", new System.Collections.Generic.List<PlantData>(WorldPrefabs.Plants.Values));
+                ((ISerializationCallbackReceiver)farming).OnAfterDeserialize();
+            });
+            return managers;
         }
 
         static void BuildMapEditor()

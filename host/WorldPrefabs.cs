@@ -11,9 +11,14 @@ namespace Host
         /// <summary>Registers every world prefab where Prefabs.LoadPrefabs loads it from (Resources, at its listed path).</summary>
         public static void Register()
         {
+            Plants.Clear();
             Items();
             Objects();
         }
+
+        /// <summary>The world scene's farming data (FarmingManager): each plant's prefab, fruit and hours per fruit, put here
+        /// where the plant's prefab is made.</summary>
+        public static readonly System.Collections.Generic.Dictionary<Prinelix.PlantType, PlantData> Plants = new System.Collections.Generic.Dictionary<Prinelix.PlantType, PlantData>();
 
         /// <summary>The items a player picks up, crafts, eats, plants and cooks.</summary>
         static partial void Items();

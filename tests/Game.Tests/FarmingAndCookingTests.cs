@@ -42,14 +42,8 @@ namespace Game.Tests
             var stages = new GameObject[4];
             for (int i = 0; i < stages.Length; i++) { stages[i] = new GameObject("Stage" + i); stages[i].transform.SetParent(plantPrefab.transform, false); }
             Set(plant, "_plantStages", stages);
-            EngineLoop.Build(() =>
-            {
-                var manager = new GameObject("Farming").AddComponent<FarmingManager>();
-                Host.SceneWiring.Wire(manager, 0);
-                Set(manager, "_keys", new List<PlantType> { PlantType.Potato });
-                Set(manager, "_values", new List<PlantData> { new PlantData { HarvestTime = 2, PlantPrefab = plant, HarvestedPrefab = food } });
-                ((ISerializationCallbackReceiver)manager).OnAfterDeserialize();
-            });
+            Host.WorldPrefabs.Plants[PlantType.Potato] = new PlantData { HarvestTime = 2, PlantPrefab = plant, HarvestedPrefab = food };
+            Host.Scenes.WorldManagers(null);
             Farming_PLOT plot = null;
             EngineLoop.Build(() =>
             {

@@ -37,16 +37,15 @@ namespace Game.Tests
             return Object.FindObjectOfType<MainMenuPresenter>();
         }
 
-        /// <summary>A game going on (the main menu was left, game time runs) with the game over screen of the game scene.</summary>
+        /// <summary>A game going on (the main menu was left, game time runs) with the world scene's game-over screen.</summary>
         static UGameOverViewAdapter Playing()
         {
             MainMenu();
             Prinelix.Game.State = GameState.Playing;
             Time.timeScale = 1f;
-            GameObject go = null;
-            EngineLoop.Build(() => go = Host.SceneWiring.Create("GameOver", null, typeof(GameOverPresenter), typeof(UGameOverViewAdapter)));
+            var view = Host.Scenes.GameOver(null);
             EngineLoop.Step();
-            return go.GetComponent<UGameOverViewAdapter>();
+            return view;
         }
 
         static void Die() =>

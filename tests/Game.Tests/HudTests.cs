@@ -110,6 +110,25 @@ namespace Game.Tests
             EngineLoop.Step(3 * Second);
             Assert.Equal(firstReturns, ReferenceEquals(shown, Current()));
         }
+    
+
+        /// <summary>With the tutorial option on, the world's tutorial shows its first objective on the checklist; off, nothing.</summary>
+        [Theory]
+        [InlineData(Quality_OFF_ON.ON, true)]
+        [InlineData(Quality_OFF_ON.OFF, false)]
+        public void TheTutorialShowsItsFirstObjectiveWhileItsOptionIsOn(Quality_OFF_ON option, bool shown)
+        {
+            var player = NewPlayer();
+            Options.GeneralSettings.Tutorial = option;
+            try
+            {
+                Host.Scenes.TutorialObjectives(Host.SceneWiring.Create("Tutorial", null, typeof(Tutorial)).GetComponent<Tutorial>());
+                EngineLoop.Step(5 * Second);
+                var view = Field<NotificationViewAdapterBase>(Field<ChecklistController>(Hud<ChecklistNotificationsPresenter>(player), "_notificationPresenter"), "_view");
+                Assert.Equal(shown, view.Visible);
+                Assert.Equal(shown, System.Linq.Enumerable.Any(view.GetComponentsInChildren<TMPro.TextMeshProUGUI>(), t => t.text == "TUTORIAL_OBJECTIVE_0"));
+            }
+            finally { Options.GeneralSettings.Tutorial = Quality_OFF_ON.ON; }
+        }
     }
 }
-

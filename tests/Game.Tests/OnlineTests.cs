@@ -86,7 +86,7 @@ namespace Game.Tests
             PGame.State = state;
             Host.SceneWiring.Create("Managers", null, typeof(EventManager));
             Host.SceneWiring.Create("World", null, typeof(StrandedWorld), typeof(GameTime), typeof(GameCalendar));
-            Host.SceneWiring.Create("Tutorial", null, typeof(Tutorial));
+            Host.Scenes.TutorialObjectives(Host.SceneWiring.Create("Tutorial", null, typeof(Tutorial)).GetComponent<Tutorial>());
             var player = Host.SceneWiring.Create("Player", null, typeof(Player)).GetComponent<Player>();
             player.Id = 0;
             // As Player.Initialize does for it.

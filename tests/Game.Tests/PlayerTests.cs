@@ -167,7 +167,7 @@ namespace Game.Tests
         public void DeathEndsTheGameWithTheGameOverScreen()
         {
             var player = NewPlayer();
-            var view = Host.SceneWiring.Create("GameOver", null, typeof(UGameOverViewAdapter)).GetComponent<UGameOverViewAdapter>();
+            var view = Host.Scenes.GameOver(null);
             EngineLoop.Step(60);
             GameOverEvent over = null;
             EventManager.AddListener<GameOverEvent>(e => over = e);
