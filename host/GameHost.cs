@@ -1,6 +1,7 @@
-// The start: boots the game on the engine stand-in and takes the user's lines (click, key, quit, console commands).
+// The start: boots the game on the engine stand-in and takes the user's lines (click, key, look, type, screen, quit, console commands).
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Prinelix.Developer;
@@ -15,9 +16,11 @@ namespace Host
 {
     /// <summary>
     /// Does the engine's part: registers the scene builders and the game's data files, loads the boot scene and runs the
-    /// frame loop. A line is `click NAME` (clicks the shown UI button of that GameObject, or with that label; an unknown
-    /// name answers the buttons shown), `key NAME` (presses that key, held for KeyFrames frames), `quit`, or a developer console
-    /// command whose answer is returned. After a line the frames run on until its fades and loads are done.
+    /// frame loop. A line is `click NAME` (clicks the shown UI button of that GameObject, or with that label, or selects the
+    /// shown input field of that name; an unknown name answers the buttons shown), `key NAME [SECONDS]` (holds that key,
+    /// KeySeconds unless told), `look DX DY` (moves the mouse for a frame), `type TEXT` (types into the shown input field and
+    /// ends the edit), `screen` (answers what the shown canvases hold), `quit`, or a developer console command whose answer is
+    /// returned. After a line (but screen) the frames run on until its fades and loads are done.
     /// </summary>
     public class GameHost
     {
@@ -25,8 +28,8 @@ namespace Host
         public const int FramesPerLine = 120;
         /// <summary>At most 30 s of game time after a line.</summary>
         public const int MaxFramesPerLine = 1800;
-        /// <summary>Frames a key is held (0.3 s).</summary>
-        public const int KeyFrames = 18;
+        /// <summary>How long a key is held unless told (18 frames).</summary>
+        public const float KeySeconds = 0.3f;
 
         readonly List<string> _answers = new List<string>();
 
@@ -53,7 +56,10 @@ namespace Host
             if (line.Length == 0) { }
             else if (line == "quit") { Application.Quit(); return ""; }
             else if (line.StartsWith("click ")) answer = Click(line.Substring(6).Trim());
-            else if (line.StartsWith("key ")) answer = Key(line.Substring(4).Trim());
+            else if (line.StartsWith("key ")) answer = Key(line.Substring(4).Split(' ', StringSplitOptions.RemoveEmptyEntries));
+            else if (line.StartsWith("look ")) answer = Look(line.Substring(5).Split(' ', StringSplitOptions.RemoveEmptyEntries));
+            else if (line.StartsWith("type ")) answer = Type(line.Substring(5));
+            else if (line == "screen") return Screen();
             else answer = Console(line);
             var loaded = new List<string>();
             Action<Scene, LoadSceneMode> onLoaded = (scene, mode) => loaded.Add("Scene: " + scene.name);
@@ -63,7 +69,7 @@ namespace Host
             return string.Join("\n", new[] { answer }.Concat(loaded).Where(a => a.Length > 0));
         }
 
-        /// <summary>Runs FramesPerLine frames, then on while a fade or a level load goes on and until no scene has loaded for
+        /// <summary>Runs FramesPerLine frames, then on while a fade, a level load or an await goes on and until no scene has loaded for
         /// a second (a load starts a frame after a fade ends), up to MaxFramesPerLine.</summary>
         static void Settle()
         {
@@ -76,6 +82,8 @@ namespace Host
                 for (int i = FramesPerLine; i < MaxFramesPerLine && quiet < 60; i++)
                 {
                     int before = loads;
+                    // While a script awaits something outside the game (a web request), the frames run at their real pace.
+                    if (EngineLoop.Awaiting) System.Threading.Thread.Sleep((int)(Time.FrameStep * 1000));
                     EngineLoop.Step();
                     quiet = Busy() || loads != before ? 0 : quiet + 1;
                 }
@@ -83,8 +91,9 @@ namespace Host
             finally { SceneManager.sceneLoaded -= onLoaded; }
         }
 
-        /// <summary>A fade or a level load is going on: what the user typed has not had its full effect yet.</summary>
-        static bool Busy() => Prinelix.Singleton<Fader>.Instance != null && Prinelix.Singleton<Fader>.Instance.IsFading || LevelLoader.IsLoading() || Loading() || Connecting();
+        /// <summary>A fade, a level load or a script's await is going on: what the user typed has not had its full effect yet.</summary>
+        static bool Busy() => Prinelix.Singleton<Fader>.Instance != null && Prinelix.Singleton<Fader>.Instance.IsFading || LevelLoader.IsLoading() || Loading() || Connecting()
+            || EngineLoop.Awaiting;
 
         /// <summary>A single player game that was started waits for its local session (after an earlier game, the game
         /// first shuts the old one down and waits 3 s).</summary>
@@ -97,12 +106,18 @@ namespace Host
 
         string Click(string name)
         {
+            // Of buttons of one name (a panel's over its menu's), the one drawn on top: made last.
             var button = Object.FindObjectsOfType<Button>()
                 .Where(b => Shown(b) && (b.gameObject.name == name || b.transform.parent != null && b.transform.parent.name == name || Label(b) == name))
-                .FirstOrDefault();
+                .LastOrDefault();
             if (button == null)
+            {
+                // A click on an input field selects it for typing.
+                var field = Object.FindObjectsOfType<InputField>().LastOrDefault(f => Shown(f) && f.gameObject.name == name);
+                if (field != null) { field.Select(); return "selected " + name; }
                 return "no active button named " + name + "; active: " + string.Join(", ", Object.FindObjectsOfType<Button>()
                     .Where(Shown).Select(b => b.gameObject.name.EndsWith("(Clone)") && Label(b) != "" ? Label(b) : b.gameObject.name).Distinct().OrderBy(n => n));
+            }
             if (!button.IsInteractable()) return name + " is not interactable now";
             // As the engine does with a fault in an event handler: it is logged and the program goes on.
             try { button.onClick.Invoke(); }
@@ -111,22 +126,62 @@ namespace Host
         }
 
         /// <summary>The text on a button (a dialogue's buttons are copies of one prefab, told apart by their labels).</summary>
-        static string Label(Button b) =>
-            b.GetComponentsInChildren<TMPro.TMP_Text>(true).Select(t => t.text).Concat(b.GetComponentsInChildren<Text>(true).Select(t => t.text))
-                .FirstOrDefault(t => !string.IsNullOrEmpty(t)) ?? "";
+        static string Label(Component b) => b.GetComponentsInChildren<Graphic>(true).Select(TextOf).FirstOrDefault(t => !string.IsNullOrEmpty(t)) ?? "";
 
-        /// <summary>A button the user sees: active, and drawn by its canvas (a hidden menu disables its canvas).</summary>
-        static bool Shown(Button b) => b.isActiveAndEnabled && b.GetComponentsInParent<Canvas>(true).All(c => c.enabled);
+        /// <summary>The text a UI element shows (a label's, an input field's), else null.</summary>
+        static string TextOf(Component c) => c is TMPro.TMP_Text t ? t.text : c is Text x ? x.text : c is InputField f ? f.text : null;
 
-        static string Key(string name)
+        /// <summary>A UI element the user sees: active, and drawn by its canvas (a hidden menu disables its canvas).</summary>
+        static bool Shown(Behaviour b) => b.isActiveAndEnabled && b.GetComponentsInParent<Canvas>(true).All(c => c.enabled);
+
+        /// <summary>Holds the key (a KeyCode name; Mouse0, Mouse1 the mouse buttons) KeySeconds or the seconds given, then lets it go.</summary>
+        static string Key(string[] args)
         {
-            if (!Enum.TryParse(name, true, out KeyCode key)) return "no key named " + name;
+            float seconds = KeySeconds;
+            if (args.Length == 0 || !Enum.TryParse(args[0], true, out KeyCode key)) return "no key named " + string.Join(" ", args);
+            if (args.Length > 1 && !float.TryParse(args[1], NumberStyles.Float, CultureInfo.InvariantCulture, out seconds)) return "not a number of seconds: " + args[1];
             // Held as a finger holds a key: long enough for a short press (Rewired's 0.25 s), down once and up once.
             Input.Hold(key);
-            EngineLoop.Step(KeyFrames);
+            EngineLoop.Step(Math.Max(1, (int)Math.Round(seconds / Time.FrameStep)));
             Input.Release(key);
             return "pressed " + key;
         }
+
+        /// <summary>Moves the mouse by DX, DY in the next frame (the Mouse X and Mouse Y axes that the look and menu actions read).</summary>
+        static string Look(string[] args)
+        {
+            if (args.Length != 2 || !float.TryParse(args[0], NumberStyles.Float, CultureInfo.InvariantCulture, out float dx)
+                || !float.TryParse(args[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float dy)) return "look takes two numbers: look DX DY";
+            Input.MoveMouse(new Vector2(dx, dy));
+            return "moved the mouse " + dx.ToString(CultureInfo.InvariantCulture) + " " + dy.ToString(CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>Types the text into the shown input field (the selected one, or the only one shown) and ends the edit as Return does.</summary>
+        static string Type(string text)
+        {
+            var shown = Object.FindObjectsOfType<InputField>().Where(Shown).ToList();
+            var selected = UnityEngine.EventSystems.EventSystem.current?.currentSelectedGameObject;
+            var field = shown.FirstOrDefault(f => f.gameObject == selected) ?? (shown.Count == 1 ? shown[0] : null);
+            if (field == null)
+                return shown.Count == 0 ? "no input field shown" : "no input field selected (click one): " + string.Join(", ", shown.Select(f => f.gameObject.name));
+            field.text = text;
+            try { field.onEndEdit.Invoke(field.text); }
+            catch (Exception e) { Debug.LogException(e); return "typed into " + field.gameObject.name + ": " + e.GetType().Name + ": " + e.Message; }
+            return "typed into " + field.gameObject.name;
+        }
+
+        /// <summary>What the shown canvases hold, one line an element with its object's name (and its parent's where names
+        /// repeat): its text, or a slider's or a filled image's (the game's filled image view) value as a percentage.</summary>
+        static string Screen()
+        {
+            var shown = Object.FindObjectsOfType<Behaviour>().Where(Shown).Select(b => (b.transform, value:
+                b is Slider s ? Percent(s.normalizedValue) : b is Image i && b.GetComponent<UFilledImageViewAdapter>() != null ? Percent(i.fillAmount) : TextOf(b)))
+                .Where(e => !string.IsNullOrWhiteSpace(e.value)).ToList();
+            return string.Join("\n", shown.Select(e => (shown.Count(o => o.transform.name == e.transform.name) > 1 && e.transform.parent != null ? e.transform.parent.name + "/" : "")
+                + e.transform.name + ": " + Regex.Replace(Plain(e.value), @"\s*\n\s*", " / ")));
+        }
+
+        static string Percent(float value) => Mathf.RoundToInt(value * 100f) + "%";
 
         string Console(string line)
         {
@@ -149,7 +204,7 @@ namespace Host
             Debug.writeToConsole = Environment.GetEnvironmentVariable("GAME_LOG") == "1";
             var host = new GameHost();
             host.Start();
-            System.Console.WriteLine("Scene: " + SceneManager.GetActiveScene().name + ". Type click NAME, key NAME, a console command, or quit.");
+            System.Console.WriteLine("Scene: " + SceneManager.GetActiveScene().name + ". Type click NAME, key NAME [SECONDS], look DX DY, type TEXT, screen, a console command, or quit.");
             string line;
             while (!host.Quit && (line = System.Console.ReadLine()) != null)
             {

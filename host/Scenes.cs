@@ -107,6 +107,10 @@ namespace Host
             SceneWiring.Root(typeof(Prinelix.UI.MapEditor.UMapEditorViewAdapter), "_mapEditorCanvas");
             SceneWiring.Root(typeof(Prinelix.UI.MapEditor.UMapEditorSaveMenuViewAdapter), "_savePanel");
             SceneWiring.Root(typeof(ULeaderboardsMenuViewAdapter), "_panel");
+            // A text screen (the boot's, the loading screen) shows each of its labels in its own group, under its screen.
+            Type textScreen = typeof(TMPTextScreenViewAdapter);
+            SceneWiring.Root(textScreen, "_textScreenGameObject");
+            foreach (string part in new[] { "header", "subheader", "text", "tooltip" }) SceneWiring.Place(textScreen, "_" + part + "Group", "_" + part + "Label");
             // A prompt the host sees when a player asks to join: closed.
             SceneWiring.Closed(typeof(Renmelia.MultiplayerMng), "_permisionPrompt");
             SceneWiring.Closed(main, "_pauseMenuControlGroup", "_playSubMenu", "_playOnlineSubMenu", "_playOnlineHostSubMenu", "_lobbyCodeGroup");

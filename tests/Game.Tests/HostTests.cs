@@ -1,5 +1,9 @@
-// The start: the host's scenes run in-process, as `dotnet run --project host` runs them, through boot, main menu and console.
+// The start: the host's scenes run in-process, as `dotnet run --project host` runs them, through boot, main menu and console,
+// and the lines that look, hold keys, type and read the screen.
+using System.Linq;
 using Host;
+using Prinelix;
+using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
@@ -7,6 +11,14 @@ namespace Game.Tests
 {
     public class HostTests : GameTest
     {
+        static GameHost Started()
+        {
+            var host = new GameHost();
+            host.Start();
+            host.Run("key Return");
+            return host;
+        }
+
         [Fact]
         public void BootGoesToTheMainMenuOnAKeyWhoseButtonsOpenTheirMenusAndTheConsoleAnswers()
         {
@@ -27,6 +39,51 @@ namespace Game.Tests
 
             host.Run("quit");
             Assert.True(host.Quit);
+        }
+
+        [Fact]
+        public void TheScreenShowsAnOfflineDialoguesMessageAndAnOptionsNewValue()
+        {
+            var host = Started();
+            host.Run("click PlayOnlineButton");
+            Assert.Contains("Message: PLAY_ONLINE_MENU_CREATE_SESSION_CREATING_ERROR_CONNECTING", host.Run("screen"));
+            host.Run("click BUTTON_OK");
+            host.Run("click OptionsButton");
+            Assert.Contains("HudInformationButton/SelectionLabel: QUALITY_HUD_INFORMATION_ITEM_NAMES", host.Run("screen"));
+            host.Run("click HudInformationButton");
+            Assert.Contains("HudInformationButton/SelectionLabel: QUALITY_HUD_INFORMATION_OFF", host.Run("screen"));
+        }
+
+        [Fact]
+        public void AMapSavedUnderATypedNameIsListedByTheCartographer()
+        {
+            var host = Started();
+            foreach (string line in new[] { "click CartographerButton", "click CreateIslandButton", "key Escape", "click SaveButton" }) host.Run(line);
+            Assert.StartsWith("no input field selected", host.Run("type Driftwood Reef"));
+            foreach (string line in new[] { "click NameInputField", "type Driftwood Reef", "click DescriptionInputField", "type Two coves", "click SaveButton" })
+                host.Run(line);
+            Assert.Contains("MapTitleLabel: Driftwood Reef", host.Run("screen"));
+            // The editor's menu stays open under the save panel.
+            foreach (string line in new[] { "click QuitButton", "click BUTTON_YES", "click CartographerButton" }) host.Run(line);
+            string screen = host.Run("screen");
+            Assert.Contains("NameLabel: Driftwood Reef", screen);
+            Assert.Contains("DescriptionLabel: Two coves", screen);
+        }
+
+        [Fact]
+        public void InANewGameLookTurnsTheViewAndAHeldKeyWalks()
+        {
+            var host = Started();
+            foreach (string line in new[] { "click PlayButton", "click StartButton", "key Escape" }) host.Run(line);
+            var player = (Player)PlayerRegistry.LocalPlayer;
+            var view = player.PlayerCamera.MouseLook;
+            Quaternion facing = view.transform.rotation;
+            host.Run("look 30 0");
+            Assert.NotEqual(facing.eulerAngles.y, view.transform.rotation.eulerAngles.y, 1);
+
+            Vector3 start = player.transform.position;
+            host.Run("key W 2");
+            Assert.True(Vector3.Distance(start, player.transform.position) > 2f, start + " " + player.transform.position);
         }
     }
 }

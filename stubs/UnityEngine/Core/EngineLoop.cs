@@ -29,6 +29,9 @@ namespace UnityEngine
         /// <summary>Raised by Reset() after the core state is dropped, so other stand-ins can drop theirs.</summary>
         public static event Action Resetting;
 
+        /// <summary>A script's async method awaits something outside the frame loop (a web request) and goes on in a later frame.</summary>
+        public static bool Awaiting => FrameSynchronizationContext.Awaiting;
+
         public static void Step(int frames) { for (int i = 0; i < frames; i++) Step(); }
         public static void Step()
         {

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine: Input and KeyCode over keys the start or the tests feed in
-// (Input.Press: down for the next frame, up the frame after; Hold/Release for longer presses; SetAxis, SetMousePosition).
+// (Input.Press: down for the next frame, up the frame after; Hold/Release for longer presses; SetAxis, SetMousePosition, MoveMouse).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -37,7 +37,7 @@ namespace UnityEngine
         static readonly HashSet<KeyCode> s_PressQueue = new HashSet<KeyCode>(), s_ReleaseNext = new HashSet<KeyCode>(), s_HoldQueue = new HashSet<KeyCode>(), s_ReleaseQueue = new HashSet<KeyCode>();
         static readonly Dictionary<string, float> s_Axes = new Dictionary<string, float>();
         static Vector3 s_MousePosition;
-        static Vector2 s_Scroll, s_ScrollNext;
+        static Vector2 s_Scroll, s_ScrollNext, s_MouseDelta, s_MouseDeltaNext;
         static string s_InputString = "", s_TypedNext = "";
 
         // Default buttons of the engine's input manager.
@@ -55,6 +55,8 @@ namespace UnityEngine
         public static void Release(KeyCode key) { s_ReleaseQueue.Add(key); }
         public static void SetMousePosition(Vector3 position) { s_MousePosition = position; }
         public static void SetMouseScrollDelta(Vector2 delta) { s_ScrollNext = delta; }
+        /// <summary>Moves the mouse by delta in the next frame: the Mouse X and Mouse Y axes answer it for that frame.</summary>
+        public static void MoveMouse(Vector2 delta) { s_MouseDeltaNext += delta; }
         /// <summary>Sets a virtual axis (GetAxis/GetAxisRaw answer it until set again); 0 clears it.</summary>
         public static void SetAxis(string axisName, float value) { if (value == 0f) s_Axes.Remove(axisName); else s_Axes[axisName] = value; }
         /// <summary>Text typed for the next frame's inputString.</summary>
@@ -72,12 +74,13 @@ namespace UnityEngine
             foreach (KeyCode k in s_PressQueue) { if (s_Held.Add(k)) s_Down.Add(k); s_ReleaseNext.Add(k); }
             s_PressQueue.Clear();
             s_Scroll = s_ScrollNext; s_ScrollNext = Vector2.zero;
+            s_MouseDelta = s_MouseDeltaNext; s_MouseDeltaNext = Vector2.zero; s_MousePosition += (Vector3)s_MouseDelta;
             s_InputString = s_TypedNext; s_TypedNext = "";
         }
         internal static void Reset()
         {
             s_Held.Clear(); s_Down.Clear(); s_Up.Clear(); s_PressQueue.Clear(); s_ReleaseNext.Clear(); s_HoldQueue.Clear(); s_ReleaseQueue.Clear();
-            s_Axes.Clear(); s_MousePosition = Vector3.zero; s_Scroll = s_ScrollNext = Vector2.zero; s_InputString = s_TypedNext = "";
+            s_Axes.Clear(); s_MousePosition = Vector3.zero; s_Scroll = s_ScrollNext = s_MouseDelta = s_MouseDeltaNext = Vector2.zero; s_InputString = s_TypedNext = "";
         }
 
         // ---- the engine's API ----
@@ -102,6 +105,8 @@ namespace UnityEngine
             {
                 case "Horizontal": return (GetKey(KeyCode.D) || GetKey(KeyCode.RightArrow) ? 1f : 0f) - (GetKey(KeyCode.A) || GetKey(KeyCode.LeftArrow) ? 1f : 0f);
                 case "Vertical": return (GetKey(KeyCode.W) || GetKey(KeyCode.UpArrow) ? 1f : 0f) - (GetKey(KeyCode.S) || GetKey(KeyCode.DownArrow) ? 1f : 0f);
+                case "Mouse X": return s_MouseDelta.x;
+                case "Mouse Y": return s_MouseDelta.y;
                 case "Mouse ScrollWheel": return s_Scroll.y;
                 default: return 0f;
             }

@@ -13,8 +13,16 @@ namespace UnityEngine
     {
         static readonly FrameSynchronizationContext s_Instance = new FrameSynchronizationContext();
         static readonly ConcurrentQueue<(SendOrPostCallback callback, object state)> s_Posted = new ConcurrentQueue<(SendOrPostCallback, object)>();
+        static int s_Operations;
 
         public override void Post(SendOrPostCallback d, object state) => s_Posted.Enqueue((d, state));
+
+        // An async void method of a script counts from its start to its end.
+        public override void OperationStarted() => Interlocked.Increment(ref s_Operations);
+        public override void OperationCompleted() => Interlocked.Decrement(ref s_Operations);
+
+        /// <summary>An async void method is still awaiting, or what an await posted back has not run yet.</summary>
+        internal static bool Awaiting => s_Operations > 0 || !s_Posted.IsEmpty;
 
         public override SynchronizationContext CreateCopy() => this;
 
@@ -37,6 +45,7 @@ namespace UnityEngine
         internal static void Clear()
         {
             while (s_Posted.TryDequeue(out _)) { }
+            s_Operations = 0;
         }
     }
 }
