@@ -44,7 +44,13 @@ namespace Host
             PrefabDatabase.Instance.Prefabs[BoltPrefabs.Player.Value] = player;
             Resources.Register("Prefabs/Player/Player", player);
 
-            GameObject camera = Prefab("PlayerCamera", typeof(BoltEntity), typeof(PlayerCamera));
+            // The camera rig's root follows the player's head (CameraMovement) and turns with the look (MouseLook): the player walks the way it faces.
+            GameObject camera = Prefab("PlayerCamera", typeof(BoltEntity), typeof(PlayerCamera), typeof(CameraMovement), typeof(MouseLook));
+            // Under it the camera, in the rig's rotating part (the head's sway).
+            var cameraRotation = new GameObject("CameraRotation").transform;
+            cameraRotation.SetParent(camera.transform, false);
+            camera.GetComponent<PlayerCamera>().Camera.transform.SetParent(cameraRotation, false);
+            Set(camera.GetComponent<CameraMovement>(), "_cameraRotation", cameraRotation);
             PrefabDatabase.Instance.Prefabs[BoltPrefabs.PlayerCamera.Value] = camera;
             Resources.Register("Prefabs/Player/PlayerCamera", camera);
 

@@ -75,15 +75,14 @@ namespace Game.Tests
         {
             var host = Started();
             foreach (string line in new[] { "click PlayButton", "click StartButton", "key Escape" }) host.Run(line);
-            var player = (Player)PlayerRegistry.LocalPlayer;
-            var view = player.PlayerCamera.MouseLook;
-            Quaternion facing = view.transform.rotation;
+            var player = (Component)PlayerRegistry.LocalPlayer;
             host.Run("look 30 0");
-            Assert.NotEqual(facing.eulerAngles.y, view.transform.rotation.eulerAngles.y, 1);
+            // Turned by 90 degrees (30 at the default sensitivity 3), the player walks the way it faces.
+            Assert.Equal(90f, player.transform.eulerAngles.y, 1);
 
             Vector3 start = player.transform.position;
             host.Run("key W 2");
-            Assert.True(Vector3.Distance(start, player.transform.position) > 2f, start + " " + player.transform.position);
+            Assert.True(player.transform.position.x - start.x > 2f, start + " " + player.transform.position);
         }
     }
 }
