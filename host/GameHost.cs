@@ -20,7 +20,7 @@ namespace Host
     /// shown input field of that name; an unknown name answers the buttons shown), `key NAME [SECONDS]` (holds that key,
     /// KeySeconds unless told), `look DX DY` (moves the mouse for a frame), `type TEXT` (types into the shown input field and
     /// ends the edit), `screen` (answers what the shown canvases hold), `quit`, or a developer console command whose answer is
-    /// returned. After a line (but screen) the frames run on until its fades and loads are done.
+    /// returned. After a line other than screen the frames run on until its fades, loads and awaits are done.
     /// </summary>
     public class GameHost
     {
