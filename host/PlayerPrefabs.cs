@@ -53,7 +53,13 @@ namespace Host
             PrefabDatabase.Instance.Prefabs[BoltPrefabs.Player.Value] = player;
             Resources.Register("Prefabs/Player/Player", player);
 
-            GameObject camera = Prefab("PlayerCamera", typeof(BoltEntity), typeof(PlayerCamera));
+            // The camera rig's root follows the player's head (CameraMovement) and turns with the look (MouseLook): the player walks the way it faces.
+            GameObject camera = Prefab("PlayerCamera", typeof(BoltEntity), typeof(PlayerCamera), typeof(CameraMovement), typeof(MouseLook));
+            // Under it the camera, in the rig's rotating part (the head's sway).
+            var cameraRotation = new GameObject("CameraRotation").transform;
+            cameraRotation.SetParent(camera.transform, false);
+            camera.GetComponent<PlayerCamera>().Camera.transform.SetParent(cameraRotation, false);
+            Set(camera.GetComponent<CameraMovement>(), "_cameraRotation", cameraRotation);
             // The camera's post effects: the blur that the menus fade in (MainMenuEffectsController, over a profile with blur settings).
             Camera lens = camera.GetComponent<PlayerCamera>().Camera;
             var profile = ScriptableObject.CreateInstance<UnityEngine.Rendering.PostProcessing.PostProcessProfile>();
@@ -124,11 +130,7 @@ namespace Host
         }
 
         const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
-        static void Set(object target, string field, object value)
-        {
-            for (Type t = target.GetType(); t != null; t = t.BaseType)
-                if (t.GetField(field, Private | BindingFlags.DeclaredOnly) is FieldInfo f) { f.SetValue(target, value); return; }
-        }
+        static void Set(object target, string field, object value) => SceneWiring.Set(target, field, value);
         static void Call(object target, string method) => target.GetType().GetMethod(method, Private).Invoke(target, null);
 
         /// <summary>A prefab of these components on one object, its references set as the prefab file holds them.</summary>
