@@ -171,11 +171,12 @@ namespace Host
         }
 
         /// <summary>What the shown canvases hold, one line an element with its object's name (and its parent's where names
-        /// repeat): its text, or a slider's or a filled image's (the game's filled image view) value as a percentage.</summary>
+        /// repeat): its text, or a slider's or a filled image's (the game's filled image view) value as a percentage, or
+        /// `image` for the game's other image views (a crosshair, an icon).</summary>
         static string Screen()
         {
             var shown = Object.FindObjectsOfType<Behaviour>().Where(Shown).Select(b => (b.transform, value:
-                b is Slider s ? Percent(s.normalizedValue) : b is Image i && b.GetComponent<UFilledImageViewAdapter>() != null ? Percent(i.fillAmount) : TextOf(b)))
+                b is Slider s ? Percent(s.normalizedValue) : b is Image i && b.GetComponent<UFilledImageViewAdapter>() != null ? Percent(i.fillAmount) : b is Image && b.GetComponent<UImageViewAdapter>() != null ? "image" : TextOf(b)))
                 .Where(e => !string.IsNullOrWhiteSpace(e.value)).ToList();
             return string.Join("\n", shown.Select(e => (shown.Count(o => o.transform.name == e.transform.name) > 1 && e.transform.parent != null ? e.transform.parent.name + "/" : "")
                 + e.transform.name + ": " + Regex.Replace(Plain(e.value), @"\s*\n\s*", " / ")));

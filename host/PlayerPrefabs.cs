@@ -18,6 +18,14 @@ namespace Host
         {
             SceneWiring.Place(typeof(PlayerUI), "_canvas", "_storagePresenter");
             SceneWiring.Closed(typeof(PlayerSpeechViewAdapter), "_canvasGroup");
+            // The climb prompt shows at a ladder only.
+            SceneWiring.Closed(typeof(TMPHudViewAdapter), "_climbUI");
+            // The radial menus show and hide by their menu object; their pooled elements wait out of sight.
+            foreach (Type radial in new[] { typeof(UStorageRadialMenuViewAdapter), typeof(UQuickCrafterRadialMenuViewAdapter) })
+            {
+                SceneWiring.Root(radial, "_menuGameObject");
+                SceneWiring.Closed(radial, "_pooledElementContainer");
+            }
         }
 
         /// <summary>Makes the prefabs that PlayerRegistry.CreateLocalPlayers instantiates: the player and its camera through
@@ -31,6 +39,12 @@ namespace Host
                 typeof(GameInputController), typeof(PlayerSkills), typeof(PlayerExperience), typeof(HotkeyController), typeof(Achievements),
                 typeof(Audio), typeof(DeveloperMode), typeof(WatchController));
             var p = player.GetComponent<Player>();
+            // The watch's views come from its asset bundle (WatchLoader), not the prefab.
+            foreach (string view in new[] { "_2dView", "_3dView" })
+            {
+                Object.DestroyImmediate(SceneWiring.Get<Component>(p.GetComponent<WatchController>(), view).gameObject, true);
+                Set(p.GetComponent<WatchController>(), view, null);
+            }
             // No ladder or ledge is being climbed in the prefab.
             p.Movement.activeLadder = null;
             p.Movement.activeLedge = null;

@@ -60,7 +60,8 @@ namespace Host
         }
 
         /// <summary>The scene object a field's value stands on (a GameObject, or a component's), else null.</summary>
-        static GameObject ObjectOf(object value) => value is GameObject go && go != null ? go : value is Component c && c != null ? c.gameObject : null;
+        static GameObject ObjectOf(object value) => value is GameObject go && go != null ? go : value is Component c && c != null ? c.gameObject
+            : value is Prinelix.UI.TransformViewAdapter v && v.Transform != null ? v.Transform.gameObject : null;
 
         /// <summary>Reads a [SerializeField] of a component (an object the scene builder adds to).</summary>
         public static T Get<T>(Component component, string field) => (T)Field(component.GetType(), field).GetValue(component);
@@ -84,7 +85,7 @@ namespace Host
             for (Type t = view; t != null && !EngineType(t); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly))
                     if (f.Name != root && (f.IsPublic || f.GetCustomAttribute<SerializeField>() != null)
-                        && (typeof(Object).IsAssignableFrom(f.FieldType) || f.FieldType.IsInterface))
+                        && (typeof(Object).IsAssignableFrom(f.FieldType) || f.FieldType.IsInterface || f.FieldType == typeof(Prinelix.UI.TransformViewAdapter)))
                         fields.Add(f.Name);
             Place(view, root, fields.ToArray());
             Closed(view, root);
