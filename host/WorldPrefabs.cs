@@ -2,7 +2,9 @@
 // files hold them, each at its path under Prefabs/StrandedObjects/ and listed with its id in Resources/Prefabs/Prefabs.json.
 using System;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
+using Object = UnityEngine.Object;
 
 namespace Host
 {
@@ -26,6 +28,15 @@ namespace Host
         public static T Listed<T>(string path, uint id, params Type[] more) where T : SaveablePrefab
         {
             GameObject go = PlayerPrefabs.Prefab(path.Substring(path.LastIndexOf('/') + 1), new[] { typeof(T) }.Concat(more).ToArray());
+            // A part the prefab processor takes from the object itself is there or none: what the wiring made for it goes.
+            foreach (Component c in go.GetComponents<Component>())
+                for (Type t = c.GetType(); t != null && t.Assembly == typeof(T).Assembly; t = t.BaseType)
+                    foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly))
+                        if (f.GetCustomAttribute<Prinelix.PREFAB_PROCESSOR_GetComponentAttribute>() != null && f.GetValue(c) is Component wired && wired.gameObject != go)
+                        {
+                            f.SetValue(c, null);
+                            Object.DestroyImmediate(wired.gameObject, true);
+                        }
             T prefab = go.GetComponent<T>();
             prefab.PrefabId = id;
             Resources.Register(path, prefab);

@@ -659,6 +659,8 @@ namespace Prinelix.Intro
 			Timing.KillCoroutines(_endSceneSequence);
 
 			PlayerUtilities.SetPlayerBundlesActive(false);
+			// The new game's world is saved, so the next scene loads it (as a loaded game).
+			SaveManager.Save(Game.Mode, true);
 			// Players are destroyed along with the container. The wait below holds until they have
 			// unspawned.
 			_sceneContainer.AddComponent<DestroyPlayersOnDestroy>();

@@ -1,0 +1,107 @@
+// The start: the items of the spawn island (WorldPrefabs.Items) as their prefab files hold them: stick, rock and lashing,
+// the crude axe they craft, a drinkable coconut, raw meat, the potato with its plant and seeds, a farming plot and a
+// campfire; and the island's placement (the world scene's procedural object lists), which puts them a few steps from the raft.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Prinelix;
+using Prinelix.Crafting;
+using UnityEngine;
+
+namespace Host
+{
+    public static partial class WorldPrefabs
+    {
+        /// <summary>What the world scene's FarmingManager grows from a plantable (its plant data): the potato plant, which bears a
+        /// potato every 2 game hours.</summary>
+        public static readonly List<PlantType> PlantTypes = new List<PlantType> { PlantType.Potato };
+        public static readonly List<PlantData> Plants = new List<PlantData>();
+
+        /// <summary>The spawn island's objects and where each lies (world position, tile 0 standing at the origin).</summary>
+        static readonly List<(SaveablePrefab prefab, Vector3 position)> Island = new List<(SaveablePrefab, Vector3)>();
+
+        static partial void Items()
+        {
+            Island.Clear();
+            Plants.Clear();
+            OnIsland(Item<InteractiveObject>("Crafting/STICK", 1701, InteractiveType.CRAFTING_STICK), new Vector3(-1f, 0, 2f));
+            OnIsland(Item<InteractiveObject>("Crafting/ROCK", 1702, InteractiveType.CRAFTING_ROCK), new Vector3(0, 0, 2f));
+            OnIsland(Item<InteractiveObject>("Crafting/LASHING", 1703, InteractiveType.CRAFTING_LASHING), new Vector3(1f, 0, 2f));
+            // Crafted, not found: a tool that a full backpack leaves to be placed and built.
+            Item<ConstructionObject>("Tools/AXE_CRUDE", 1704, InteractiveType.TOOLS_AXE, AttributeType.Crude)
+                .Set("_colliderType", GhostCollider.ColliderType.Universal);
+            var coconut = Item<InteractiveObject_FOOD>("Food/COCONUT_DRINKABLE", 1705, InteractiveType.FOOD_COCONUT_DRINKABLE)
+                .Set("_canUse", true).Set("_servings", 1).Set("_calories", 50).Set("_hydration", 80);
+            OnIsland(coconut, new Vector3(2f, 0, 2f));
+            // Raw meat: one game hour on a fire cooks it.
+            var meat = Item<InteractiveObject_FOOD>("Food/MEAT_RAW", 1706, InteractiveType.FOOD_MEAT, AttributeType.None, typeof(Cooking))
+                .Set("_canUse", true).Set("_canAttach", true).Set("_servings", 1).Set("_calories", 300);
+            meat.Cooking.Set("_hasToBeCooked", true).Set("_cookingHours", 1f).Set("_originalCookingHours", 1f);
+            OnIsland(meat, new Vector3(3f, 0, 2f));
+
+            var potato = Item<InteractiveObject_FOOD>("Food/POTATO", 1707, InteractiveType.FOOD_POTATO)
+                .Set("_canUse", true).Set("_servings", 1).Set("_calories", 150);
+            // The plant grows in four stages; not a saved object (the plot saves its crop), so not in the prefab list.
+            var plant = PlayerPrefabs.Prefab("POTATO_PLANT", typeof(Plant)).GetComponent<Plant>();
+            plant.Set("_plantStages", Enumerable.Range(0, 4).Select(i => Child(plant.transform, "Stage" + i).gameObject).ToArray());
+            Plants.Add(new PlantData { HarvestTime = 2, PlantPrefab = plant, HarvestedPrefab = potato });
+            var seeds = Item<InteractiveObject>("Farming/POTATO_SEEDS", 1708, InteractiveType.FOOD_POTATO, AttributeType.None, typeof(Plantable));
+            seeds.GetComponent<Plantable>().Set("_plantType", PlantType.Potato);
+            OnIsland(seeds, new Vector3(-2f, 0, 2f));
+            OnIsland(Body<Farming_PLOT>("Farming/FARMING_PLOT", 1709, InteractiveType.BUILDING_FARMING_PLOT), new Vector3(-2f, 0, 5f));
+            // A campfire stands still: a collider, no body.
+            OnIsland(Body<Construction_CAMPFIRE>("Building/CAMPFIRE", 1710, InteractiveType.CRAFTING_FIRE, body: false), new Vector3(2f, 0, 5f));
+        }
+
+        static string Path(string name) => "Prefabs/StrandedObjects/" + name;
+
+        /// <summary>An item that is picked up, of that crafting type.</summary>
+        static T Item<T>(string name, uint id, InteractiveType type, AttributeType attribute = AttributeType.None, Type more = null) where T : InteractiveObject =>
+            Body<T>(name, id, type, attribute, more).Set("_canPickup", true);
+
+        /// <summary>An object of that crafting type with, on its root, a box collider, which the raycaster finds it by, and a
+        /// body (kinematic while it lies).</summary>
+        static T Body<T>(string name, uint id, InteractiveType type, AttributeType attribute = AttributeType.None, Type more = null, bool body = true) where T : BaseObject
+        {
+            T prefab = Listed<T>(Path(name), id, new[] { typeof(BoxCollider), body ? typeof(Rigidbody) : null, more }.Where(t => t != null).ToArray());
+            prefab.AllColliders = prefab.GetComponentsInChildren<Collider>(true);
+            prefab.AllRigidbodies = prefab.GetComponentsInChildren<Rigidbody>(true);
+            return prefab.Set("_craftingType", new CraftingType(attribute, type));
+        }
+
+        /// <summary>Sets a serialized field as the prefab file holds it.</summary>
+        static T Set<T>(this T target, string field, object value)
+        {
+            SceneWiring.Set(target, field, value);
+            return target;
+        }
+
+        static Transform Child(Transform parent, string name)
+        {
+            var child = new GameObject(name).transform;
+            child.SetParent(parent, false);
+            return child;
+        }
+
+        /// <summary>Puts a prefab on the spawn island, at that offset from the raft (SceneCallbacks.RaftPosition).</summary>
+        public static void OnIsland(SaveablePrefab prefab, Vector3 fromRaft) => Island.Add((prefab, SceneCallbacks.RaftPosition + fromRaft));
+
+        /// <summary>The world scene's procedural object lists: one ZoneObjects per island object in the object generation, which
+        /// places it on the islands' tile 0 at its manual position (once, surely).</summary>
+        public static void PlaceIsland(ProceduralObjectManager manager)
+        {
+            var objects = new List<ZoneObjects>();
+            foreach (var (prefab, position) in Island)
+            {
+                var zoneObjects = SceneWiring.Create(prefab.name, manager.transform, typeof(ZoneObjects)).GetComponent<ZoneObjects>();
+                zoneObjects.generationType = ZoneGenerationType.Position;
+                zoneObjects.manualPosition = position;
+                zoneObjects.maxObjectCount = 1;
+                zoneObjects.spawnChance = 100;
+                zoneObjects.Set("_objects", new[] { new ZoneObject().Set("_obj", prefab) });
+                objects.Add(zoneObjects);
+            }
+            manager.Set("_objectGeneration", new List<ObjectCategory> { new ObjectCategory { Name = "SpawnIsland", ProceduralObjects = objects } });
+        }
+    }
+}
