@@ -12,10 +12,15 @@ namespace Host
 {
     public static partial class WorldPrefabs
     {
-        /// <summary>What the world scene's FarmingManager grows from a plantable (its plant data): the potato plant, which bears a
-        /// potato every 2 game hours.</summary>
-        public static readonly List<PlantType> PlantTypes = new List<PlantType> { PlantType.Potato };
-        public static readonly List<PlantData> Plants = new List<PlantData>();
+        /// <summary>The plant data of the world scene's FarmingManager: the potato plant, which bears a potato every 2 game hours.</summary>
+        static readonly Dictionary<PlantType, PlantData> Plants = new Dictionary<PlantType, PlantData>();
+
+        /// <summary>Gives the world scene's FarmingManager its plant data, as the scene file holds it (set before it wakes).</summary>
+        public static void Farming(FarmingManager manager)
+        {
+            manager.Set("_keys", Plants.Keys.ToList()).Set("_values", Plants.Values.ToList());
+            ((ISerializationCallbackReceiver)manager).OnAfterDeserialize();
+        }
 
         /// <summary>The spawn island's objects and where each lies (world position, tile 0 standing at the origin).</summary>
         static readonly List<(SaveablePrefab prefab, Vector3 position)> Island = new List<(SaveablePrefab, Vector3)>();
@@ -44,7 +49,7 @@ namespace Host
             // The plant grows in four stages; not a saved object (the plot saves its crop), so not in the prefab list.
             var plant = PlayerPrefabs.Prefab("POTATO_PLANT", typeof(Plant)).GetComponent<Plant>();
             plant.Set("_plantStages", Enumerable.Range(0, 4).Select(i => Child(plant.transform, "Stage" + i).gameObject).ToArray());
-            Plants.Add(new PlantData { HarvestTime = 2, PlantPrefab = plant, HarvestedPrefab = potato });
+            Plants[PlantType.Potato] = new PlantData { HarvestTime = 2, PlantPrefab = plant, HarvestedPrefab = potato };
             var seeds = Item<InteractiveObject>("Farming/POTATO_SEEDS", 1708, InteractiveType.FOOD_POTATO, AttributeType.None, typeof(Plantable));
             seeds.GetComponent<Plantable>().Set("_plantType", PlantType.Potato);
             OnIsland(seeds, new Vector3(-2f, 0, 2f));

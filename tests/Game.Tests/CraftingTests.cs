@@ -16,27 +16,15 @@ namespace Game.Tests
         public CraftingTests(Xunit.Abstractions.ITestOutputHelper output) : base(output)
         {
             Host.SceneWiring.Create("Multiplayer", null, typeof(MultiplayerMng));
-            // The crude axe that the combination of the game's data makes.
-            GameObject axe = EngineLoop.CreatePrefab("AXE_CRUDE");
-            var item = axe.AddComponent<ConstructionObject>();
-            Host.SceneWiring.Wire(item, 0);
-            Set(item, "_canPickup", true);
-            Set(item, "_craftingType", new CraftingType(AttributeType.Crude, InteractiveType.TOOLS_AXE));
-            Set(item, "_colliderType", GhostCollider.ColliderType.Universal);
-            Resources.Register("Prefabs/StrandedObjects/Tools/AXE_CRUDE", axe);
             _player = PlayerTests.NewPlayer();
         }
 
-        public override void Dispose()
+        /// <summary>Picks up an object of each of the start's prefabs (paths under Prefabs/StrandedObjects/).</summary>
+        void Carry(params string[] paths)
         {
-            base.Dispose();
-        }
-
-        void Carry(params InteractiveType[] types)
-        {
-            foreach (var type in types)
+            foreach (var path in paths)
             {
-                Assert.True(_player.Holder.Pickup(PlayerTests.Item<InteractiveObject>(type.ToString(), type), false));
+                Assert.True(_player.Holder.Pickup(PlayerTests.Spawn<InteractiveObject>(path), false));
                 EngineLoop.Step();
             }
         }
@@ -44,7 +32,7 @@ namespace Game.Tests
         [Fact]
         public void TheCarriedMaterialsListTheirCombinationAndCraftingItUsesThemUp()
         {
-            Carry(InteractiveType.CRAFTING_STICK, InteractiveType.CRAFTING_ROCK, InteractiveType.CRAFTING_LASHING);
+            Carry("Crafting/STICK", "Crafting/ROCK", "Crafting/LASHING");
             var combinations = _player.Crafter.GetCraftingCombinations();
             var axe = Assert.Single(combinations);
             Assert.Equal("AXE_CRUDE", axe.Name);
@@ -62,7 +50,7 @@ namespace Game.Tests
         [Fact]
         public void AMissingMaterialLeavesTheCombinationOut()
         {
-            Carry(InteractiveType.CRAFTING_STICK, InteractiveType.CRAFTING_ROCK);
+            Carry("Crafting/STICK", "Crafting/ROCK");
             Assert.Empty(_player.Crafter.GetCraftingCombinations());
         }
     
@@ -70,7 +58,7 @@ namespace Game.Tests
         public void WithAFullBackpackTheCraftedItemIsPlacedAndBuiltInTheWorld()
         {
             // The stick in the hands, the rock, the lashing and a coconut fill the backpack's three slots.
-            Carry(InteractiveType.CRAFTING_STICK, InteractiveType.CRAFTING_ROCK, InteractiveType.CRAFTING_LASHING, InteractiveType.FOOD_COCONUT_GREEN);
+            Carry("Crafting/STICK", "Crafting/ROCK", "Crafting/LASHING", "Food/COCONUT_DRINKABLE");
             var axe = Assert.Single(_player.Crafter.GetCraftingCombinations());
             _player.Crafter.Craft(axe, MiniGuid.New());
             EngineLoop.Step(10);

@@ -1,9 +1,7 @@
 // Jobs of farming and cooking: a seed planted in a plot grows a fruit that is harvested; food cooks on a fire.
 using System.Collections.Generic;
-using System.Reflection;
 using Prinelix;
 using Prinelix.Crafting;
-using Prinelix.Serialization;
 using Renmelia;
 using UnityEngine;
 using Xunit;
@@ -12,7 +10,6 @@ namespace Game.Tests
 {
     public class FarmingAndCookingTests : GameTest
     {
-        const uint FruitId = 0x7A7A0001;
         readonly int _timeScale = GameTime.TIME_SCALE;
 
         public FarmingAndCookingTests(Xunit.Abstractions.ITestOutputHelper output) : base(output)
@@ -22,7 +19,6 @@ namespace Game.Tests
         public override void Dispose()
         {
             GameTime.TIME_SCALE = _timeScale;
-            ((List<PrefabReference>)Prefabs.PrefabReferences).RemoveAll(r => r.Id == FruitId);
             base.Dispose();
         }
 
@@ -34,32 +30,15 @@ namespace Game.Tests
         {
             var player = PlayerTests.NewPlayer();
             Host.SceneWiring.Create("Multiplayer", null, typeof(MultiplayerMng));
-            // The farming data of the scene: a potato plant that bears a fruit every 2 game hours.
-            var food = PlayerTests.ItemPrefab<InteractiveObject_FOOD>("Potato", InteractiveType.FOOD_POTATO, FruitId, "Prefabs/StrandedObjects/Food/Potato");
-            GameObject plantPrefab = EngineLoop.CreatePrefab("PotatoPlant");
-            var plant = plantPrefab.AddComponent<Plant>();
-            Host.SceneWiring.Wire(plant, 0);
-            var stages = new GameObject[4];
-            for (int i = 0; i < stages.Length; i++) { stages[i] = new GameObject("Stage" + i); stages[i].transform.SetParent(plantPrefab.transform, false); }
-            Set(plant, "_plantStages", stages);
+            // The scene's farming manager, growing the start's potato plant.
             EngineLoop.Build(() =>
             {
                 var manager = new GameObject("Farming").AddComponent<FarmingManager>();
                 Host.SceneWiring.Wire(manager, 0);
-                Set(manager, "_keys", new List<PlantType> { PlantType.Potato });
-                Set(manager, "_values", new List<PlantData> { new PlantData { HarvestTime = 2, PlantPrefab = plant, HarvestedPrefab = food } });
-                ((ISerializationCallbackReceiver)manager).OnAfterDeserialize();
+                Host.WorldPrefabs.Farming(manager);
             });
-            Farming_PLOT plot = null;
-            EngineLoop.Build(() =>
-            {
-                plot = new GameObject("Plot").AddComponent<Farming_PLOT>();
-                Set(plot, "_plot", plot.GetComponent<Plot>());
-                Host.SceneWiring.Wire(plot, 0);
-                Host.SceneWiring.Wire(plot.GetComponent<Plot>(), 0);
-            });
-            var seed = PlayerTests.Item<InteractiveObject>("Seeds", InteractiveType.FOOD_POTATO);
-            Set(seed.gameObject.AddComponent<Plantable>(), "_plantType", PlantType.Potato);
+            var plot = PlayerTests.Spawn<Farming_PLOT>("Farming/FARMING_PLOT");
+            var seed = PlayerTests.Spawn<InteractiveObject>("Farming/POTATO_SEEDS");
             Assert.True(player.Holder.Pickup(seed, false));
             EngineLoop.Step();
 
@@ -85,25 +64,9 @@ namespace Game.Tests
         public void RawMeatOnABurningCampfireCooksAndTheCookGainsExperience()
         {
             var player = PlayerTests.NewPlayer();
-            var fire = Host.SceneWiring.Create("Campfire", null, typeof(Construction_CAMPFIRE)).GetComponent<Construction_CAMPFIRE>();
-            // Raw meat that takes one game hour on the fire.
-            InteractiveObject_FOOD meat = null;
-            EngineLoop.Build(() =>
-            {
-                var go = new GameObject("Meat");
-                var cooking = go.AddComponent<Cooking>();
-                meat = go.AddComponent<InteractiveObject_FOOD>();
-                Set(meat, "_cooking", cooking);
-                Set(cooking, "_food", meat);
-                Set(cooking, "_hasToBeCooked", true);
-                Set(cooking, "_cookingHours", 1f);
-                Set(cooking, "_originalCookingHours", 1f);
-                Set(meat, "_canPickup", true);
-                Set(meat, "_canAttach", true);
-                Set(meat, "_craftingType", new CraftingType(AttributeType.None, InteractiveType.FOOD_MEAT));
-                Host.SceneWiring.Wire(meat, 0);
-            });
-            EngineLoop.Step();
+            var fire = PlayerTests.Spawn<Construction_CAMPFIRE>("Building/CAMPFIRE");
+            // Raw meat, which takes one game hour on the fire.
+            var meat = PlayerTests.Spawn<InteractiveObject_FOOD>("Food/MEAT_RAW");
             Assert.True(player.Holder.Pickup(meat, false));
             EngineLoop.Step();
 

@@ -24,8 +24,8 @@ namespace Game.Tests
                 typeof(HotkeyLayout).GetField("_elements", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(layout, 10);
                 typeof(UHotkeyView).GetField("_layout", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(ui.Canvas.GetComponentInChildren<UHotkeyView>(true), layout);
             }, typeof(UHotkeyView));
-            var rock = PlayerTests.Item<InteractiveObject>("Rock", InteractiveType.CRAFTING_ROCK);
-            var stick = PlayerTests.Item<InteractiveObject>("Stick", InteractiveType.CRAFTING_STICK);
+            var rock = PlayerTests.Spawn<InteractiveObject>("Crafting/ROCK");
+            var stick = PlayerTests.Spawn<InteractiveObject>("Crafting/STICK");
             Assert.True(player.Holder.Pickup(rock, false));
             Assert.True(player.Holder.Pickup(stick, false));
             EngineLoop.Step();

@@ -31,8 +31,9 @@ namespace Game.Tests
         {
             Prinelix.Game.Mode = GameMode.Singleplayer;
             Prinelix.Game.State = GameState.NewGame;
-            // The game's data files and prefabs, as the start registers them.
+            // The game's data files and prefabs, as the start registers them; the prefab list read from them.
             Host.Scenes.RegisterData();
+            Prefabs.LoadPrefabs();
             Host.SceneWiring.Create("Managers", null, typeof(EventManager), typeof(Fader));
             Host.SceneWiring.Create("Localization", null, typeof(Prinelix.Language.SceneLocalization));
             Host.SceneWiring.Create("UserInterface", null, typeof(PersistentUserInterfaceProvider));
@@ -54,6 +55,14 @@ namespace Game.Tests
             for (Type t = o.GetType(); t != null; t = t.BaseType)
                 if (t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly) is FieldInfo f) { f.SetValue(o, value); return; }
             throw new MissingFieldException(name);
+        }
+
+        /// <summary>An object in the world made from the start's prefab at that path under Prefabs/StrandedObjects/.</summary>
+        internal static T Spawn<T>(string path) where T : SaveablePrefab
+        {
+            var made = (T)UnityEngine.Object.Instantiate(Resources.Load<SaveablePrefab>("Prefabs/StrandedObjects/" + path));
+            EngineLoop.Step();
+            return made;
         }
 
         /// <summary>An object of the world that can be picked up, of that crafting type.</summary>
@@ -102,10 +111,7 @@ namespace Game.Tests
             var stats = player.Statistics;
             SetField(stats, "_calories", 100f);
             SetField(stats, "_fluids", 100f);
-            var coconut = Item<InteractiveObject_FOOD>("Coconut", InteractiveType.FOOD_COCONUT_DRINKABLE);
-            SetField(coconut, "_caloriesPerServe", 50);
-            SetField(coconut, "_hydrationPerServe", 80);
-            SetField(coconut, "_servings", 1);
+            var coconut = Spawn<InteractiveObject_FOOD>("Food/COCONUT_DRINKABLE");
             Assert.True(player.Holder.Pickup(coconut, false));
             EngineLoop.Step();
             coconut.Use();
@@ -131,8 +137,8 @@ namespace Game.Tests
         public void PickingUpStoresTheObjectAndDroppingPutsItBackInTheWorld()
         {
             var player = NewPlayer();
-            var rock = Item<InteractiveObject>("Rock", InteractiveType.CRAFTING_ROCK);
-            var stick = Item<InteractiveObject>("Stick", InteractiveType.CRAFTING_STICK);
+            var rock = Spawn<InteractiveObject>("Crafting/ROCK");
+            var stick = Spawn<InteractiveObject>("Crafting/STICK");
             Assert.True(player.Holder.Pickup(rock, false));
             EngineLoop.Step();
             Assert.True(player.Holder.Pickup(stick, false));

@@ -283,5 +283,27 @@ namespace Game.Tests
             Hours(4);                                                  // the live boar is kept
             Assert.Same(second, Assert.Single(Object.FindObjectsOfType<Boar>()));
         }
+
+        [Fact]
+        public void ANewGamesSpawnIslandHoldsItsItemsNearTheRaftAndASavedGameBringsThemBackWhereTheyWere()
+        {
+            var host = new Host.GameHost();
+            host.Start();
+            foreach (string line in new[] { "key Return", "click PlayButton", "click StartButton", "key Escape" }) host.Run(line);
+            InteractiveObject Rock() => Assert.Single(Object.FindObjectsOfType<InteractiveObject>(), o => o.CraftingType.InteractiveType == InteractiveType.CRAFTING_ROCK);
+            Assert.True(Vector3.Distance(Rock().transform.position, SceneCallbacks.RaftPosition) < 5f);
+            // Picked up and dropped where the player stands.
+            var player = (Player)PlayerRegistry.LocalPlayer;
+            Assert.True(player.Holder.Pickup(Rock(), false));
+            EngineLoop.Step();
+            player.Holder.DropCurrent();
+            EngineLoop.Step();
+            Vector3 dropped = Rock().transform.position;
+            Assert.True(Vector3.Distance(dropped, SceneCallbacks.RaftPosition) > 5f);
+
+            foreach (string line in new[] { "dev.save", "key Escape", "click QuitGamePauseButton", "click BUTTON_YES", "click PlayButton", "click ContinueGameButton" })
+                host.Run(line);
+            Assert.Equal(dropped, Rock().transform.position);
+        }
     }
 }
