@@ -169,6 +169,8 @@ namespace Host
                 SceneWiring.Set(zones[i], "_terrain", null);
             }
             SceneWiring.Set(world.GetComponent<StrandedWorld>(), "_zones", zones);
+            // The spawn island's objects, which the zone generation places near the raft.
+            WorldPrefabs.PlaceIsland(world.GetComponent<StrandedWorld>().ProceduralObjectsManager);
             // The sky's scattering table: a blank one of the size the sky reads (256 x 16).
             SceneWiring.Set(world.GetComponent<Atmosphere>(), "_inscatter", new Texture2D(256, 16) { name = "Inscatter" });
             WorldScreens(parent);
@@ -202,7 +204,7 @@ namespace Host
         }
 
         /// <summary>The managers that the world's objects find in their scene (FindObjectOfType, Instance): weather, buoyancy, trees, impostors and levels of detail, fish inspection, zone sync, and farming with the plants
-        /// the world's prefabs register.</summary>
+        /// of the world's prefabs.</summary>
         public static GameObject WorldManagers(Transform parent)
         {
             GameObject managers = null;
@@ -211,9 +213,7 @@ namespace Host
                 managers = SceneWiring.Create("WorldManagers", parent, typeof(AtmosphereStorm), typeof(BuoyancyManager), typeof(TreeManager),
                     typeof(Prinelix.Rendering.DynamicImposterManager), typeof(Prinelix.Rendering.LodManager), typeof(PiscusInspectionManager), typeof(Renmelia.MultiplayerZoneSync));
                 var farming = SceneWiring.Add<FarmingManager>(managers);
-                SceneWiring.Set(farming, "_keys", new System.Collections.Generic.List<Prinelix.PlantType>(WorldPrefabs.Plants.Keys));
-                SceneWiring.Set(farming, "_values", new System.Collections.Generic.List<PlantData>(WorldPrefabs.Plants.Values));
-                ((ISerializationCallbackReceiver)farming).OnAfterDeserialize();
+                WorldPrefabs.Farming(farming);
             });
             return managers;
         }

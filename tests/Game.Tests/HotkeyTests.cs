@@ -17,8 +17,8 @@ namespace Game.Tests
         public void ALongPressAssignsTheHeldObjectAndAShortPressTakesItBack(int toolbelt, bool assigned)
         {
             var player = HudTests.NewPlayer();
-            var rock = PlayerTests.Item<InteractiveObject>("Rock", InteractiveType.CRAFTING_ROCK);
-            var stick = PlayerTests.Item<InteractiveObject>("Stick", InteractiveType.CRAFTING_STICK);
+            var rock = PlayerTests.Spawn<InteractiveObject>("Crafting/ROCK");
+            var stick = PlayerTests.Spawn<InteractiveObject>("Crafting/STICK");
             Assert.True(player.Holder.Pickup(rock, false));
             Assert.True(player.Holder.Pickup(stick, false));
             EngineLoop.Step();
