@@ -22,8 +22,8 @@ namespace Host
             ((ISerializationCallbackReceiver)manager).OnAfterDeserialize();
         }
 
-        /// <summary>The spawn island's objects and where each lies (world position, tile 0 standing at the origin).</summary>
-        static readonly List<(SaveablePrefab prefab, Vector3 position)> Island = new List<(SaveablePrefab, Vector3)>();
+        /// <summary>The spawn island's objects and where each lies on tile 0, which stands at the origin.</summary>
+        static readonly List<(IGenerationObject prefab, Vector3 position)> Island = new List<(IGenerationObject, Vector3)>();
 
         static partial void Items()
         {
@@ -89,16 +89,16 @@ namespace Host
         }
 
         /// <summary>Puts a prefab on the spawn island, at that offset from the raft (SceneCallbacks.RaftPosition).</summary>
-        public static void OnIsland(SaveablePrefab prefab, Vector3 fromRaft) => Island.Add((prefab, SceneCallbacks.RaftPosition + fromRaft));
+        public static void OnIsland(IGenerationObject prefab, Vector3 fromRaft) => Island.Add((prefab, SceneCallbacks.RaftPosition + fromRaft));
 
         /// <summary>The world scene's procedural object lists: one ZoneObjects per island object in the object generation, which
-        /// places it on the islands' tile 0 at its manual position (once, surely).</summary>
+        /// places it once on each island tile at its manual position from the tile (on tile 0, at the origin: near the raft).</summary>
         public static void PlaceIsland(ProceduralObjectManager manager)
         {
             var objects = new List<ZoneObjects>();
             foreach (var (prefab, position) in Island)
             {
-                var zoneObjects = SceneWiring.Create(prefab.name, manager.transform, typeof(ZoneObjects)).GetComponent<ZoneObjects>();
+                var zoneObjects = SceneWiring.Create(prefab.gameObject.name, manager.transform, typeof(ZoneObjects)).GetComponent<ZoneObjects>();
                 zoneObjects.generationType = ZoneGenerationType.Position;
                 zoneObjects.manualPosition = position;
                 zoneObjects.maxObjectCount = 1;

@@ -289,7 +289,9 @@ namespace Game.Tests
         {
             var host = new Host.GameHost();
             host.Start();
-            foreach (string line in new[] { "key Return", "click PlayButton", "click StartButton", "key Escape" }) host.Run(line);
+            foreach (string line in new[] { "key Return", "click PlayButton", "click StartButton" }) host.Run(line);
+            // The flight is skipped once the player wakes in the seat: Escape until the world loads.
+            for (int i = 0; i < 3 && !host.Run("key Escape").Contains("HomebaseV2"); i++) { }
             InteractiveObject Rock() => Assert.Single(Object.FindObjectsOfType<InteractiveObject>(), o => o.CraftingType.InteractiveType == InteractiveType.CRAFTING_ROCK);
             Assert.True(Vector3.Distance(Rock().transform.position, SceneCallbacks.RaftPosition) < 5f);
             // Picked up and dropped where the player stands.
