@@ -84,7 +84,10 @@ namespace Host
         }
 
         /// <summary>A fade or a level load is going on: what the user typed has not had its full effect yet.</summary>
-        static bool Busy() => Prinelix.Singleton<Fader>.Instance != null && Prinelix.Singleton<Fader>.Instance.IsFading || LevelLoader.IsLoading() || Loading() || Connecting();
+        static bool Busy() => Prinelix.Singleton<Fader>.Instance != null && Prinelix.Singleton<Fader>.Instance.IsFading || LevelLoader.IsLoading() || Loading() || Connecting() || Awaiting();
+
+        /// <summary>A script awaits the network (the menus' online check): the frames wait for it in real time.</summary>
+        static bool Awaiting() { if (EngineLoop.Awaiting) System.Threading.Thread.Sleep(2); return EngineLoop.Awaiting; }
 
         /// <summary>A single player game that was started waits for its local session (after an earlier game, the game
         /// first shuts the old one down and waits 3 s).</summary>

@@ -39,13 +39,15 @@ namespace Prinelix
 
         public static async Task<int> CheckHttpConnectivityAsync()
         {
-            Debug.Log("Checking internet connectivity: Requesting https://clients3.google.com/generate_204 ...");
+            // The address asked: GAME_CONNECTIVITY_URL when set, else the service's own.
+            string url = Environment.GetEnvironmentVariable("GAME_CONNECTIVITY_URL") ?? "https://clients3.google.com/generate_204";
+            Debug.Log("Checking internet connectivity: Requesting " + url + " ...");
 
             System.Diagnostics.Stopwatch stopwatch = System.Diagnostics.Stopwatch.StartNew();
 
             try
             {
-                using (var response = await _httpClient.GetAsync("https://clients3.google.com/generate_204"))
+                using (var response = await _httpClient.GetAsync(url))
                 {
                     Debug.Log("Checking internet connectivity: Response received: " + $"{response.StatusCode} in {stopwatch.ElapsedMilliseconds}ms");
                     // Any 2xx counts as online; the endpoint normally answers 204.

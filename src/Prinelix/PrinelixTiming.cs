@@ -140,14 +140,14 @@ namespace Prinelix
             MultiplayerMng.Log("WaitForPlayersToUnspawn...Done", "default", "yellow");
         }
 
-        public static MEC.CoroutineHandle WaitAnd(float waitPeriod, Action action)
+        public static MEC.CoroutineHandle WaitAnd(float waitPeriod, Action action, TimingUpdateMode mode = TimingUpdateMode.Scaled)
         {
-            return Timing.RunCoroutine(WaitAnd_Sequence(waitPeriod, action));
+            return Timing.RunCoroutine(WaitAnd_Sequence(waitPeriod, action, mode));
         }
 
-        private static IEnumerator<float> WaitAnd_Sequence(float waitPeriod, Action action)
+        private static IEnumerator<float> WaitAnd_Sequence(float waitPeriod, Action action, TimingUpdateMode mode)
         {
-            yield return Timing.WaitForSeconds(waitPeriod);
+            yield return WaitForSeconds(waitPeriod, mode);
 
             action?.Invoke();
         }

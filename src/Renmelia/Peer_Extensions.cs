@@ -124,7 +124,7 @@ namespace Renmelia
                 {
                     localAction?.Invoke();
                 }
-            });
+            }, TimingUpdateMode.Unscaled);
             // Disabling stops Update, so no further keep-alive ticks or repeated timeout
             // disconnects happen during the delay.
             peer.enabled = false;

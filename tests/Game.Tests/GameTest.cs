@@ -17,10 +17,11 @@ namespace Game.Tests
         static GameTest()
         {
             // The game's own connectivity check (NetworkConnectivity) asks a web address: in tests it goes to a closed
-            // port on this machine, so it answers "offline" and nothing leaves the machine.
+            // port on this machine, so it answers "offline" and nothing leaves the machine; a listener on this machine
+            // (GAME_CONNECTIVITY_URL pointed at 127.0.0.1) is asked directly.
             Environment.SetEnvironmentVariable("HTTPS_PROXY", "http://127.0.0.1:9");
             Environment.SetEnvironmentVariable("HTTP_PROXY", "http://127.0.0.1:9");
-            Environment.SetEnvironmentVariable("NO_PROXY", null);
+            Environment.SetEnvironmentVariable("NO_PROXY", "127.0.0.1");
         }
 
         protected GameTest()

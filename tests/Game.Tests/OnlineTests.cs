@@ -4,7 +4,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
-using System.Net.Http;
+using System.Net.Sockets;
+using System.Threading.Tasks;
 using System.Reflection;
 using Photon.Bolt;
 using Photon.Bolt.Matchmaking;
@@ -27,8 +28,6 @@ namespace Game.Tests
 
         public OnlineTests()
         {
-            // The menus' online check asks an HTTPS address; here every request is refused at once, as offline.
-            HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:9");
             // The account service and its user live for the whole run: each test starts on the offline one, counting from 0.
             GAccountService.Set(NoOnlineServices.Instance);
             var stats = NoOnlineServices.Instance.LocalUser.UserStats;
@@ -139,20 +138,53 @@ namespace Game.Tests
             Assert.True(Achieved(player, EAchievement.THE_SEAS_HARVEST));
         }
 
-        [Fact]
-        public void HostingFromTheCreateSessionMenuStartsTheOnePeerSessionAndTheLobbyListsIt()
+        /// <summary>A stand-in for the online check's endpoint on this machine, answering 204 to every request; the check
+        /// is pointed at it until the listener is disposed.</summary>
+        sealed class Endpoint : IDisposable
         {
-            var menu = MainMenu();
+            readonly TcpListener _listener = new TcpListener(IPAddress.Loopback, 0);
+
+            public Endpoint()
+            {
+                _listener.Start();
+                Environment.SetEnvironmentVariable("GAME_CONNECTIVITY_URL", $"http://127.0.0.1:{((IPEndPoint)_listener.LocalEndpoint).Port}/");
+                Task.Run(async () =>
+                {
+                    while (true)
+                        using (var client = await _listener.AcceptTcpClientAsync())
+                        {
+                            var stream = client.GetStream();
+                            await stream.ReadAsync(new byte[4096]);
+                            await stream.WriteAsync(System.Text.Encoding.ASCII.GetBytes("HTTP/1.1 204 No Content\r\nConnection: close\r\n\r\n"));
+                        }
+                });
+            }
+
+            public void Dispose()
+            {
+                Environment.SetEnvironmentVariable("GAME_CONNECTIVITY_URL", null);
+                _listener.Stop();
+            }
+        }
+
+        [Fact]
+        public void HostingFromTheCreateSessionMenusCreateButtonStartsTheOnePeerSessionAndTheLobbyListsIt()
+        {
+            using var endpoint = new Endpoint();
+            var host = new Host.GameHost();
+            host.Start();
+            host.Run("key Return");
+            var menu = UnityEngine.Object.FindObjectOfType<MainMenuPresenter>();
             var create = Field<CreateSessionMenuPresenter>(menu, "_createSessionMenuPresenter");
             var lobby = Field<LobbyMenuPresenter>(menu, "_lobbyMenuPresenter");
             var view = Field<CreateSessionMenuViewAdapterBase>(create, "_view");
-            // What the main menu's host button opens once the online check passes.
-            create.Show(Rewired.ReInput.players.GetPlayer(0));
-            view.InputField.Text = "Castaways";
 
-            // Offline here, so the create button's check fails; what it runs when the check passes:
-            typeof(CreateSessionMenuPresenter).GetMethod("CreateSession", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(create, null);
-            EngineLoop.Step(30);
+            // Play Online, Host (no multiplayer save: straight to a new game's session), a name, Create.
+            Assert.Equal("clicked PlayOnlineButton", host.Run("click PlayOnlineButton"));
+            Assert.Equal("clicked PlayOnlineHostButton", host.Run("click PlayOnlineHostButton"));
+            Assert.True(view.Visible);
+            view.InputField.Text = "Castaways";
+            Assert.Equal("clicked CreateButton", host.Run("click CreateButton"));
 
             Assert.True(BoltNetwork.IsServer);
             Assert.False(BoltNetwork.IsSinglePlayer);

@@ -1563,8 +1563,8 @@ namespace Prinelix.UI
 				new ReplicateQuitToMenu().Post();
 				
 				// The host waits 0.33 seconds after posting so peers get the quit message before
-				// the session closes.
-				PrinelixTiming.WaitAnd(0.33f, () => QuitToMenu(3f));
+				// the session closes; unscaled, since the pause menu has stopped game time.
+				PrinelixTiming.WaitAnd(0.33f, () => QuitToMenu(3f), TimingUpdateMode.Unscaled);
 			}
 			else
 			{

@@ -29,6 +29,9 @@ namespace UnityEngine
         /// <summary>Raised by Reset() after the core state is dropped, so other stand-ins can drop theirs.</summary>
         public static event Action Resetting;
 
+        /// <summary>An async void script method is not done yet: it awaits something outside the loop (the network), in real time.</summary>
+        public static bool Awaiting => FrameSynchronizationContext.Running > 0;
+
         public static void Step(int frames) { for (int i = 0; i < frames; i++) Step(); }
         public static void Step()
         {

@@ -18,6 +18,11 @@ namespace UnityEngine
 
         public override SynchronizationContext CreateCopy() => this;
 
+        /// <summary>Async void methods started on the main thread and not done yet (they count themselves here, as the runtime does).</summary>
+        internal static int Running;
+        public override void OperationStarted() => Interlocked.Increment(ref Running);
+        public override void OperationCompleted() => Interlocked.Decrement(ref Running);
+
         /// <summary>Makes this the context of the calling thread (the one that steps the frame loop).</summary>
         internal static void Install()
         {
@@ -37,6 +42,7 @@ namespace UnityEngine
         internal static void Clear()
         {
             while (s_Posted.TryDequeue(out _)) { }
+            Running = 0;
         }
     }
 }
