@@ -130,6 +130,8 @@ namespace Host
             var cartographer = Object.FindObjectOfType<UCartographerMenuViewAdapter>(true);
             SceneWiring.Add<Canvas>(cartographer.gameObject);
             SceneWiring.Add<ZoomComponent>(cartographer.MapSlotsContainer.transform.parent.gameObject);
+            // The lobby's filter buttons play their highlight on an Animator.
+            SceneWiring.Add<Animator>(SceneWiring.Get<ULobbyElement>(Object.FindObjectOfType<ULobbyMenuViewAdapter>(true), "_lobbyElementButtonPrefab").gameObject);
         }
 
         /// <summary>Scene 2, a new game's start: the world, and the flight (PrivateJet with the cabin's sound source, in the
