@@ -13,15 +13,18 @@ namespace UnityEngine
     {
         static readonly FrameSynchronizationContext s_Instance = new FrameSynchronizationContext();
         static readonly ConcurrentQueue<(SendOrPostCallback callback, object state)> s_Posted = new ConcurrentQueue<(SendOrPostCallback, object)>();
+        static int s_Operations;
 
         public override void Post(SendOrPostCallback d, object state) => s_Posted.Enqueue((d, state));
 
-        public override SynchronizationContext CreateCopy() => this;
+        // An async void method of a script counts from its start to its end.
+        public override void OperationStarted() => Interlocked.Increment(ref s_Operations);
+        public override void OperationCompleted() => Interlocked.Decrement(ref s_Operations);
 
-        /// <summary>Async void methods started on the main thread and not done yet (they count themselves here, as the runtime does).</summary>
-        internal static int Running;
-        public override void OperationStarted() => Interlocked.Increment(ref Running);
-        public override void OperationCompleted() => Interlocked.Decrement(ref Running);
+        /// <summary>An async void method is still awaiting, or what an await posted back has not run yet.</summary>
+        internal static bool Awaiting => s_Operations > 0 || !s_Posted.IsEmpty;
+
+        public override SynchronizationContext CreateCopy() => this;
 
         /// <summary>Makes this the context of the calling thread (the one that steps the frame loop).</summary>
         internal static void Install()
@@ -42,7 +45,7 @@ namespace UnityEngine
         internal static void Clear()
         {
             while (s_Posted.TryDequeue(out _)) { }
-            Running = 0;
+            s_Operations = 0;
         }
     }
 }
