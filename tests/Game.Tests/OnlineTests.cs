@@ -1,5 +1,6 @@
 // Jobs of the online services: the account service the game starts on (offline: NoOnlineServices), the achievements and
-// statistics that count and unlock through it, and hosting a session from the create-session menu on the Bolt stand-in.
+// statistics that count and unlock through it, hosting a session from the create-session menu on the Bolt stand-in (its
+// world and the quit back to the menu), and the lobby; the online check asks a listener on this machine there.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -59,11 +60,17 @@ namespace Game.Tests
         static string[] Dialogs() => UnityEngine.Object.FindObjectsOfType<DialogueBoxViewAdapter>().Select(d => d.Message.Text).ToArray();
 
         /// <summary>The start: boot scene, a key on the title screen, the main menu.</summary>
-        static MainMenuPresenter MainMenu()
+        static Host.GameHost Start()
         {
             var host = new Host.GameHost();
             host.Start();
             host.Run("key Return");
+            return host;
+        }
+
+        static MainMenuPresenter MainMenu()
+        {
+            Start();
             return UnityEngine.Object.FindObjectOfType<MainMenuPresenter>();
         }
 
@@ -168,12 +175,10 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void HostingFromTheCreateSessionMenusCreateButtonStartsTheOnePeerSessionAndTheLobbyListsIt()
+        public void HostingFromTheCreateSessionMenusCreateButtonStartsTheOnePeerSessionWhoseWorldQuitsBackToTheMenu()
         {
             using var endpoint = new Endpoint();
-            var host = new Host.GameHost();
-            host.Start();
-            host.Run("key Return");
+            var host = Start();
             var menu = UnityEngine.Object.FindObjectOfType<MainMenuPresenter>();
             var create = Field<CreateSessionMenuPresenter>(menu, "_createSessionMenuPresenter");
             var lobby = Field<LobbyMenuPresenter>(menu, "_lobbyMenuPresenter");
@@ -183,7 +188,7 @@ namespace Game.Tests
             Assert.Equal("clicked PlayOnlineButton", host.Run("click PlayOnlineButton"));
             Assert.Equal("clicked PlayOnlineHostButton", host.Run("click PlayOnlineHostButton"));
             Assert.True(view.Visible);
-            view.InputField.Text = "Castaways";
+            host.Run("type Castaways");
             Assert.Equal("clicked CreateButton", host.Run("click CreateButton"));
 
             Assert.True(BoltNetwork.IsServer);
@@ -201,6 +206,37 @@ namespace Game.Tests
             var received = Field<Map<Guid, UdpSession>>(lobby, "_phothonSessionList");
             var listed = lobby.FilterSessionList(received);
             Assert.Equal("Castaways", Assert.Single(listed).GetToken().Name);
+            Assert.Empty(_errors);
+
+            // Start (without the other players) loads the world with this process as its host; the pause menu's quit
+            // goes back to the menu and ends the session.
+            host.Run("click StartButton");
+            Assert.Contains("Scene: Intro", host.Run("click BUTTON_OK"));
+            Assert.Contains("Scene: HomebaseV2", host.Run("key Escape"));
+            Assert.True(BoltNetwork.IsServer);
+            host.Run("key Escape");
+            host.Run("click QuitGamePauseButton");
+            Assert.Contains("Scene: MainMenu", host.Run("click BUTTON_YES"));
+            Assert.False(BoltNetwork.IsRunning);
+        }
+
+        [Fact]
+        public void JoinOpensTheLobbyWhichListsNoSessionAndAWrongCodeAnswersItsError()
+        {
+            using var endpoint = new Endpoint();
+            var host = Start();
+            var lobby = Field<LobbyMenuPresenter>(UnityEngine.Object.FindObjectOfType<MainMenuPresenter>(), "_lobbyMenuPresenter");
+
+            host.Run("click PlayOnlineButton");
+            host.Run("click PlayOnlineJoinButton");
+            Assert.True(Field<ULobbyMenuViewAdapter>(lobby, "_view").Visible);
+            // This process is the only peer: no session reached the lobby.
+            Assert.Empty(lobby.FilterSessionList(Field<Map<Guid, UdpSession>>(lobby, "_phothonSessionList")));
+
+            host.Run("click EnterCodeButton");
+            host.Run("type 0wrongcode");
+            host.Run("click BUTTON_OK");
+            Assert.Contains("Message: WRONG_CODE_MESSAGE", host.Run("screen"));
             Assert.Empty(_errors);
         }
 
