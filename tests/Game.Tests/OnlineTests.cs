@@ -1,10 +1,12 @@
 // Jobs of the online services: the account service the game starts on (offline: NoOnlineServices), the achievements and
-// statistics that count and unlock through it, and hosting a session from the create-session menu on the Bolt stand-in.
+// statistics that count and unlock through it, hosting a session from the create-session menu on the Bolt stand-in (its
+// world and the quit back to the menu), and the lobby; the online check asks a listener on this machine there.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
-using System.Net.Http;
+using System.Net.Sockets;
+using System.Threading.Tasks;
 using System.Reflection;
 using Photon.Bolt;
 using Photon.Bolt.Matchmaking;
@@ -27,10 +29,10 @@ namespace Game.Tests
 
         public OnlineTests()
         {
-            // The menus' online check asks an HTTPS address; here every request is refused at once, as offline.
-            HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:9");
             // The account service and its user live for the whole run: each test starts on the offline one, counting from 0.
             GAccountService.Set(NoOnlineServices.Instance);
+            // So is the user content provider, read when first used (by a test without one, it stays null): these take none.
+            typeof(GUserContentProvider).GetField("m_provider", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, NoUserContentProvider.Instance);
             var stats = NoOnlineServices.Instance.LocalUser.UserStats;
             stats.SessionStats = new Stats();
             stats.Rebase();
@@ -60,11 +62,17 @@ namespace Game.Tests
         static string[] Dialogs() => UnityEngine.Object.FindObjectsOfType<DialogueBoxViewAdapter>().Select(d => d.Message.Text).ToArray();
 
         /// <summary>The start: boot scene, a key on the title screen, the main menu.</summary>
-        static MainMenuPresenter MainMenu()
+        static Host.GameHost Start()
         {
             var host = new Host.GameHost();
             host.Start();
             host.Run("key Return");
+            return host;
+        }
+
+        static MainMenuPresenter MainMenu()
+        {
+            Start();
             return UnityEngine.Object.FindObjectOfType<MainMenuPresenter>();
         }
 
@@ -139,20 +147,51 @@ namespace Game.Tests
             Assert.True(Achieved(player, EAchievement.THE_SEAS_HARVEST));
         }
 
-        [Fact]
-        public void HostingFromTheCreateSessionMenuStartsTheOnePeerSessionAndTheLobbyListsIt()
+        /// <summary>A stand-in for the online check's endpoint on this machine, answering 204 to every request; the check
+        /// is pointed at it until the listener is disposed.</summary>
+        sealed class Endpoint : IDisposable
         {
-            var menu = MainMenu();
+            readonly TcpListener _listener = new TcpListener(IPAddress.Loopback, 0);
+
+            public Endpoint()
+            {
+                _listener.Start();
+                Environment.SetEnvironmentVariable("GAME_CONNECTIVITY_URL", $"http://127.0.0.1:{((IPEndPoint)_listener.LocalEndpoint).Port}/");
+                Task.Run(async () =>
+                {
+                    while (true)
+                        using (var client = await _listener.AcceptTcpClientAsync())
+                        {
+                            var stream = client.GetStream();
+                            await stream.ReadAsync(new byte[4096]);
+                            await stream.WriteAsync(System.Text.Encoding.ASCII.GetBytes("HTTP/1.1 204 No Content\r\nConnection: close\r\n\r\n"));
+                        }
+                });
+            }
+
+            public void Dispose()
+            {
+                Environment.SetEnvironmentVariable("GAME_CONNECTIVITY_URL", null);
+                _listener.Stop();
+            }
+        }
+
+        [Fact]
+        public void HostingFromTheCreateSessionMenusCreateButtonStartsTheOnePeerSessionWhoseWorldQuitsBackToTheMenu()
+        {
+            using var endpoint = new Endpoint();
+            var host = Start();
+            var menu = UnityEngine.Object.FindObjectOfType<MainMenuPresenter>();
             var create = Field<CreateSessionMenuPresenter>(menu, "_createSessionMenuPresenter");
             var lobby = Field<LobbyMenuPresenter>(menu, "_lobbyMenuPresenter");
             var view = Field<CreateSessionMenuViewAdapterBase>(create, "_view");
-            // What the main menu's host button opens once the online check passes.
-            create.Show(Rewired.ReInput.players.GetPlayer(0));
-            view.InputField.Text = "Castaways";
 
-            // Offline here, so the create button's check fails; what it runs when the check passes:
-            typeof(CreateSessionMenuPresenter).GetMethod("CreateSession", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(create, null);
-            EngineLoop.Step(30);
+            // Play Online, Host (no multiplayer save: straight to a new game's session), a name, Create.
+            Assert.Equal("clicked PlayOnlineButton", host.Run("click PlayOnlineButton"));
+            Assert.Equal("clicked PlayOnlineHostButton", host.Run("click PlayOnlineHostButton"));
+            Assert.True(view.Visible);
+            host.Run("type Castaways");
+            Assert.Equal("clicked CreateButton", host.Run("click CreateButton"));
 
             Assert.True(BoltNetwork.IsServer);
             Assert.False(BoltNetwork.IsSinglePlayer);
@@ -169,6 +208,37 @@ namespace Game.Tests
             var received = Field<Map<Guid, UdpSession>>(lobby, "_phothonSessionList");
             var listed = lobby.FilterSessionList(received);
             Assert.Equal("Castaways", Assert.Single(listed).GetToken().Name);
+            Assert.Empty(_errors);
+
+            // Start (without the other players) loads the world with this process as its host; the pause menu's quit
+            // goes back to the menu and ends the session.
+            host.Run("click StartButton");
+            Assert.Contains("Scene: Intro", host.Run("click BUTTON_OK"));
+            Assert.Contains("Scene: HomebaseV2", host.Run("key Escape"));
+            Assert.True(BoltNetwork.IsServer);
+            host.Run("key Escape");
+            host.Run("click QuitGamePauseButton");
+            Assert.Contains("Scene: MainMenu", host.Run("click BUTTON_YES"));
+            Assert.False(BoltNetwork.IsRunning);
+        }
+
+        [Fact]
+        public void JoinOpensTheLobbyWhichListsNoSessionAndAWrongCodeAnswersItsError()
+        {
+            using var endpoint = new Endpoint();
+            var host = Start();
+            var lobby = Field<LobbyMenuPresenter>(UnityEngine.Object.FindObjectOfType<MainMenuPresenter>(), "_lobbyMenuPresenter");
+
+            host.Run("click PlayOnlineButton");
+            host.Run("click PlayOnlineJoinButton");
+            Assert.True(Field<ULobbyMenuViewAdapter>(lobby, "_view").Visible);
+            // This process is the only peer: no session reached the lobby.
+            Assert.Empty(lobby.FilterSessionList(Field<Map<Guid, UdpSession>>(lobby, "_phothonSessionList")));
+
+            host.Run("click EnterCodeButton");
+            host.Run("type 0wrongcode");
+            host.Run("click BUTTON_OK");
+            Assert.Contains("Message: WRONG_CODE_MESSAGE", host.Run("screen"));
             Assert.Empty(_errors);
         }
 
