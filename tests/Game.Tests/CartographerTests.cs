@@ -30,8 +30,6 @@ namespace Game.Tests
                 var container = Object.FindObjectOfType<UCartographerMenuViewAdapter>().MapSlotsContainer;
                 Host.SceneWiring.Add<ZoomComponent>(container.transform.parent.gameObject);
             });
-            // The user content provider is read once, when first used: this run's one.
-            typeof(GUserContentProvider).GetField("m_provider", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, ModFolderContentProvider.Instance);
             EngineLoop.Step();
             cartographer.CreateRandomWorld();
 

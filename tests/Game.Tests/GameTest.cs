@@ -24,6 +24,20 @@ namespace Game.Tests
             Environment.SetEnvironmentVariable("NO_PROXY", "127.0.0.1");
         }
 
+        /// <summary>The game reads its user content provider once a process, when the boot scene's one has woken
+        /// (GUserContentProvider): this process reads it once, and each test starts with it.</summary>
+        static readonly Prinelix.AccountServices.IUserContentProvider UserContent = ReadUserContentProvider();
+        static readonly FieldInfo UserContentField = typeof(Prinelix.AccountServices.GUserContentProvider).GetField("m_provider", BindingFlags.Static | BindingFlags.NonPublic);
+
+        static Prinelix.AccountServices.IUserContentProvider ReadUserContentProvider()
+        {
+            EngineLoop.Reset();
+            new GameObject("UserContent").AddComponent<Prinelix.AccountServices.ModFolderContentProvider>();
+            var provider = Prinelix.AccountServices.GUserContentProvider.Get();
+            EngineLoop.Reset();
+            return provider;
+        }
+
         protected GameTest()
         {
             DataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
@@ -31,6 +45,7 @@ namespace Game.Tests
             Environment.SetEnvironmentVariable("GAME_LOG", "0");
             Debug.writeToConsole = false;
             EngineLoop.Reset();
+            UserContentField.SetValue(null, UserContent);
         }
 
         /// <summary>Also writes the game's errors and exceptions to the test's output.</summary>

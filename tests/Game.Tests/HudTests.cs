@@ -25,10 +25,6 @@ namespace Game.Tests
             Prinelix.Game.Mode = GameMode.Singleplayer;
             Prinelix.Game.State = GameState.NewGame;
             Host.Scenes.RegisterData();
-            // The user content provider is read once, when first used: this run's one.
-            Host.SceneWiring.Create("UserContent", null, typeof(Prinelix.AccountServices.ModFolderContentProvider));
-            typeof(Prinelix.AccountServices.GUserContentProvider).GetField("m_provider", BindingFlags.Static | BindingFlags.NonPublic)
-                .SetValue(null, Prinelix.AccountServices.ModFolderContentProvider.Instance);
             Host.SceneWiring.Create("Managers", null, typeof(EventManager), typeof(Fader));
             Host.SceneWiring.Create("Localization", null, typeof(Prinelix.Language.SceneLocalization), typeof(Prinelix.Language.ScenePlatformLocalization));
             Host.SceneWiring.Create("UserInterface", null, typeof(PersistentUserInterfaceProvider), typeof(DialogueBox));

@@ -35,9 +35,6 @@ namespace Game.Tests
         MainMenuPresenter MainMenu()
         {
             Host.Scenes.RegisterData();
-            // The user content provider is read once, when first used: this run's one.
-            Host.SceneWiring.Create("UserContent", null, typeof(ModFolderContentProvider));
-            typeof(GUserContentProvider).GetField("m_provider", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, ModFolderContentProvider.Instance);
             Host.SceneWiring.Create("Managers", null, typeof(DontDestroy), typeof(EventManager), typeof(DeveloperConsole), typeof(Prinelix.Language.SceneLocalization), typeof(Prinelix.Language.ScenePlatformLocalization),
                 typeof(AudioManager), typeof(Fader), typeof(SoundtrackManager), typeof(LevelLoader), typeof(ControllerFocus));
             Host.SceneWiring.Create("UserInterface", null, typeof(PersistentUserInterfaceProvider), typeof(DialogueBox));

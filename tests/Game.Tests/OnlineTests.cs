@@ -31,8 +31,6 @@ namespace Game.Tests
         {
             // The account service and its user live for the whole run: each test starts on the offline one, counting from 0.
             GAccountService.Set(NoOnlineServices.Instance);
-            // So is the user content provider, read when first used (by a test without one, it stays null): these take none.
-            typeof(GUserContentProvider).GetField("m_provider", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, NoUserContentProvider.Instance);
             var stats = NoOnlineServices.Instance.LocalUser.UserStats;
             stats.SessionStats = new Stats();
             stats.Rebase();
