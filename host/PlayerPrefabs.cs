@@ -39,12 +39,16 @@ namespace Host
                 typeof(GameInputController), typeof(PlayerSkills), typeof(PlayerExperience), typeof(HotkeyController), typeof(Achievements),
                 typeof(Audio), typeof(DeveloperMode), typeof(WatchController));
             var p = player.GetComponent<Player>();
-            // The watch's views come from its asset bundle (WatchLoader), not the prefab.
+            // The watch's views come from its asset bundle (WatchLoader), not the prefab: the bundle file holds the 2D watch and its 3D screen.
             foreach (string view in new[] { "_2dView", "_3dView" })
             {
                 Object.DestroyImmediate(SceneWiring.Get<Component>(p.GetComponent<WatchController>(), view).gameObject, true);
                 Set(p.GetComponent<WatchController>(), view, null);
             }
+            GameObject watch = Prefab("View - 3D Watch", typeof(WatchScreenViewAdapter));
+            // The watch's meshes and its screen, each with a blank material.
+            foreach (Renderer r in watch.GetComponentsInChildren<Renderer>(true)) r.sharedMaterial = new Material((Shader)null) { name = r.name };
+            AssetBundle.Register(SceneWiring.Get<WatchLoader>(p, "_watchLoader").BUNDLE_NAME, Prefab("UI - Watch", typeof(TMPBeepiWatchViewAdapter)), watch);
             // No ladder or ledge is being climbed in the prefab.
             p.Movement.activeLadder = null;
             p.Movement.activeLedge = null;

@@ -47,11 +47,11 @@ namespace Host
             RegisterPrefabs();
         }
 
-        /// <summary>Scene 0: the managers that live for the whole run, the developer console and the boot sequence.</summary>
+        /// <summary>Scene 0: the managers that live for the whole run (the asset bundles' among them), the developer console and the boot sequence.</summary>
         static void BuildBoot()
         {
             var managers = SceneWiring.Create("Managers", null, typeof(DontDestroy), typeof(Prinelix.AccountServices.ModFolderContentProvider), typeof(EventManager), typeof(DeveloperConsole),
-                typeof(AudioManager), typeof(Fader), typeof(SoundtrackManager), typeof(LevelLoader), typeof(ControllerFocus));
+                typeof(AudioManager), typeof(Fader), typeof(SoundtrackManager), typeof(LevelLoader), typeof(ControllerFocus), typeof(AssetBundleManager));
             SceneWiring.Create("Localization", null, typeof(Prinelix.Language.SceneLocalization), typeof(Prinelix.Language.ScenePlatformLocalization));
             SceneWiring.Create("UserInterface", null, typeof(PersistentUserInterfaceProvider));
             SceneWiring.Create("Multiplayer", null, typeof(Renmelia.MultiplayerMng));

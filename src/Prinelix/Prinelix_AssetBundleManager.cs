@@ -69,6 +69,11 @@ namespace Prinelix
                     return;
                 }
                 bundle.AssetBundle = loadOperation.AssetBundle;
+                // A bundle that failed to load ends the asset loads waiting on it (aborted), which would wait for it forever.
+                if (bundle.AssetBundle == null)
+                {
+                    _operations.FindAll(waiting => waiting.AssetBundleName == loadOperation.AssetBundleName).ForEach(waiting => waiting.Abort());
+                }
             }
             if (operation is LoadAssetFromBundleOperation && operation.Aborted)
             {

@@ -1,4 +1,4 @@
-// Jobs of the player: statistics over time, food, status effects, picking up and dropping, skills, death and the game-over screen.
+// Jobs of the player: statistics over time, food, status effects, picking up and dropping, skills, death and the game-over screen, the watch.
 using System;
 using System.Reflection;
 using Photon.Bolt;
@@ -185,6 +185,22 @@ namespace Game.Tests
             EngineLoop.Step(60 * 8);
             Assert.True(view.Visible);
             Assert.NotEqual("", view.CauseOfDeathLabel.Text);
+        }
+
+        [Fact]
+        public void ANewGamesPlayerWearsTheWatchFromItsBundle()
+        {
+            var host = new Host.GameHost();
+            host.Start();
+            // The user content provider is read once, when first used: this run's one.
+            typeof(Prinelix.AccountServices.GUserContentProvider).GetField("m_provider", BindingFlags.Static | BindingFlags.NonPublic)
+                .SetValue(null, Prinelix.AccountServices.ModFolderContentProvider.Instance);
+            foreach (string line in new[] { "key Return", "click PlayButton", "click StartButton", "key Escape" }) host.Run(line);
+            var player = (Player)PlayerRegistry.LocalPlayer;
+            // The watch's controller got the 2D watch (its bars on the screen) and the 3D screen, which sits at the wrist.
+            Assert.IsType<TMPBeepiWatchViewAdapter>(Host.SceneWiring.Get<WatchViewAdapterBase>(player.Watch, "_2dView"));
+            Assert.Contains("HealthBar: ", host.Run("screen"));
+            Assert.Same(player.Character.WatchPosition, Host.SceneWiring.Get<WatchScreenViewAdapter>(player.Watch, "_3dView").transform.parent);
         }
     }
 }

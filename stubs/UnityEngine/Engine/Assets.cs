@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine asset containers: TextAsset (its text), AssetBundle and its requests (no bundle can be loaded here: loads answer null), UnityEngine.Analytics (no-op).
+// Stand-in for UnityEngine asset containers: TextAsset (its text), AssetBundle and its requests (the bundle files are those the start registers; their assets by name), UnityEngine.Analytics (no-op).
 namespace UnityEngine
 {
     public class TextAsset : Object
@@ -19,23 +19,47 @@ namespace UnityEngine
 
     public class AssetBundle : Object
     {
-        private AssetBundle() { }
+        static readonly System.Collections.Generic.Dictionary<string, Object[]> s_Files = new System.Collections.Generic.Dictionary<string, Object[]>();
+        readonly Object[] m_Assets;
 
-        public AssetBundleRequest LoadAssetAsync(string name) => AssetBundleRequest.Empty();
+        static AssetBundle()
+        {
+            EngineLoop.Resetting += s_Files.Clear;
+        }
+
+        private AssetBundle(Object[] assets) { m_Assets = assets; }
+
+        /// <summary>Stand-in hook: a bundle file the game ships under that name (its path in the bundles folder), holding
+        /// these assets under their names. A GameObject becomes a prefab.</summary>
+        public static void Register(string name, params Object[] assets)
+        {
+            foreach (Object a in assets) if (a is GameObject go && !go.m_IsAsset) EngineLoop.MarkAsset(go);
+            s_Files[name.Replace('\\', '/').Trim('/')] = assets;
+        }
+
+        /// <summary>The bundle in the file that the path or URL names, else null (no such file).</summary>
+        internal static AssetBundle Open(string path)
+        {
+            foreach (var file in s_Files)
+                if (path.Replace('\\', '/').EndsWith("/" + file.Key)) return new AssetBundle(file.Value);
+            return null;
+        }
+
+        public AssetBundleRequest LoadAssetAsync(string name)
+        {
+            var request = new AssetBundleRequest { m_Asset = System.Array.Find(m_Assets, a => a.name == name) };
+            request.Finish();
+            return request;
+        }
 
         public void Unload(bool unloadAllLoadedObjects) { }
     }
 
     public class AssetBundleRequest : AsyncOperation
     {
-        public Object asset => null;
-
-        internal static AssetBundleRequest Empty()
-        {
-            var request = new AssetBundleRequest();
-            request.Finish();
-            return request;
-        }
+        internal Object m_Asset;
+        /// <summary>The asset of that name in the bundle, else null.</summary>
+        public Object asset => m_Asset;
     }
 }
 

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Networking (UnityWebRequest and friends): there is no network here, so every request ends at once with a connection error.
+// Stand-in for UnityEngine.Networking (UnityWebRequest and friends): there is no network here, so every request ends at once with a connection error, but for an asset bundle file the start registered (AssetBundle.Register).
 using System;
 
 namespace UnityEngine.Networking
@@ -10,8 +10,10 @@ namespace UnityEngine.Networking
 
     public sealed class DownloadHandlerAssetBundle : DownloadHandler
     {
-        /// <summary>No bundle can be downloaded here.</summary>
-        public static AssetBundle GetContent(UnityWebRequest www) => null;
+        internal AssetBundle m_Bundle;
+
+        /// <summary>The bundle read, or null when the request failed (no such file).</summary>
+        public static AssetBundle GetContent(UnityWebRequest www) => (www.m_DownloadHandler as DownloadHandlerAssetBundle)?.m_Bundle;
     }
 
     public class UnityWebRequestAsyncOperation : AsyncOperation
@@ -20,11 +22,13 @@ namespace UnityEngine.Networking
 
     public class UnityWebRequest : IDisposable
     {
-        private readonly DownloadHandler m_DownloadHandler;
+        internal readonly DownloadHandler m_DownloadHandler;
+        private readonly string m_Url;
         private bool m_Done;
 
         internal UnityWebRequest(string url, DownloadHandler downloadHandler)
         {
+            m_Url = url;
             m_DownloadHandler = downloadHandler;
         }
 
@@ -32,11 +36,14 @@ namespace UnityEngine.Networking
         public bool isHttpError => false;
         public string error { get; private set; }
 
-        /// <summary>Ends at once: no network, so the result is a connection error.</summary>
+        /// <summary>Ends at once: a registered bundle file is read; else, as for no network or a missing file, a connection error.</summary>
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
-            isNetworkError = true;
-            error = "Cannot connect to destination host";
+            if (!(m_DownloadHandler is DownloadHandlerAssetBundle bundle && m_Url.StartsWith("file://") && (bundle.m_Bundle = AssetBundle.Open(m_Url)) != null))
+            {
+                isNetworkError = true;
+                error = "Cannot connect to destination host";
+            }
             m_Done = true;
             var op = new UnityWebRequestAsyncOperation();
             op.Finish();
