@@ -65,8 +65,8 @@ namespace Host
         /// <summary>Reads a [SerializeField] of a component (an object the scene builder adds to).</summary>
         public static T Get<T>(Component component, string field) => (T)Field(component.GetType(), field).GetValue(component);
 
-        /// <summary>Sets a [SerializeField] of a component to a value the scene holds (an array of objects, a number).</summary>
-        public static void Set(Component component, string field, object value) => Field(component.GetType(), field).SetValue(component, value);
+        /// <summary>Sets a [SerializeField] of a component (or of a value it holds) to a value the scene holds (an array of objects, a number).</summary>
+        public static void Set(object component, string field, object value) => Field(component.GetType(), field).SetValue(component, value);
 
         /// <summary>Where the scene file puts the objects of these fields of a component: under the object of its container
         /// field (a menu's buttons under its control group), not under the component's own object.</summary>

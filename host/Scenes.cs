@@ -147,7 +147,7 @@ namespace Host
         /// <summary>Scene 3, the world: its managers, its zones, the sea, and the scene callbacks that put the players in.</summary>
         static void BuildWorld(Transform parent)
         {
-            SceneWiring.Create("SceneCallbacks", parent, typeof(SceneCallbacks));
+            WorldPrefabs.Place(SceneWiring.Create("SceneCallbacks", parent, typeof(SceneCallbacks)));
             SceneWiring.Create("Ocean", parent, typeof(Ceto.Ocean));
             SceneWiring.Create("DialogueBox", parent, typeof(DialogueBox));
             var world = SceneWiring.Create("World", parent, typeof(StrandedWorld), typeof(GameTime), typeof(GameCalendar), typeof(Atmosphere));

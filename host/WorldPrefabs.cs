@@ -13,6 +13,8 @@ namespace Host
         {
             Items();
             Objects();
+            // The game's prefab list takes them from there (again after an engine reset, as each test makes).
+            Prinelix.Serialization.Prefabs.LoadPrefabs();
         }
 
         /// <summary>The items a player picks up, crafts, eats, plants and cooks.</summary>

@@ -59,6 +59,38 @@ public class TransformSerializer : ComponentSerializer<Transform>
     }
 }
 
+/// <summary>
+/// A collider's two switches, which picking an object up, holding and dropping it change (InteractiveObject saves its
+/// colliders with these).
+/// </summary>
+public abstract class ColliderSerializer<T> : ComponentSerializer<T> where T : Collider
+{
+    public override JObject Save(T instance)
+    {
+        return new JObject(collider =>
+        {
+            collider.AddField("enabled", JSerializer.Serialize(instance.enabled));
+            collider.AddField("isTrigger", JSerializer.Serialize(instance.isTrigger));
+        });
+    }
+
+    public override void Load(JObject data, T instance)
+    {
+        instance.enabled = data.GetField("enabled").GetValue<bool>();
+        instance.isTrigger = data.GetField("isTrigger").GetValue<bool>();
+    }
+}
+
+[ComponentSerializerFor(typeof(BoxCollider))]
+public class BoxColliderSerializer : ColliderSerializer<BoxCollider>
+{
+}
+
+[ComponentSerializerFor(typeof(SphereCollider))]
+public class SphereColliderSerializer : ColliderSerializer<SphereCollider>
+{
+}
+
 [ComponentSerializerFor(typeof(Rigidbody))]
 public class RigidbodySerializer : ComponentSerializer<Rigidbody>
 {

@@ -18,8 +18,13 @@ namespace Photon.Bolt
         public static readonly PrefabId PlayerCamera = new PrefabId(7);
         public static readonly PrefabId Player_Ragdoll_Female = new PrefabId(8);
         public static readonly PrefabId Player_Ragdoll_Male = new PrefabId(9);
+        // The world's objects that are entities (their scripts keep Bolt state: IInteractiveObject_LIFERAFTState,
+        // IInteractive_STORAGEState), named after their prefab files as MultiplayerMng.GetBoltPrefabName names them.
+        public static readonly PrefabId LIFERAFT = new PrefabId(10);
+        public static readonly PrefabId STARTING_CRATE = new PrefabId(11);
+        public static readonly PrefabId STARTING_CRATE_2 = new PrefabId(12);
 
-        internal const int Count = 10;
+        internal const int Count = 13;
 
         internal static string NameOf(PrefabId id)
         {

@@ -7,6 +7,7 @@ using System.Linq;
 using System.Reflection;
 using Photon.Bolt;
 using Prinelix;
+using Prinelix.Crafting;
 using Prinelix.Serialization;
 using Prinelix.Serialization.Json;
 using Prinelix.Terrain;
@@ -35,7 +36,7 @@ namespace Game.Tests
         /// <summary>A new single player game as the level loader leaves it: the world of scene 3 and the local player.</summary>
         internal static Player StartNewGame()
         {
-            Resources.Register("Prefabs/PrefabsLegacyMappping", new TextAsset("777,Crate\n"));
+            Resources.Register("Prefabs/PrefabsLegacyMappping", new TextAsset(""));
             Prinelix.Game.State = GameState.NewGame;
             SaveManager.ChangeCurrentSlot(Options.GeneralSettings.LastSaveSlotUsed);
             StrandedWorld.SetWorldSeed(1234);
@@ -186,50 +187,62 @@ namespace Game.Tests
             Assert.Null(SaveManager.LoadSaveFile(Mode));
         }
     
-        /// <summary>A saveable prefab as the prefab list and its asset give it: a crate with prefab id 777 in a zone's save container.</summary>
-        static Transform RegisterCratePrefab()
-        {
-            const string path = "Prefabs/StrandedObjects/Other/Crate";
-            Resources.Register("Prefabs/PrefabsLegacyMappping", new TextAsset("777,Crate\n"));
-            GameObject prefab = EngineLoop.CreatePrefab("Crate");
-            Host.SceneWiring.Wire(prefab.AddComponent<BaseObject>(), 0);
-            prefab.GetComponent<BaseObject>().PrefabId = 777;
-            Resources.Register(path, prefab);
-            Resources.Register("Prefabs/Prefabs", new TextAsset("[{\"Path\": \"" + path + "\", \"Id\": 777}]"));
-            Prefabs.LoadPrefabs();
-            return new GameObject("Zone 3").transform;
-        }
-
         [Fact]
-        public void ASavedPrefabComesBackAsTheSameObjectThatReferencesFind()
+        public void ACrateGivesItsLootOnceItsItemIsTakenOutAndItComesBackFromItsSaveHoldingTheRest()
         {
-            Transform container = RegisterCratePrefab();
-            var crate = (BaseObject)Prefabs.CreatePrefabFromId(777, container);
-            crate.ReferenceId = MiniGuid.New();
-            crate.transform.position = new Vector3(3f, 1.5f, -7f);
+            Player player = StartNewGame();
+            // The start's first starting crate, made by the game's session manager as SceneCallbacks makes it, in a zone's save container.
+            Host.Scenes.RegisterData();
+            Host.SceneWiring.Create("Multiplayer", null, typeof(MultiplayerMng));
+            Transform container = new GameObject("Zone 3").transform;
+            var crate = MultiplayerMng.Instantiate<Interactive_STORAGE>(Resources.Load<SaveablePrefab>(Host.WorldPrefabs.Crate).PrefabId,
+                new Vector3(3f, 1.5f, -7f), Quaternion.identity, MiniGuid.New(), container);
+            EngineLoop.Step();
+            _errors.Clear();
+
+            // Opened, it holds its starting loot: the fishing rod and two bobbers; the rod is taken into the inventory.
+            var storage = crate.GetSlotStorage();
+            storage.ReplicatedOpen(player.Id);
+            var rod = Assert.Single(storage.GetStored().OfType<Interacting_FISHINGROD>());
+            Assert.Equal(3, storage.GetStored().Count());
+            storage.ReplicatedPop(rod);
+            player.Holder.Storage.ReplicatedPush(rod);
+            storage.ReplicatedClose();
+            storage.ReplicatedOpen(player.Id);
+            Assert.Equal(2, storage.GetStored().Count());
+            Assert.True(player.Holder.Storage.Has(rod));
+
             string text = crate.SavePrefabToJObject().ToString();
             MiniGuid id = crate.ReferenceId;
+            Vector3 at = crate.transform.position;
             Object.Destroy(crate.gameObject);
             EngineLoop.Step();
             Assert.Null(container.FindObject<BaseObject>(id));
-
+            // Loaded as a zone's load does, with a loader whose physical actions run after.
+            var loader = new StorageLoader();
+            LevelLoader.CurrentLoader = loader;
             SaveablePrefab loaded = null;
             SavingUtilities.LoadPrefabFromJData(MultiplayerZoneSync.Usage.Unknown, new JObject(text), postLoad: p => loaded = p);
+            foreach (System.Action physical in loader.PhysicalLoading) physical();
+            LevelLoader.CurrentLoader = null;
 
             Assert.NotNull(loaded);
             loaded.transform.SetParent(container, true);
             Assert.Same(loaded, container.FindObject<BaseObject>(id));
-            Assert.Equal(777u, loaded.PrefabId);
-            Assert.Equal(new Vector3(3f, 1.5f, -7f), loaded.transform.position);
+            Assert.True((loaded.transform.position - at).magnitude < 0.01f);
+            // Opened again, it holds what was left in it, and gives no new loot.
+            ((Interactive_STORAGE)loaded).GetSlotStorage().ReplicatedOpen(player.Id);
+            EngineLoop.Step(2);
+            Assert.Equal(2, ((Interactive_STORAGE)loaded).GetSlotStorage().GetStored().OfType<Interacting_FISHING_BOBBER>().Count());
             Assert.True(_errors.Count == 0, string.Join("\n", _errors));
         }
 
         [Theory]
         [InlineData("{\"name\": \"Crate\", \"reference\": \"1\"}", "Prefab id was null or empty")]
-        [InlineData("{\"name\": \"Crate\", \"reference\": \"1\", \"prefab\": 777}", "Error loading object [BaseObject]")]
+        [InlineData("{\"name\": \"Crate\", \"reference\": \"1\", \"prefab\": 17203}", "Error loading object [Interactive_STORAGE]")]
         public void PrefabDataThatCannotBeRestoredIsLoggedAndSkipped(string data, string error)
         {
-            RegisterCratePrefab();
+            Host.Scenes.RegisterData();
             SaveablePrefab loaded = null;
             SavingUtilities.LoadPrefabFromJData(MultiplayerZoneSync.Usage.Unknown, new JObject(data), postLoad: p => loaded = p);
             Assert.Null(loaded);

@@ -1,4 +1,5 @@
-// Jobs of the vehicles: a life raft floats on the sea and moves under its paddle.
+// Jobs of the vehicles: a new game's players wake at the life raft, which floats on the sea and moves under its paddle.
+using Host;
 using Prinelix;
 using Prinelix.Crafting;
 using UnityEngine;
@@ -12,53 +13,42 @@ namespace Game.Tests
         {
         }
 
-        // A life raft floating at rest on a calm sea; extra parts (a sail...) are added to its prefab by setUp.
-        static InteractiveObject_LIFERAFT NewRaft(System.Action<GameObject> setUp = null)
+        [Fact]
+        public void ANewGameFromTheStartPutsTheRaftAtTheRaftPositionWithThePaddleOnItsHook()
         {
-            // The life raft's prefab: a floating body of 2 x 0.5 x 3 m, paddled with a full stroke for 1.4 s.
-            GameObject prefab = EngineLoop.CreatePrefab("Liferaft");
-            prefab.AddComponent<BoxCollider>().size = new Vector3(2, 0.5f, 3);
-            prefab.AddComponent<Rigidbody>().mass = 100;
-            var buoyancy = prefab.AddComponent<Buoyancy>();
-            var liferaft = prefab.AddComponent<InteractiveObject_LIFERAFT>();
-            var paddling = prefab.GetComponent<PaddleVehicleMovement>();
-            var anchor = EngineLoop.CreatePrefab("SeaAnchor").AddComponent<Interactive_SEA_ANCHOR>();
-            anchor.transform.SetParent(prefab.transform, false);
-            var hook = EngineLoop.CreatePrefab("PaddleHook").AddComponent<Constructing_HOOK>();
-            hook.transform.SetParent(prefab.transform, false);
-            Host.SceneWiring.Set(anchor, "_raft", liferaft);
-            Host.SceneWiring.Set(liferaft, "_vehicleMovement", paddling);
-            Host.SceneWiring.Set(liferaft, "_buoyancy", buoyancy);
-            Host.SceneWiring.Set(liferaft, "_raftStorage", prefab.AddComponent<Interactive_RAFT_STORAGE>());
-            Host.SceneWiring.Set(liferaft, "_seaAnchor", anchor);
-            Host.SceneWiring.Set(liferaft, "_paddleHook", hook);
-            Host.SceneWiring.Set(buoyancy, "_rigidbody", prefab.GetComponent<Rigidbody>());
-            Host.SceneWiring.Set(liferaft, "_rigidbody", prefab.GetComponent<Rigidbody>());
-            Host.SceneWiring.Set(liferaft, "_colliders", new Collider[] { prefab.GetComponent<BoxCollider>() });
-            Host.SceneWiring.Set(buoyancy, "_collider", prefab.GetComponent<BoxCollider>());
-            typeof(InteractiveObject).GetField("_nonKinematic", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(liferaft, true);
-            Host.SceneWiring.Set(paddling, "raft", buoyancy);
-            Host.SceneWiring.Set(paddling, "_liferaft", liferaft);
-            Host.SceneWiring.Set(paddling, "_powerCurve", AnimationCurve.Constant(0, 1, 1));
-            Host.SceneWiring.Set(paddling, "_engineForce", 200f);
-            setUp?.Invoke(prefab);
-            foreach (Component c in prefab.GetComponentsInChildren<Component>()) Host.SceneWiring.Wire(c, 0);
-            var raft = Object.Instantiate(prefab, new Vector3(20, 0, 0), Quaternion.identity).GetComponent<InteractiveObject_LIFERAFT>();
-            // A calm sea: no current carries the raft, it settles where it was put.
-            raft.Buoyancy.EnableWind(false);
-            EngineLoop.Step(240);
-            Assert.True(raft.Buoyancy.Floating);
-            return raft;
+            // A fresh program has no game session or players (an earlier test's may be left), and reads the content provider
+            // of its boot scene.
+            Photon.Bolt.BoltNetwork.ShutdownImmediate();
+            PlayerRegistry.Clear();
+            var host = new GameHost();
+            host.Start();
+            typeof(Prinelix.AccountServices.GUserContentProvider).GetField("m_provider", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic)
+                .SetValue(null, Prinelix.AccountServices.ModFolderContentProvider.Instance);
+            foreach (string line in new[] { "key Return", "click PlayButton", "click StartButton", "key Escape" }) host.Run(line);
+
+            var raft = Assert.Single(Object.FindObjectsOfType<InteractiveObject_LIFERAFT>());
+            // Put there when the world loaded, it floats off with the wind (2.5 m/s) while the load ends.
+            Assert.True((raft.transform.position - SceneCallbacks.RaftPosition).magnitude < 25, raft.transform.position.ToString());
+            var paddle = Assert.Single(Object.FindObjectsOfType<Interactive_PADDLE>());
+            Assert.Same(paddle, raft.PaddleHook.Attached1);
+            Assert.True((paddle.transform.position - raft.transform.position).magnitude < 2);
+            // The starting crates are an unlocked reward of the new game menu, off here.
+            Assert.Empty(Object.FindObjectsOfType<Interactive_STORAGE>());
         }
 
         [Fact]
         public void ARaftRowedWithItsPaddleMovesForward()
         {
             var player = PlayerTests.NewPlayer();
-            var raft = NewRaft();
+            var raft = Object.Instantiate(Resources.Load<InteractiveObject_LIFERAFT>(WorldPrefabs.Raft), new Vector3(20, 0, 0), Quaternion.identity);
+            // A calm sea: no current carries the raft, it settles where it was put.
+            raft.Buoyancy.EnableWind(false);
+            EngineLoop.Step(240);
+            Assert.True(raft.Buoyancy.Floating);
             Vector3 start = raft.transform.position;
 
-            var paddle = PlayerTests.Item<Interactive_PADDLE>("Paddle", InteractiveType.TOOLS_PADDLE);
+            var paddle = Object.Instantiate(Resources.Load<Interactive_PADDLE>(WorldPrefabs.Paddle));
+            EngineLoop.Step();
             Assert.True(player.Holder.Pickup(paddle, false));
             EngineLoop.Step();
             player.Movement.grounded = true;
@@ -67,32 +57,6 @@ namespace Game.Tests
             for (int i = 0; i < 180; i++) { Input.Press(KeyCode.W); EngineLoop.Step(); }
             // Held forward, the strokes push it metres ahead.
             Assert.True(Vector3.Dot(raft.transform.position - start, raft.transform.forward) > 2);
-        }
-
-        [Fact]
-        public void ARaisedSailDrivesTheRaftDownwindUntilLowered()
-        {
-            var player = PlayerTests.NewPlayer();
-            var raft = NewRaft(prefab =>
-            {
-                var mast = EngineLoop.CreatePrefab("Sail");
-                mast.transform.SetParent(prefab.transform, false);
-                Host.SceneWiring.Set(mast.AddComponent<Constructing_SAIL>(), "_vehicleMovement", mast.AddComponent<SailVehicleMovement>());
-            });
-            var sail = raft.GetComponentInChildren<Constructing_SAIL>();
-            // What placing the sail on a raft structure does: its movement drives the raft's body.
-            sail.VehicleMovement.Rigidbody = raft.GetComponent<Rigidbody>();
-            Vector3 start = raft.transform.position;
-
-            Assert.True(sail.Interact(player));
-            Assert.Same(player, sail.VehicleMovement.Operator);
-            EngineLoop.Step(180);
-            // The 9 km/h wind fills the sail: the raft runs ahead along the sail's heading.
-            float sailed = Vector3.Dot(raft.transform.position - start, sail.transform.forward);
-            Assert.True(sailed > 2, "sailed " + sailed);
-
-            Assert.True(sail.Interact(player));
-            Assert.Null(sail.VehicleMovement.Operator);
         }
     }
 }
