@@ -107,6 +107,10 @@ namespace Host
             SceneWiring.Root(typeof(Prinelix.UI.MapEditor.UMapEditorViewAdapter), "_mapEditorCanvas");
             SceneWiring.Root(typeof(Prinelix.UI.MapEditor.UMapEditorSaveMenuViewAdapter), "_savePanel");
             SceneWiring.Root(typeof(ULeaderboardsMenuViewAdapter), "_panel");
+            // A text screen (the boot's, the loading screen) shows each of its labels in its own group, under its screen.
+            Type textScreen = typeof(TMPTextScreenViewAdapter);
+            SceneWiring.Root(textScreen, "_textScreenGameObject");
+            foreach (string part in new[] { "header", "subheader", "text", "tooltip" }) SceneWiring.Place(textScreen, "_" + part + "Group", "_" + part + "Label");
             // A prompt the host sees when a player asks to join: closed.
             SceneWiring.Closed(typeof(Renmelia.MultiplayerMng), "_permisionPrompt");
             SceneWiring.Closed(main, "_pauseMenuControlGroup", "_playSubMenu", "_playOnlineSubMenu", "_playOnlineHostSubMenu", "_lobbyCodeGroup");
@@ -162,6 +166,8 @@ namespace Host
                 SceneWiring.Set(zones[i], "_terrain", null);
             }
             SceneWiring.Set(world.GetComponent<StrandedWorld>(), "_zones", zones);
+            // The spawn island's objects, which the zone generation places near the raft.
+            WorldPrefabs.PlaceIsland(world.GetComponent<StrandedWorld>().ProceduralObjectsManager);
             // The sky's scattering table: a blank one of the size the sky reads (256 x 16).
             SceneWiring.Set(world.GetComponent<Atmosphere>(), "_inscatter", new Texture2D(256, 16) { name = "Inscatter" });
         }
