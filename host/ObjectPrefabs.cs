@@ -1,5 +1,6 @@
-// The start: the world's objects (the liferaft and its paddle, the starting crates, the fishing gear, the spear, the boar and
-// its spawner, a plant that is harvested) as their prefab files hold them, and the world scene's references to them.
+// The start: the world's objects (WorldPrefabs.Objects) as their prefab files hold them: the liferaft with its paddle, the
+// two starting crates, the fishing rod with its bobber and fish, the spear, the boar with its land animal spawner and a plant
+// that is harvested; the spawner and the plant lie on the spawn island; and the world scene's references to them.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -14,179 +15,144 @@ namespace Host
 {
     public static partial class WorldPrefabs
     {
-        // Their paths and ids, as Resources/Prefabs/Prefabs.json lists them.
-        public const string Raft = "Prefabs/StrandedObjects/Other/LIFERAFT", Paddle = "Prefabs/StrandedObjects/Tools/PADDLE",
-            Crate = "Prefabs/StrandedObjects/Containers/STARTING_CRATE", Crate2 = "Prefabs/StrandedObjects/Containers/STARTING_CRATE_2",
-            FishingRod = "Prefabs/StrandedObjects/Tools/FISHING_ROD", Bobber = "Prefabs/StrandedObjects/Tools/FISHING_BOBBER",
-            Fish = "Prefabs/StrandedObjects/Animals/FISH", Spear = "Prefabs/StrandedObjects/Tools/SPEAR", Boar = "Prefabs/StrandedObjects/Animals/BOAR",
-            BoarRagdoll = "Prefabs/StrandedObjects/Animals/BOAR_RAGDOLL", BoarSpawner = "Prefabs/StrandedObjects/Animals/BOAR_SPAWNER",
-            Plant = "Prefabs/StrandedObjects/Trees/YUCCA";
+        // Their paths under Prefabs/StrandedObjects/, as Resources/Prefabs/Prefabs.json lists them.
+        public const string Raft = "Other/LIFERAFT", Paddle = "Tools/PADDLE", Crate = "Containers/STARTING_CRATE", Crate2 = "Containers/STARTING_CRATE_2",
+            FishingRod = "Tools/FISHING_ROD", Bobber = "Tools/FISHING_BOBBER", Fish = "Animals/FISH", Spear = "Tools/SPEAR", Boar = "Animals/BOAR",
+            BoarRagdoll = "Animals/BOAR_RAGDOLL", BoarSpawner = "Animals/BOAR_SPAWNER", FibrePlant = "Trees/FIBRE_PLANT";
 
         static partial void Objects()
         {
-            var paddle = Item<Interactive_PADDLE>(Paddle, 17202, InteractiveType.TOOLS_PADDLE, new Vector3(0.1f, 0.1f, 1.5f));
+            var paddle = Item<Interactive_PADDLE>(Paddle, 17202, InteractiveType.TOOLS_PADDLE).Moving(new Vector3(0.1f, 0.1f, 1.5f));
             var raft = LifeRaft(17201, paddle);
+            var rod = Item<Interacting_FISHINGROD>(FishingRod, 17205, InteractiveType.TOOLS_FISHINGROD).Moving(new Vector3(0.1f, 0.1f, 2f));
+            // A light bobber that the water slows.
+            var bobber = Item<Interacting_FISHING_BOBBER>(Bobber, 17206, InteractiveType.TOOLS_BOBBER, more: typeof(ProjectileMovement)).Moving(Vector3.one * 0.1f);
+            bobber.rigidbody.mass = 0.1f;
+            bobber.rigidbody.drag = 2;
+            Item<Interactive_FISH>(Fish, 17207, InteractiveType.ANIMALS_FISH).Moving(new Vector3(0.1f, 0.2f, 0.4f)).Set("_canUse", true);
+            // Three blows of the spear kill a boar.
+            var spear = Item<ConstructionObject_SPEAR>(Spear, 17208, InteractiveType.TOOLS_SPEAR, more: typeof(ProjectileMovement)).Moving(new Vector3(0.1f, 0.1f, 2f))
+                .Set("_canUse", true).Set("_canUseOnObjects", true).Set("_canDamage", true).Set("_damage", 40f).Set("_durabilityPoints", 20f);
 
-            var bobber = Item<Interacting_FISHING_BOBBER>(Bobber, 17206, InteractiveType.TOOLS_BOBBER, Vector3.one * 0.1f, typeof(SphereCollider), typeof(ProjectileMovement));
-            var body = bobber.GetComponent<Rigidbody>();
-            body.mass = 0.1f;
-            body.drag = 2;
-            var rod = Item<Interacting_FISHINGROD>(FishingRod, 17205, InteractiveType.TOOLS_FISHINGROD, new Vector3(0.1f, 0.1f, 2f));
-            var fish = Item<Interactive_FISH>(Fish, 17207, InteractiveType.ANIMALS_FISH, new Vector3(0.1f, 0.2f, 0.4f));
-            var spear = Item<ConstructionObject_SPEAR>(Spear, 17208, InteractiveType.TOOLS_SPEAR, new Vector3(0.1f, 0.1f, 2f), typeof(BoxCollider), typeof(ProjectileMovement));
-
-            // What a new game finds in the raft's storage, and in the starting crates.
-            Set(raft.GetComponent<Interactive_RAFT_STORAGE>(), "_startingPrefabs", new InteractiveObject[] { rod, bobber, spear });
+            // What a new game finds in the raft's storage, and what the starting crates hold.
+            raft.GetComponent<Interactive_RAFT_STORAGE>().Set("_startingPrefabs", new InteractiveObject[] { rod, bobber, spear });
             StartingCrate(Crate, 17203, BoltPrefabs.STARTING_CRATE, rod, bobber, bobber);
             StartingCrate(Crate2, 17204, BoltPrefabs.STARTING_CRATE_2, spear);
-            Set(fish, "_canUse", true);
-            Set(spear, "_canUse", true);
-            Set(spear, "_canUseOnObjects", true);
-            Set(spear, "_canDamage", true);
-            Set(spear, "_damage", 40f);
-            Set(spear, "_durabilityPoints", 20f);
             BoarAndSpawner();
-        }
-
-        /// <summary>A boar (100 health points, so three blows of the spear) that walks the island's ground and leaves its
-        /// ragdoll when killed, and the spawner that puts one where it stands and again 48 game hours after it was killed.</summary>
-        static void BoarAndSpawner()
-        {
-            var ragdoll = Listed<InteractiveObject_RAGDOLL>(BoarRagdoll, 17210, typeof(Rigidbody), typeof(BoxCollider));
-            Set(ragdoll, "_canSkin", true);
-            Set(ragdoll, "_quantity", 1);
-            Processed(ragdoll.gameObject);
-            var boar = Listed<InteractiveObject_BOAR>(Boar, 17209, typeof(BoltEntity), typeof(Rigidbody), typeof(BoxCollider), typeof(Prinelix.Boar), typeof(Shootable));
-            boar.GetComponent<BoxCollider>().size = new Vector3(0.6f, 0.8f, 1.2f);
-            Set(boar, "_craftingType", new CraftingType(AttributeType.None, InteractiveType.ANIMALS_BOAR));
-            Set(boar, "_nonKinematic", true);
-            Set(boar, "_ragdoll", ragdoll);
-            boar.IsDamageable = true;
-            boar.HealthPoints = 100;
-            boar.GetComponent<Prinelix.Boar>()._groundNormalMask = 1 << Layers.TERRAIN;
-            Processed(boar.gameObject);
-            var spawner = Listed<LandAnimalSpawner>(BoarSpawner, 17211);
-            Set(spawner, "_landCreature", boar.gameObject);
-            Set(spawner, "_canRespawn", true);
-            Set(spawner, "_respawnHours", 48);
+            FibrePlantOf(Resources.Load<InteractiveObject>(Path("Crafting/LASHING")));
         }
 
         /// <summary>The liferaft: a floating body of 2 x 0.5 x 3 m, paddled with a full stroke for 1.4 s, its paddle hook and sea
-        /// anchor on children.</summary>
+        /// anchor on children; an entity (its storage keeps whether it made its starting items).</summary>
         static InteractiveObject_LIFERAFT LifeRaft(uint id, Interactive_PADDLE paddle)
         {
-            var raft = Listed<InteractiveObject_LIFERAFT>(Raft, id, typeof(BoltEntity), typeof(Rigidbody), typeof(BoxCollider), typeof(Buoyancy),
-                typeof(Interactive_RAFT_STORAGE));
-            raft.GetComponent<BoxCollider>().size = new Vector3(2, 0.5f, 3);
-            raft.GetComponent<Rigidbody>().mass = 100;
-            Set(raft, "_nonKinematic", true);
-            var anchor = raft.GetComponentInChildren<Interactive_SEA_ANCHOR>();
-            Replace(anchor, "_raft", raft);
-            var hook = raft.PaddleHook;
-            Replace(hook, "_anchorParent", raft);
-            Set(hook, "_attachingMask", new List<CraftingType> { paddle.CraftingType });
-            var paddling = raft.GetComponent<PaddleVehicleMovement>();
-            Set(paddling, "_powerCurve", AnimationCurve.Constant(0, 1, 1));
-            Set(paddling, "_engineForce", 200f);
-            Processed(raft.gameObject);
+            var raft = Listed<InteractiveObject_LIFERAFT>(Path(Raft), id, typeof(BoxCollider), typeof(Rigidbody), typeof(Buoyancy), typeof(Interactive_RAFT_STORAGE),
+                typeof(BoltEntity)).Moving(new Vector3(2, 0.5f, 3));
+            raft.rigidbody.mass = 100;
+            Replace(raft.GetComponentInChildren<Interactive_SEA_ANCHOR>(), "_raft", raft);
+            Replace(raft.PaddleHook, "_anchorParent", raft);
+            raft.AllColliders = raft.GetComponentsInChildren<Collider>(true);
+            raft.AllRigidbodies = raft.GetComponentsInChildren<Rigidbody>(true);
+            raft.PaddleHook.Set("_attachingMask", new List<CraftingType> { paddle.CraftingType });
+            raft.GetComponent<PaddleVehicleMovement>().Set("_powerCurve", AnimationCurve.Constant(0, 1, 1)).Set("_engineForce", 200f);
             PrefabDatabase.Instance.Prefabs[BoltPrefabs.LIFERAFT.Value] = raft.gameObject;
             return raft;
         }
 
-        /// <summary>A crate that holds its starting loot, made when it is first opened.</summary>
-        static void StartingCrate(string path, uint id, Photon.Bolt.PrefabId entity, params InteractiveObject[] loot)
+        /// <summary>A crate that makes its starting loot when it is first opened: an entity, which keeps that it did.</summary>
+        static void StartingCrate(string name, uint id, PrefabId entity, params InteractiveObject[] loot)
         {
-            var crate = Listed<Interactive_STORAGE>(path, id, typeof(BoltEntity), typeof(Rigidbody), typeof(BoxCollider));
-            Set(crate, "_craftingType", new CraftingType(AttributeType.None, InteractiveType.CONTAINER));
-            Set(crate, "_nonKinematic", true);
-            Set(crate, "_canDrag", true);
-            Set(crate, "_spawnItemLoot", true);
-            Set(crate, "_startingLoot", loot.Select(l => l.gameObject).ToArray());
-            Processed(crate.gameObject);
-            PrefabDatabase.Instance.Prefabs[entity.Value] = crate.gameObject;
+            var crate = Body<Interactive_STORAGE>(name, id, InteractiveType.CONTAINER).Moving(new Vector3(1, 0.6f, 0.6f))
+                .Set("_canDrag", true).Set("_spawnItemLoot", true).Set("_startingLoot", loot.Select(l => l.gameObject).ToArray());
+            Entity(crate, entity);
         }
 
-        /// <summary>An item a player picks up, holds, stores and drops: a body of that size (a box unless its parts say).</summary>
-        static T Item<T>(string path, uint id, InteractiveType type, Vector3 size, params Type[] parts) where T : InteractiveObject
+        /// <summary>A boar (100 health points) that walks the island's ground, is shot by a spear and leaves its ragdoll when
+        /// killed; its spawner puts one where it stands, and again 48 game hours after it was killed; it lies on the island.</summary>
+        static void BoarAndSpawner()
         {
-            T item = Listed<T>(path, id, new[] { typeof(Rigidbody) }.Concat(parts.Length > 0 ? parts : new[] { typeof(BoxCollider) }).ToArray());
-            if (item.GetComponent<Collider>() is BoxCollider box) box.size = size;
-            else item.GetComponent<SphereCollider>().radius = size.x / 2;
-            Set(item, "_craftingType", new CraftingType(AttributeType.None, type));
-            Set(item, "_canPickup", true);
-            Set(item, "_nonKinematic", true);
-            Processed(item.gameObject);
-            return item;
+            var ragdoll = Body<InteractiveObject_RAGDOLL>(BoarRagdoll, 17210, InteractiveType.ANIMALS_BOAR).Moving(new Vector3(0.6f, 0.5f, 1.2f))
+                .Set("_canSkin", true).Set("_quantity", 1);
+            var boar = Body<InteractiveObject_BOAR>(Boar, 17209, InteractiveType.ANIMALS_BOAR, more: typeof(Prinelix.Boar)).Moving(new Vector3(0.6f, 0.8f, 1.2f))
+                .Set("_ragdoll", ragdoll);
+            boar.gameObject.AddComponent<Shootable>();
+            boar.gameObject.AddComponent<BoltEntity>();
+            boar.IsDamageable = true;
+            boar.HealthPoints = 100;
+            boar.GetComponent<Prinelix.Boar>()._groundNormalMask = 1 << Layers.TERRAIN;
+            var spawner = Listed<LandAnimalSpawner>(Path(BoarSpawner), 17211)
+                .Set("_landCreature", boar.gameObject).Set("_canRespawn", true).Set("_respawnHours", 48);
+            OnIsland(spawner, new Vector3(-40f, 15f, 40f));
+        }
+
+        /// <summary>A plant (30 health points) that, cut down, leaves its harvest and grows again in 48 game hours; it lies on the
+        /// island.</summary>
+        static void FibrePlantOf(InteractiveObject harvest)
+        {
+            var plant = Body<InteractiveObject_HARVESTPLANT>(FibrePlant, 17212, InteractiveType.None, body: false);
+            plant.GetComponent<BoxCollider>().size = new Vector3(1, 1.5f, 1);
+            plant.IsDamageable = true;
+            plant.HealthPoints = 30;
+            plant.Set("_resources", new[] { new InteractiveObject_HARVESTPLANT.HarvestResources { HarvestPrefab = harvest.gameObject, HarvestPosition = Child(plant.transform, "HarvestPosition") } })
+                .Set("_colliders", plant.GetComponents<Collider>());
+            Replace(plant, "_seedPrefab", null);
+            OnIsland(plant, new Vector3(-38f, 0, 44f));
+        }
+
+        /// <summary>Its body moves (not kinematic while it lies) and its collider is that box, which it turns off while held.</summary>
+        static T Moving<T>(this T prefab, Vector3 size) where T : InteractiveObject
+        {
+            prefab.GetComponent<BoxCollider>().size = size;
+            return prefab.Set("_nonKinematic", true).Set("_colliders", prefab.GetComponents<Collider>());
+        }
+
+        /// <summary>A prefab that Bolt instantiates as an entity, under the name its file gives it.</summary>
+        static void Entity(InteractiveObject prefab, PrefabId id)
+        {
+            prefab.gameObject.AddComponent<BoltEntity>();
+            PrefabDatabase.Instance.Prefabs[id.Value] = prefab.gameObject;
         }
 
         /// <summary>Sets a reference that the wiring filled with an object of its own making, which goes.</summary>
         static void Replace(Component target, string field, Component value)
         {
-            if (SceneWiring.Get<Component>(target, field) is Component made && made != null && made.gameObject != value.gameObject)
+            if (SceneWiring.Get<Component>(target, field) is Component made && made != null && made.gameObject != value?.gameObject)
                 Object.DestroyImmediate(made.gameObject, true);
-            Set(target, field, value);
-        }
-
-        /// <summary>What the game's prefab processor fills in when a prefab is saved: the references marked
-        /// PREFAB_PROCESSOR_GetComponent(s)(InChildren) of every part, found on the prefab itself.</summary>
-        public static void Processed(GameObject prefab)
-        {
-            foreach (Component c in prefab.GetComponentsInChildren<Component>(true))
-                for (Type t = c.GetType(); t != null && t.Assembly == typeof(Player).Assembly; t = t.BaseType)
-                    foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly))
-                    {
-                        Type e = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;
-                        if (f.IsDefined(typeof(PREFAB_PROCESSOR_GetComponentAttribute)) && c.GetComponent(e) is Component one) f.SetValue(c, one);
-                        else if (f.IsDefined(typeof(PREFAB_PROCESSOR_GetComponentInChildrenAttribute)) && c.GetComponentInChildren(e, true) is Component child) f.SetValue(c, child);
-                        else if (f.IsDefined(typeof(PREFAB_PROCESSOR_GetComponentsAttribute)) && f.FieldType.IsArray) f.SetValue(c, Array(e, c.GetComponents(e)));
-                        else if (f.IsDefined(typeof(PREFAB_PROCESSOR_GetComponentsInChildrenAttribute)) && f.FieldType.IsArray) f.SetValue(c, Array(e, c.GetComponentsInChildren(e, true)));
-                    }
+            target.Set(field, value);
         }
 
         /// <summary>A fish spawner: so many fish in every 20 m cell of the sea around a player, each caught as that fish (none:
         /// fish that are only seen). A fish bites at a bobber that rests within 5 m of it.</summary>
         static FishSpawner FishSpawner(int fishPerCell, int hashOffset, Interactive_FISH caught)
         {
-            var spawner = EngineLoop.CreatePrefab("FishSpawner").AddComponent<FishSpawner>();
-            Set(spawner, "_hashOffset", hashOffset);
             var fish = PlayerPrefabs.Prefab("SingleFish", typeof(SingleFish)).GetComponent<SingleFish>();
             fish._interestRadius = 5;
-            Set(fish, "_fishingData", new FishingData { FishPrefab = caught });
-            var template = new RenderableWithLods();
-            Set(template, "_lods", new[] { new Renderable(), new Renderable() });
-            Set(fish, "_fishTemplate", template);
-            var settings = new CellObjectSettings<FishBase>();
-            Set(settings, "_prefab", fish);
-            Set(settings, "_maximumInstances", fishPerCell);
-            Set(settings, "_rarity", 100f);
-            Set(spawner, "_cellObjectCreator", new SimpleCreateCellObjects<FishBase>());
-            Set(spawner, "_cellObjectDestroyer", new SimpleFreeCellObjects<FishBase>());
-            Set(spawner, "_cellObjectsSettings", new List<CellObjectSettings<FishBase>> { settings });
-            return spawner;
+            var renderer = Child(fish.transform, "Renderer").gameObject.AddComponent<SingleFishRenderer>();
+            renderer.gameObject.AddComponent<MeshFilter>();
+            renderer.Set("_meshRenderer", renderer.gameObject.AddComponent<MeshRenderer>())
+                .Set("_meshProvider", renderer.gameObject.AddComponent<Prinelix.Rendering.MeshFilterMeshProvider>());
+            Replace(fish, "_fishRenderer", renderer);
+            var template = new RenderableWithLods().Set("_lods", new[] { new Renderable(), new Renderable() });
+            fish.Set("_fishingData", new FishingData { FishPrefab = caught }).Set("_fishTemplate", template);
+            var settings = new CellObjectSettings<FishBase>().Set("_prefab", fish).Set("_maximumInstances", fishPerCell).Set("_rarity", 100f);
+            return EngineLoop.CreatePrefab("FishSpawner").AddComponent<FishSpawner>().Set("_hashOffset", hashOffset)
+                .Set("_cellObjectCreator", new SimpleCreateCellObjects<FishBase>()).Set("_cellObjectDestroyer", new SimpleFreeCellObjects<FishBase>())
+                .Set("_cellObjectsSettings", new List<CellObjectSettings<FishBase>> { settings });
         }
-
-        static Array Array(Type element, Component[] found)
-        {
-            Array a = System.Array.CreateInstance(element, found.Length);
-            System.Array.Copy(found, a, found.Length);
-            return a;
-        }
-
-        static void Set(object target, string field, object value) => SceneWiring.Set(target, field, value);
 
         /// <summary>The world scene's references to the world's prefabs: SceneCallbacks' raft, paddle and starting crates; and
         /// the detail spawners that keep the sea's fish around each player.</summary>
         public static void Place(GameObject callbacks)
         {
             var spawners = SceneWiring.Create("PlayerDetailSpawners", callbacks.transform.parent, typeof(PlayerDetailSpawnerManager)).GetComponent<PlayerDetailSpawnerManager>();
-            spawners.Fish_Spawner = FishSpawner(3, 0, Resources.Load<Interactive_FISH>(Fish));
+            spawners.Fish_Spawner = FishSpawner(3, 0, Resources.Load<Interactive_FISH>(Path(Fish)));
             spawners.Detail_Spawner = FishSpawner(0, 1000, null);
             spawners.FishMid_Spawner = FishSpawner(0, 2000, null);
             var scene = callbacks.GetComponent<SceneCallbacks>();
-            Replace(scene, "_raftPrefab", Resources.Load<InteractiveObject_LIFERAFT>(Raft));
-            Replace(scene, "_paddlePrefab", Resources.Load<Interactive_PADDLE>(Paddle));
-            Replace(scene, "_endgameRewardCrate", Resources.Load<Interactive_STORAGE>(Crate));
-            Replace(scene, "_endgameRewardCrate2", Resources.Load<Interactive_STORAGE>(Crate2));
+            Replace(scene, "_raftPrefab", Resources.Load<InteractiveObject_LIFERAFT>(Path(Raft)));
+            Replace(scene, "_paddlePrefab", Resources.Load<Interactive_PADDLE>(Path(Paddle)));
+            Replace(scene, "_endgameRewardCrate", Resources.Load<Interactive_STORAGE>(Path(Crate)));
+            Replace(scene, "_endgameRewardCrate2", Resources.Load<Interactive_STORAGE>(Path(Crate2)));
         }
     }
 }

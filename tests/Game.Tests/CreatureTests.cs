@@ -1,7 +1,6 @@
-// Jobs of the creatures: a boar's AI runs at the player, bites it and flees.
-using Photon.Bolt;
+// Jobs of the creatures: the start's boar runs at the player, bites it and flees; speared to death it leaves its ragdoll.
+using Host;
 using Prinelix;
-using Prinelix.Serialization;
 using UnityEngine;
 using Xunit;
 
@@ -9,30 +8,24 @@ namespace Game.Tests
 {
     public class CreatureTests : GameTest
     {
-        const uint RagdollId = 0x7A7A0002;
         readonly Vector3 _gravity = Physics.gravity;
 
         public override void Dispose()
         {
             Physics.gravity = _gravity;
-            ((System.Collections.Generic.List<PrefabReference>)Prefabs.PrefabReferences).RemoveAll(r => r.Id == RagdollId);
             base.Dispose();
         }
 
-        /// <summary>A boar 10 m from the origin on an island's flat ground; its prefab's ragdoll is given.</summary>
-        internal Boar NewBoar(InteractiveObject ragdoll)
+        /// <summary>The start's boar 10 m from the origin on an island's flat ground.</summary>
+        internal static Boar NewBoar()
         {
             // An island's flat ground above the sea; the boar walks on it without gravity pulling it into it.
             Physics.gravity = Vector3.zero;
             var ground = new GameObject("Ground") { layer = Layers.TERRAIN };
             ground.transform.position = new Vector3(0, 0.5f, 0);
             ground.AddComponent<BoxCollider>().size = new Vector3(200, 1, 200);
-            // The boar's prefab: a moving body that looks for the ground below it.
-            GameObject prefab = Host.PlayerPrefabs.Prefab("Boar", typeof(BoltEntity), typeof(Rigidbody), typeof(Boar), typeof(InteractiveObject_BOAR));
-            typeof(InteractiveObject).GetField("_nonKinematic", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(prefab.GetComponent<InteractiveObject_BOAR>(), true);
-            typeof(InteractiveObject_BOAR).GetField("_ragdoll", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(prefab.GetComponent<InteractiveObject_BOAR>(), ragdoll);
-            prefab.GetComponent<Boar>()._groundNormalMask = 1 << Layers.TERRAIN;
-            var boar = Object.Instantiate(prefab, new Vector3(10, 1, 0), Quaternion.identity).GetComponent<Boar>();
+            var boar = PlayerTests.Spawn<InteractiveObject_BOAR>(WorldPrefabs.Boar).GetComponent<Boar>();
+            boar.transform.position = new Vector3(10, 1.4f, 0);
             EngineLoop.Step(10);
             return boar;
         }
@@ -42,7 +35,7 @@ namespace Game.Tests
         {
             var player = PlayerTests.NewPlayer();
             player.transform.position = Vector3.up;
-            var boar = NewBoar(null);
+            var boar = NewBoar();
 
             float health = player.Statistics.HealthPercent;
             boar.ReplicatedChangeState(LandAnimalState.Chase);
@@ -53,23 +46,21 @@ namespace Game.Tests
             Assert.True(player.Statistics.HasStatusEffect(StatusEffect.BLEEDING));
             Assert.Equal(LandAnimalState.Flee, boar.CurrentState);
         }
-            [Fact]
-        public void AKilledBoarLeavesItsRagdollAndGivesHuntingExperience()
+
+        [Fact]
+        public void ABoarSpearedToDeathLeavesItsRagdollAndGivesHuntingExperience()
         {
             var player = PlayerTests.NewPlayer();
-            // The ragdoll prefab as the game's prefab registry holds it, by its numeric id.
-            GameObject ragdoll = Host.PlayerPrefabs.Prefab("Boar_Ragdoll", typeof(InteractiveObject_RAGDOLL));
-            ragdoll.GetComponent<InteractiveObject_RAGDOLL>().PrefabId = RagdollId;
-            Prefabs.PrefabReferences.Add(new PrefabReference { Id = RagdollId, Path = "Prefabs/StrandedObjects/Animals/Boar_Ragdoll", Prefab = ragdoll.GetComponent<InteractiveObject_RAGDOLL>() });
-            var boar = NewBoar(ragdoll.GetComponent<InteractiveObject_RAGDOLL>());
-            var spear = PlayerTests.Item<InteractiveObject>("Spear", InteractiveType.TOOLS_SPEAR);
+            var boar = NewBoar();
+            var spear = PlayerTests.Spawn<ConstructionObject_SPEAR>(WorldPrefabs.Spear);
             Assert.True(player.Holder.Pickup(spear, false));
             EngineLoop.Step();
             float hunting = player.PlayerSkills.HuntingDisplayedPercent;
 
+            // Each blow of the held spear on the boar: three kill it.
             var body = boar.GetComponent<InteractiveObject_BOAR>();
             Vector3 at = boar.transform.position;
-            body.Damage(body.HealthPoints + 1, spear);
+            for (int blow = 0; blow < 3; blow++) spear.UseOnObject(body);
             EngineLoop.Step(10);
             Assert.Equal(LandAnimalState.Dying, boar.CurrentState);
             var dead = Assert.Single(Object.FindObjectsOfType<InteractiveObject_RAGDOLL>());

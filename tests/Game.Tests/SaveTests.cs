@@ -191,11 +191,13 @@ namespace Game.Tests
         public void ACrateGivesItsLootOnceItsItemIsTakenOutAndItComesBackFromItsSaveHoldingTheRest()
         {
             Player player = StartNewGame();
-            // The start's first starting crate, made by the game's session manager as SceneCallbacks makes it, in a zone's save container.
+            // The start's first starting crate, made by the game's session manager as SceneCallbacks makes it, in a zone's save
+            // container of the world scene (with its sea).
             Host.Scenes.RegisterData();
             Host.SceneWiring.Create("Multiplayer", null, typeof(MultiplayerMng));
+            Host.SceneWiring.Create("Ocean", null, typeof(Ceto.Ocean));
             Transform container = new GameObject("Zone 3").transform;
-            var crate = MultiplayerMng.Instantiate<Interactive_STORAGE>(Resources.Load<SaveablePrefab>(Host.WorldPrefabs.Crate).PrefabId,
+            var crate = MultiplayerMng.Instantiate<Interactive_STORAGE>(Resources.Load<SaveablePrefab>("Prefabs/StrandedObjects/" + Host.WorldPrefabs.Crate).PrefabId,
                 new Vector3(3f, 1.5f, -7f), Quaternion.identity, MiniGuid.New(), container);
             EngineLoop.Step();
             _errors.Clear();

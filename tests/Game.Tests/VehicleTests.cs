@@ -40,15 +40,15 @@ namespace Game.Tests
         public void ARaftRowedWithItsPaddleMovesForward()
         {
             var player = PlayerTests.NewPlayer();
-            var raft = Object.Instantiate(Resources.Load<InteractiveObject_LIFERAFT>(WorldPrefabs.Raft), new Vector3(20, 0, 0), Quaternion.identity);
+            var raft = PlayerTests.Spawn<InteractiveObject_LIFERAFT>(WorldPrefabs.Raft);
+            raft.transform.position = new Vector3(20, 0, 0);
             // A calm sea: no current carries the raft, it settles where it was put.
             raft.Buoyancy.EnableWind(false);
             EngineLoop.Step(240);
             Assert.True(raft.Buoyancy.Floating);
             Vector3 start = raft.transform.position;
 
-            var paddle = Object.Instantiate(Resources.Load<Interactive_PADDLE>(WorldPrefabs.Paddle));
-            EngineLoop.Step();
+            var paddle = PlayerTests.Spawn<Interactive_PADDLE>(WorldPrefabs.Paddle);
             Assert.True(player.Holder.Pickup(paddle, false));
             EngineLoop.Step();
             player.Movement.grounded = true;

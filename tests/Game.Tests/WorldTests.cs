@@ -15,12 +15,9 @@ namespace Game.Tests
 {
     public class WorldTests : GameTest
     {
-        const uint BoarId = 0x7A7A0003;
-
         public override void Dispose()
         {
             PlayerRegistry.Clear();   // the players linked here are gone with the engine
-            ((List<Prinelix.Serialization.PrefabReference>)Prinelix.Serialization.Prefabs.PrefabReferences).RemoveAll(r => r.Id == BoarId);
             base.Dispose();
         }
 
@@ -254,24 +251,16 @@ namespace Game.Tests
         {
             var player = PlayerTests.NewPlayer();
             Options.CustomSettings.Wildlife = EGameWildlifeMode.Normal;
-            // The boar prefab as the prefab registry holds it, by its numeric id.
-            GameObject prefab = Host.PlayerPrefabs.Prefab("Boar", typeof(Photon.Bolt.BoltEntity), typeof(Rigidbody), typeof(Boar), typeof(InteractiveObject_BOAR));
-            prefab.GetComponent<InteractiveObject_BOAR>().PrefabId = BoarId;
-            Prinelix.Serialization.Prefabs.PrefabReferences.Add(new Prinelix.Serialization.PrefabReference { Id = BoarId, Path = "Prefabs/StrandedObjects/Animals/Boar", Prefab = prefab.GetComponent<InteractiveObject_BOAR>() });
-            // A spawner placed in the world 30 m from the player: it may respawn after 2 game hours.
-            var spawner = new GameObject("BoarSpawner").AddComponent<LandAnimalSpawner>();
-            spawner.transform.position = new Vector3(30f, 0f, 0f);
-            Set(spawner, "_landCreature", prefab);
-            Set(spawner, "_canRespawn", true);
-            Set(spawner, "_respawnHours", 2);
+            // The start's boar spawner, placed in the world 30 m from the player: it may respawn after 48 game hours.
+            var spawner = Object.Instantiate(Resources.Load<LandAnimalSpawner>("Prefabs/StrandedObjects/" + Host.WorldPrefabs.BoarSpawner), new Vector3(30f, 0f, 0f), Quaternion.identity);
             void Hours(int n) { for (int i = 0; i < n; i++) { GameTime.Instance.MilitaryTime_NoEvents = GameTime.Instance.Hours + 1.5f; EngineLoop.Step(); } }
 
             EngineLoop.Step();
             Boar first = Assert.Single(Object.FindObjectsOfType<Boar>());
-            Assert.Equal(spawner.transform.position, first.transform.position);
+            Assert.True((spawner.transform.position - first.transform.position).magnitude < 0.1f);
             Object.Destroy(first.gameObject);
             EngineLoop.Step();
-            Hours(2);                                                  // killed: 2 hours are not yet more than 2
+            Hours(48);                                                 // killed: 48 hours are not yet more than 48
             Assert.Empty(Object.FindObjectsOfType<Boar>());
             player.transform.position = new Vector3(25f, 0f, 10f);   // 11 m off on the ground: too near
             Hours(1);
@@ -279,8 +268,8 @@ namespace Game.Tests
             player.transform.position = Vector3.zero;
             Hours(1);
             Boar second = Assert.Single(Object.FindObjectsOfType<Boar>());
-            Assert.Equal(spawner.transform.position, second.transform.position);
-            Hours(4);                                                  // the live boar is kept
+            Assert.True((spawner.transform.position - second.transform.position).magnitude < 0.1f);
+            Hours(50);                                                 // the live boar is kept
             Assert.Same(second, Assert.Single(Object.FindObjectsOfType<Boar>()));
         }
 
