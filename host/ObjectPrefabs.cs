@@ -73,16 +73,17 @@ namespace Host
         {
             var ragdoll = Body<InteractiveObject_RAGDOLL>(BoarRagdoll, 17210, InteractiveType.ANIMALS_BOAR).Moving(new Vector3(0.6f, 0.5f, 1.2f))
                 .Set("_canSkin", true).Set("_quantity", 1);
-            var boar = Body<InteractiveObject_BOAR>(Boar, 17209, InteractiveType.ANIMALS_BOAR, more: typeof(Prinelix.Boar)).Moving(new Vector3(0.6f, 0.8f, 1.2f))
-                .Set("_ragdoll", ragdoll);
+            var boar = Body<InteractiveObject_BOAR>(Boar, 17209, InteractiveType.ANIMALS_BOAR, more: typeof(Prinelix.Boar)).Moving(new Vector3(0.6f, 0.8f, 1.2f));
+            Replace(boar, "_ragdoll", ragdoll);
             boar.gameObject.AddComponent<Shootable>();
             boar.gameObject.AddComponent<BoltEntity>();
             boar.IsDamageable = true;
             boar.HealthPoints = 100;
             boar.GetComponent<Prinelix.Boar>()._groundNormalMask = 1 << Layers.TERRAIN;
-            var spawner = Listed<LandAnimalSpawner>(Path(BoarSpawner), 17211)
-                .Set("_landCreature", boar.gameObject).Set("_canRespawn", true).Set("_respawnHours", 48);
-            OnIsland(spawner, new Vector3(-40f, 15f, 40f));
+            var spawner = Listed<LandAnimalSpawner>(Path(BoarSpawner), 17211).Set("_canRespawn", true).Set("_respawnHours", 48);
+            Replace(spawner, "_landCreature", boar.gameObject);
+            // Above the island's top (about 18 m high at its middle), whose ground the boar drops onto.
+            OnIsland(spawner, new Vector3(-70f, 24.8f, 70f));
         }
 
         /// <summary>A plant (30 health points) that, cut down, leaves its harvest and grows again in 48 game hours; it lies on the
@@ -90,13 +91,14 @@ namespace Host
         static void FibrePlantOf(InteractiveObject harvest)
         {
             var plant = Body<InteractiveObject_HARVESTPLANT>(FibrePlant, 17212, InteractiveType.None, body: false);
-            plant.GetComponent<BoxCollider>().size = new Vector3(1, 1.5f, 1);
+            plant.GetComponent<BoxCollider>().size = new Vector3(1, 3f, 1);
             plant.IsDamageable = true;
             plant.HealthPoints = 30;
             plant.Set("_resources", new[] { new InteractiveObject_HARVESTPLANT.HarvestResources { HarvestPrefab = harvest.gameObject, HarvestPosition = Child(plant.transform, "HarvestPosition") } })
                 .Set("_colliders", plant.GetComponents<Collider>());
             Replace(plant, "_seedPrefab", null);
-            OnIsland(plant, new Vector3(-38f, 0, 44f));
+            // Near the island's top, 4 m from its middle.
+            OnIsland(plant, new Vector3(-57f, 18.2f, 63f));
         }
 
         /// <summary>Its body moves (not kinematic while it lies) and its collider is that box, which it turns off while held.</summary>
@@ -114,12 +116,14 @@ namespace Host
         }
 
         /// <summary>Sets a reference that the wiring filled with an object of its own making, which goes.</summary>
-        static void Replace(Component target, string field, Component value)
+        static void Replace(Component target, string field, Object value)
         {
-            if (SceneWiring.Get<Component>(target, field) is Component made && made != null && made.gameObject != value?.gameObject)
-                Object.DestroyImmediate(made.gameObject, true);
+            GameObject made = ObjectOf(SceneWiring.Get<Object>(target, field));
+            if (made != null && made != ObjectOf(value)) Object.DestroyImmediate(made, true);
             target.Set(field, value);
         }
+
+        static GameObject ObjectOf(Object o) => o is Component c ? c.gameObject : o as GameObject;
 
         /// <summary>A fish spawner: so many fish in every 20 m cell of the sea around a player, each caught as that fish (none:
         /// fish that are only seen). A fish bites at a bobber that rests within 5 m of it.</summary>

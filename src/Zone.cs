@@ -156,6 +156,9 @@ public class Zone : MonoBehaviour
 
         Terrain terrain = terrainObject.AddComponent<Terrain>();
         terrain.terrainData = terrainData;
+        // The ground that players, animals and dropped objects stand on, and that ground checks look for.
+        terrainObject.layer = Layers.TERRAIN;
+        terrainObject.AddComponent<TerrainCollider>().terrainData = terrainData;
         return terrain;
     }
 

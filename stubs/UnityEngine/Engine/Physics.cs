@@ -182,7 +182,7 @@ namespace UnityEngine
                     if (System.Array.IndexOf(own, other) >= 0) continue;
                     if (Ignored(mine, other)) continue;
                     Vector3 push;
-                    if (!Penetration(mine.bounds, other.bounds, out push)) continue;
+                    if (!other.Penetration(mine.bounds, out push)) continue;
                     body.transform.position = body.transform.position + push;
                     body.StopAlong(push.normalized);
                 }
@@ -190,7 +190,7 @@ namespace UnityEngine
         }
 
         /// <summary>Smallest move that takes box a out of box b (false when they don't overlap).</summary>
-        private static bool Penetration(Bounds a, Bounds b, out Vector3 push)
+        internal static bool Penetration(Bounds a, Bounds b, out Vector3 push)
         {
             push = Vector3.zero;
             Vector3 amin = a.min, amax = a.max, bmin = b.min, bmax = b.max;
@@ -219,7 +219,7 @@ namespace UnityEngine
                 Vector3 push;
                 Bounds mine = controller.bounds;
                 Bounds theirs = other.bounds;
-                if (!Penetration(mine, theirs, out push))
+                if (!other.Penetration(mine, out push))
                 {
                     // Standing on top of a surface (within the skin) still counts as grounded.
                     if (motion.y <= 0f && Mathf.Abs(mine.min.y - theirs.max.y) <= controller.skinWidth
