@@ -20,7 +20,7 @@ namespace Host
     /// shown input field of that name; an unknown name answers the buttons shown), `key NAME [SECONDS]` (holds that key,
     /// KeySeconds unless told), `look DX DY` (moves the mouse for a frame), `type TEXT` (types into the shown input field and
     /// ends the edit), `screen` (answers what the shown canvases hold), `quit`, or a developer console command whose answer is
-    /// returned. After a line (but screen) the frames run on until its fades and loads are done.
+    /// returned. After a line other than screen the frames run on until its fades, loads and awaits are done.
     /// </summary>
     public class GameHost
     {
@@ -171,11 +171,12 @@ namespace Host
         }
 
         /// <summary>What the shown canvases hold, one line an element with its object's name (and its parent's where names
-        /// repeat): its text, or a slider's or a filled image's (the game's filled image view) value as a percentage.</summary>
+        /// repeat): its text, or a slider's or a filled image's (the game's filled image view) value as a percentage, or
+        /// `image` for the game's other image views (a crosshair, an icon).</summary>
         static string Screen()
         {
             var shown = Object.FindObjectsOfType<Behaviour>().Where(Shown).Select(b => (b.transform, value:
-                b is Slider s ? Percent(s.normalizedValue) : b is Image i && b.GetComponent<UFilledImageViewAdapter>() != null ? Percent(i.fillAmount) : TextOf(b)))
+                b is Slider s ? Percent(s.normalizedValue) : b is Image i && b.GetComponent<UFilledImageViewAdapter>() != null ? Percent(i.fillAmount) : b is Image && b.GetComponent<UImageViewAdapter>() != null ? "image" : TextOf(b)))
                 .Where(e => !string.IsNullOrWhiteSpace(e.value)).ToList();
             return string.Join("\n", shown.Select(e => (shown.Count(o => o.transform.name == e.transform.name) > 1 && e.transform.parent != null ? e.transform.parent.name + "/" : "")
                 + e.transform.name + ": " + Regex.Replace(Plain(e.value), @"\s*\n\s*", " / ")));

@@ -18,6 +18,14 @@ namespace Host
         {
             SceneWiring.Place(typeof(PlayerUI), "_canvas", "_storagePresenter");
             SceneWiring.Closed(typeof(PlayerSpeechViewAdapter), "_canvasGroup");
+            // The climb prompt shows at a ladder only.
+            SceneWiring.Closed(typeof(TMPHudViewAdapter), "_climbUI");
+            // The radial menus show and hide by their menu object; their pooled elements wait out of sight.
+            foreach (Type radial in new[] { typeof(UStorageRadialMenuViewAdapter), typeof(UQuickCrafterRadialMenuViewAdapter) })
+            {
+                SceneWiring.Root(radial, "_menuGameObject");
+                SceneWiring.Closed(radial, "_pooledElementContainer");
+            }
         }
 
         /// <summary>Makes the prefabs that PlayerRegistry.CreateLocalPlayers instantiates: the player and its camera through
@@ -31,6 +39,12 @@ namespace Host
                 typeof(GameInputController), typeof(PlayerSkills), typeof(PlayerExperience), typeof(HotkeyController), typeof(Achievements),
                 typeof(Audio), typeof(DeveloperMode), typeof(WatchController));
             var p = player.GetComponent<Player>();
+            // The watch's views come from its asset bundle (WatchLoader), not the prefab.
+            foreach (string view in new[] { "_2dView", "_3dView" })
+            {
+                Object.DestroyImmediate(SceneWiring.Get<Component>(p.GetComponent<WatchController>(), view).gameObject, true);
+                Set(p.GetComponent<WatchController>(), view, null);
+            }
             // No ladder or ledge is being climbed in the prefab.
             p.Movement.activeLadder = null;
             p.Movement.activeLedge = null;
@@ -60,6 +74,12 @@ namespace Host
             cameraRotation.SetParent(camera.transform, false);
             camera.GetComponent<PlayerCamera>().Camera.transform.SetParent(cameraRotation, false);
             Set(camera.GetComponent<CameraMovement>(), "_cameraRotation", cameraRotation);
+            // The camera's post effects: the blur that the menus fade in (MainMenuEffectsController, over a profile with blur settings).
+            Camera lens = camera.GetComponent<PlayerCamera>().Camera;
+            var profile = ScriptableObject.CreateInstance<UnityEngine.Rendering.PostProcessing.PostProcessProfile>();
+            profile.settings.Add(ScriptableObject.CreateInstance<Prinelix.PostEffects.BlurSettings>());
+            Set(lens.GetComponent<Prinelix.PostEffects.PrinelixPfxLayer>() ?? lens.gameObject.AddComponent<Prinelix.PostEffects.PrinelixPfxLayer>(), "_profile", profile);
+            Set(lens.gameObject.AddComponent<Prinelix.PostEffects.MainMenuEffectsController>(), "_camera", lens);
             PrefabDatabase.Instance.Prefabs[BoltPrefabs.PlayerCamera.Value] = camera;
             Resources.Register("Prefabs/Player/PlayerCamera", camera);
 
@@ -75,7 +95,7 @@ namespace Host
 
         /// <summary>The HUD's controllers on the player's canvas, in PlayerUI's list (their views in place under them).</summary>
         static readonly Type[] Hud = { typeof(HudPresenter), typeof(StaminaHUDPresenter), typeof(DayNotificationsPresenter), typeof(GeneralNotificationsPresenter),
-            typeof(SkillNotificationsPresenter), typeof(Prinelix.UI.Crafting.CrafterMenuPresenter) };
+            typeof(SkillNotificationsPresenter), typeof(ChecklistNotificationsPresenter), typeof(Prinelix.UI.Crafting.CrafterMenuPresenter) };
 
         /// <summary>The player's screen: on its canvas the storage menu with the inventory menu (each refers to the other), the
         /// HUD, the crafting menu and the hotkey bar (the keyboard's row of ten keys); PlayerUI's list holds the controllers.</summary>
@@ -124,11 +144,7 @@ namespace Host
         }
 
         const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
-        static void Set(object target, string field, object value)
-        {
-            for (Type t = target.GetType(); t != null; t = t.BaseType)
-                if (t.GetField(field, Private | BindingFlags.DeclaredOnly) is FieldInfo f) { f.SetValue(target, value); return; }
-        }
+        static void Set(object target, string field, object value) => SceneWiring.Set(target, field, value);
         static void Call(object target, string method) => target.GetType().GetMethod(method, Private).Invoke(target, null);
 
         /// <summary>A prefab of these components on one object, its references set as the prefab file holds them.</summary>

@@ -31,12 +31,7 @@ namespace Game.Tests
             var player = PlayerTests.NewPlayer();
             Host.SceneWiring.Create("Multiplayer", null, typeof(MultiplayerMng));
             // The scene's farming manager, growing the start's potato plant.
-            EngineLoop.Build(() =>
-            {
-                var manager = new GameObject("Farming").AddComponent<FarmingManager>();
-                Host.SceneWiring.Wire(manager, 0);
-                Host.WorldPrefabs.Farming(manager);
-            });
+            Host.Scenes.WorldManagers(null);
             var plot = PlayerTests.Spawn<Farming_PLOT>("Farming/FARMING_PLOT");
             var seed = PlayerTests.Spawn<InteractiveObject>("Farming/POTATO_SEEDS");
             Assert.True(player.Holder.Pickup(seed, false));
