@@ -50,7 +50,10 @@ namespace Host
                 typeof(BoltEntity)).Moving(new Vector3(2, 0.5f, 3));
             raft.rigidbody.mass = 100;
             Replace(raft.GetComponentInChildren<Interactive_SEA_ANCHOR>(), "_raft", raft);
+            // The hook is part of the raft (saved with it, not apart from it), which the prefab processor finds no connector on.
             Replace(raft.PaddleHook, "_anchorParent", raft);
+            Replace(raft.PaddleHook, "_myConnector", null);
+            raft.PaddleHook.CanParent = false;
             raft.AllColliders = raft.GetComponentsInChildren<Collider>(true);
             raft.AllRigidbodies = raft.GetComponentsInChildren<Rigidbody>(true);
             raft.PaddleHook.Set("_attachingMask", new List<CraftingType> { paddle.CraftingType });
