@@ -1,10 +1,8 @@
 // The start: the world's objects (WorldPrefabs.Objects) as their prefab files hold them: the liferaft with its paddle, the
 // two starting crates, the fishing rod with its bobber and fish, the spear, the boar with its land animal spawner and a plant
 // that is harvested; the spawner and the plant lie on the spawn island; and the world scene's references to them.
-using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Photon.Bolt;
 using Prinelix;
 using Prinelix.Crafting;
@@ -36,8 +34,10 @@ namespace Host
 
             // What a new game finds in the raft's storage, and what the starting crates hold.
             raft.GetComponent<Interactive_RAFT_STORAGE>().Set("_startingPrefabs", new InteractiveObject[] { rod, bobber, spear });
-            StartingCrate(Crate, 17203, BoltPrefabs.STARTING_CRATE, rod, bobber, bobber);
-            StartingCrate(Crate2, 17204, BoltPrefabs.STARTING_CRATE_2, spear);
+            // A new game's starting crates are an unlocked reward (the new game menu offers them after an achievement); so
+            // that a game without it has them too, they also lie on the island's top (about 18 m high), where they drop to its ground.
+            OnIsland(StartingCrate(Crate, 17203, BoltPrefabs.STARTING_CRATE, rod, bobber, bobber), new Vector3(-60f, 21f, 63f));
+            OnIsland(StartingCrate(Crate2, 17204, BoltPrefabs.STARTING_CRATE_2, spear), new Vector3(-62f, 21f, 63f));
             BoarAndSpawner();
             FibrePlantOf(Resources.Load<InteractiveObject>(Path("Crafting/LASHING")));
         }
@@ -63,11 +63,12 @@ namespace Host
         }
 
         /// <summary>A crate that makes its starting loot when it is first opened: an entity, which keeps that it did.</summary>
-        static void StartingCrate(string name, uint id, PrefabId entity, params InteractiveObject[] loot)
+        static Interactive_STORAGE StartingCrate(string name, uint id, PrefabId entity, params InteractiveObject[] loot)
         {
             var crate = Body<Interactive_STORAGE>(name, id, InteractiveType.CONTAINER).Moving(new Vector3(1, 0.6f, 0.6f))
                 .Set("_canDrag", true).Set("_spawnItemLoot", true).Set("_startingLoot", loot.Select(l => l.gameObject).ToArray());
             Entity(crate, entity);
+            return crate;
         }
 
         /// <summary>A boar (100 health points) that walks the island's ground, is shot by a spear and leaves its ragdoll when

@@ -39,6 +39,9 @@ namespace Host
                 typeof(GameInputController), typeof(PlayerSkills), typeof(PlayerExperience), typeof(HotkeyController), typeof(Achievements),
                 typeof(Audio), typeof(DeveloperMode), typeof(WatchController));
             var p = player.GetComponent<Player>();
+            // The player's raycaster sees the world's objects, trees and buildings, and the ground that hides what lies behind it.
+            SceneWiring.Set(player.GetComponentInChildren<Prinelix.Crafting.Raycaster>(true), "_raycastingMask", (LayerMask)(1 << Layers.TERRAIN | 1 << Layers.TERRAIN_OBJECTS
+                | 1 << Layers.INTERACTIVE_OBJECTS | 1 << Layers.INTERACTIVE_TREES | 1 << Layers.CONSTRUCTIONS | 1 << Layers.CONSTRUCTIONS_SMALL | 1 << Layers.CONSTRUCTIONS_RAFTS));
             // The watch's views come from its asset bundle (WatchLoader), not the prefab.
             foreach (string view in new[] { "_2dView", "_3dView" })
             {

@@ -39,6 +39,8 @@ namespace Host
                             f.SetValue(c, null);
                             Object.DestroyImmediate(wired.gameObject, true);
                         }
+            // The world's objects lie on the layer that the player's raycaster looks for.
+            go.layer = Layers.INTERACTIVE_OBJECTS;
             T prefab = go.GetComponent<T>();
             prefab.PrefabId = id;
             Resources.Register(path, prefab);

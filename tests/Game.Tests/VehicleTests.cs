@@ -32,8 +32,10 @@ namespace Game.Tests
             var paddle = Assert.Single(Object.FindObjectsOfType<Interactive_PADDLE>());
             Assert.Same(paddle, raft.PaddleHook.Attached1);
             Assert.True((paddle.transform.position - raft.transform.position).magnitude < 2);
-            // The starting crates are an unlocked reward of the new game menu, off here.
-            Assert.Empty(Object.FindObjectsOfType<Interactive_STORAGE>());
+            // The starting crates (at the raft an unlocked reward, off here) lie on the island's top, on its ground.
+            var crates = Object.FindObjectsOfType<Interactive_STORAGE>();
+            Assert.Equal(2, crates.Length);
+            Assert.All(crates, c => Assert.True(c.transform.position.y > 15 && c.transform.position.magnitude < 30, c.transform.position.ToString()));
         }
 
         [Fact]
