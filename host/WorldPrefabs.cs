@@ -15,6 +15,8 @@ namespace Host
         {
             Items();
             Objects();
+            // The game's prefab list takes them from there (again after an engine reset, as each test makes).
+            Prinelix.Serialization.Prefabs.LoadPrefabs();
         }
 
         /// <summary>The items a player picks up, crafts, eats, plants and cooks.</summary>
@@ -37,6 +39,8 @@ namespace Host
                             f.SetValue(c, null);
                             Object.DestroyImmediate(wired.gameObject, true);
                         }
+            // The world's objects lie on the layer that the player's raycaster looks for.
+            go.layer = Layers.INTERACTIVE_OBJECTS;
             T prefab = go.GetComponent<T>();
             prefab.PrefabId = id;
             Resources.Register(path, prefab);
