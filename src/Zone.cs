@@ -156,6 +156,9 @@ public class Zone : MonoBehaviour
 
         Terrain terrain = terrainObject.AddComponent<Terrain>();
         terrain.terrainData = terrainData;
+        // The ground that players and objects stand on (MPExtensions finds it under the zone).
+        terrainObject.layer = Layers.TERRAIN;
+        terrainObject.AddComponent<TerrainCollider>().terrainData = terrainData;
         return terrain;
     }
 

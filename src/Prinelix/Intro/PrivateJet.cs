@@ -659,8 +659,10 @@ namespace Prinelix.Intro
 			Timing.KillCoroutines(_endSceneSequence);
 
 			PlayerUtilities.SetPlayerBundlesActive(false);
-			// The new game's world is saved, so the next scene loads it (as a loaded game).
-			SaveManager.Save(Game.Mode, true);
+			// The new game's world is saved, so the next scene loads it (as a loaded game); the players'
+			// bodies (in the flight's seat, at cabin size) are left out, so they stay where the next
+			// scene puts them: at the raft.
+			SaveManager.Save(Game.Mode, SaveManager.Save(Game.Mode, false).Clear(new[] { "Persistent/PlayerRegistry/#0/Movement", "Persistent/PlayerRegistry/#1/Movement" }));
 			// Players are destroyed along with the container. The wait below holds until they have
 			// unspawned.
 			_sceneContainer.AddComponent<DestroyPlayersOnDestroy>();

@@ -62,8 +62,10 @@ namespace Prinelix.Terrain
                 case Zone.BiomeType.MISSION:
                 case Zone.BiomeType.CARRIER:
                     radius = 0.38f; peak = 0.25f; roughness = 0.05f; break;
+                // Low and wide: the spawn island (tile 0, always this biome) has its beach at the
+                // raft (SceneCallbacks.RaftPosition, 85 m from the tile's centre).
                 case Zone.BiomeType.ISLAND_SMALL:
-                    radius = 0.22f; peak = 0.12f; roughness = 0.03f; break;
+                    radius = 0.55f; peak = 0.12f; roughness = 0.03f; break;
                 case Zone.BiomeType.ISLAND_ROCK:
                     radius = 0.12f; peak = 0.22f; roughness = 0.08f; break;
                 default:

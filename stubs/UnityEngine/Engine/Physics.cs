@@ -163,7 +163,7 @@ namespace UnityEngine
             var solid = new List<Collider>();
             foreach (Collider c in s_Colliders)
             {
-                if (!c.IsLive || c.isTrigger) continue;
+                if (!c.IsLive || c.isTrigger || c is CharacterController { detectCollisions: false }) continue;
                 Rigidbody b = c.attachedRigidbody;
                 if (b == null || b.isKinematic) solid.Add(c);
             }
@@ -182,7 +182,7 @@ namespace UnityEngine
                     if (System.Array.IndexOf(own, other) >= 0) continue;
                     if (Ignored(mine, other)) continue;
                     Vector3 push;
-                    if (!Penetration(mine.bounds, other.bounds, out push)) continue;
+                    if (!Penetration(mine.bounds, other.BoundsAt(mine.bounds.center), out push)) continue;
                     body.transform.position = body.transform.position + push;
                     body.StopAlong(push.normalized);
                 }
@@ -213,12 +213,12 @@ namespace UnityEngine
             Transform self = controller.transform;
             foreach (Collider other in s_Colliders.ToArray())
             {
-                if (other == controller || !other.IsLive || other.isTrigger) continue;
+                if (other == controller || !other.IsLive || other.isTrigger || other is CharacterController { detectCollisions: false }) continue;
                 if (other.transform == self || other.transform.IsChildOf(self)) continue;
                 if (Ignored(controller, other)) continue;
                 Vector3 push;
                 Bounds mine = controller.bounds;
-                Bounds theirs = other.bounds;
+                Bounds theirs = other.BoundsAt(mine.center);
                 if (!Penetration(mine, theirs, out push))
                 {
                     // Standing on top of a surface (within the skin) still counts as grounded.
@@ -414,7 +414,7 @@ namespace UnityEngine
                 hit.point = center + n * sphere.WorldRadius;
                 return true;
             }
-            Bounds grown = c.bounds;
+            Bounds grown = c.BoundsAt(ray.origin);
             grown.Expand(radius * 2f);
             if (!RayBox(ray, grown, maxDistance, c, out hit)) return false;
             Vector3 centerAtHit = ray.origin + ray.direction * hit.distance;
