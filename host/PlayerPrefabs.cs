@@ -39,13 +39,19 @@ namespace Host
                 typeof(GameInputController), typeof(PlayerSkills), typeof(PlayerExperience), typeof(HotkeyController), typeof(Achievements),
                 typeof(Audio), typeof(DeveloperMode), typeof(WatchController));
             var p = player.GetComponent<Player>();
+            // The body is on the player's layer; the raycaster meets the layers that the world's objects are on (not the player's).
+            player.layer = Layers.PLAYER;
+            Set(player.GetComponentInChildren<Raycaster>(true), "_raycastingMask", (LayerMask)(1 << Layers.DEFAULT | 1 << Layers.TERRAIN | 1 << Layers.TERRAIN_OBJECTS
+                | 1 << Layers.INTERACTIVE_OBJECTS | 1 << Layers.INTERACTIVE_TREES | 1 << Layers.CONSTRUCTIONS | 1 << Layers.CONSTRUCTIONS_SMALL | 1 << Layers.CONSTRUCTIONS_RAFTS));
             // The watch's views come from its asset bundle (WatchLoader), not the prefab.
             foreach (string view in new[] { "_2dView", "_3dView" })
             {
                 Object.DestroyImmediate(SceneWiring.Get<Component>(p.GetComponent<WatchController>(), view).gameObject, true);
                 Set(p.GetComponent<WatchController>(), view, null);
             }
-            // No ladder or ledge is being climbed in the prefab.
+            // No ladder or ledge is being climbed in the prefab (nor is one in it).
+            Object.DestroyImmediate(p.Movement.activeLadder.gameObject, true);
+            Object.DestroyImmediate(p.Movement.activeLedge.gameObject, true);
             p.Movement.activeLadder = null;
             p.Movement.activeLedge = null;
             Skills(p.PlayerSkills);

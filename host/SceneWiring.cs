@@ -42,13 +42,14 @@ namespace Host
 
         public static void Wire(Component component, int depth)
         {
-            if (component == null || depth > MaxDepth) return;
+            if (component == null) return;
             // A view adapter of a UI component (LabelViewAdapterBase<TextMeshProUGUI>) finds it on its own object.
             for (Type t = component.GetType(); t != null && !EngineType(t); t = t.BaseType)
                 if (t.IsGenericType)
                     foreach (Type a in t.GetGenericArguments())
                         if (typeof(Component).IsAssignableFrom(a) && EngineType(a) && !a.IsAbstract && component.GetComponent(a) == null)
                             component.gameObject.AddComponent(a);
+            if (depth > MaxDepth) return;
             WireFields(component, component.transform, depth);
             // The placed objects stand in the order Place names them (the first button of a group is the one selected first).
             foreach (var (type, fields) in Order)

@@ -284,24 +284,59 @@ namespace Game.Tests
             Assert.Same(second, Assert.Single(Object.FindObjectsOfType<Boar>()));
         }
 
-        [Fact]
-        public void ANewGamesSpawnIslandHoldsItsItemsNearTheRaftAndASavedGameBringsThemBackWhereTheyWere()
+        /// <summary>A new game from the start, the flight skipped: the world scene's player.</summary>
+        static Player NewGame(Host.GameHost host)
         {
-            var host = new Host.GameHost();
             host.Start();
             foreach (string line in new[] { "key Return", "click PlayButton", "click StartButton" }) host.Run(line);
             // The flight is skipped once the player wakes in the seat: Escape until the world loads.
             for (int i = 0; i < 3 && !host.Run("key Escape").Contains("HomebaseV2"); i++) { }
-            InteractiveObject Rock() => Assert.Single(Object.FindObjectsOfType<InteractiveObject>(), o => o.CraftingType.InteractiveType == InteractiveType.CRAFTING_ROCK);
-            Assert.True(Vector3.Distance(Rock().transform.position, SceneCallbacks.RaftPosition) < 5f);
+            return (Player)PlayerRegistry.LocalPlayer;
+        }
+
+        static InteractiveObject Rock() => Assert.Single(Object.FindObjectsOfType<InteractiveObject>(), o => o.CraftingType.InteractiveType == InteractiveType.CRAFTING_ROCK);
+
+        [Fact]
+        public void ANewGamesPlayerWakesAtTheRaftOnTheSpawnIslandsBeachAndBreathesAMinuteLater()
+        {
+            Player player = NewGame(new Host.GameHost());
+            Vector3 woke = player.transform.position;
+            Assert.True(Vector3.Distance(new Vector3(woke.x, 0, woke.z), new Vector3(SceneCallbacks.RaftPosition.x, 0, SceneCallbacks.RaftPosition.z)) < 1f);
+            for (int i = 0; i < 60 * 60; i++) EngineLoop.Step();
+            Assert.False(player.Movement.InWater);
+            Assert.True(player.Movement.grounded);
+            Assert.True(player.transform.position.y > 0f);
+            Assert.False(player.Statistics.KnockedOut);
+            Assert.Equal(player.Statistics.MaxOxygen, player.Statistics.Oxygen);
+        }
+
+        [Fact]
+        public void LookingDownAtTheRockAStepAheadSelectsItAndEPicksItUp()
+        {
+            var host = new Host.GameHost();
+            Player player = NewGame(host);
+            host.Run("key W");
+            host.Run("look 0 -12");
+            Assert.Same(Rock(), player.GameInput.Raycaster.CurrentObject);
+            Assert.Contains("ItemNameLabel: INTERACTIVE_TYPE_CRAFTING_ROCK", host.Run("screen"));
+            host.Run("key E");
+            Assert.Same(Rock(), player.Holder.CurrentObject);
+        }
+
+        [Fact]
+        public void ANewGamesSpawnIslandHoldsItsItemsNearTheRaftAndASavedGameBringsThemBackWhereTheyWere()
+        {
+            var host = new Host.GameHost();
+            Player player = NewGame(host);
+            Vector3 lay = Rock().transform.position;
+            Assert.True(Vector3.Distance(lay, SceneCallbacks.RaftPosition) < 5f);
             // Picked up and dropped where the player stands.
-            var player = (Player)PlayerRegistry.LocalPlayer;
             Assert.True(player.Holder.Pickup(Rock(), false));
             EngineLoop.Step();
             player.Holder.DropCurrent();
             EngineLoop.Step();
             Vector3 dropped = Rock().transform.position;
-            Assert.True(Vector3.Distance(dropped, SceneCallbacks.RaftPosition) > 5f);
+            Assert.NotEqual(lay, dropped);
 
             foreach (string line in new[] { "dev.save", "key Escape", "click QuitGamePauseButton", "click BUTTON_YES", "click PlayButton", "click ContinueGameButton" })
                 host.Run(line);

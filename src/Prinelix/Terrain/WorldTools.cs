@@ -63,7 +63,7 @@ namespace Prinelix.Terrain
                 case Zone.BiomeType.CARRIER:
                     radius = 0.38f; peak = 0.25f; roughness = 0.05f; break;
                 // Low and wide: the spawn island (tile 0, always this biome) has its beach at the
-                // raft (SceneCallbacks.RaftPosition, 85 m from the tile's centre).
+                // raft and its items (SceneCallbacks.RaftPosition, 85 m from the tile's centre).
                 case Zone.BiomeType.ISLAND_SMALL:
                     radius = 0.55f; peak = 0.12f; roughness = 0.03f; break;
                 case Zone.BiomeType.ISLAND_ROCK:
@@ -93,6 +93,11 @@ namespace Prinelix.Terrain
                         shape = shape * shape * (3f - 2f * shape);
                         float floor = Mathf.Lerp(DEEP_SEA_FLOOR, SEA_LEVEL - 0.05f, Mathf.Clamp01(1f - distance * 1.2f));
                         height = floor + shape * (SEA_LEVEL + peak - floor) + (noise - 0.5f) * roughness * shape;
+                        // The shore: land up to SHORE_BAND above the sea is a beach that rises gently from
+                        // the waterline; the land beyond keeps its slope above it.
+                        float aboveSea = height - SEA_LEVEL;
+                        if (aboveSea > 0f)
+                            height = SEA_LEVEL + (aboveSea <= SHORE_BAND ? aboveSea * 0.1f : aboveSea - SHORE_BAND * 0.9f);
                     }
 
                     heights[y, x] = Mathf.Clamp01(height);
