@@ -253,7 +253,7 @@ namespace UnityEngine
                     Live b = s_Live[j];
                     if (b.Dynamic && j < i) continue; // dynamic pairs once
                     if (a.Body != null && a.Body == b.Body) continue;
-                    if (!a.Bounds.Intersects(b.Bounds)) continue;
+                    if (!a.Bounds.Intersects(b.Collider is TerrainCollider ? b.Collider.BoundsAt(a.Bounds.center) : b.Bounds)) continue;
                     if (Ignored(a.Collider, b.Collider)) continue;
                     long key = PairKey(a.Collider, b.Collider);
                     Pair pair;

@@ -114,14 +114,14 @@ namespace UnityEngine
         public float heightmapPixelError { get; set; } = 5f;
         public float basemapDistance { get; set; } = 1000f;
 
-        /// <summary>World height of the terrain surface under a world position (its own height when outside).</summary>
+        /// <summary>Height of the terrain surface under a world position, from the terrain's own base (as the engine answers).</summary>
         public float SampleHeight(Vector3 worldPosition)
         {
-            if (terrainData == null) return transform.position.y;
+            if (terrainData == null) return 0f;
             Vector3 local = worldPosition - transform.position;
             Vector3 size = terrainData.size;
             float u = size.x > 0f ? local.x / size.x : 0f, v = size.z > 0f ? local.z / size.z : 0f;
-            return transform.position.y + terrainData.GetInterpolatedHeight(u, v);
+            return terrainData.GetInterpolatedHeight(u, v);
         }
     }
 }
