@@ -39,8 +39,9 @@ namespace Host
                 typeof(GameInputController), typeof(PlayerSkills), typeof(PlayerExperience), typeof(HotkeyController), typeof(Achievements),
                 typeof(Audio), typeof(DeveloperMode), typeof(WatchController));
             var p = player.GetComponent<Player>();
-            // The player's raycaster sees the world's objects, trees and buildings, and the ground that hides what lies behind it.
-            SceneWiring.Set(player.GetComponentInChildren<Prinelix.Crafting.Raycaster>(true), "_raycastingMask", (LayerMask)(1 << Layers.TERRAIN | 1 << Layers.TERRAIN_OBJECTS
+            // The body is on the player's layer; the raycaster meets the layers that the world's objects are on (not the player's).
+            player.layer = Layers.PLAYER;
+            Set(player.GetComponentInChildren<Raycaster>(true), "_raycastingMask", (LayerMask)(1 << Layers.DEFAULT | 1 << Layers.TERRAIN | 1 << Layers.TERRAIN_OBJECTS
                 | 1 << Layers.INTERACTIVE_OBJECTS | 1 << Layers.INTERACTIVE_TREES | 1 << Layers.CONSTRUCTIONS | 1 << Layers.CONSTRUCTIONS_SMALL | 1 << Layers.CONSTRUCTIONS_RAFTS));
             // The watch's views come from its asset bundle (WatchLoader), not the prefab: the bundle file holds the 2D watch and its 3D screen.
             foreach (string view in new[] { "_2dView", "_3dView" })
@@ -52,7 +53,9 @@ namespace Host
             // The watch's meshes and its screen, each with a blank material.
             foreach (Renderer r in watch.GetComponentsInChildren<Renderer>(true)) r.sharedMaterial = new Material((Shader)null) { name = r.name };
             AssetBundle.Register(SceneWiring.Get<WatchLoader>(p, "_watchLoader").BUNDLE_NAME, Prefab("UI - Watch", typeof(TMPBeepiWatchViewAdapter)), watch);
-            // No ladder or ledge is being climbed in the prefab.
+            // No ladder or ledge is being climbed in the prefab (nor is one in it).
+            Object.DestroyImmediate(p.Movement.activeLadder.gameObject, true);
+            Object.DestroyImmediate(p.Movement.activeLedge.gameObject, true);
             p.Movement.activeLadder = null;
             p.Movement.activeLedge = null;
             Skills(p.PlayerSkills);
