@@ -35,9 +35,9 @@ namespace Host
             // What a new game finds in the raft's storage, and what the starting crates hold.
             raft.GetComponent<Interactive_RAFT_STORAGE>().Set("_startingPrefabs", new InteractiveObject[] { rod, bobber, spear });
             // A new game's starting crates are an unlocked reward (the new game menu offers them after an achievement); so
-            // that a game without it has them too, they also lie on the island's top (about 18 m high), where they drop to its ground.
-            OnIsland(StartingCrate(Crate, 17203, BoltPrefabs.STARTING_CRATE, rod, bobber, bobber), new Vector3(-60f, 21f, 63f));
-            OnIsland(StartingCrate(Crate2, 17204, BoltPrefabs.STARTING_CRATE_2, spear), new Vector3(-62f, 21f, 63f));
+            // that a game without it has them too, they also lie on the beach beside the raft, where they drop to its ground.
+            OnIsland(StartingCrate(Crate, 17203, BoltPrefabs.STARTING_CRATE, rod, bobber, bobber), new Vector3(-4f, 1f, 2f));
+            OnIsland(StartingCrate(Crate2, 17204, BoltPrefabs.STARTING_CRATE_2, spear), new Vector3(-5.5f, 1f, 2f));
             BoarAndSpawner();
             FibrePlantOf(Resources.Load<InteractiveObject>(Path("Crafting/LASHING")));
         }
@@ -86,8 +86,8 @@ namespace Host
             boar.GetComponent<Prinelix.Boar>()._groundNormalMask = 1 << Layers.TERRAIN;
             var spawner = Listed<LandAnimalSpawner>(Path(BoarSpawner), 17211).Set("_canRespawn", true).Set("_respawnHours", 48);
             Replace(spawner, "_landCreature", boar.gameObject);
-            // Above the island's top (about 18 m high at its middle), whose ground the boar drops onto.
-            OnIsland(spawner, new Vector3(-70f, 24.8f, 70f));
+            // Above the beach, a few steps from the raft, whose ground the boar drops onto.
+            OnIsland(spawner, new Vector3(-8f, 2f, 8f));
         }
 
         /// <summary>A plant (30 health points) that, cut down, leaves its harvest and grows again in 48 game hours; it lies on the
@@ -101,8 +101,8 @@ namespace Host
             plant.Set("_resources", new[] { new InteractiveObject_HARVESTPLANT.HarvestResources { HarvestPrefab = harvest.gameObject, HarvestPosition = Child(plant.transform, "HarvestPosition") } })
                 .Set("_colliders", plant.GetComponents<Collider>());
             Replace(plant, "_seedPrefab", null);
-            // Near the island's top, 4 m from its middle.
-            OnIsland(plant, new Vector3(-57f, 18.2f, 63f));
+            // On the beach beside the raft.
+            OnIsland(plant, new Vector3(5f, 0, 5f));
         }
 
         /// <summary>Its body moves (not kinematic while it lies) and its collider is that box, which it turns off while held.</summary>

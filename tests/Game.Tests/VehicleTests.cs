@@ -16,14 +16,11 @@ namespace Game.Tests
         [Fact]
         public void ANewGameFromTheStartPutsTheRaftAtTheRaftPositionWithThePaddleOnItsHook()
         {
-            // A fresh program has no game session or players (an earlier test's may be left), and reads the content provider
-            // of its boot scene.
+            // A fresh program has no game session or players (an earlier test's may be left).
             Photon.Bolt.BoltNetwork.ShutdownImmediate();
             PlayerRegistry.Clear();
             var host = new GameHost();
             host.Start();
-            typeof(Prinelix.AccountServices.GUserContentProvider).GetField("m_provider", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic)
-                .SetValue(null, Prinelix.AccountServices.ModFolderContentProvider.Instance);
             foreach (string line in new[] { "key Return", "click PlayButton", "click StartButton", "key Escape" }) host.Run(line);
 
             var raft = Assert.Single(Object.FindObjectsOfType<InteractiveObject_LIFERAFT>());
@@ -32,10 +29,10 @@ namespace Game.Tests
             var paddle = Assert.Single(Object.FindObjectsOfType<Interactive_PADDLE>());
             Assert.Same(paddle, raft.PaddleHook.Attached1);
             Assert.True((paddle.transform.position - raft.transform.position).magnitude < 2);
-            // The starting crates (at the raft an unlocked reward, off here) lie on the island's top, on its ground.
+            // The starting crates (at the raft an unlocked reward, off here) lie on the beach beside the raft, on its ground.
             var crates = Object.FindObjectsOfType<Interactive_STORAGE>();
             Assert.Equal(2, crates.Length);
-            Assert.All(crates, c => Assert.True(c.transform.position.y > 15 && c.transform.position.magnitude < 30, c.transform.position.ToString()));
+            Assert.All(crates, c => Assert.True((c.transform.position - SceneCallbacks.RaftPosition).magnitude < 10 && c.transform.position.y > 0, c.transform.position.ToString()));
         }
 
         [Fact]
