@@ -173,9 +173,10 @@ namespace Photon.Bolt
 
         internal static void Detach(BoltEntity entity)
         {
+            // Only the entity's own behaviours: an object parented to it later (an item held) is not part of it.
             foreach (var behaviour in entity.GetComponentsInChildren<EntityBehaviour>(true))
             {
-                behaviour.Detached();
+                if (behaviour.entity == entity) behaviour.Detached();
             }
             entity.IsAttached = false;
             Entities.Remove(entity);
