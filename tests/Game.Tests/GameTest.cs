@@ -46,6 +46,8 @@ namespace Game.Tests
             Debug.writeToConsole = false;
             EngineLoop.Reset();
             UserContentField.SetValue(null, UserContent);
+            // As in a fresh process, no world seed is set (the calendar's first day comes from it).
+            StrandedWorld.LOCAL_WORLD_SEED = 0;
         }
 
         /// <summary>Also writes the game's errors and exceptions to the test's output.</summary>
