@@ -60,9 +60,12 @@ namespace Host
 
         static string Path(string name) => "Prefabs/StrandedObjects/" + name;
 
-        /// <summary>An item that is picked up, of that crafting type.</summary>
-        static T Item<T>(string name, uint id, InteractiveType type, AttributeType attribute = AttributeType.None, Type more = null) where T : InteractiveObject =>
-            Body<T>(name, id, type, attribute, more).Set("_canPickup", true);
+        /// <summary>An item that is picked up, of that crafting type; its colliders are the ones it turns off when stored.</summary>
+        static T Item<T>(string name, uint id, InteractiveType type, AttributeType attribute = AttributeType.None, Type more = null) where T : InteractiveObject
+        {
+            T item = Body<T>(name, id, type, attribute, more).Set("_canPickup", true);
+            return item.Set("_colliders", item.AllColliders);
+        }
 
         /// <summary>An object of that crafting type with, on its root, a box collider, which the raycaster finds it by, and a
         /// body (kinematic while it lies).</summary>

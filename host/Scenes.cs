@@ -44,6 +44,7 @@ namespace Host
             var glyphs = ScriptableObject.CreateInstance<Prinelix.Language.ControllerGlyphs>();
             glyphs._controllerGlyphSets = new System.Collections.Generic.List<Prinelix.Language.ControllerGlyphSet>();
             Resources.Register("Localization/ControllerGlyphs", glyphs);
+            Resources.Register("Sprites/SpriteAssetList", new TextAsset("") { name = "SpriteAssetList" });
             RegisterPrefabs();
         }
 

@@ -313,6 +313,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheRockLashingAndStickPickedUpCraftTheCrudeAxeFromTheCraftingMenuIntoTheBackpack()
+        {
+            var host = new Host.GameHost();
+            NewGame(host);
+            foreach (string line in new[] { "key W", "look 0 -12", "key E", "look 8 0", "key E", "look -20 0", "key E" }) host.Run(line);
+            host.Run("key C 0.1");
+            Assert.Contains("NameLabel: ITEM_DISPLAY_NAME_TOOLS_AXE_CRUDE", host.Run("screen"));
+            host.Run("click Button");
+            Assert.Contains("MessageLabel: CRAFTING_MENU_NTF_ITEM_STORED_BACKPACK_DESC", host.Run("screen"));
+            Assert.Equal("StorageContainer", Assert.Single(Object.FindObjectsOfType<InteractiveObject>(), o => o.CraftingType.InteractiveType == InteractiveType.TOOLS_AXE).transform.parent.name);
+            Assert.DoesNotContain(Object.FindObjectsOfType<InteractiveObject>(), o => o.CraftingType.InteractiveType == InteractiveType.CRAFTING_STICK);
+        }
+
+        [Fact]
         public void ANewGamesSpawnIslandHoldsItsItemsNearTheRaftAndASavedGameBringsThemBackWhereTheyWere()
         {
             var host = new Host.GameHost();
