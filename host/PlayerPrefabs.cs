@@ -115,7 +115,11 @@ namespace Host
             var ui = prefab.GetComponent<PlayerUI>();
             var things = SceneWiring.Get<List<UiThing>>(ui, "_controllerViews");
             var inventory = SceneWiring.Get<InventoryMenuPresenter>(ui.StoragePresenter, "_inventoryMenuPresenter");
-            things.Add(new UiThing { Controller = SceneWiring.Get<InventoryRadialMenuPresenter>(inventory, "_radialPresenter") });
+            var radial = SceneWiring.Get<InventoryRadialMenuPresenter>(inventory, "_radialPresenter");
+            things.Add(new UiThing { Controller = radial });
+            // The inventory radial's elements play their highlight on an Animator.
+            foreach (var element in new[] { radial.View.ElementPrefab, radial.View.EmptyHandElementPrefab, radial.View.StorageElementPrefab })
+                foreach (var selectable in element.GetComponentsInChildren<SelectableBase>(true)) SceneWiring.Add<Animator>(selectable.gameObject);
             foreach (Type t in Hud) things.Add(new UiThing { Controller = (ControllerBase)SceneWiring.Create(t.Name, ui.Canvas.transform, t).GetComponent(t) });
             var layout = ScriptableObject.CreateInstance<KeyboardHotkeyLayout>();
             Set(layout, "_elements", 10);
