@@ -116,6 +116,15 @@ namespace Host
             var things = SceneWiring.Get<List<UiThing>>(ui, "_controllerViews");
             var inventory = SceneWiring.Get<InventoryMenuPresenter>(ui.StoragePresenter, "_inventoryMenuPresenter");
             things.Add(new UiThing { Controller = SceneWiring.Get<InventoryRadialMenuPresenter>(inventory, "_radialPresenter") });
+            // The inventory's and the storage's radial menus: the mouse moves their selector up to half way to the elements (which
+            // it selects from 70 % of that on), and their elements play their highlight on an Animator.
+            foreach (var radial in new RadialMenuPresenterBase<InventoryData, InventoryRadialMenuElement, InventoryRadialMenuViewAdapterBase>[] {
+                SceneWiring.Get<InventoryRadialMenuPresenter>(inventory, "_radialPresenter"), SceneWiring.Get<StorageRadialMenuPresenter>(ui.StoragePresenter, "_radialPresenter") })
+            {
+                Set(radial, "_selectorRadius", 120f);
+                foreach (var element in new[] { radial.View.ElementPrefab, radial.View.EmptyHandElementPrefab, radial.View.StorageElementPrefab })
+                    foreach (var selectable in element.GetComponentsInChildren<SelectableBase>(true)) SceneWiring.Add<Animator>(selectable.gameObject);
+            }
             foreach (Type t in Hud) things.Add(new UiThing { Controller = (ControllerBase)SceneWiring.Create(t.Name, ui.Canvas.transform, t).GetComponent(t) });
             var layout = ScriptableObject.CreateInstance<KeyboardHotkeyLayout>();
             Set(layout, "_elements", 10);

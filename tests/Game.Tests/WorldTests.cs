@@ -273,11 +273,11 @@ namespace Game.Tests
             Assert.Same(second, Assert.Single(Object.FindObjectsOfType<Boar>()));
         }
 
-        /// <summary>A new game from the start, the flight skipped: the world scene's player.</summary>
-        static Player NewGame(Host.GameHost host)
+        /// <summary>A new game from the start (after the main menu's lines given), the flight skipped: the world scene's player.</summary>
+        static Player NewGame(Host.GameHost host, params string[] menu)
         {
             host.Start();
-            foreach (string line in new[] { "key Return", "click PlayButton", "click StartButton" }) host.Run(line);
+            foreach (string line in new[] { "key Return" }.Concat(menu).Concat(new[] { "click PlayButton", "click StartButton" })) host.Run(line);
             // The flight is skipped once the player wakes in the seat: Escape until the world loads.
             for (int i = 0; i < 3 && !host.Run("key Escape").Contains("HomebaseV2"); i++) { }
             return (Player)PlayerRegistry.LocalPlayer;
@@ -310,6 +310,19 @@ namespace Game.Tests
             Assert.Contains("ItemNameLabel: INTERACTIVE_TYPE_CRAFTING_ROCK", host.Run("screen"));
             host.Run("key E");
             Assert.Same(Rock(), player.Holder.CurrentObject);
+        }
+
+        [Fact]
+        public void ThePressedInventoryKeyOpensTheStartingCrateLookedAtAndAClickTakesTheSelectedItemIntoTheBackpack()
+        {
+            var host = new Host.GameHost();
+            // The radial menus toggle open with a press (Options, Input), so that the menu stays open between typed lines.
+            Player player = NewGame(host, "click OptionsButton", "click InputButton", "click OPTIONS_INPUT_MENU_BUTTON_TOGGLE_RADIAL_MENUS", "click ApplyButton", "click BackButton");
+            foreach (string line in new[] { "look -21 0", "key W 1", "look 0 -4", "key I", "look 10 0" }) host.Run(line);
+            Assert.Contains("MenuGameObject/TitleLabel: INTERACTIVE_TYPE_TOOLS_BOBBER", host.Run("screen"));
+            host.Run("key Mouse0");
+            Assert.Contains(player.Inventory.GetSlotStorage().GetStored(), o => o.CraftingType.InteractiveType == InteractiveType.TOOLS_BOBBER);
+            Assert.Contains("MessageLabel: INVENTORY_MENU_NTF_ITEM_STORED_DESC", host.Run("screen"));
         }
 
         [Fact]
