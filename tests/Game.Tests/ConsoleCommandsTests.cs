@@ -14,7 +14,6 @@ namespace Game.Tests
     public class ConsoleCommandsTests : GameTest
     {
         readonly DeveloperConsole _console;
-        readonly int _timeScale = GameTime.TIME_SCALE;
         readonly string _home = Environment.GetEnvironmentVariable("HOME");
         readonly string _xdgConfig = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
 
@@ -27,7 +26,6 @@ namespace Game.Tests
 
         public override void Dispose()
         {
-            GameTime.TIME_SCALE = _timeScale;
             Environment.SetEnvironmentVariable("HOME", _home);
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", _xdgConfig);
             base.Dispose();

@@ -10,16 +10,8 @@ namespace Game.Tests
 {
     public class FarmingAndCookingTests : GameTest
     {
-        readonly int _timeScale = GameTime.TIME_SCALE;
-
         public FarmingAndCookingTests(Xunit.Abstractions.ITestOutputHelper output) : base(output)
         {
-        }
-
-        public override void Dispose()
-        {
-            GameTime.TIME_SCALE = _timeScale;
-            base.Dispose();
         }
 
         static IEnumerable<InteractiveObject_FOOD> Potatoes() =>

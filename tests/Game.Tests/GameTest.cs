@@ -27,6 +27,7 @@ namespace Game.Tests
         /// <summary>The game reads its user content provider once a process, when the boot scene's one has woken
         /// (GUserContentProvider): this process reads it once, and each test starts with it.</summary>
         static readonly Prinelix.AccountServices.IUserContentProvider UserContent = ReadUserContentProvider();
+        static readonly int TimeScale = Prinelix.GameTime.TIME_SCALE;
         static readonly FieldInfo UserContentField = typeof(Prinelix.AccountServices.GUserContentProvider).GetField("m_provider", BindingFlags.Static | BindingFlags.NonPublic);
 
         static Prinelix.AccountServices.IUserContentProvider ReadUserContentProvider()
@@ -46,8 +47,9 @@ namespace Game.Tests
             Debug.writeToConsole = false;
             EngineLoop.Reset();
             UserContentField.SetValue(null, UserContent);
-            // As in a fresh process, no world seed is set (the calendar's first day comes from it).
+            // As in a fresh process, no world seed is set (the calendar's first day comes from it) and game time runs at its own pace.
             StrandedWorld.LOCAL_WORLD_SEED = 0;
+            Prinelix.GameTime.TIME_SCALE = TimeScale;
         }
 
         /// <summary>Also writes the game's errors and exceptions to the test's output.</summary>

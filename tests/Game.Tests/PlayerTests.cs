@@ -14,16 +14,8 @@ namespace Game.Tests
 {
     public class PlayerTests : GameTest
     {
-        readonly int _timeScale = GameTime.TIME_SCALE;
-
         public PlayerTests(Xunit.Abstractions.ITestOutputHelper output) : base(output)
         {
-        }
-
-        public override void Dispose()
-        {
-            GameTime.TIME_SCALE = _timeScale;
-            base.Dispose();
         }
 
         /// <summary>A single-player game's world with its player, made as PlayerRegistry.CreateLocalPlayers makes it.</summary>
@@ -191,9 +183,7 @@ namespace Game.Tests
         public void ANewGamesPlayerWearsTheWatchFromItsBundle()
         {
             var host = new Host.GameHost();
-            host.Start();
-            foreach (string line in new[] { "key Return", "click PlayButton", "click StartButton", "key Escape" }) host.Run(line);
-            var player = (Player)PlayerRegistry.LocalPlayer;
+            Player player = WorldTests.NewGame(host);
             // The watch's controller got the 2D watch (its bars on the screen) and the 3D screen, which sits at the wrist.
             Assert.IsType<TMPBeepiWatchViewAdapter>(Host.SceneWiring.Get<WatchViewAdapterBase>(player.Watch, "_2dView"));
             Assert.Contains("HealthBar: ", host.Run("screen"));

@@ -19,9 +19,7 @@ namespace Game.Tests
             // A fresh program has no game session or players (an earlier test's may be left).
             Photon.Bolt.BoltNetwork.ShutdownImmediate();
             PlayerRegistry.Clear();
-            var host = new GameHost();
-            host.Start();
-            foreach (string line in new[] { "key Return", "click PlayButton", "click StartButton", "key Escape" }) host.Run(line);
+            WorldTests.NewGame(new GameHost());
 
             var raft = Assert.Single(Object.FindObjectsOfType<InteractiveObject_LIFERAFT>());
             // Put there when the world loaded, it floats off with the wind (2.5 m/s) while the load ends.

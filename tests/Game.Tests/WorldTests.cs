@@ -274,7 +274,7 @@ namespace Game.Tests
         }
 
         /// <summary>A new game from the start (after the main menu's lines given), the flight skipped: the world scene's player.</summary>
-        static Player NewGame(Host.GameHost host, params string[] menu)
+        internal static Player NewGame(Host.GameHost host, params string[] menu)
         {
             host.Start();
             foreach (string line in new[] { "key Return" }.Concat(menu).Concat(new[] { "click PlayButton", "click StartButton" })) host.Run(line);
