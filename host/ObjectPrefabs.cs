@@ -122,12 +122,10 @@ namespace Host
         /// <summary>Sets a reference that the wiring filled with an object of its own making, which goes.</summary>
         static void Replace(Component target, string field, Object value)
         {
-            GameObject made = ObjectOf(SceneWiring.Get<Object>(target, field));
-            if (made != null && made != ObjectOf(value)) Object.DestroyImmediate(made, true);
+            GameObject made = SceneWiring.ObjectOf(SceneWiring.Get<Object>(target, field));
+            if (made != null && made != SceneWiring.ObjectOf(value)) Object.DestroyImmediate(made, true);
             target.Set(field, value);
         }
-
-        static GameObject ObjectOf(Object o) => o is Component c ? c.gameObject : o as GameObject;
 
         /// <summary>A fish spawner: so many fish in every 20 m cell of the sea around a player, each caught as that fish (none:
         /// fish that are only seen). A fish bites at a bobber that rests within 5 m of it.</summary>

@@ -61,7 +61,7 @@ namespace Host
         }
 
         /// <summary>The scene object a field's value stands on (a GameObject, or a component's), else null.</summary>
-        static GameObject ObjectOf(object value) => value is GameObject go && go != null ? go : value is Component c && c != null ? c.gameObject
+        internal static GameObject ObjectOf(object value) => value is GameObject go && go != null ? go : value is Component c && c != null ? c.gameObject
             : value is Prinelix.UI.TransformViewAdapter v && v.Transform != null ? v.Transform.gameObject : null;
 
         /// <summary>Reads a [SerializeField] of a component (an object the scene builder adds to).</summary>
