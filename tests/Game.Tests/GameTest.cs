@@ -47,9 +47,11 @@ namespace Game.Tests
             Debug.writeToConsole = false;
             EngineLoop.Reset();
             UserContentField.SetValue(null, UserContent);
-            // As in a fresh process, no world seed is set (the calendar's first day comes from it) and game time runs at its own pace.
+            // As in a fresh process, no world seed is set (the calendar's first day comes from it), game time runs at its own
+            // pace and the input options are the defaults (a test may switch the radial menus to toggle).
             StrandedWorld.LOCAL_WORLD_SEED = 0;
             Prinelix.GameTime.TIME_SCALE = TimeScale;
+            Options.InputSettings = new Prinelix.InputSettings();
         }
 
         /// <summary>Also writes the game's errors and exceptions to the test's output.</summary>

@@ -20,7 +20,6 @@ namespace Game.Tests
         public InputOptionsTests()
         {
             Application.logMessageReceived += (message, trace, type) => { if (type == LogType.Exception) _errors.Add(message); };
-            Options.InputSettings = new InputSettings();
             // Listeners of the objects that earlier tests dropped without OnDestroy: the game's own Unload lets them go.
             typeof(Options).GetMethod("Unload", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, null);
             // The game's cache of enabled map categories as on a cold start: only the gameplay maps (0) are on.
