@@ -63,7 +63,7 @@ namespace Host
         /// <summary>An item that is picked up, of that crafting type; its colliders are the ones it turns off when stored.</summary>
         static T Item<T>(string name, uint id, InteractiveType type, AttributeType attribute = AttributeType.None, Type more = null) where T : InteractiveObject
         {
-            T item = Body<T>(name, id, type, attribute, more).Set("_canPickup", true);
+            T item = Body<T>(name, id, type, attribute, more).Set("_canPickup", true).Set("_nonKinematic", true);
             return item.Set("_colliders", item.AllColliders);
         }
 

@@ -59,6 +59,10 @@ namespace Host
             p.Movement.activeLadder = null;
             p.Movement.activeLedge = null;
             Skills(p.PlayerSkills);
+            // The player's effect of the scene: the sunburn (its exposure is the watch's sleep bar).
+            var sunburn = player.AddComponent<Sunburn>();
+            Set(sunburn, "_player", p);
+            Set(p.Statistics, "_scenePlayerEffects", new ScenePlayerEffect[] { sunburn });
             // The building ghost's collider for craftables that fit a box to their size.
             Ghost ghost = SceneWiring.Get<Ghost>(p.Crafter, "_ghost");
             var universal = new GameObject("Universal");

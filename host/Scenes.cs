@@ -217,6 +217,7 @@ namespace Host
                     typeof(Prinelix.Rendering.DynamicImposterManager), typeof(Prinelix.Rendering.LodManager), typeof(PiscusInspectionManager), typeof(Renmelia.MultiplayerZoneSync));
                 var farming = SceneWiring.Add<FarmingManager>(managers);
                 WorldPrefabs.Farming(farming);
+                SceneWiring.Add<AtmosphereTemperature>(managers);
             });
             return managers;
         }

@@ -83,6 +83,19 @@ namespace Prinelix
                 _characterThirdPerson.SetPlayer(player);
         }
 
+        /// <summary>
+        /// The owner's watch button raises the left arm with the watch while held, and lowers it when let go.
+        /// </summary>
+        private void Update()
+        {
+            if (_player == null || !_player.IsOwner)
+                return;
+            if (_player.Input.GetButton(RewiredAction.Watch))
+                ShowLeftArm?.Invoke();
+            else
+                HideLeftArm?.Invoke();
+        }
+
         private void LateUpdate()
         {
             if (_player == null || PlayingEventAnimation)

@@ -4,12 +4,13 @@ namespace Prinelix
     public static class RewiredCategory
     {
         /// <summary>
-        /// Map categories of one player: moving the body in the world, or working the player's menus.
+        /// Map categories of one player that the watch switches: while it is looked at only the watch's map is on
+        /// (its button, its modes), and the default map (moving, the menus' keys) is on again when it is put away.
         /// </summary>
         public static class PlayerMapFlags
         {
-            public const int PhysicalPlayer = RewiredMapCategory.Default;
-            public const int PlayerUI = RewiredMapCategory.Inventory;
+            public const int PhysicalPlayer = RewiredMapCategory.Watch;
+            public const int PlayerUI = RewiredMapCategory.Default;
         }
     }
 

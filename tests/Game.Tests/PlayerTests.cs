@@ -1,4 +1,4 @@
-// Jobs of the player: statistics over time, food, status effects, picking up and dropping, skills, death and the game-over screen, the watch.
+// Jobs of the player: statistics over time, status effects, skills, death and the game-over screen, the watch (held T shows its bars; a drunk coconut fills the thirst bar).
 using System;
 using System.Reflection;
 using Photon.Bolt;
@@ -97,18 +97,19 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void EatingFoodGivesItsCaloriesAndDrinkGivesFluids()
+        public void HeldTShowsTheWatchsBarsAndTheDrinkableCoconutPickedUpAndDrunkFillsItsThirstBar()
         {
-            var player = NewPlayer();
-            var stats = player.Statistics;
-            SetField(stats, "_calories", 100f);
-            SetField(stats, "_fluids", 100f);
-            var coconut = Spawn<InteractiveObject_FOOD>("Food/COCONUT_DRINKABLE");
-            Assert.True(player.Holder.Pickup(coconut, false));
-            EngineLoop.Step();
-            coconut.Use();
-            Assert.Equal(150f, Field(stats, "_calories"), 0);
-            Assert.Equal(180f, Field(stats, "_fluids"), 0);
+            var host = new Host.GameHost();
+            Player player = WorldTests.NewGame(host);
+            host.Run("key T");
+            Assert.Contains("HealthBar: 100%", host.Run("screen"));
+            Assert.DoesNotContain("ThirstBar: 100%", host.Run("screen"));
+            foreach (string line in new[] { "look 17 -11", "key E", "key Mouse0", "key T" }) host.Run(line);
+            Assert.Contains("ThirstBar: 100%", host.Run("screen"));
+            // The watch put away, the player walks again.
+            Vector3 at = player.transform.position;
+            host.Run("key W");
+            Assert.NotEqual(at, player.transform.position);
         }
 
         [Fact]
@@ -123,29 +124,6 @@ namespace Game.Tests
             GameTime.Instance.MilitaryTime_NoEvents = 15;
             EngineLoop.Step();
             Assert.False(stats.HasStatusEffect(StatusEffect.BLEEDING));
-        }
-
-        [Fact]
-        public void PickingUpStoresTheObjectAndDroppingPutsItBackInTheWorld()
-        {
-            var player = NewPlayer();
-            var rock = Spawn<InteractiveObject>("Crafting/ROCK");
-            var stick = Spawn<InteractiveObject>("Crafting/STICK");
-            Assert.True(player.Holder.Pickup(rock, false));
-            EngineLoop.Step();
-            Assert.True(player.Holder.Pickup(stick, false));
-            EngineLoop.Step();
-            // The first goes into the hands, the next into the backpack.
-            var storage = player.Inventory.GetSlotStorage();
-            Assert.Same(rock, player.Holder.CurrentObject);
-            Assert.True(storage.Has(stick));
-            Assert.True(rock.IsPickedUp);
-
-            player.Holder.DropCurrent();
-            EngineLoop.Step();
-            Assert.False(rock.IsPickedUp);
-            Assert.True(rock.gameObject.activeInHierarchy);
-            Assert.False(rock.transform.IsChildOf(player.transform));
         }
 
         [Fact]

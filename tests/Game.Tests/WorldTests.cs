@@ -327,6 +327,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheCraftedAxeSelectedDownInTheBackpackMenuAndClickedIsHeldAndTheMenuShowsItInTheHands()
+        {
+            var host = new Host.GameHost();
+            Player player = NewGame(host, "click OptionsButton", "click InputButton", "click OPTIONS_INPUT_MENU_BUTTON_TOGGLE_RADIAL_MENUS", "click ApplyButton", "click BackButton");
+            foreach (string line in new[] { "key W", "look 0 -12", "key E", "look 8 0", "key E", "look -20 0", "key E", "key C 0.1", "click Button", "key I", "look 0 -10" }) host.Run(line);
+            Assert.Contains("MenuGameObject/TitleLabel: ATTRIBUTE_TYPE_CRUDE INTERACTIVE_TYPE_TOOLS_AXE", host.Run("screen"));
+            host.Run("key Mouse0");
+            Assert.Equal(InteractiveType.TOOLS_AXE, ((InteractiveObject)player.Holder.CurrentObject).CraftingType.InteractiveType);
+            // The menu's second element (up and right) is what the hands hold.
+            host.Run("key I");
+            host.Run("look 10 10");
+            Assert.Contains("MenuGameObject/TitleLabel: ATTRIBUTE_TYPE_CRUDE INTERACTIVE_TYPE_TOOLS_AXE", host.Run("screen"));
+        }
+
+        [Fact]
         public void ThePressedInventoryKeyOpensTheStartingCrateLookedAtAndAClickTakesTheSelectedItemIntoTheBackpack()
         {
             var host = new Host.GameHost();
@@ -346,13 +361,14 @@ namespace Game.Tests
             Player player = NewGame(host);
             Vector3 lay = Rock().transform.position;
             Assert.True(Vector3.Distance(lay, SceneCallbacks.RaftPosition) < 5f);
-            // Picked up and dropped where the player stands.
-            Assert.True(player.Holder.Pickup(Rock(), false));
-            EngineLoop.Step();
-            player.Holder.DropCurrent();
-            EngineLoop.Step();
+            // Picked up (E) and dropped (G): it falls to the ground where the player stood, where the player sees it.
+            foreach (string line in new[] { "key W", "look 0 -12", "key E" }) host.Run(line);
+            Vector3 stood = player.transform.position;
+            host.Run("key G");
             Vector3 dropped = Rock().transform.position;
-            Assert.NotEqual(lay, dropped);
+            Assert.True(new Vector2(dropped.x - stood.x, dropped.z - stood.z).magnitude < 0.1f && dropped.y < stood.y - 0.5f && dropped != lay);
+            host.Run("look -30 0");
+            Assert.Contains("ItemNameLabel: INTERACTIVE_TYPE_CRAFTING_ROCK", host.Run("screen"));
 
             foreach (string line in new[] { "dev.save", "key Escape", "click QuitGamePauseButton", "click BUTTON_YES", "click PlayButton", "click ContinueGameButton" })
                 host.Run(line);
