@@ -44,6 +44,7 @@ namespace Game.Tests
             World.SaveWorld(r => { });
             Host.SceneWiring.Create("UserInterface", null, typeof(PersistentUserInterfaceProvider));
             WorldTests.BuildWorld().CreateWorld();
+            Host.Scenes.WorldManagers(null);
             BoltLauncher.StartSinglePlayer();
             Host.PlayerPrefabs.Register();
             EngineLoop.Step();
