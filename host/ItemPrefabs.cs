@@ -33,8 +33,10 @@ namespace Host
             OnIsland(Item<InteractiveObject>("Crafting/ROCK", 1702, InteractiveType.CRAFTING_ROCK), new Vector3(0, 0, 2f));
             OnIsland(Item<InteractiveObject>("Crafting/LASHING", 1703, InteractiveType.CRAFTING_LASHING), new Vector3(1f, 0, 2f));
             // Crafted, not found: a tool that a full backpack leaves to be placed and built.
-            Item<ConstructionObject>("Tools/AXE_CRUDE", 1704, InteractiveType.TOOLS_AXE, AttributeType.Crude)
+            var axe = Item<ConstructionObject>("Tools/AXE_CRUDE", 1704, InteractiveType.TOOLS_AXE, AttributeType.Crude)
                 .Set("_colliderType", GhostCollider.ColliderType.Universal);
+            // Its ghost, drawn while it is placed, has a blank material.
+            SceneWiring.Get<Renderer>(axe, "_ghostRenderer").sharedMaterial = new Material((Shader)null);
             var coconut = Item<InteractiveObject_FOOD>("Food/COCONUT_DRINKABLE", 1705, InteractiveType.FOOD_COCONUT_DRINKABLE)
                 .Set("_canUse", true).Set("_servings", 1).Set("_calories", 50).Set("_hydration", 80);
             OnIsland(coconut, new Vector3(2f, 0, 2f));
@@ -53,7 +55,8 @@ namespace Host
             var seeds = Item<InteractiveObject>("Farming/POTATO_SEEDS", 1708, InteractiveType.FOOD_POTATO, AttributeType.None, typeof(Plantable));
             seeds.GetComponent<Plantable>().Set("_plantType", PlantType.Potato);
             OnIsland(seeds, new Vector3(-2f, 0, 2f));
-            OnIsland(Body<Farming_PLOT>("Farming/FARMING_PLOT", 1709, InteractiveType.BUILDING_FARMING_PLOT), new Vector3(-2f, 0, 5f));
+            // The plot is interacted with: a held E plants the seeds held.
+            OnIsland(Body<Farming_PLOT>("Farming/FARMING_PLOT", 1709, InteractiveType.BUILDING_FARMING_PLOT).Set("_canInteract", true), new Vector3(-2f, 0, 5f));
             // A campfire stands still: a collider, no body.
             OnIsland(Body<Construction_CAMPFIRE>("Building/CAMPFIRE", 1710, InteractiveType.CRAFTING_FIRE, body: false), new Vector3(2f, 0, 5f));
         }

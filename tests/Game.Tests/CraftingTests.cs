@@ -1,5 +1,5 @@
 // Jobs of crafting: the combinations the carried materials allow, crafting one (its materials used up, the item made),
-// and its rules: a missing material, a full backpack.
+// and a missing material; the full backpack, which leaves the crafted item to be placed, runs from the start (WorldTests).
 using System.Linq;
 using Prinelix;
 using Prinelix.Crafting;
@@ -52,27 +52,6 @@ namespace Game.Tests
         {
             Carry("Crafting/STICK", "Crafting/ROCK");
             Assert.Empty(_player.Crafter.GetCraftingCombinations());
-        }
-    
-        [Fact]
-        public void WithAFullBackpackTheCraftedItemIsPlacedAndBuiltInTheWorld()
-        {
-            // The stick in the hands, the rock, the lashing and a coconut fill the backpack's three slots.
-            Carry("Crafting/STICK", "Crafting/ROCK", "Crafting/LASHING", "Food/COCONUT_DRINKABLE");
-            var axe = Assert.Single(_player.Crafter.GetCraftingCombinations());
-            _player.Crafter.Craft(axe, MiniGuid.New());
-            EngineLoop.Step(10);
-            Assert.True(_player.Crafter.IsPlacing);
-            Assert.DoesNotContain(_player.Inventory.GetSlotStorage().GetStored(), o => o.CraftingType.InteractiveType == InteractiveType.TOOLS_AXE);
-
-            // Confirming the placement builds it where the ghost stands, from the materials.
-            Input.Press(KeyCode.Return);
-            EngineLoop.Step(10);
-            Assert.False(_player.Crafter.IsPlacing);
-            var built = Assert.Single(Object.FindObjectsOfType<ConstructionObject>());
-            Assert.True(built.gameObject.activeInHierarchy);
-            Assert.Equal(1, axe.CraftedCount);
-            Assert.DoesNotContain(Object.FindObjectsOfType<InteractiveObject>(), o => o.CraftingType.InteractiveType == InteractiveType.CRAFTING_ROCK);
         }
     }
 }

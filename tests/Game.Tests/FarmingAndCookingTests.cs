@@ -18,24 +18,19 @@ namespace Game.Tests
             System.Linq.Enumerable.Where(Object.FindObjectsOfType<InteractiveObject_FOOD>(), f => f.CraftingType.InteractiveType == InteractiveType.FOOD_POTATO);
 
         [Fact]
-        public void ASeedPlantedInAPlotGrowsAFruitThatIsHarvested()
+        public void TheSeedsPickedUpAndPlantedInThePlotWithAHeldEGrowAFruitThatIsHarvested()
         {
-            var player = PlayerTests.NewPlayer();
-            Host.SceneWiring.Create("Multiplayer", null, typeof(MultiplayerMng));
-            // The scene's farming manager, growing the start's potato plant.
-            Host.Scenes.WorldManagers(null);
-            var plot = PlayerTests.Spawn<Farming_PLOT>("Farming/FARMING_PLOT");
-            var seed = PlayerTests.Spawn<InteractiveObject>("Farming/POTATO_SEEDS");
-            Assert.True(player.Holder.Pickup(seed, false));
-            EngineLoop.Step();
-
+            var host = new Host.GameHost();
+            Player player = WorldTests.NewGame(host);
+            // A game hour passes in a second of play.
             GameTime.TIME_SCALE = 3600;
-            Assert.True(plot.InteractWithObject(player, seed));
-            EngineLoop.Step();
-            Assert.True(plot.GetComponent<Plot>().Growing);
-            Assert.True(seed.IsNullOrDestroyed());
-            // A game hour passes in a second of play: the fruit hangs on the plant after 2.
-            EngineLoop.Step(60 * 4);
+            // A step left of the raft the seeds lie ahead, the plot behind them.
+            foreach (string line in new[] { "key A 0.8", "look 0 -12", "key W 0.6", "key E", "key W 0.8", "key E 0.6" }) host.Run(line);
+            Assert.Contains("ItemNameLabel: PLANT_TYPE_POTATO -  INTERACTIVE_TYPE_BUILDING_FARMING_PLOT", host.Run("screen"));
+            Assert.True(Object.FindObjectOfType<Plot>().Growing);
+            Assert.True(player.Holder.CurrentObject.IsNullOrDestroyed());
+            // The fruit hangs on the plant after 2 game hours.
+            EngineLoop.Step(60 * 2);
             var potato = Assert.Single(Potatoes());
             Assert.True(player.Holder.Pickup(potato, false));
             EngineLoop.Step();

@@ -327,6 +327,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void WithTheBackpackFullTheCraftedAxeIsPlacedAtItsGhostAndBuiltWithTheLeftMouseButton()
+        {
+            var host = new Host.GameHost();
+            Player player = NewGame(host);
+            // The rock in the hands; the lashing, the coconut and the stick fill the backpack's three slots.
+            foreach (string line in new[] { "key W", "look 0 -12", "key E", "look 8 0", "key E", "look 12 0", "key E", "look -32 0", "key E", "key C 0.1", "click Button" })
+                host.Run(line);
+            Assert.Contains("MessageLabel: CRAFTING_MENU_NTF_ITEM_NOT_STORED_BACKPACK_DESC", host.Run("screen"));
+            Assert.True(player.Crafter.IsPlacing);
+            host.Run("key Mouse0");
+            Assert.False(player.Crafter.IsPlacing);
+            Assert.Equal(InteractiveType.TOOLS_AXE, player.GameInput.Raycaster.CurrentObject.CraftingType.InteractiveType);
+            Assert.Contains("ItemNameLabel: TYPE_SENTENCE", host.Run("screen"));
+            Assert.DoesNotContain(Object.FindObjectsOfType<InteractiveObject>(), o => o.CraftingType.InteractiveType == InteractiveType.CRAFTING_ROCK);
+        }
+
+        [Fact]
         public void ThePressedInventoryKeyOpensTheStartingCrateLookedAtAndAClickTakesTheSelectedItemIntoTheBackpack()
         {
             var host = new Host.GameHost();
