@@ -1,6 +1,7 @@
 // The start: the player's prefabs (Player, PlayerCamera, PlayerUI) as the prefab files hold them, put where the game loads them from.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using Photon.Bolt;
 using Prinelix;
@@ -130,6 +131,10 @@ namespace Host
                     foreach (var selectable in element.GetComponentsInChildren<SelectableBase>(true)) SceneWiring.Add<Animator>(selectable.gameObject);
             }
             foreach (Type t in Hud) things.Add(new UiThing { Controller = (ControllerBase)SceneWiring.Create(t.Name, ui.Canvas.transform, t).GetComponent(t) });
+            // The crafting menu's labels and buttons lie on its panel, which its Hide turns off.
+            var crafter = prefab.GetComponentInChildren<Prinelix.UI.Crafting.TMPCrafterMenuViewAdapter>(true);
+            Transform panel = SceneWiring.Get<GameObject>(crafter, "_crafterPanel").transform;
+            foreach (Transform part in new List<Transform>(crafter.transform.Cast<Transform>())) if (part != panel) part.SetParent(panel, false);
             var layout = ScriptableObject.CreateInstance<KeyboardHotkeyLayout>();
             Set(layout, "_elements", 10);
             Set(SceneWiring.Create("HotkeyView", ui.Canvas.transform, typeof(UHotkeyView)).GetComponent<UHotkeyView>(), "_layout", layout);

@@ -321,7 +321,9 @@ namespace Game.Tests
             host.Run("key C 0.1");
             Assert.Contains("NameLabel: ITEM_DISPLAY_NAME_TOOLS_AXE_CRUDE", host.Run("screen"));
             host.Run("click Button");
-            Assert.Contains("MessageLabel: CRAFTING_MENU_NTF_ITEM_STORED_BACKPACK_DESC", host.Run("screen"));
+            string screen = host.Run("screen");
+            Assert.Contains("MessageLabel: CRAFTING_MENU_NTF_ITEM_STORED_BACKPACK_DESC", screen);
+            Assert.DoesNotContain("CategoryLabel", screen);   // the menu closed
             Assert.Equal("StorageContainer", Assert.Single(Object.FindObjectsOfType<InteractiveObject>(), o => o.CraftingType.InteractiveType == InteractiveType.TOOLS_AXE).transform.parent.name);
             Assert.DoesNotContain(Object.FindObjectsOfType<InteractiveObject>(), o => o.CraftingType.InteractiveType == InteractiveType.CRAFTING_STICK);
         }
