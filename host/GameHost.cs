@@ -17,10 +17,11 @@ namespace Host
     /// <summary>
     /// Does the engine's part: registers the scene builders and the game's data files, loads the boot scene and runs the
     /// frame loop. A line is `click NAME` (clicks the shown UI button of that GameObject, or with that label, or selects the
-    /// shown input field of that name; an unknown name answers the buttons shown), `key NAME [SECONDS]` (holds that key,
-    /// KeySeconds unless told), `look DX DY` (moves the mouse for a frame), `type TEXT` (types into the shown input field and
-    /// ends the edit), `screen` (answers what the shown canvases hold), `quit`, or a developer console command whose answer is
-    /// returned. After a line other than screen the frames run on until its fades, loads and awaits are done.
+    /// shown input field of that name; an unknown name answers the buttons shown), `key NAME... [SECONDS]` (holds that key,
+    /// KeySeconds unless told; several in turn, NAME+NAME together), `look DX DY` (moves the mouse for a frame), `type TEXT`
+    /// (types into the shown input field and ends the edit), `screen` (answers what the shown canvases hold), `quit`, or a
+    /// developer console command whose answer is returned. After a line other than screen the frames run on until its fades,
+    /// loads and awaits are done.
     /// </summary>
     public class GameHost
     {
@@ -134,17 +135,29 @@ namespace Host
         /// <summary>A UI element the user sees: active, and drawn by its canvas (a hidden menu disables its canvas).</summary>
         static bool Shown(Behaviour b) => b.isActiveAndEnabled && b.GetComponentsInParent<Canvas>(true).All(c => c.enabled);
 
-        /// <summary>Holds the key (a KeyCode name; Mouse0, Mouse1 the mouse buttons) KeySeconds or the seconds given, then lets it go.</summary>
+        /// <summary>Holds the key (a KeyCode name; Mouse0, Mouse1 the mouse buttons) KeySeconds or the seconds given, then lets it go;
+        /// several keys named are pressed one after another, each as long (quick presses, which lighting a fire takes), and keys
+        /// joined by + are held together (Mouse1+Mouse0: aim, then cast).</summary>
         static string Key(string[] args)
         {
             float seconds = KeySeconds;
-            if (args.Length == 0 || !Enum.TryParse(args[0], true, out KeyCode key)) return "no key named " + string.Join(" ", args);
-            if (args.Length > 1 && !float.TryParse(args[1], NumberStyles.Float, CultureInfo.InvariantCulture, out seconds)) return "not a number of seconds: " + args[1];
-            // Held as a finger holds a key: long enough for a short press (Rewired's 0.25 s), down once and up once.
-            Input.Hold(key);
-            EngineLoop.Step(Math.Max(1, (int)Math.Round(seconds / Time.FrameStep)));
-            Input.Release(key);
-            return "pressed " + key;
+            int count = args.Length > 1 && float.TryParse(args[^1], NumberStyles.Float, CultureInfo.InvariantCulture, out seconds) ? args.Length - 1 : args.Length;
+            if (count == args.Length) seconds = KeySeconds;
+            var chords = args.Take(count).Select(a => a.Split('+').Select(k => Enum.TryParse(k, true, out KeyCode key) ? key : (KeyCode?)null).ToArray()).ToArray();
+            if (count == 0 || chords.Any(c => c.Contains(null))) return "no key named " + string.Join(" ", args);
+            int frames = Math.Max(1, (int)Math.Round(seconds / Time.FrameStep));
+            foreach (KeyCode?[] chord in chords)
+            {
+                // Held as a finger holds a key: long enough for a short press (Rewired's 0.25 s), down once and up once; a chord's
+                // keys go down a frame apart, in order, and up together.
+                for (int i = 0; i < chord.Length; i++)
+                {
+                    Input.Hold(chord[i].Value);
+                    EngineLoop.Step(i < chord.Length - 1 ? 1 : Math.Max(1, frames - i));
+                }
+                foreach (KeyCode? key in chord) Input.Release(key.Value);
+            }
+            return "pressed " + string.Join(" ", chords.Select(c => string.Join("+", c)));
         }
 
         /// <summary>Moves the mouse by DX, DY in the next frame (the Mouse X and Mouse Y axes that the look and menu actions read).</summary>

@@ -55,7 +55,9 @@ namespace Host
             OnIsland(seeds, new Vector3(-2f, 0, 2f));
             OnIsland(Body<Farming_PLOT>("Farming/FARMING_PLOT", 1709, InteractiveType.BUILDING_FARMING_PLOT), new Vector3(-2f, 0, 5f));
             // A campfire stands still: a collider, no body.
-            OnIsland(Body<Construction_CAMPFIRE>("Building/CAMPFIRE", 1710, InteractiveType.CRAFTING_FIRE, body: false), new Vector3(2f, 0, 5f));
+            OnIsland(Body<Construction_CAMPFIRE>("Building/CAMPFIRE", 1710, InteractiveType.CRAFTING_FIRE, body: false).Set("_canInteract", true), new Vector3(2f, 0, 5f));
+            // Kindling, held on the unlit campfire, lights it.
+            OnIsland(Item<InteractiveObject>("Tools/KINDLING", 1711, InteractiveType.TOOLS_KINDLING), new Vector3(2f, 0, 4f));
         }
 
         static string Path(string name) => "Prefabs/StrandedObjects/" + name;

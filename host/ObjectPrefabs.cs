@@ -22,7 +22,13 @@ namespace Host
         {
             var paddle = Item<Interactive_PADDLE>(Paddle, 17202, InteractiveType.TOOLS_PADDLE).Moving(new Vector3(0.1f, 0.1f, 1.5f));
             var raft = LifeRaft(17201, paddle);
-            var rod = Item<Interacting_FISHINGROD>(FishingRod, 17205, InteractiveType.TOOLS_FISHINGROD).Moving(new Vector3(0.1f, 0.1f, 2f));
+            // Cast with the right button held (its charge animation played), then the left.
+            var rod = Item<Interacting_FISHINGROD>(FishingRod, 17205, InteractiveType.TOOLS_FISHINGROD).Moving(new Vector3(0.1f, 0.1f, 2f))
+                .Set("_canUseSecondary", true).Set("_secondaryIdle", AnimationType.FISHINGROD_SECONDARY_IDLE);
+            // Its IK target and its reel with the rope are parts of their own (the rod springs its IK target and scales the rope).
+            foreach (string part in new[] { "_fishingRodIKTarget", "_fishingReel", "_fishingReelRope" }) rod.Set(part, Child(rod.transform, part.Substring(1)));
+            // The loaded bobber hangs at its tip, a metre ahead, where a cast lets it go.
+            SceneWiring.Get<Prinelix.Rendering.RenderableProxy>(rod, "_bobberProxy").transform.localPosition = Vector3.forward;
             // A light bobber that the water slows.
             var bobber = Item<Interacting_FISHING_BOBBER>(Bobber, 17206, InteractiveType.TOOLS_BOBBER, more: typeof(ProjectileMovement)).Moving(Vector3.one * 0.1f);
             bobber.rigidbody.mass = 0.1f;
@@ -33,7 +39,7 @@ namespace Host
                 .Set("_canUse", true).Set("_canUseOnObjects", true).Set("_canDamage", true).Set("_damage", 40f).Set("_durabilityPoints", 20f);
 
             // What a new game finds in the raft's storage, and what the starting crates hold.
-            raft.GetComponent<Interactive_RAFT_STORAGE>().Set("_startingPrefabs", new InteractiveObject[] { rod, bobber, spear });
+            raft.GetComponentInChildren<Interactive_RAFT_STORAGE>().Set("_startingPrefabs", new InteractiveObject[] { rod, bobber, spear });
             // A new game's starting crates are an unlocked reward (the new game menu offers them after an achievement); so
             // that a game without it has them too, they also lie on the beach beside the raft, where they drop to its ground.
             OnIsland(StartingCrate(Crate, 17203, BoltPrefabs.STARTING_CRATE, rod, bobber, bobber), new Vector3(-4f, 1f, 2f));
@@ -46,8 +52,13 @@ namespace Host
         /// anchor on children; an entity (its storage keeps whether it made its starting items).</summary>
         static InteractiveObject_LIFERAFT LifeRaft(uint id, Interactive_PADDLE paddle)
         {
-            var raft = Listed<InteractiveObject_LIFERAFT>(Path(Raft), id, typeof(BoxCollider), typeof(Rigidbody), typeof(Buoyancy), typeof(Interactive_RAFT_STORAGE),
-                typeof(BoltEntity)).Moving(new Vector3(2, 0.5f, 3));
+            var raft = Listed<InteractiveObject_LIFERAFT>(Path(Raft), id, typeof(BoxCollider), typeof(Rigidbody), typeof(Buoyancy), typeof(BoltEntity)).Moving(new Vector3(2, 0.5f, 3));
+            // Its storage is a box of its own at the bow: the raycaster takes the first part of the object it hits, so on the raft's
+            // object the raft and its storage could not both be looked at.
+            var storage = SceneWiring.Create("RaftStorage", raft.transform, typeof(Interactive_RAFT_STORAGE), typeof(BoxCollider)).GetComponent<Interactive_RAFT_STORAGE>();
+            storage.transform.localPosition = new Vector3(0, 0.35f, 1.1f);
+            storage.GetComponent<BoxCollider>().size = new Vector3(1.6f, 0.2f, 0.6f);
+            raft.Set("_raftStorage", storage.Set("_displayName", "INTERACTIVE_TYPE_CONTAINER"));
             raft.rigidbody.mass = 100;
             Replace(raft.GetComponentInChildren<Interactive_SEA_ANCHOR>(), "_raft", raft);
             // The hook is part of the raft (saved with it, not apart from it), which the prefab processor finds no connector on.

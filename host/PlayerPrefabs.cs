@@ -6,6 +6,7 @@ using Photon.Bolt;
 using Prinelix;
 using Prinelix.Crafting;
 using Prinelix.UI;
+using Renmelia.Achievements;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
@@ -59,6 +60,22 @@ namespace Host
             p.Movement.activeLadder = null;
             p.Movement.activeLedge = null;
             Skills(p.PlayerSkills);
+            // Held on an unlit campfire, kindling offers the hold of E that lights it (its sticks' proxy in the hands, rubbed left and right).
+            var light = SceneWiring.Get<SceneGameAction>(p.Lighter, "_action");
+            Set(light, "_playerActionRequiredDescription", "PLAYER_ACTION_HOLD");
+            Set(light, "_elementRequiredId", 9);
+            Set(light, "_resultingActionDescription", "ITEM_INTERACTION_DESCRIPTION_LIGHT");
+            var lights = new GameActionEvent();
+            Set(lights, "m_Targets", new List<Object> { p.Lighter });
+            Set(lights, "m_MethodNames", new List<string> { nameof(FireLighter.FireLighting_GameAction) });
+            Set(light, "_action", lights);
+            var kindling = new GameObject("KindlingProxy").AddComponent<Animation>();
+            kindling.transform.SetParent(p.Holder.transform, false);
+            kindling.gameObject.SetActive(false);
+            foreach (string clip in new[] { "STICK_LIGHT_LEFT", "STICK_LIGHT_RIGHT" }) kindling.AddClip(new AnimationClip { name = clip }, clip);
+            Set(p.Holder.Proxies, "_proxies", new List<EventItemProxies.Proxy> { new EventItemProxies.Proxy { Type = new CraftingType(AttributeType.None, InteractiveType.TOOLS_KINDLING), Item = kindling.gameObject } });
+            // The character's animation that charges a cast of the fishing rod (blank).
+            Set(p.GetComponentInChildren<Animater>(true), "_animations", new[] { new Animater.AnimationEntry { Type = AnimationType.FISHINGROD_SECONDARY_IDLE, Clip = new AnimationClip { name = "FISHINGROD_SECONDARY_IDLE" } } });
             // The building ghost's collider for craftables that fit a box to their size.
             Ghost ghost = SceneWiring.Get<Ghost>(p.Crafter, "_ghost");
             var universal = new GameObject("Universal");
@@ -105,7 +122,7 @@ namespace Host
 
         /// <summary>The HUD's controllers on the player's canvas, in PlayerUI's list (their views in place under them).</summary>
         static readonly Type[] Hud = { typeof(HudPresenter), typeof(StaminaHUDPresenter), typeof(DayNotificationsPresenter), typeof(GeneralNotificationsPresenter),
-            typeof(SkillNotificationsPresenter), typeof(ChecklistNotificationsPresenter), typeof(Prinelix.UI.Crafting.CrafterMenuPresenter) };
+            typeof(SkillNotificationsPresenter), typeof(ChecklistNotificationsPresenter), typeof(Prinelix.UI.Crafting.CrafterMenuPresenter), typeof(FireEnergyHUDPresenter) };
 
         /// <summary>The player's screen: on its canvas the storage menu with the inventory menu (each refers to the other), the
         /// HUD, the crafting menu and the hotkey bar (the keyboard's row of ten keys); PlayerUI's list holds the controllers.</summary>
@@ -126,6 +143,10 @@ namespace Host
                     foreach (var selectable in element.GetComponentsInChildren<SelectableBase>(true)) SceneWiring.Add<Animator>(selectable.gameObject);
             }
             foreach (Type t in Hud) things.Add(new UiThing { Controller = (ControllerBase)SceneWiring.Create(t.Name, ui.Canvas.transform, t).GetComponent(t) });
+            // The fire energy bar stands in its panel, which shows while a fire is being lit.
+            var fire = prefab.GetComponentInChildren<TMPFireEnergyHudViewAdapter>(true);
+            SceneWiring.Get<TMPSliderViewAdapter>(fire, "_fireEnergySlider").transform.SetParent(((GameObjectViewAdapter)fire.Panel).Transform, false);
+            fire.Panel.Active = false;
             var layout = ScriptableObject.CreateInstance<KeyboardHotkeyLayout>();
             Set(layout, "_elements", 10);
             Set(SceneWiring.Create("HotkeyView", ui.Canvas.transform, typeof(UHotkeyView)).GetComponent<UHotkeyView>(), "_layout", layout);

@@ -8,5 +8,6 @@ public enum AnimationType
     NONE,
     SPEAR_SECONDARY,
     SPYGLASS_IDLE,
-    SPYGLASS_OUT
+    SPYGLASS_OUT,
+    FISHINGROD_SECONDARY_IDLE
 }

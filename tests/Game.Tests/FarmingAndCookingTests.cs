@@ -48,26 +48,21 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void RawMeatOnABurningCampfireCooksAndTheCookGainsExperience()
+        public void KindlingLightsTheCampfireFromTheStartAndRawMeatPutOnItCooksAndTheCookGainsExperience()
         {
-            var player = PlayerTests.NewPlayer();
-            var fire = PlayerTests.Spawn<Construction_CAMPFIRE>("Building/CAMPFIRE");
-            // Raw meat, which takes one game hour on the fire.
-            var meat = PlayerTests.Spawn<InteractiveObject_FOOD>("Food/MEAT_RAW");
-            Assert.True(player.Holder.Pickup(meat, false));
-            EngineLoop.Step();
-
-            GameTime.TIME_SCALE = 3600;
-            fire.Ignite(player);
-            Assert.True(fire.InteractWithObject(player, meat));
-            EngineLoop.Step();
-            Assert.Same(meat, fire.Food);
-            Assert.True(player.Holder.CurrentObject.IsNullOrDestroyed());
-            Assert.False(meat.Cooking.IsCooked);
-            float experience = player.PlayerSkills.CookingDisplayedPercent;
-            EngineLoop.Step(90);
-            Assert.True(meat.Cooking.IsCooked);
-            Assert.True(player.PlayerSkills.CookingDisplayedPercent > experience);
+            var host = new Host.GameHost();
+            Player player = WorldTests.NewGame(host);
+            // The kindling picked up is held on the campfire behind it: a hold of E starts lighting, quick presses of Q and E in turn light it.
+            foreach (string line in new[] { "key W", "look 11 0", "key W 1", "look 0 -8", "key E", "look -5 2", "key E 0.5" }) host.Run(line);
+            Assert.Contains("FireEnergySlider: 0%", host.Run("screen"));
+            host.Run("key " + string.Concat(System.Linq.Enumerable.Repeat("Q E ", 20)) + "0.05");
+            Assert.True(Object.FindObjectOfType<Construction_CAMPFIRE>().IsBurning);
+            // The kindling put away, the raw meat behind is picked up and put on the fire, where a game hour (100 s) cooks it.
+            foreach (string line in new[] { "key H", "look 43 -1", "key E", "look -43 1", "key E 0.5", "key F1 100", "look 0 5", "look 0 -5" }) host.Run(line);
+            string screen = host.Run("screen");
+            Assert.Contains("ItemNameLabel: ITEM_DISPLAY_NAME_PREFIX_COOKED INTERACTIVE_TYPE_FOOD_MEAT", screen);
+            Assert.Contains("MessageLabel: PLAYER_SKILL_COOKING", screen);
+            Assert.True(player.PlayerSkills.CookingDisplayedPercent > 0);
         }
     }
 }

@@ -1,12 +1,7 @@
-// Job of fishing: the start's rod loaded with its bobber is cast, a fish of the world's fish spawner bites at the bobber, is
-// reeled in and lands in the inventory.
-using System.Collections.Generic;
-using System.Reflection;
+// Job of fishing: the rod and bobber from the raft's storage are cast from the beach, a fish of the world's fish spawner bites
+// at the bobber, is reeled in and lands in the backpack.
 using Prinelix;
 using Prinelix.Crafting;
-using Prinelix.Serialization;
-using Renmelia;
-using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
@@ -18,50 +13,20 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ACastBobberHooksAFishThatIsReeledInToTheInventory()
+        public void TheRodFromTheRaftsStorageCastFromTheStartHooksAFishThatIsReeledInToTheBackpack()
         {
-            var player = PlayerTests.NewPlayer();
-            Host.SceneWiring.Create("Multiplayer", null, typeof(MultiplayerMng));
-            // The player stands still on the shore, out of the water; the bobber lands on a flat surface 1 m below.
-            var ground = new GameObject("Ground") { layer = Layers.TERRAIN };
-            ground.transform.position = new Vector3(0, -1.5f, 0);
-            ground.AddComponent<BoxCollider>().size = new Vector3(200, 1, 200);
-            player.Movement.enabled = false;
-            player.Movement.InWater = false;
-            var rod = PlayerTests.Spawn<Interacting_FISHINGROD>(Host.WorldPrefabs.FishingRod);
-            var bobber = PlayerTests.Spawn<Interacting_FISHING_BOBBER>(Host.WorldPrefabs.Bobber);
-            EngineLoop.Step();
-            Assert.True(player.Holder.Storage.Push(bobber));
-            Assert.True(player.Holder.Pickup(rod, false));
-            EngineLoop.Step();
-            rod.Reload(null);
-            Assert.True(rod.Reloaded);
-            rod.UseSecondary();
-            Assert.Same(bobber, rod.ActiveBobber);
-            // The bobber flies out and comes to rest far from the player.
-            EngineLoop.Step(120);
-            Assert.False(rod.Casting);
-            Assert.True((bobber.transform.position - player.transform.position).magnitude > 5);
-
-            // A fish of the world's fish spawner swims under it: after 5 s without a catch it bites.
-            var scene = Host.SceneWiring.Create("SceneCallbacks", null, typeof(SceneCallbacks));
-            Host.WorldPrefabs.Place(scene);
-            var spawner = (FishSpawner)Object.FindObjectOfType<PlayerDetailSpawnerManager>().Fish_Spawner;
-            Object.Instantiate(spawner.CellObjectsSettings[0].Prefab, bobber.transform.position, Quaternion.identity);
-            bool bit = false;
-            rod.FishCaught += () => bit = true;
-            for (int i = 0; i < 600 && !bit; i++) EngineLoop.Step();
-            Assert.True(bit);
+            var host = new Host.GameHost();
+            Player player = WorldTests.NewGame(host, "click OptionsButton", "click InputButton", "click OPTIONS_INPUT_MENU_BUTTON_TOGGLE_RADIAL_MENUS", "click ApplyButton", "click BackButton");
+            // The storage at the raft's bow: its bobber, then its rod into the backpack; the rod from the backpack into the hands.
+            foreach (string line in new[] { "look 0 -14", "key I", "look 10 0", "key Mouse0", "look 0 10", "key Mouse0", "key I", "look 0 14", "key I", "look 10 -10", "key Mouse0" })
+                host.Run(line);
+            var rod = Assert.IsType<Interacting_FISHINGROD>(player.Holder.CurrentObject);
+            // Facing the sea, the right button held and the left pressed cast; a fish bites within seconds; the left button held
+            // reels it in.
+            foreach (string line in new[] { "look 30 0", "key Mouse1+Mouse0 0.2", "", "", "" }) host.Run(line);
             Assert.True(rod.HasFish);
-
-            // Reeled in (Rewired action 7, the left mouse button) while the fish rests, line given while it pulls:
-            // it comes to the player and the caught fish goes into the inventory.
-            for (int i = 0; i < 1800 && rod.ActiveBobber != null; i++)
-            {
-                if (!rod.FishPulling) Input.Press(KeyCode.Mouse0);
-                EngineLoop.Step();
-            }
-            Assert.Null(rod.ActiveBobber);
+            host.Run("key Mouse0 5");
+            Assert.Contains("MessageLabel: FISHING_ROD_NTF_CAUGHT_FISH_DESC", host.Run("screen"));
             Assert.NotNull(player.Holder.Storage.Get<Interactive_FISH>());
         }
     }

@@ -10,7 +10,7 @@ using Etils.Extensions;
 
 namespace Prinelix.Crafting {
 
-public class Constructing : BaseObject, IConstructable {
+public class Constructing : BaseObject, IConstructable, ISelectable {
 	[UnityEngine.SerializeField] private bool handlePlayerColission = false;
 
 	public const float UNIT_WIDTH = 0.3f;
