@@ -134,17 +134,20 @@ namespace Host
         /// <summary>A UI element the user sees: active, and drawn by its canvas (a hidden menu disables its canvas).</summary>
         static bool Shown(Behaviour b) => b.isActiveAndEnabled && b.GetComponentsInParent<Canvas>(true).All(c => c.enabled);
 
-        /// <summary>Holds the key (a KeyCode name; Mouse0, Mouse1 the mouse buttons) KeySeconds or the seconds given, then lets it go.</summary>
+        /// <summary>Holds the key (a KeyCode name; Mouse0, Mouse1 the mouse buttons) KeySeconds or the seconds given, then lets it go;
+        /// keys joined by + (Mouse1+Mouse0) are held together, each pressed a frame after the one before.</summary>
         static string Key(string[] args)
         {
             float seconds = KeySeconds;
-            if (args.Length == 0 || !Enum.TryParse(args[0], true, out KeyCode key)) return "no key named " + string.Join(" ", args);
+            var keys = new List<KeyCode>();
+            foreach (string name in args.Length == 0 ? new[] { "" } : args[0].Split('+'))
+                if (Enum.TryParse(name, true, out KeyCode key)) keys.Add(key); else return "no key named " + string.Join(" ", args);
             if (args.Length > 1 && !float.TryParse(args[1], NumberStyles.Float, CultureInfo.InvariantCulture, out seconds)) return "not a number of seconds: " + args[1];
             // Held as a finger holds a key: long enough for a short press (Rewired's 0.25 s), down once and up once.
-            Input.Hold(key);
-            EngineLoop.Step(Math.Max(1, (int)Math.Round(seconds / Time.FrameStep)));
-            Input.Release(key);
-            return "pressed " + key;
+            foreach (KeyCode key in keys) { Input.Hold(key); EngineLoop.Step(); }
+            EngineLoop.Step(Math.Max(0, (int)Math.Round(seconds / Time.FrameStep) - keys.Count));
+            foreach (KeyCode key in keys) Input.Release(key);
+            return "pressed " + string.Join("+", keys);
         }
 
         /// <summary>Moves the mouse by DX, DY in the next frame (the Mouse X and Mouse Y axes that the look and menu actions read).</summary>

@@ -30,10 +30,16 @@ namespace Host
             Item<Interactive_FISH>(Fish, 17207, InteractiveType.ANIMALS_FISH).Moving(new Vector3(0.1f, 0.2f, 0.4f)).Set("_canUse", true);
             // Three blows of the spear kill a boar.
             var spear = Item<ConstructionObject_SPEAR>(Spear, 17208, InteractiveType.TOOLS_SPEAR, more: typeof(ProjectileMovement)).Moving(new Vector3(0.1f, 0.1f, 2f))
-                .Set("_canUse", true).Set("_canUseOnObjects", true).Set("_canDamage", true).Set("_damage", 40f).Set("_durabilityPoints", 20f);
+                .Set("_canUse", true).Set("_canUseOnObjects", true).Set("_canDamage", true).Set("_damage", 40f).Set("_durabilityPoints", 20f)
+                .Set("_canUseSecondary", true).Set("_secondaryIdle", AnimationType.SPEAR_SECONDARY).Set("_spearSpeed", 40f);
+            // Thrown, it flies head first into an animal (one within a metre of its flight) or the ground, and a boar it sticks in takes
+            // 100 damage.
+            spear.ProjectileMovement.Set("_collisionDetection", ScriptableObject.CreateInstance<RaycastProjectileCollisionDetection>()).Set("_projectileHead", 1f)
+                .Set("_collisionLayermask", (LayerMask)(1 << Layers.INTERACTIVE_OBJECTS | 1 << Layers.TERRAIN)).Set("_projectileDamage", 100f)
+                .Set("_autoAimLayermask", (LayerMask)(1 << Layers.INTERACTIVE_OBJECTS)).Set("_projectileAutoAimRadius", 1f);
 
             // What a new game finds in the raft's storage, and what the starting crates hold.
-            raft.GetComponent<Interactive_RAFT_STORAGE>().Set("_startingPrefabs", new InteractiveObject[] { rod, bobber, spear });
+            raft.GetComponentInChildren<Interactive_RAFT_STORAGE>().Set("_startingPrefabs", new InteractiveObject[] { rod, bobber, spear });
             // A new game's starting crates are an unlocked reward (the new game menu offers them after an achievement); so
             // that a game without it has them too, they also lie on the beach beside the raft, where they drop to its ground.
             OnIsland(StartingCrate(Crate, 17203, BoltPrefabs.STARTING_CRATE, rod, bobber, bobber), new Vector3(-4f, 1f, 2f));
@@ -42,18 +48,27 @@ namespace Host
             FibrePlantOf(Resources.Load<InteractiveObject>(Path("Crafting/LASHING")));
         }
 
-        /// <summary>The liferaft: a floating body of 2 x 0.5 x 3 m, paddled with a full stroke for 1.4 s, its paddle hook and sea
-        /// anchor on children; an entity (its storage keeps whether it made its starting items).</summary>
+        /// <summary>The liferaft: a floating body of 2 x 0.5 x 3 m, paddled with a full stroke for 1.4 s, its paddle hook, sea
+        /// anchor and storage on children; an entity (its storage keeps whether it made its starting items).</summary>
         static InteractiveObject_LIFERAFT LifeRaft(uint id, Interactive_PADDLE paddle)
         {
-            var raft = Listed<InteractiveObject_LIFERAFT>(Path(Raft), id, typeof(BoxCollider), typeof(Rigidbody), typeof(Buoyancy), typeof(Interactive_RAFT_STORAGE),
-                typeof(BoltEntity)).Moving(new Vector3(2, 0.5f, 3));
+            var raft = Listed<InteractiveObject_LIFERAFT>(Path(Raft), id, typeof(BoxCollider), typeof(Rigidbody), typeof(Buoyancy), typeof(BoltEntity)).Moving(new Vector3(2, 0.5f, 3));
             raft.rigidbody.mass = 100;
+            // Its storage, aimed at apart from the raft: a bag with its own collider at the stern.
+            var storage = SceneWiring.Create("Storage", raft.transform, typeof(BoxCollider), typeof(Interactive_RAFT_STORAGE));
+            storage.GetComponent<Interactive_RAFT_STORAGE>().Set("_displayName", "ITEM_DISPLAY_NAME_RAFT_STORAGE");
+            storage.layer = Layers.INTERACTIVE_OBJECTS;
+            storage.transform.localPosition = new Vector3(0, 0.35f, -1.1f);
+            storage.GetComponent<BoxCollider>().size = new Vector3(1.6f, 0.3f, 0.6f);
+            raft.Set("_raftStorage", storage.GetComponent<Interactive_RAFT_STORAGE>());
             Replace(raft.GetComponentInChildren<Interactive_SEA_ANCHOR>(), "_raft", raft);
             // The hook is part of the raft (saved with it, not apart from it), which the prefab processor finds no connector on.
             Replace(raft.PaddleHook, "_anchorParent", raft);
             Replace(raft.PaddleHook, "_myConnector", null);
             raft.PaddleHook.CanParent = false;
+            // The hook holds the paddle on the deck's side, where it is seen and taken; the raft is dragged (and shoved) and got on.
+            raft.PaddleHook.transform.localPosition = new Vector3(0.7f, 0.3f, 0);
+            raft.Set("_canDrag", true).Set("_canInteract", true);
             raft.AllColliders = raft.GetComponentsInChildren<Collider>(true);
             raft.AllRigidbodies = raft.GetComponentsInChildren<Rigidbody>(true);
             raft.PaddleHook.Set("_attachingMask", new List<CraftingType> { paddle.CraftingType });
@@ -79,7 +94,8 @@ namespace Host
                 .Set("_canSkin", true).Set("_quantity", 1);
             var boar = Body<InteractiveObject_BOAR>(Boar, 17209, InteractiveType.ANIMALS_BOAR, more: typeof(Prinelix.Boar)).Moving(new Vector3(0.6f, 0.8f, 1.2f));
             Replace(boar, "_ragdoll", ragdoll);
-            boar.gameObject.AddComponent<Shootable>();
+            var shot = new DamageUnityEvent().Set("m_Targets", new List<Object> { boar }).Set("m_MethodNames", new List<string> { nameof(boar.Damage) });
+            boar.gameObject.AddComponent<Shootable>().Set("_shot", shot);
             boar.gameObject.AddComponent<BoltEntity>();
             boar.IsDamageable = true;
             boar.HealthPoints = 100;

@@ -59,6 +59,10 @@ namespace Host
             p.Movement.activeLadder = null;
             p.Movement.activeLedge = null;
             Skills(p.PlayerSkills);
+            // The spear's aim (held on the secondary button until it is charged, 0.5 s at the zoom's double speed).
+            var charge = new AnimationClip { name = "SPEAR_SECONDARY" };
+            charge.SetCurve("", typeof(Transform), "localPosition.z", AnimationCurve.Linear(0, 0, 1, 1));
+            Set(p.Character.Animater, "_animations", new[] { new Animater.AnimationEntry { Type = AnimationType.SPEAR_SECONDARY, Clip = charge } });
             // The building ghost's collider for craftables that fit a box to their size.
             Ghost ghost = SceneWiring.Get<Ghost>(p.Crafter, "_ghost");
             var universal = new GameObject("Universal");
@@ -153,6 +157,8 @@ namespace Host
 
             var rewards = ScriptableObject.CreateInstance<SkillsExpRewardsAsset>();
             Set(rewards, "_expRewards", Activator.CreateInstance(typeof(SkillsExpRewardsAsset).GetField("_expRewards", Private).FieldType));
+            // Each source gives 1 point, but a small kill (a boar) a level.
+            Set(rewards, "_rewardsDictionary", new Dictionary<PlayerSkills.ExpSource, float> { [PlayerSkills.ExpSource.SMALL_KILL] = 100 });
             Call(rewards, "OnValidate");
             Set(skills, "_expRewards", rewards);
 

@@ -1,4 +1,5 @@
-// Jobs of the creatures: the start's boar runs at the player, bites it and flees; speared to death it leaves its ragdoll.
+// Jobs of the creatures: the start's boar runs at the player, bites it and flees; speared to death it leaves its ragdoll; the spear
+// from the raft's storage, thrown at it from the start, kills it.
 using Host;
 using Prinelix;
 using UnityEngine;
@@ -45,6 +46,25 @@ namespace Game.Tests
             Assert.True(player.Statistics.HealthPercent < health);
             Assert.True(player.Statistics.HasStatusEffect(StatusEffect.BLEEDING));
             Assert.Equal(LandAnimalState.Flee, boar.CurrentState);
+        }
+
+        [Fact]
+        public void TheSpearFromTheRaftsStorageThrownAtTheBoarKillsItAndRaisesTheHuntingLevel()
+        {
+            var host = new GameHost();
+            // The radial menus toggle open with a press, so that the storage stays open between typed lines.
+            Player player = WorldTests.NewGame(host, "click OptionsButton", "click InputButton", "click OPTIONS_INPUT_MENU_BUTTON_TOGGLE_RADIAL_MENUS", "click ApplyButton", "click BackButton");
+            // The raft's storage behind, its spear into the backpack, from there into the hands; west past the island's items, toward the
+            // boar up the slope, aimed above it, and thrown: the secondary button held (the aim), then the primary.
+            foreach (string line in new[] { "look 60 0", "look 0 -15", "key I", "look 10 -10", "key Mouse0", "key I", "look -60 15", "key I", "look 10 0",
+                "key Mouse0", "look -30 0", "key W 3", "look 33.4 2.4", "key W 7.4", "look -0.9 1" })
+                host.Run(line);
+            Assert.IsType<ConstructionObject_SPEAR>(player.Holder.CurrentObject);
+            host.Run("key Mouse1+Mouse0 1");
+            Assert.Empty(Object.FindObjectsOfType<Boar>());
+            Assert.IsType<ConstructionObject_SPEAR>(Assert.Single(Object.FindObjectsOfType<InteractiveObject_RAGDOLL>()).GetComponentInChildren<ConstructionObject_SPEAR>());
+            // A boar's kill is worth a hunting level: its notification shows.
+            Assert.Contains("MessageLabel: PLAYER_SKILL_HUNTING", host.Run("screen"));
         }
 
         [Fact]

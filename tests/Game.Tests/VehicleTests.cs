@@ -1,4 +1,5 @@
-// Jobs of the vehicles: a new game's players wake at the life raft, which floats on the sea and moves under its paddle.
+// Jobs of the vehicles: a new game's players wake at the life raft on the beach, which, shoved into the sea, floats and moves under its
+// paddle.
 using Host;
 using Prinelix;
 using Prinelix.Crafting;
@@ -22,7 +23,7 @@ namespace Game.Tests
             WorldTests.NewGame(new GameHost());
 
             var raft = Assert.Single(Object.FindObjectsOfType<InteractiveObject_LIFERAFT>());
-            // Put there when the world loaded, it floats off with the wind (2.5 m/s) while the load ends.
+            // Put there when the world loaded, it lies on the beach.
             Assert.True((raft.transform.position - SceneCallbacks.RaftPosition).magnitude < 25, raft.transform.position.ToString());
             var paddle = Assert.Single(Object.FindObjectsOfType<Interactive_PADDLE>());
             Assert.Same(paddle, raft.PaddleHook.Attached1);
@@ -34,26 +35,24 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ARaftRowedWithItsPaddleMovesForward()
+        public void ThePaddleTakenFromItsHookTheRaftShovedIntoTheSeaAndGotOnIsRowedOutFromTheStart()
         {
-            var player = PlayerTests.NewPlayer();
-            var raft = PlayerTests.Spawn<InteractiveObject_LIFERAFT>(WorldPrefabs.Raft);
-            raft.transform.position = new Vector3(20, 0, 0);
-            // A calm sea: no current carries the raft, it settles where it was put.
-            raft.Buoyancy.EnableWind(false);
-            EngineLoop.Step(240);
+            var host = new GameHost();
+            Player player = WorldTests.NewGame(host);
+            // The paddle on the deck's side, to the right; E takes it.
+            foreach (string line in new[] { "look 30 0", "look 0 -21", "key E" }) host.Run(line);
+            var raft = Assert.Single(Object.FindObjectsOfType<InteractiveObject_LIFERAFT>());
+            Assert.IsType<Interactive_PADDLE>(player.Holder.CurrentObject);
+            Assert.Contains("ITEM_INTERACTION_DESCRIPTION_OPERATE", raft.GetInteractionDescription(player.Id, player.Holder.CurrentObject));
+            // The raft grabbed (the secondary button), shoved into the sea (the primary), followed (W) and got on with the paddle (E held).
+            host.Run("key Mouse1+Mouse0+W+E 1");
+            Assert.Same(player, raft.VehicleMovement.Operator);
             Assert.True(raft.Buoyancy.Floating);
             Vector3 start = raft.transform.position;
-
-            var paddle = PlayerTests.Spawn<Interactive_PADDLE>(WorldPrefabs.Paddle);
-            Assert.True(player.Holder.Pickup(paddle, false));
-            EngineLoop.Step();
-            player.Movement.grounded = true;
-            Assert.True(raft.InteractWithObject(player, paddle));
-            Assert.Same(player, raft.VehicleMovement.Operator);
-            for (int i = 0; i < 180; i++) { Input.Press(KeyCode.W); EngineLoop.Step(); }
-            // Held forward, the strokes push it metres ahead.
-            Assert.True(Vector3.Dot(raft.transform.position - start, raft.transform.forward) > 2);
+            // W strokes the paddle (the vehicle's map): the raft goes metres ahead, the player with it.
+            host.Run("key W 2");
+            Assert.True(Vector3.Dot(raft.transform.position - start, raft.transform.forward) > 2, raft.transform.position.ToString());
+            Assert.True((player.transform.position - raft.transform.position).magnitude < 1);
         }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Events: UnityEvent and UnityAction. Listeners added at run time are called in order by Invoke; there are no persistent (inspector) listeners.
+// Stand-in for UnityEngine.Events: UnityEvent and UnityAction. Invoke calls the persistent (inspector) listeners, then those added at run time, in order.
 using System;
 using System.Collections.Generic;
 
@@ -13,6 +13,9 @@ namespace UnityEngine.Events
     {
         private readonly List<Delegate> _calls = new List<Delegate>();
         private object _owner;
+        // The inspector's listeners: an object and its method's name, kept by the serializer (a copy's point at the copy's objects).
+        [SerializeField] private List<Object> m_Targets = new List<Object>();
+        [SerializeField] private List<string> m_MethodNames = new List<string>();
 
         // Instantiate copies a built-in component's fields as they are, so a copy would share its original's event.
         // The component reads its event through this: an event made for another component is replaced by a copy
@@ -41,9 +44,12 @@ namespace UnityEngine.Events
         }
 
         // A snapshot, so listeners added or removed while the event runs take effect from the next Invoke.
-        protected Delegate[] Calls()
+        protected Delegate[] Calls(Type type)
         {
-            return _calls.ToArray();
+            var calls = new List<Delegate>();
+            for (int i = 0; i < m_Targets.Count; i++) calls.Add(Delegate.CreateDelegate(type, m_Targets[i], m_MethodNames[i]));
+            calls.AddRange(_calls);
+            return calls.ToArray();
         }
 
         public void RemoveAllListeners()
@@ -60,7 +66,7 @@ namespace UnityEngine.Events
 
         public void Invoke()
         {
-            foreach (Delegate call in Calls()) ((UnityAction)call)();
+            foreach (Delegate call in Calls(typeof(UnityAction))) ((UnityAction)call)();
         }
     }
 
@@ -72,7 +78,7 @@ namespace UnityEngine.Events
 
         public void Invoke(T0 arg0)
         {
-            foreach (Delegate call in Calls()) ((UnityAction<T0>)call)(arg0);
+            foreach (Delegate call in Calls(typeof(UnityAction<T0>))) ((UnityAction<T0>)call)(arg0);
         }
     }
 
@@ -84,7 +90,7 @@ namespace UnityEngine.Events
 
         public void Invoke(T0 arg0, T1 arg1)
         {
-            foreach (Delegate call in Calls()) ((UnityAction<T0, T1>)call)(arg0, arg1);
+            foreach (Delegate call in Calls(typeof(UnityAction<T0, T1>))) ((UnityAction<T0, T1>)call)(arg0, arg1);
         }
     }
 }
