@@ -79,8 +79,12 @@ namespace Host
             kindling.gameObject.SetActive(false);
             foreach (string clip in new[] { "STICK_LIGHT_LEFT", "STICK_LIGHT_RIGHT" }) kindling.AddClip(new AnimationClip { name = clip }, clip);
             Set(p.Holder.Proxies, "_proxies", new List<EventItemProxies.Proxy> { new EventItemProxies.Proxy { Type = new CraftingType(AttributeType.None, InteractiveType.TOOLS_KINDLING), Item = kindling.gameObject } });
-            // The character's animation that charges a cast of the fishing rod (blank).
-            Set(p.GetComponentInChildren<Animater>(true), "_animations", new[] { new Animater.AnimationEntry { Type = AnimationType.FISHINGROD_SECONDARY_IDLE, Clip = new AnimationClip { name = "FISHINGROD_SECONDARY_IDLE" } } });
+            // The character's animations that charge a cast of the fishing rod (blank) and the spear's aim (held on the secondary
+            // button until it is charged, 0.5 s at the zoom's double speed).
+            var charge = new AnimationClip { name = "SPEAR_SECONDARY" };
+            charge.SetCurve("", typeof(Transform), "localPosition.z", AnimationCurve.Linear(0, 0, 1, 1));
+            Set(p.Character.Animater, "_animations", new[] { new Animater.AnimationEntry { Type = AnimationType.FISHINGROD_SECONDARY_IDLE, Clip = new AnimationClip { name = "FISHINGROD_SECONDARY_IDLE" } },
+                new Animater.AnimationEntry { Type = AnimationType.SPEAR_SECONDARY, Clip = charge } });
             // The building ghost's collider for craftables that fit a box to their size.
             Ghost ghost = SceneWiring.Get<Ghost>(p.Crafter, "_ghost");
             var universal = new GameObject("Universal");
@@ -183,6 +187,8 @@ namespace Host
 
             var rewards = ScriptableObject.CreateInstance<SkillsExpRewardsAsset>();
             Set(rewards, "_expRewards", Activator.CreateInstance(typeof(SkillsExpRewardsAsset).GetField("_expRewards", Private).FieldType));
+            // Each source gives 1 point, but a small kill (a boar) a level.
+            Set(rewards, "_rewardsDictionary", new Dictionary<PlayerSkills.ExpSource, float> { [PlayerSkills.ExpSource.SMALL_KILL] = 100 });
             Call(rewards, "OnValidate");
             Set(skills, "_expRewards", rewards);
 
