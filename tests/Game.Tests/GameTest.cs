@@ -48,8 +48,10 @@ namespace Game.Tests
             EngineLoop.Reset();
             UserContentField.SetValue(null, UserContent);
             // As in a fresh process, no world seed is set (the calendar's first day comes from it), game time runs at its own
-            // pace and the input options are the defaults (a test may switch the radial menus to toggle).
+            // pace, the input options are the defaults (a test may switch the radial menus to toggle) and the engine's random
+            // numbers (an animal's wander) start from their first.
             StrandedWorld.LOCAL_WORLD_SEED = 0;
+            UnityEngine.Random.InitState(0);
             Prinelix.GameTime.TIME_SCALE = TimeScale;
             Options.InputSettings = new Prinelix.InputSettings();
         }
