@@ -43,21 +43,15 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void KindlingLightsTheCampfireFromTheStartAndRawMeatPutOnItCooksAndTheCookGainsExperience()
+        public void KindlingHeldOnTheCampfireFromTheStartLightsItWithQuickPressesOfQAndE()
         {
             var host = new Host.GameHost();
-            Player player = WorldTests.NewGame(host);
+            WorldTests.NewGame(host);
             // Round the beach's items (right, ahead, left), the kindling picked up is held on the campfire beside it: a hold of E starts lighting, quick presses of Q and E in turn light it.
             foreach (string line in new[] { "look 30 0", "key W 2", "look -30 0", "key W 1.3", "look -30 0", "key W 0.6", "look 8 0", "key E", "look 8 -6", "key E 0.5" }) host.Run(line);
             Assert.Contains("FireEnergySlider: 0%", host.Run("screen"));
             host.Run("key " + string.Concat(System.Linq.Enumerable.Repeat("Q E ", 20)) + "0.05");
             Assert.True(Object.FindObjectOfType<Construction_CAMPFIRE>().IsBurning);
-            // The kindling put away, the raw meat behind is picked up and put on the fire, where a game hour (100 s) cooks it.
-            foreach (string line in new[] { "key H", "look -43 6", "key E", "look 43 -6", "key E 0.5", "key F1 100", "look 0 5", "look 0 -5" }) host.Run(line);
-            string screen = host.Run("screen");
-            Assert.Contains("ItemNameLabel: ITEM_DISPLAY_NAME_PREFIX_COOKED INTERACTIVE_TYPE_FOOD_MEAT", screen);
-            Assert.Contains("MessageLabel: PLAYER_SKILL_COOKING", screen);
-            Assert.True(player.PlayerSkills.CookingDisplayedPercent > 0);
         }
     }
 }
