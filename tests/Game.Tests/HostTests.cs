@@ -73,9 +73,8 @@ namespace Game.Tests
         [Fact]
         public void InANewGameLookTurnsTheViewAndAHeldKeyWalks()
         {
-            var host = Started();
-            foreach (string line in new[] { "click PlayButton", "click StartButton", "key Escape" }) host.Run(line);
-            var player = (Component)PlayerRegistry.LocalPlayer;
+            var host = new GameHost();
+            var player = WorldTests.NewGame(host);
             host.Run("look 30 0");
             // Turned by 90 degrees (30 at the default sensitivity 3), the player walks the way it faces.
             Assert.Equal(90f, player.transform.eulerAngles.y, 1);

@@ -273,11 +273,15 @@ namespace Game.Tests
             Assert.Same(second, Assert.Single(Object.FindObjectsOfType<Boar>()));
         }
 
-        /// <summary>A new game from the start (after the main menu's lines given), the flight skipped: the world scene's player.</summary>
+        /// <summary>The lines that make the world from one seed, as a user types it (Cartographer, Randomize): the spawn island's
+        /// ground, and so where a walk ends and what a look finds, are the same on every run.</summary>
+        internal static readonly string[] SeedLines = { "click CartographerButton", "click RandomizeButton", "type 1234", "click BUTTON_OK", "click CancelButton" };
+
+        /// <summary>A new game from the start on the world of <see cref="SeedLines"/> (after the main menu's lines given), the flight skipped: the world scene's player.</summary>
         internal static Player NewGame(Host.GameHost host, params string[] menu)
         {
             host.Start();
-            foreach (string line in new[] { "key Return" }.Concat(menu).Concat(new[] { "click PlayButton", "click StartButton" })) host.Run(line);
+            foreach (string line in new[] { "key Return" }.Concat(SeedLines).Concat(menu).Concat(new[] { "click PlayButton", "click StartButton" })) host.Run(line);
             // The flight is skipped once the player wakes in the seat: Escape until the world loads.
             for (int i = 0; i < 3 && !host.Run("key Escape").Contains("HomebaseV2"); i++) { }
             return (Player)PlayerRegistry.LocalPlayer;
