@@ -1,6 +1,7 @@
 // Jobs of the options: the options menu opens, a change in its audio, general and graphics panels is applied to the engine (the
 // audio mixer, QualitySettings through PostEffectsManager) and saved, and the saved options come back after a restart;
-// a wrong or missing options file gives the defaults.
+// a wrong or missing options file gives the defaults; a built-in language chosen from the start keeps a new game and the way
+// back to the main menu.
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
@@ -126,6 +127,20 @@ namespace Game.Tests
             Assert.False(Highlighting());
             // The sea's settings follow the world's clock and sky, which this menu scene does not hold.
             Assert.DoesNotContain(_errors, e => !e.Contains("CetoSettings.Update"));
+        }
+
+        /// <summary>A language other than English, chosen and applied from the start, keeps a new game and the way back to the main menu.</summary>
+        [Fact]
+        public void ALanguageChosenAndAppliedKeepsANewGameAndTheWayBackToTheMainMenu()
+        {
+            var host = new Host.GameHost();
+            WorldTests.NewGame(host, "click OptionsButton", "click LanguageButton", "click ApplyButton", "click BackButton");
+            foreach (string line in new[] { "key Escape", "click QuitGamePauseButton", "click BUTTON_YES" }) host.Run(line);
+            string screen = host.Run("screen");
+            Assert.Contains("Label: MAIN_MENU_BUTTON_PLAY_DESC", screen);
+            Assert.DoesNotContain("SubheaderLabel", screen);
+            Assert.Contains("OptionsButton, PlayButton", host.Run("click nosuch"));
+            Assert.Contains("\"LangPath\": \"fr-DEFAULT\"", File.ReadAllText(FilePath.OPTIONS_FILE));
         }
     
         [Theory]
