@@ -60,6 +60,7 @@ namespace Host
             else if (line.StartsWith("key ")) answer = Key(line.Substring(4).Split(' ', StringSplitOptions.RemoveEmptyEntries));
             else if (line.StartsWith("look ")) answer = Look(line.Substring(5).Split(' ', StringSplitOptions.RemoveEmptyEntries));
             else if (line.StartsWith("type ")) answer = Type(line.Substring(5));
+            else if (line.StartsWith("drag ")) answer = Drag(line.Substring(5).Split(' ', StringSplitOptions.RemoveEmptyEntries));
             else if (line == "screen") return Screen();
             else answer = Console(line);
             var loaded = new List<string>();
@@ -134,6 +135,39 @@ namespace Host
 
         /// <summary>A UI element the user sees: active, and drawn by its canvas (a hidden menu disables its canvas).</summary>
         static bool Shown(Behaviour b) => b.isActiveAndEnabled && b.GetComponentsInParent<Canvas>(true).All(c => c.enabled);
+
+        /// <summary>Drags the shown object FROM onto the shown object TO as the engine's event system does with the pointer: begin-drag
+        /// and drag on FROM, drop on TO, end-drag on FROM. Names as for click (names of several words are told apart by what is shown);
+        /// a world map slot is named by the map it holds, as its tooltip shows.</summary>
+        static string Drag(string[] words)
+        {
+            for (int i = 1; i < words.Length; i++)
+            {
+                GameObject from = Pointed<UnityEngine.EventSystems.IBeginDragHandler>(string.Join(" ", words.Take(i)));
+                GameObject to = Pointed<UnityEngine.EventSystems.IDropHandler>(string.Join(" ", words.Skip(i)));
+                if (from == null || to == null) continue;
+                var pointer = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current);
+                try
+                {
+                    UnityEngine.EventSystems.ExecuteEvents.Execute(from, pointer, UnityEngine.EventSystems.ExecuteEvents.beginDragHandler);
+                    UnityEngine.EventSystems.ExecuteEvents.Execute(from, pointer, UnityEngine.EventSystems.ExecuteEvents.dragHandler);
+                    UnityEngine.EventSystems.ExecuteEvents.Execute(to, pointer, UnityEngine.EventSystems.ExecuteEvents.dropHandler);
+                    UnityEngine.EventSystems.ExecuteEvents.Execute(from, pointer, UnityEngine.EventSystems.ExecuteEvents.endDragHandler);
+                }
+                catch (Exception e) { Debug.LogException(e); return "dragged: " + e.GetType().Name + ": " + e.Message; }
+                return "dragged " + string.Join(" ", words.Take(i)) + " onto " + string.Join(" ", words.Skip(i));
+            }
+            return "drag takes the names of a shown object that drags and one that takes a drop; shown: " + string.Join(", ",
+                Object.FindObjectsOfType<Behaviour>().Where(b => Shown(b) && (b is UnityEngine.EventSystems.IBeginDragHandler || b is UnityEngine.EventSystems.IDropHandler))
+                .Select(b => Names(b).Last(n => n != "")).Distinct());
+        }
+
+        /// <summary>The shown object with a handler of that kind, named as for click (the one drawn on top).</summary>
+        static GameObject Pointed<T>(string name) =>
+            Object.FindObjectsOfType<Behaviour>().LastOrDefault(b => b is T && Shown(b) && Names(b).Contains(name))?.gameObject;
+
+        static string[] Names(Behaviour b) => new[] { b.gameObject.name, b.transform.parent?.name ?? "", Label(b),
+            b is Prinelix.UI.MapEditor.UWorldMapSlot slot && slot.Map != null ? slot.Map.EditorData.Name : "" };
 
         /// <summary>Holds the key (a KeyCode name; Mouse0, Mouse1 the mouse buttons) KeySeconds or the seconds given, then lets it go;
         /// several keys named are pressed one after another, each as long (quick presses, which lighting a fire takes), and keys

@@ -1,50 +1,48 @@
-// Job of the cartographer menu: it loads the saved world and shows its 49 maps on the world map.
-using System.Collections.Generic;
+// Job of the cartographer menu, from the start: a map saved in the map editor is dragged onto a world map slot, the world saved and played.
+using System.IO;
 using System.Linq;
-using System.Reflection;
-using Prinelix.AccountServices;
 using Prinelix;
 using Prinelix.Terrain;
-using Prinelix.UI;
-using Prinelix.UI.MapEditor;
-using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
 {
     public class CartographerTests : GameTest
     {
-        [Fact]
-        public void TheCartographerShowsTheSavedWorldOnTheWorldMap()
-        {
-            var log = new List<string>();
-            Application.logMessageReceived += (m, st, t) => { if (t == LogType.Exception) log.Add(m + "\n" + st); };
-            Host.Scenes.RegisterData();
-            PlayerRegistry.Clear();
-            CartographerMenuPresenter cartographer = null;
-            EngineLoop.Build(() =>
-            {
-                Host.SceneWiring.Create("Managers", null, typeof(ModFolderContentProvider), typeof(Prinelix.Language.SceneLocalization), typeof(Fader));
-                Host.SceneWiring.Create("UserInterface", null, typeof(PersistentUserInterfaceProvider));
-                cartographer = Host.SceneWiring.Create("Cartographer", null, typeof(CartographerMenuPresenter)).GetComponent<CartographerMenuPresenter>();
-                var container = Object.FindObjectOfType<UCartographerMenuViewAdapter>().MapSlotsContainer;
-                Host.SceneWiring.Add<ZoomComponent>(container.transform.parent.gameObject);
-            });
-            EngineLoop.Step();
-            cartographer.CreateRandomWorld();
+        static readonly string[] MapEditorLines = { "click CartographerButton", "click CreateIslandButton", "key Escape", "click SaveButton",
+            "click NameInputField", "type Driftwood Reef", "click DescriptionInputField", "type Two coves", "click SaveButton", "click QuitButton", "click BUTTON_YES" };
 
-            cartographer.Show();
-            EngineLoop.Step(60);
-            var view = Object.FindObjectOfType<UCartographerMenuViewAdapter>();
-            var slots = view.MapSlotsContainer.GetComponentsInChildren<UWorldMapSlot>();
-            Assert.True(49 == slots.Length, string.Join("\n", log));
-            for (int i = 0; i < slots.Length; i++)
-            {
-                Assert.Same(World.MapList[i], slots[i].Map);
-                Assert.Equal((Vector3)World.GenerationZonePositons[i], slots[i].transform.localPosition);
-            }
-            Assert.False(slots[0].Map.EditorData.Valid);
-            Assert.True(slots.Skip(1).Count(s => s.Map.EditorData.Valid) >= 48 - 4);
+        [Fact]
+        public void AMapSavedInTheMapEditorIsDraggedOntoAnIslandSlotSavedAndPlayed()
+        {
+            var host = new Host.GameHost();
+            host.Start();
+            foreach (string line in new[] { "key Return" }.Concat(WorldTests.SeedLines).Concat(MapEditorLines)) host.Run(line);
+            host.Run("click CartographerButton");
+            host.Run("click LocalMapsButton");
+            // The slots of the world of seed 1234, named by their maps: the spawn island's (locked, the drop changes nothing) and the next two.
+            const string spawn = "MAP_NAME_PREFIX_4 MAP_NAME_STEM_9 MAP_NAME_SUFFIX_2", island = "MAP_NAME_PREFIX_8 MAP_NAME_STEM_2 MAP_NAME_SUFFIX_1",
+                other = "MAP_NAME_PREFIX_4 MAP_NAME_STEM_5 MAP_NAME_SUFFIX_5";
+            host.Run("drag Driftwood Reef " + spawn);
+            Assert.Equal(spawn, World.MapList[0].EditorData.Name);
+            Assert.DoesNotContain("Message:", host.Run("screen"));
+            Assert.Equal("dragged Driftwood Reef onto " + island, host.Run("drag Driftwood Reef " + island));
+            Assert.Equal("Driftwood Reef", World.MapList[1].EditorData.Name);
+            Assert.Same(World.MapList[1], UnityEngine.Object.FindObjectsOfType<Prinelix.UI.MapEditor.UWorldMapSlot>().Single(s => s.Map.EditorData.Name == "Driftwood Reef").Map);
+            // A second copy of it: the game's sorry dialogue, and the slot keeps its island.
+            host.Run("drag Driftwood Reef " + other);
+            Assert.Contains("Message: CARTOGRAPHER_MENU_DB_SORRY_MAP_EXISTS_DESC", host.Run("screen"));
+            Assert.Equal(other, World.MapList[2].EditorData.Name);
+            host.Run("click BUTTON_OK");
+            host.Run("click ApplyButton");
+            string id = Maps.UserMapList.Single().EditorData.Id;
+            Assert.True(File.Exists(Path.Combine(FilePath.WORLD_FOLDER, "1", id, "Map.json")));
+            host.Run("click CancelButton");
+
+            foreach (string line in new[] { "click PlayButton", "click StartButton" }) host.Run(line);
+            for (int i = 0; i < 3 && !host.Run("key Escape").Contains("HomebaseV2"); i++) { }
+            Assert.Equal("Driftwood Reef", StrandedWorld.Instance.Zones[1].ZoneName);
+            Assert.Equal(id, StrandedWorld.Instance.Zones[1].Id);
         }
     }
 }

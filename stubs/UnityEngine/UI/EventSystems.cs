@@ -84,6 +84,24 @@ namespace UnityEngine.EventSystems
         }
     }
 
+    // The engine's event sender: calls the target object's handlers of one kind (the start's drag sends the drag and drop events).
+    public static class ExecuteEvents
+    {
+        public delegate void EventFunction<T1>(T1 handler, BaseEventData eventData);
+
+        public static EventFunction<IBeginDragHandler> beginDragHandler => (h, d) => h.OnBeginDrag((PointerEventData)d);
+        public static EventFunction<IDragHandler> dragHandler => (h, d) => h.OnDrag((PointerEventData)d);
+        public static EventFunction<IDropHandler> dropHandler => (h, d) => h.OnDrop((PointerEventData)d);
+        public static EventFunction<IEndDragHandler> endDragHandler => (h, d) => h.OnEndDrag((PointerEventData)d);
+
+        public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : class, IEventSystemHandler
+        {
+            List<T> handlers = EventSystem.Handlers<T>(target);
+            foreach (T handler in handlers) functor(handler, eventData);
+            return handlers.Count > 0;
+        }
+    }
+
     public class BaseEventData
     {
         public BaseEventData(EventSystem eventSystem) { }
