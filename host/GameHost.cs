@@ -1,4 +1,4 @@
-// The start: boots the game on the engine stand-in and takes the user's lines (click, key, look, type, screen, quit, console commands).
+// The start: boots the game on the engine stand-in and takes the user's lines (click, key, look, type, drag, screen, quit, console commands).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -19,7 +19,7 @@ namespace Host
     /// frame loop. A line is `click NAME` (clicks the shown UI button of that GameObject, or with that label, or selects the
     /// shown input field of that name; an unknown name answers the buttons shown), `key NAME... [SECONDS]` (holds that key,
     /// KeySeconds unless told; several in turn, NAME+NAME together), `look DX DY` (moves the mouse for a frame), `type TEXT`
-    /// (types into the shown input field and ends the edit), `screen` (answers what the shown canvases hold), `quit`, or a
+    /// (types into the shown input field and ends the edit), `drag FROM TO` (drags a shown object onto another), `screen` (answers what the shown canvases hold), `quit`, or a
     /// developer console command whose answer is returned. After a line other than screen the frames run on until its fades,
     /// loads and awaits are done.
     /// </summary>
