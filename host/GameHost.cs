@@ -107,10 +107,11 @@ namespace Host
 
         string Click(string name)
         {
-            // Of buttons of one name (a panel's over its menu's), the one drawn on top: made last.
-            var button = Object.FindObjectsOfType<Button>()
-                .Where(b => Shown(b) && (b.gameObject.name == name || b.transform.parent != null && b.transform.parent.name == name || Label(b) == name))
-                .LastOrDefault();
+            // Of buttons of one name (a panel's over its menu's), the one drawn on top: made last; of a list's side by side (a
+            // locked recipe's beside one that can be made), the last that takes a click.
+            var buttons = Object.FindObjectsOfType<Button>()
+                .Where(b => Shown(b) && (b.gameObject.name == name || b.transform.parent != null && b.transform.parent.name == name || Label(b) == name)).ToList();
+            var button = buttons.LastOrDefault(b => b.IsInteractable()) ?? buttons.LastOrDefault();
             if (button == null)
             {
                 // A click on an input field selects it for typing.

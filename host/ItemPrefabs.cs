@@ -1,6 +1,6 @@
 // The start: the items of the spawn island (WorldPrefabs.Items) as their prefab files hold them: stick, rock and lashing,
 // the crude axe they craft, a drinkable coconut, raw meat, the potato with its plant and seeds, a farming plot and a
-// campfire; and the island's placement (the world scene's procedural object lists), which puts them a few steps from the raft.
+// campfire, the crafted tool belt and its pouches; and the island's placement (the world scene's procedural object lists), which puts them a few steps from the raft.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -61,6 +61,12 @@ namespace Host
             OnIsland(Body<Construction_CAMPFIRE>("Building/CAMPFIRE", 1710, InteractiveType.CRAFTING_FIRE, body: false).Set("_canInteract", true), new Vector3(2f, 0, 5f));
             // Kindling, held on the unlit campfire, lights it.
             OnIsland(Item<InteractiveObject>("Tools/KINDLING", 1711, InteractiveType.TOOLS_KINDLING), new Vector3(2f, 0, 4f));
+            // Crafted, never placed: the tool belt and its three pouches, each opening its level of the hotkey bar's keys
+            // and the next one's recipe.
+            string[] belts = { "TOOL_BELT", "TOOL_BELT_POUCH_1", "TOOL_BELT_POUCH_2", "TOOL_BELT_POUCH_3" };
+            for (int i = 0; i < belts.Length; i++)
+                Body<QuickAccessSlotUnlocker>("Crafting/" + belts[i], 17270 + (uint)i, InteractiveType.CRAFTING_TOOL_BELT + i, body: false)
+                    .Set("_toolbeltLevel", i + 1).Set("_nextCombinationName", i + 1 < belts.Length ? belts[i + 1] : null);
         }
 
         static string Path(string name) => "Prefabs/StrandedObjects/" + name;

@@ -22,6 +22,8 @@ namespace Host
             SceneWiring.Closed(typeof(PlayerSpeechViewAdapter), "_canvasGroup");
             // The climb prompt shows at a ladder only.
             SceneWiring.Closed(typeof(TMPHudViewAdapter), "_climbUI");
+            // A recipe's canvas group holds its button (a locked recipe's takes no click).
+            SceneWiring.Place(typeof(Prinelix.UI.Crafting.UCombinationButtonViewAdapter), "_canvasGroup", "_button");
             // The radial menus show and hide by their menu object; their pooled elements wait out of sight.
             foreach (Type radial in new[] { typeof(UStorageRadialMenuViewAdapter), typeof(UQuickCrafterRadialMenuViewAdapter) })
             {
