@@ -34,8 +34,8 @@ namespace Game.Tests
         {
             Carry("Crafting/STICK", "Crafting/ROCK", "Crafting/LASHING");
             var combinations = _player.Crafter.GetCraftingCombinations();
-            var axe = Assert.Single(combinations);
-            Assert.Equal("AXE_CRUDE", axe.Name);
+            // The lashing alone also makes the tool belt.
+            var axe = Assert.Single(combinations, c => c.Name == "AXE_CRUDE");
 
             _player.Crafter.Craft(axe, MiniGuid.New());
             EngineLoop.Step(10);
