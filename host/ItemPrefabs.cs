@@ -1,6 +1,7 @@
 // The start: the items of the spawn island (WorldPrefabs.Items) as their prefab files hold them: stick, rock and lashing,
 // the crude axe they craft, a drinkable coconut, raw meat, the potato with its plant and seeds, a farming plot and a
-// campfire, the crafted tool belt and its pouches; and the island's placement (the world scene's procedural object lists), which puts them a few steps from the raft.
+// campfire, the crafted tool belt and its pouches; and the island's placement (the world scene's procedural object lists),
+// which puts them a few steps from the raft.
 using System;
 using System.Collections.Generic;
 using System.Linq;
