@@ -52,6 +52,7 @@ namespace Host
             OnIsland(StartingCrate(Crate2, 17204, BoltPrefabs.STARTING_CRATE_2, spear), new Vector3(-5.5f, 1f, 2f));
             BoarAndSpawner();
             FibrePlantOf(Resources.Load<InteractiveObject>(Path("Crafting/LASHING")));
+            ShelterPrefabs();
         }
 
         /// <summary>The liferaft: a floating body of 2 x 0.5 x 3 m, paddled with a full stroke for 1.4 s, its paddle hook, sea

@@ -174,6 +174,7 @@ namespace Host
             SceneWiring.Set(world.GetComponent<StrandedWorld>(), "_zones", zones);
             // The spawn island's objects, which the zone generation places near the raft.
             WorldPrefabs.PlaceIsland(world.GetComponent<StrandedWorld>().ProceduralObjectsManager);
+            WorldPrefabs.PlaceShelters(world.GetComponent<StrandedWorld>().ProceduralObjectsManager);
             // The sky's scattering table: a blank one of the size the sky reads (256 x 16).
             SceneWiring.Set(world.GetComponent<Atmosphere>(), "_inscatter", new Texture2D(256, 16) { name = "Inscatter" });
             WorldScreens(parent);
