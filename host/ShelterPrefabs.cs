@@ -34,7 +34,8 @@ namespace Host
         }
 
         /// <summary>The world scene's ProceduralObjectManager: its Wollie, and its shelter generation, which puts a zone's shelter
-        /// of its type on the first ground point above the sea (up to 15 m) whose 4 points around are free, and keeps them free.</summary>
+        /// of its type on the first ground point above the sea (up to 15 m) with the points around it free (4 on each side, 8 for type 7),
+        /// and keeps them free.</summary>
         public static void PlaceShelters(ProceduralObjectManager manager)
         {
             Replace(manager, nameof(manager.WolliePrefab), Resources.Load<InteractiveObject>(Path(Wollie)).gameObject);
