@@ -33,8 +33,10 @@ namespace Host
             OnIsland(Item<InteractiveObject>("Crafting/ROCK", 1702, InteractiveType.CRAFTING_ROCK), new Vector3(0, 0, 2f));
             OnIsland(Item<InteractiveObject>("Crafting/LASHING", 1703, InteractiveType.CRAFTING_LASHING), new Vector3(1f, 0, 2f));
             // Crafted, not found: a tool that a full backpack leaves to be placed and built.
+            // Held, its blows (the left button) cut plants: three fell the fibre plant.
             var axe = Item<ConstructionObject>("Tools/AXE_CRUDE", 1704, InteractiveType.TOOLS_AXE, AttributeType.Crude)
-                .Set("_colliderType", GhostCollider.ColliderType.Universal);
+                .Set("_colliderType", GhostCollider.ColliderType.Universal)
+                .Set("_canUse", true).Set("_canUseOnObjects", true).Set("_canDamage", true).Set("_damage", 10f).Set("_durabilityPoints", 20f);
             // Its ghost, drawn while it is placed, has a blank material.
             SceneWiring.Get<Renderer>(axe, "_ghostRenderer").sharedMaterial = new Material((Shader)null);
             var coconut = Item<InteractiveObject_FOOD>("Food/COCONUT_DRINKABLE", 1705, InteractiveType.FOOD_COCONUT_DRINKABLE)
@@ -46,17 +48,26 @@ namespace Host
             meat.Cooking.Set("_hasToBeCooked", true).Set("_cookingHours", 1f).Set("_originalCookingHours", 1f);
             OnIsland(meat, new Vector3(3f, 0, 2f));
 
+            // A potato of a hand's size (a box of 30 cm, which is aimed at).
             var potato = Item<InteractiveObject_FOOD>("Food/POTATO", 1707, InteractiveType.FOOD_POTATO)
                 .Set("_canUse", true).Set("_servings", 1).Set("_calories", 150);
-            // The plant grows in four stages; not a saved object (the plot saves its crop), so not in the prefab list.
+            potato.GetComponent<BoxCollider>().size = Vector3.one * 0.3f;
+            // The plant grows in four stages; not a saved object (the plot saves its crop), so not in the prefab list. Its
+            // fruit hangs 30 cm up, above the plot's soil, where it is looked at.
             var plant = PlayerPrefabs.Prefab("POTATO_PLANT", typeof(Plant)).GetComponent<Plant>();
+            var fruit = Child(plant.transform, "FruitPosition");
+            fruit.localPosition = Vector3.up * 0.3f;
+            plant.Set("_fruitPosition", fruit);
             plant.Set("_plantStages", Enumerable.Range(0, 4).Select(i => Child(plant.transform, "Stage" + i).gameObject).ToArray());
             Plants[PlantType.Potato] = new PlantData { HarvestTime = 2, PlantPrefab = plant, HarvestedPrefab = potato };
             var seeds = Item<InteractiveObject>("Farming/POTATO_SEEDS", 1708, InteractiveType.FOOD_POTATO, AttributeType.None, typeof(Plantable));
             seeds.GetComponent<Plantable>().Set("_plantType", PlantType.Potato);
             OnIsland(seeds, new Vector3(-2f, 0, 2f));
-            // The plot is interacted with: a held E plants the seeds held.
-            OnIsland(Body<Farming_PLOT>("Farming/FARMING_PLOT", 1709, InteractiveType.BUILDING_FARMING_PLOT).Set("_canInteract", true), new Vector3(-2f, 0, 5f));
+            // The plot is interacted with: a held E plants the seeds held. Its soil is a flat box, which lies on the beach's
+            // ground (half a metre above the raft's there).
+            var plot = Body<Farming_PLOT>("Farming/FARMING_PLOT", 1709, InteractiveType.BUILDING_FARMING_PLOT).Set("_canInteract", true);
+            plot.GetComponent<BoxCollider>().size = new Vector3(1, 0.2f, 1);
+            OnIsland(plot, new Vector3(-2f, 0.5f, 5f));
             // A campfire stands still: a collider, no body.
             OnIsland(Body<Construction_CAMPFIRE>("Building/CAMPFIRE", 1710, InteractiveType.CRAFTING_FIRE, body: false).Set("_canInteract", true), new Vector3(2f, 0, 5f));
             // Kindling, held on the unlit campfire, lights it.
