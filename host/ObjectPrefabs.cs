@@ -1,5 +1,5 @@
 // The start: the world's objects (WorldPrefabs.Objects) as their prefab files hold them: the liferaft with its paddle, the
-// two starting crates, the fishing rod with its bobber and fish, the spear, the boar with its land animal spawner and a plant
+// two starting crates, the fishing rod with its bobber and fish, the spear, a bandage, the boar with its land animal spawner and a plant
 // that is harvested; the spawner and the plant lie on the spawn island; and the world scene's references to them.
 using System.Collections.Generic;
 using System.Linq;
@@ -16,7 +16,7 @@ namespace Host
         // Their paths under Prefabs/StrandedObjects/, as Resources/Prefabs/Prefabs.json lists them.
         public const string Raft = "Other/LIFERAFT", Paddle = "Tools/PADDLE", Crate = "Containers/STARTING_CRATE", Crate2 = "Containers/STARTING_CRATE_2",
             FishingRod = "Tools/FISHING_ROD", Bobber = "Tools/FISHING_BOBBER", Fish = "Animals/FISH", Spear = "Tools/SPEAR", Boar = "Animals/BOAR",
-            BoarRagdoll = "Animals/BOAR_RAGDOLL", BoarSpawner = "Animals/BOAR_SPAWNER", FibrePlant = "Trees/FIBRE_PLANT";
+            BoarRagdoll = "Animals/BOAR_RAGDOLL", BoarSpawner = "Animals/BOAR_SPAWNER", FibrePlant = "Trees/FIBRE_PLANT", Bandage = "Medical/BANDAGE";
 
         static partial void Objects()
         {
@@ -44,12 +44,16 @@ namespace Host
                 .Set("_collisionLayermask", (LayerMask)(1 << Layers.INTERACTIVE_OBJECTS | 1 << Layers.TERRAIN)).Set("_projectileDamage", 100f)
                 .Set("_autoAimLayermask", (LayerMask)(1 << Layers.INTERACTIVE_OBJECTS)).Set("_projectileAutoAimRadius", 1f);
 
+            // A bandage of two doses: used (the primary button) on a bleeding player, it stops the bleeding.
+            var bandage = Item<InteractiveObject_MEDICAL>(Bandage, 17213, InteractiveType.MEDICAL_BANDAGE).Moving(new Vector3(0.1f, 0.1f, 0.2f))
+                .Set("_canUse", true).Set("_durabilityPoints", 2f);
+
             // What a new game finds in the raft's storage, and what the starting crates hold.
             raft.GetComponentInChildren<Interactive_RAFT_STORAGE>().Set("_startingPrefabs", new InteractiveObject[] { rod, bobber, spear });
             // A new game's starting crates are an unlocked reward (the new game menu offers them after an achievement); so
             // that a game without it has them too, they also lie on the beach beside the raft, where they drop to its ground.
             OnIsland(StartingCrate(Crate, 17203, BoltPrefabs.STARTING_CRATE, rod, bobber, bobber), new Vector3(-4f, 1f, 2f));
-            OnIsland(StartingCrate(Crate2, 17204, BoltPrefabs.STARTING_CRATE_2, spear), new Vector3(-5.5f, 1f, 2f));
+            OnIsland(StartingCrate(Crate2, 17204, BoltPrefabs.STARTING_CRATE_2, spear, bandage), new Vector3(-5.5f, 1f, 2f));
             BoarAndSpawner();
             FibrePlantOf(Resources.Load<InteractiveObject>(Path("Crafting/LASHING")));
         }

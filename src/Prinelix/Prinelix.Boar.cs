@@ -272,6 +272,13 @@ namespace Prinelix
 				ReplicatedChangeState(LandAnimalState.Explore);
 				return;
 			}
+			// A player who catches up within the attack chase distance is turned on and bitten, once the last bite's
+			// cooldown has passed.
+			if (distanceToClosestPlayer < _distance_AttackChase && _lastAttackTime > _attackCooldownSeconds)
+			{
+				ReplicatedChangeState(LandAnimalState.Chase);
+				return;
+			}
 
 			CheckIfStuck();
 			SEARCH_FOR_PLAYER();
@@ -283,6 +290,7 @@ namespace Prinelix
             // Rotation is set again from the full direction, overriding the LookAt result.
             transform.rotation = Quaternion.LookRotation(player.transform.position - transform.position);
 
+            _lastAttackTime = 0;
             OnAttacked();
             Animation_Attack();
 
