@@ -54,7 +54,12 @@ namespace Host
             GameObject watch = Prefab("View - 3D Watch", typeof(WatchScreenViewAdapter));
             // The watch's meshes and its screen, each with a blank material.
             foreach (Renderer r in watch.GetComponentsInChildren<Renderer>(true)) r.sharedMaterial = new Material((Shader)null) { name = r.name };
-            AssetBundle.Register(SceneWiring.Get<WatchLoader>(p, "_watchLoader").BUNDLE_NAME, Prefab("UI - Watch", typeof(TMPBeepiWatchViewAdapter)), watch);
+            var ui = Prefab("UI - Watch", typeof(TMPBeepiWatchViewAdapter)).GetComponent<TMPBeepiWatchViewAdapter>();
+            // Its three pages, which the watch's cycle keys (. and ,) turn; the third is the list of the player's status effects.
+            GameObject status = SceneWiring.Get<TransformViewAdapter>(ui, "_statusLabelsContainer").Transform.gameObject;
+            Set(ui, "_watchModes", new[] { SceneWiring.Create("Page0", ui.transform), SceneWiring.Create("Page1", ui.transform), status }
+                .Select(page => { var mode = new GameObjectViewAdapter(); Set(mode, "_gameObject", page); return mode; }).ToArray());
+            AssetBundle.Register(SceneWiring.Get<WatchLoader>(p, "_watchLoader").BUNDLE_NAME, ui.gameObject, watch);
             // No ladder or ledge is being climbed in the prefab (nor is one in it).
             Object.DestroyImmediate(p.Movement.activeLadder.gameObject, true);
             Object.DestroyImmediate(p.Movement.activeLedge.gameObject, true);

@@ -18,9 +18,12 @@ namespace Game.Tests
                 host.Run(line);
             var bandage = Assert.IsType<InteractiveObject_MEDICAL>(player.Holder.CurrentObject);
             // Past the crate, north up the slope at the boar, sprinting: it flees, is caught up with, turns and bites.
-            foreach (string line in new[] { "look -30 -6", "key W 0.8", "look 33 0", "key LeftShift+W 8", "key T" }) host.Run(line);
+            // The watch raised, turned twice (the period key) to its page of status effects, lists the bleeding.
+            foreach (string line in new[] { "look -30 -6", "key W 0.8", "look 33 0", "key LeftShift+W 8", "key T+Period", "key T+Period" }) host.Run(line);
             Assert.True(player.Statistics.HasStatusEffect(StatusEffect.BLEEDING));
-            Assert.Contains("HealthBar: 89%", host.Run("screen"));
+            string screen = host.Run("screen");
+            Assert.Contains("HealthBar: 89%", screen);
+            Assert.Contains("StatusLabelPrefab(Clone): - PLAYER_STATUS_EFFECT_BLEEDING", screen);
 
             // Used, it stops the bleeding and gives its 200 health points (the bite's 75 back, and the rest up to the maximum), for a dose.
             host.Run("key Mouse0");
@@ -28,7 +31,9 @@ namespace Game.Tests
             Assert.Equal(1f, player.Statistics.HealthPercent);
             Assert.Equal(1f, bandage.DurabilityPoints);
             host.Run("key T");
-            Assert.Contains("HealthBar: 100%", host.Run("screen"));
+            screen = host.Run("screen");
+            Assert.Contains("HealthBar: 100%", screen);
+            Assert.DoesNotContain("PLAYER_STATUS_EFFECT_BLEEDING", screen);
 
             // Not bleeding, it is refused: no dose is used.
             host.Run("key Mouse0");
