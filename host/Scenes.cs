@@ -186,6 +186,7 @@ namespace Host
             GameOver(parent);
             TutorialObjectives(parent != null ? parent.GetComponentInChildren<Tutorial>(true) : Object.FindObjectOfType<Tutorial>(true));
             WorldManagers(parent);
+            WorldPrefabs.MissionScreens(parent);
         }
 
         /// <summary>The game-over screen: its presenter and view on a canvas of its own.</summary>

@@ -15,6 +15,7 @@ namespace Host
         {
             Items();
             Objects();
+            Missions();
             // The game's prefab list takes them from there (again after an engine reset, as each test makes).
             Prinelix.Serialization.Prefabs.LoadPrefabs();
         }
@@ -24,6 +25,9 @@ namespace Host
 
         /// <summary>The raft and its gear, the crates, the fishing gear, the animals and the trees.</summary>
         static partial void Objects();
+
+        /// <summary>The mission islands' default maps, controllers, asset bundles and bosses.</summary>
+        static partial void Missions();
 
         /// <summary>A prefab of these components on one object (the first one the saveable prefab), its references set as
         /// the prefab file holds them, with the id that Prefabs.json lists for its path, registered at that path.</summary>
