@@ -4,6 +4,7 @@
 // mission screens (the relay that the controllers are wired to, the mission's name and the completed screen).
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Photon.Bolt;
 using Prinelix;
 using Prinelix.UI;
@@ -24,8 +25,17 @@ namespace Host
             InstallDefaultMaps();
             // A boss's kill is rewarded with meat.
             var reward = Resources.Load<InteractiveObject>(Path("Food/MEAT_RAW"));
-            Mission(SharkMission, 17301, MissionAssetLoader.MissionType.Shark, "MISSIONS_MISSION_MEGALODON", reward,
+            Mission(SharkMission, 17301, MissionAssetLoader.MissionType.Shark, "MISSIONS_MISSION_MEGALODON", reward, new GameObject("ENVIRONMENT"),
                 Boss<Boss_Shark>(BoltPrefabs.GOAL_SHARK));
+            Mission(EelMission, 17302, MissionAssetLoader.MissionType.Eel, "MISSIONS_MISSION_GREAT_ABAIA", reward, new GameObject("ENVIRONMENT"),
+                Boss<Boss_Eel>(BoltPrefabs.GOAL_EEL));
+            // The squid's tentacle is a part of its own; its environment, a buoy with its chain, light and bell, is an entity that
+            // Bolt spawns.
+            var squid = Boss<Boss_Squid>(BoltPrefabs.GOAL_SQUID);
+            SceneWiring.Set(squid.GetComponent<Boss_Squid>().Tentacle, "_bossSquid", squid.GetComponent<Boss_Squid>());
+            var buoy = PlayerPrefabs.Prefab("ENVIRONMENT", typeof(BuoyMultiplayerSync), typeof(Boss_Squid_Environment), typeof(BoltEntity));
+            PrefabDatabase.Instance.Prefabs[BoltPrefabs.ENVIRONMENT.Value] = buoy;
+            Mission(SquidMission, 17303, MissionAssetLoader.MissionType.GiantSquid, "MISSIONS_MISSION_LUSCA_GREAT", reward, buoy, squid);
         }
 
         /// <summary>The game's built-in maps (src/Resources/DefaultMaps, copied next to the start) go where Maps.LoadDefaultMaps
@@ -45,7 +55,7 @@ namespace Host
         /// <summary>A mission controller on its island: its mission data (name and description terms, an item reward), its
         /// asset loader, whose bundle (missions/NAME) holds the mission's ENVIRONMENT and GOAL, the environment at the
         /// controller and the goal 25 m out to sea; and its initializer, which wires it to the scene's mission relay.</summary>
-        static void Mission(string path, uint id, MissionAssetLoader.MissionType type, string term, InteractiveObject reward, GameObject goal)
+        static void Mission(string path, uint id, MissionAssetLoader.MissionType type, string term, InteractiveObject reward, GameObject environment, GameObject goal)
         {
             var mission = Listed<MissionControllerBase>(Path(path), id, typeof(MissionAssetLoader), typeof(MissionInitializer), typeof(MissionRewardProvider), typeof(ItemMissionReward));
             var rewards = mission.GetComponent<MissionRewardProvider>();
@@ -61,7 +71,6 @@ namespace Host
             loader.Set("_environmentSpawnPosition", mission.transform.Find("EnvironmentSpawnPosition"));
             Child(mission.transform, "GoalSpawnPosition").localPosition = new Vector3(0, -4, -25);
             loader.Set("_goalSpawnPosition", mission.transform.Find("GoalSpawnPosition"));
-            var environment = new GameObject("ENVIRONMENT");
             AssetBundle.Register(bundle, environment, goal);
         }
 
@@ -84,6 +93,8 @@ namespace Host
             Replace(creature, "_interactiveObject", goal);
             Replace(creature, "_rigidBody", go.GetComponent<Rigidbody>());
             goal.Set("_damaged", Calls(new BaseActionUnityEvent(), (creature, nameof(creature.Damaged)), (missionGoal, nameof(missionGoal.Goal_Damaged))));
+            // A spear that sticks in it damages it, as it does a boar.
+            go.AddComponent<Shootable>().Set("_shot", Calls(new DamageUnityEvent(), (goal, nameof(goal.Damage))));
             goal.Destroyed = Calls(new UnityEvent(), (missionGoal, nameof(missionGoal.OnCompleted)));
             goal.Resetted = Calls(new UnityEvent(), (creature, "Reset"));
             PrefabDatabase.Instance.Prefabs[entity.Value] = go;
@@ -93,14 +104,25 @@ namespace Host
         /// <summary>The world scene's mission screens, each on a canvas of its own: the mission's name and the completed screen; and the relay that the missions' initializers wire the controllers to, its events calling them.</summary>
         public static void MissionScreens(Transform parent)
         {
-            var name = SceneWiring.Create("DisplayMissionName", parent, typeof(Canvas), typeof(DisplayMissionNamePresenter), typeof(TMPDisplayMissionNameViewAdapter)).GetComponent<DisplayMissionNamePresenter>();
-            var completed = SceneWiring.Create("MissionCompleted", parent, typeof(Canvas), typeof(MissionCompletedPresenter), typeof(TMPMissionCompletedViewAdapter)).GetComponent<MissionCompletedPresenter>();
+            var name = SceneWiring.Create("DisplayMissionName", parent, typeof(Canvas), typeof(DisplayMissionNamePresenter)).GetComponent<DisplayMissionNamePresenter>();
+            InPanel(SceneWiring.Get<Component>(name, "_view"));
+            var completed = SceneWiring.Create("MissionCompleted", parent, typeof(Canvas), typeof(MissionCompletedPresenter)).GetComponent<MissionCompletedPresenter>();
+            InPanel(SceneWiring.Get<Component>(completed, "_view"));
             var relay = SceneWiring.Create("MissionEventBroadcasterRelay", parent, typeof(MissionEventBroadcasterRelay)).GetComponent<MissionEventBroadcasterRelay>();
             relay.Set("_missionStarted", Calls(new MissionDetailsUnityEvent(), (name, nameof(name.MissionListener_MissionStarted))))
                 .Set("_missionCompleted", Calls(new MissionDetailsUnityEvent(), (completed, nameof(completed.MissionEventBroadcaster_MissionCompleted))))
                 .Set("_missionFailed", new UnityEvent())
                 .Set("_missionEnded", Calls(new UnityEvent(), (name, nameof(name.MissionListener_MissionEnded))))
                 .Set("_enteredMissionProximity", new UnityEvent()).Set("_leftMissionProximity", new UnityEvent());
+        }
+
+        /// <summary>A view's parts lie in its panel, which its Show and Hide switch; it is closed until shown.</summary>
+        static void InPanel(Component view)
+        {
+            Transform panel = SceneWiring.Get<GameObjectViewAdapter>(view, "_panel").Transform;
+            foreach (Transform part in view.transform.Cast<Transform>().ToList())
+                if (part != panel) part.SetParent(panel, false);
+            panel.gameObject.SetActive(false);
         }
 
         /// <summary>An event calling these objects' methods, as its scene file sets them.</summary>

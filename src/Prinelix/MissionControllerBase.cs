@@ -364,6 +364,8 @@ namespace Prinelix
             // The transform is stored explicitly so the mission's placement is restored on load.
             Prinelix.Serialization.Json.JObject transformData = Prinelix.Serialization.Json.JSerializer.Serialize(transform);
             data.AddField("Transform", transformData);
+            // A completed mission stays completed in the saved game.
+            data.AddField("Completed", _missionCompleted);
 
             return data;
         }
@@ -375,6 +377,9 @@ namespace Prinelix
             Prinelix.Serialization.Json.JSerializer.DeserializeInto(data.GetField("Transform"), transform);
 
             CompleteTransformSerialization();
+
+            Prinelix.Serialization.Json.JObject completed = data.GetField("Completed");
+            _missionCompleted = completed != null && completed.GetValue<bool>();
         }
     }
 }

@@ -9,33 +9,58 @@ namespace Game.Tests
 {
     public class MissionTests : GameTest
     {
-        readonly Xunit.Abstractions.ITestOutputHelper _output;
-
         public MissionTests(Xunit.Abstractions.ITestOutputHelper output) : base(output)
         {
-            _output = output;
         }
 
         [Fact]
-        public void TheSharkMissionStartsNearItsIslandAndItsBossKilledByTheSpearCompletesItWithItsReward()
+        public void TheSharkMissionStartsNearItsIslandFailsWhenLeftAndItsBossKilledByTheSpearCompletesItWithItsRewardKeptAfterContinue()
         {
             Photon.Bolt.BoltNetwork.ShutdownImmediate();
             PlayerRegistry.Clear();
             var host = new GameHost();
-            Player player = WorldTests.NewGame(host);
+            // The spear from the raft's storage into the hands (the radial menus toggled), as for the boar.
+            Player player = WorldTests.NewGame(host, "click OptionsButton", "click InputButton", "click OPTIONS_INPUT_MENU_BUTTON_TOGGLE_RADIAL_MENUS", "click ApplyButton", "click BackButton");
+            foreach (string line in new[] { "look 0 -14", "key I", "look 10 -10", "key Mouse0", "key I", "look 0 14", "key I", "look 10 0", "key Mouse0" })
+                host.Run(line);
+            Assert.IsType<ConstructionObject_SPEAR>(player.Holder.CurrentObject);
+            // The mission tiles hold the default maps; the shark's island (INTERNAL_MISSION_0) is far from the spawn island for a
+            // row, so the player is put on its southern shore, facing north (where the spawn island's beach faced).
             var world = Object.FindObjectOfType<StrandedWorld>();
-            _output.WriteLine(string.Join(", ", world.Zones.Select((z, i) => i + ":" + z.Id).Where(s => s.Contains("MISSION"))));
-            Zone island = world.Zones.First(z => z.Id == "INTERNAL_MISSION_0");
-            player.transform.position = island.transform.position + new Vector3(0, 3, -45);
-            for (int i = 0; i < 5; i++) _output.WriteLine(host.Run("key F1 2"));
-            _output.WriteLine(host.Run("screen"));
-            _output.WriteLine(player.transform.position.ToString());
-            var mission = Object.FindObjectOfType<MissionControllerBase>();
-            Assert.NotNull(mission);
-            _output.WriteLine(mission.transform.position + " " + mission.MissionGoal?.Location);
-            var boss = Object.FindObjectOfType<Boss_Shark>();
-            _output.WriteLine(boss?.transform.position + " " + boss?.CurrentState + " " + player.transform.forward);
-            _output.WriteLine(string.Join("\n", host.Run("screen").Split('\n').Where(l => l.Contains("MISSION"))));
+            Assert.Equal(4, world.Zones.Count(z => z.Id.StartsWith("INTERNAL_MISSION_")));
+            Vector3 island = world.Zones.Single(z => z.Id == "INTERNAL_MISSION_0").transform.position;
+            player.transform.position = island + new Vector3(0, 3, -45);
+            host.Run("key F1 2");
+            Assert.Contains("MissionNameLabel: MISSIONS_MISSION_MEGALODON_NAME", host.Run("screen"));
+            var boss = Assert.Single(Object.FindObjectsOfType<Boss_Shark>());
+            var goal = boss.GetComponent<InteractiveObject_GOAL>();
+
+            // Past the fail distance (80 m from the mission), on the island's northern shore, it fails: its name goes. Back, it starts again.
+            player.transform.position = island + new Vector3(0, 3, 45);
+            host.Run("key F1 2");
+            Assert.DoesNotContain("MissionNameLabel", host.Run("screen"));
+            player.transform.position = island + new Vector3(0, 3, -45);
+            host.Run("key F1 2");
+            Assert.Contains("MissionNameLabel: MISSIONS_MISSION_MEGALODON_NAME", host.Run("screen"));
+
+            // The shark waits 30 m out to sea, behind the player: turned to it and thrown, the spear sticks in it and it dies.
+            host.Run("look 60 0");
+            host.Run("key Mouse1+Mouse0 1");
+            Assert.Equal(Piscus_Creature.PiscusBehaviour.Die, boss.CurrentState);
+            Assert.Same(goal, Object.FindObjectOfType<ConstructionObject_SPEAR>().GetComponentInParent<InteractiveObject_GOAL>());
+            // Gone, it completes the mission: the completed screen with its reward, which is in the backpack.
+            host.Run("key F1 6");
+            string shown = host.Run("screen");
+            Assert.Contains("RewardLabel: INTERACTIVE_TYPE_FOOD_MEAT", shown);
+            Assert.Contains(player.Holder.Storage.GetStored(), o => o.CraftingType.InteractiveType == InteractiveType.FOOD_MEAT);
+            host.Run("key Return");
+            Assert.DoesNotContain("RewardLabel", host.Run("screen"));
+
+            // Saved and continued, the mission stays completed: it does not start again.
+            foreach (string line in new[] { "dev.save", "key Escape", "click QuitGamePauseButton", "click BUTTON_YES", "click PlayButton", "click ContinueGameButton", "key F1 2" })
+                host.Run(line);
+            Assert.DoesNotContain("MissionNameLabel", host.Run("screen"));
+            Assert.True((PlayerRegistry.LocalPlayer.transform.position - (island + new Vector3(0, 3, -45))).magnitude < 5);
         }
     }
 }
