@@ -29,10 +29,13 @@ namespace Host
                 Boss<Boss_Shark>(BoltPrefabs.GOAL_SHARK));
             Mission(EelMission, 17302, MissionAssetLoader.MissionType.Eel, "MISSIONS_MISSION_GREAT_ABAIA", reward, new GameObject("ENVIRONMENT"),
                 Boss<Boss_Eel>(BoltPrefabs.GOAL_EEL));
-            // The squid's tentacle is a part of its own; its environment, a buoy with its chain, light and bell, is an entity that
+            // The squid's tentacle is a part of its own, with its blank reach, miss and grab; its environment, a buoy with its chain, light and bell, is an entity that
             // Bolt spawns.
             var squid = Boss<Boss_Squid>(BoltPrefabs.GOAL_SQUID);
-            SceneWiring.Set(squid.GetComponent<Boss_Squid>().Tentacle, "_bossSquid", squid.GetComponent<Boss_Squid>());
+            var tentacle = squid.GetComponent<Boss_Squid>().Tentacle;
+            Replace(tentacle, "_bossSquid", squid.GetComponent<Boss_Squid>());
+            var reach = tentacle.gameObject.AddComponent<Animation>();
+            foreach (string clip in new[] { "Reach_1", "Miss", "Grab" }) reach.AddClip(new AnimationClip { name = clip }, clip);
             var buoy = PlayerPrefabs.Prefab("ENVIRONMENT", typeof(BuoyMultiplayerSync), typeof(Boss_Squid_Environment), typeof(BoltEntity));
             PrefabDatabase.Instance.Prefabs[BoltPrefabs.ENVIRONMENT.Value] = buoy;
             Mission(SquidMission, 17303, MissionAssetLoader.MissionType.GiantSquid, "MISSIONS_MISSION_LUSCA_GREAT", reward, buoy, squid);
