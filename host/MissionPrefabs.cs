@@ -29,8 +29,8 @@ namespace Host
                 Boss<Boss_Shark>(BoltPrefabs.GOAL_SHARK));
             Mission(EelMission, 17302, MissionAssetLoader.MissionType.Eel, "MISSIONS_MISSION_GREAT_ABAIA", reward, new GameObject("ENVIRONMENT"),
                 Boss<Boss_Eel>(BoltPrefabs.GOAL_EEL));
-            // The squid's tentacle is a part of its own, with its blank reach, miss and grab; its environment, a buoy with its chain, light and bell, is an entity that
-            // Bolt spawns.
+            // The squid's tentacle is a part of its own, with its blank reach, miss and grab; its environment, a buoy with its
+            // chain, light and bell, is an entity that Bolt spawns.
             var squid = Boss<Boss_Squid>(BoltPrefabs.GOAL_SQUID);
             var tentacle = squid.GetComponent<Boss_Squid>().Tentacle;
             Replace(tentacle, "_bossSquid", squid.GetComponent<Boss_Squid>());
