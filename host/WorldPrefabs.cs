@@ -15,6 +15,7 @@ namespace Host
         {
             Items();
             Objects();
+            Buildings();
             // The game's prefab list takes them from there (again after an engine reset, as each test makes).
             Prinelix.Serialization.Prefabs.LoadPrefabs();
         }
@@ -24,6 +25,9 @@ namespace Host
 
         /// <summary>The raft and its gear, the crates, the fishing gear, the animals and the trees.</summary>
         static partial void Objects();
+
+        /// <summary>The pieces of a shelter that are crafted and built.</summary>
+        static partial void Buildings();
 
         /// <summary>A prefab of these components on one object (the first one the saveable prefab), its references set as
         /// the prefab file holds them, with the id that Prefabs.json lists for its path, registered at that path.</summary>

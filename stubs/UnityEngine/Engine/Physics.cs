@@ -321,6 +321,12 @@ namespace UnityEngine
             if (ignore) s_IgnoredPairs.Add(key); else s_IgnoredPairs.Remove(key);
         }
 
+        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+        {
+            if (ignore) { s_LayerIgnore[layer1] |= 1u << layer2; s_LayerIgnore[layer2] |= 1u << layer1; }
+            else { s_LayerIgnore[layer1] &= ~(1u << layer2); s_LayerIgnore[layer2] &= ~(1u << layer1); }
+        }
+
         public static bool GetIgnoreLayerCollision(int layer1, int layer2)
         {
             if (layer1 < 0 || layer1 > 31 || layer2 < 0 || layer2 > 31) return false;

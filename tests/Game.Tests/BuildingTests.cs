@@ -1,0 +1,51 @@
+// Jobs of building: a shelter's pieces crafted, placed and joined into one structure.
+using System.Linq;
+using Prinelix;
+using Prinelix.Crafting;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class BuildingTests : GameTest
+    {
+        public BuildingTests(Xunit.Abstractions.ITestOutputHelper output) : base(output)
+        {
+        }
+
+        [Fact]
+        public void TheCraftedFoundationIsPlacedOnTheBeachAndTheCraftedWallSnapsToItsConnectorIntoTheSameStructure()
+        {
+            var host = new Host.GameHost();
+            Player player = WorldTests.NewGame(host);
+            // The lashing and the stick picked up; the building category's foundation crafted and placed ahead.
+            foreach (string line in new[] { "key W", "look 0 -12", "look 8 0", "key E", "look -20 0", "key E", "look 12 12", "key C 0.1", "click NextCategoryButton" })
+                host.Run(line);
+            Assert.Contains("NameLabel: INTERACTIVE_TYPE_BUILDING_FOUNDATION", host.Run("screen"));
+            host.Run("click Button");
+            Assert.True(player.Crafter.IsPlacing);
+            host.Run("key Mouse0");
+            var foundation = Object.FindObjectOfType<Construction_FOUNDATION>();
+            Assert.Equal(new[] { foundation }, foundation.Structure.Constructions);
+            // The wall (the walls' subcategory), aimed at open ground beside the foundation, is refused; aimed at its connector, built.
+            foreach (string line in new[] { "key C 0.1", "click NextCategoryButton", "click SubcategoryButtonPrefab(Clone)", "click Button", "look -20 0", "key Mouse0" })
+                host.Run(line);
+            Assert.Contains("MessageLabel: CONSTRUCTING_NTF_CANT_BUILD_TOO_CLOSE_DESC", host.Run("screen"));
+            Assert.True(player.Crafter.IsPlacing);
+            host.Run("look 20 0");
+            host.Run("key Mouse0");
+            var wall = Object.FindObjectOfType<Construction_PANEL>();
+            Assert.Same(foundation.Structure, wall.Structure);
+            Assert.Same(foundation.MyConnectors[0], wall.SnappedConnector);
+            Assert.Contains("ItemNameLabel: INTERACTIVE_TYPE_BUILDING_WALL", host.Run("screen"));
+            host.Run("look 0 -3");
+            Assert.Contains("ItemNameLabel: INTERACTIVE_TYPE_BUILDING_FOUNDATION", host.Run("screen"));
+
+            foreach (string line in new[] { "dev.save", "key Escape", "click QuitGamePauseButton", "click BUTTON_YES", "click PlayButton", "click ContinueGameButton" })
+                host.Run(line);
+            var structure = Assert.Single(Object.FindObjectsOfType<Construction_STRUCTURE>());
+            Assert.Equal(new[] { typeof(Construction_FOUNDATION), typeof(Construction_PANEL) }, structure.Constructions.Select(c => c.GetType()).OrderBy(t => t.Name));
+            Assert.Contains("ItemNameLabel: INTERACTIVE_TYPE_BUILDING_WALL", host.Run("screen"));
+        }
+    }
+}
