@@ -1,5 +1,5 @@
 // The start: the pieces of a shelter as their prefab files hold them: a foundation with a wall connector on its front edge,
-// a wall (a panel) that snaps to it, and the structure that holds the pieces placed together.
+// a wall (a panel) that snaps to it, and the structure that holds the pieces placed together; a bed.
 using System.Linq;
 using Prinelix;
 using Prinelix.Crafting;
@@ -34,6 +34,12 @@ namespace Host
                 .Set("_connectorLayerMask", (LayerMask)(1 << Layers.CONNECTOR_PANEL));
             wall.Set("_myConnectors", new Connector[0]);
             wall.GetComponent<Connector>().Set("_type", ConnectorType.WALL);
+            // A bed of 2 x 0.5 x 1 m, placed on the ground where it is aimed and used there (E): sleep or save.
+            var bed = Body<ConstructionObject_BED>("Building/BED", 17304, InteractiveType.CRAFTING_BED_SHELTER, body: false).Set("_canInteract", true)
+                .Set("_colliderType", GhostCollider.ColliderType.Universal).Set("_canPlace", true);
+            bed.GetComponent<BoxCollider>().size = new Vector3(2, 0.5f, 1);
+            bed.Set("_placementModifiers", new Prinelix.Crafting.PlacementModifier[] { bed.gameObject.AddComponent<PlacementModifier_SnapToTerrain>().Set("_layermask", (LayerMask)(1 << Layers.TERRAIN)) });
+            SceneWiring.Get<Renderer>(bed, "_ghostRenderer").sharedMaterial = new Material((Shader)null);
         }
 
         /// <summary>A construction of that crafting type on the constructions' layer, with its box collider, its own connector,

@@ -218,6 +218,10 @@ namespace Host
                 var farming = SceneWiring.Add<FarmingManager>(managers);
                 WorldPrefabs.Farming(farming);
                 SceneWiring.Add<AtmosphereTemperature>(managers);
+                // The storm's weather events: one storm, which a day that turns rainy (at midnight) picks.
+                var storm = SceneWiring.Create("Storm", managers.transform, typeof(WeatherEvent)).GetComponent<WeatherEvent>();
+                SceneWiring.Set(storm, "_percentage", 100);
+                SceneWiring.Set(managers.GetComponent<AtmosphereStorm>(), "_weatherEvents", new System.Collections.Generic.List<WeatherEvent> { storm });
             });
             return managers;
         }

@@ -1,4 +1,4 @@
-// Jobs of building: a shelter's pieces crafted, placed and joined into one structure.
+// Jobs of building: a shelter's pieces crafted, placed and joined into one structure; a bed crafted, placed, slept in and saved at.
 using System.Linq;
 using Prinelix;
 using Prinelix.Crafting;
@@ -46,6 +46,39 @@ namespace Game.Tests
             var structure = Assert.Single(Object.FindObjectsOfType<Construction_STRUCTURE>());
             Assert.Equal(new[] { typeof(Construction_FOUNDATION), typeof(Construction_PANEL) }, structure.Constructions.Select(c => c.GetType()).OrderBy(t => t.Name));
             Assert.Contains("ItemNameLabel: INTERACTIVE_TYPE_BUILDING_WALL", host.Run("screen"));
+        }
+
+        [Fact]
+        public void TheCraftedShelterBedPlacedOnTheBeachOpensItsDialogueOnAHeldEWhoseButtonsCancelSleepAndSave()
+        {
+            var host = new Host.GameHost();
+            WorldTests.NewGame(host);
+            // The lashing picked up; the crafting category's bed crafted, placed ahead and looked at a step closer.
+            foreach (string line in new[] { "key W", "look 0 -12", "look 8 0", "key E", "look -8 12", "key C 0.1", "click PreviousCategoryButton" })
+                host.Run(line);
+            Assert.Contains("NameLabel: INTERACTIVE_TYPE_CRAFTING_BED_SHELTER", host.Run("screen"));
+            foreach (string line in new[] { "click Button", "key Mouse0", "key W 0.6", "look 0 -8", "key E 0.6" }) host.Run(line);
+            string screen = host.Run("screen");
+            Assert.Contains("ItemNameLabel: INTERACTIVE_TYPE_CRAFTING_BED_SHELTER", screen);
+            foreach (string button in new[] { "BED_DB_BUTTON_SLEEP", "BED_DB_BUTTON_SAVE", "BED_DB_BUTTON_CANCEL" })
+                Assert.Contains("DialogueButtonPrefab(Clone)/Label: " + button, screen);
+            host.Run("click BED_DB_BUTTON_CANCEL");
+            Assert.DoesNotContain("BED_DB_SLEEP_TITLE", host.Run("screen"));
+            Assert.Equal(1f, Time.timeScale);
+            // Slept from before midnight to the morning, under a shelter bed: the sun's exposure (the watch's sleep bar) is gone.
+            foreach (string line in new[] { "key E 0.6", "click BED_DB_BUTTON_SLEEP", "key F1 10", "key T" }) host.Run(line);
+            screen = host.Run("screen");
+            Assert.Contains("SleepBar: 100%", screen);
+            Assert.Contains("DaysLabel: 1 DAYS SURVIVED", screen);
+            float woke = GameTime.Instance.MilitaryTime;
+            Assert.InRange(woke, 4f, 7.1f);
+            foreach (string line in new[] { "key E 0.6", "click BED_DB_BUTTON_SAVE" }) host.Run(line);
+            Assert.Contains("MessageLabel: BED_NTF_SAVED_DESC", host.Run("screen"));
+
+            foreach (string line in new[] { "key Escape", "click QuitGamePauseButton", "click BUTTON_YES", "click PlayButton", "click ContinueGameButton" })
+                host.Run(line);
+            Assert.Single(Object.FindObjectsOfType<ConstructionObject_BED>());
+            Assert.InRange(GameTime.Instance.MilitaryTime, woke, woke + 0.2f);
         }
     }
 }
