@@ -16,6 +16,7 @@ namespace Host
             Items();
             Objects();
             Missions();
+            Buildings();
             // The game's prefab list takes them from there (again after an engine reset, as each test makes).
             Prinelix.Serialization.Prefabs.LoadPrefabs();
         }
@@ -28,6 +29,9 @@ namespace Host
 
         /// <summary>The mission islands' default maps, controllers, asset bundles and bosses.</summary>
         static partial void Missions();
+
+        /// <summary>The pieces of a shelter that are crafted and built.</summary>
+        static partial void Buildings();
 
         /// <summary>A prefab of these components on one object (the first one the saveable prefab), its references set as
         /// the prefab file holds them, with the id that Prefabs.json lists for its path, registered at that path.</summary>
