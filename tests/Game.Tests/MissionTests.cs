@@ -24,13 +24,14 @@ namespace Game.Tests
             foreach (string line in new[] { "look 0 -14", "key I", "look 10 -10", "key Mouse0", "key I", "look 0 14", "key I", "look 10 0", "key Mouse0" })
                 host.Run(line);
             Assert.IsType<ConstructionObject_SPEAR>(player.Holder.CurrentObject);
-            // The mission tiles hold the default maps; the shark's island (INTERNAL_MISSION_0) is far from the spawn island for a
-            // row, so the player is put on its southern shore, facing north (where the spawn island's beach faced).
+            // The mission tiles hold the default maps; the shark's island (INTERNAL_MISSION_0) is flown to in fly mode, 1 km
+            // north-north-west, and the player dropped onto its southern shore, facing north (where the spawn island's beach faced).
             var world = Object.FindObjectOfType<StrandedWorld>();
             Assert.Equal(4, world.Zones.Count(z => z.Id.StartsWith("INTERNAL_MISSION_")));
             Vector3 island = world.Zones.Single(z => z.Id == "INTERNAL_MISSION_0").transform.position;
-            player.transform.position = island + new Vector3(0, 3, -45);
-            host.Run("key F1 2");
+            foreach (string line in new[] { "dev.god", "look -7.36 0", "key W+LeftShift 13.5", "dev.god", "look 7.36 0" })
+                host.Run(line);
+            Assert.True((player.transform.position - (island + new Vector3(0, 3, -45))).magnitude < 5);
             Assert.Contains("MissionNameLabel: MISSIONS_MISSION_MEGALODON_NAME", host.Run("screen"));
             var boss = Assert.Single(Object.FindObjectsOfType<Boss_Shark>());
             var goal = boss.GetComponent<InteractiveObject_GOAL>();
