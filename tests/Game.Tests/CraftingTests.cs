@@ -51,7 +51,8 @@ namespace Game.Tests
         public void AMissingMaterialLeavesTheCombinationOut()
         {
             Carry("Crafting/STICK", "Crafting/ROCK");
-            Assert.Empty(_player.Crafter.GetCraftingCombinations());
+            // The stick alone makes the foundation; the axe wants the lashing too.
+            Assert.DoesNotContain(_player.Crafter.GetCraftingCombinations(), c => c.Name == "AXE_CRUDE");
         }
     }
 }
