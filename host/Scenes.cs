@@ -118,6 +118,11 @@ namespace Host
             // The game-over screen: its labels on its panel, hidden until a game ends.
             SceneWiring.Place(typeof(UGameOverViewAdapter), "_gameOverPanel", "_causeOfDeathLabel", "_daysSurvivedLabel", "_permadeathLabel");
             SceneWiring.Closed(typeof(UGameOverViewAdapter), "_gameOverPanel");
+            // The end's credits: in their container, hidden until shown; the footer group sizes the footer at the roll's end.
+            SceneWiring.Place(typeof(EndGameCreditsView), "_container", "_credits");
+            SceneWiring.Place(typeof(EndGameCreditsView), "_credits", "_headerGroup", "_footerGroup");
+            SceneWiring.Place(typeof(EndGameCreditsView), "_footerGroup", "_footer");
+            SceneWiring.Closed(typeof(EndGameCreditsView), "_container");
         }
 
         /// <summary>Scene 1: the main menu, its presenters and their views.</summary>
@@ -180,11 +185,12 @@ namespace Host
             WorldScreens(parent);
         }
 
-        /// <summary>The world scene's game-over screen, its tutorial's objectives (the tutorial is the scene callbacks') and
-        /// its managers.</summary>
+        /// <summary>The world scene's game-over screen, the end's credits, its tutorial's objectives (the tutorial is the scene
+        /// callbacks') and its managers.</summary>
         static void WorldScreens(Transform parent)
         {
             GameOver(parent);
+            Credits(parent);
             TutorialObjectives(parent != null ? parent.GetComponentInChildren<Tutorial>(true) : Object.FindObjectOfType<Tutorial>(true));
             WorldManagers(parent);
             WorldPrefabs.MissionScreens(parent);
@@ -193,6 +199,16 @@ namespace Host
         /// <summary>The game-over screen: its presenter and view on a canvas of its own.</summary>
         public static UGameOverViewAdapter GameOver(Transform parent) =>
             SceneWiring.Create("GameOver", parent, typeof(Canvas), typeof(GameOverPresenter), typeof(UGameOverViewAdapter)).GetComponent<UGameOverViewAdapter>();
+
+        /// <summary>The end's credits: the controller and its view on a canvas of their own; they roll 10 units a second (the
+        /// canvas and the credits are 100 high), some 16 s with the view's holds.</summary>
+        static void Credits(Transform parent)
+        {
+            var view = SceneWiring.Get<EndGameCreditsView>(SceneWiring.Create("EndGameCredits", parent, typeof(Canvas), typeof(EndGameCreditsController))
+                .GetComponent<EndGameCreditsController>(), "_view");
+            SceneWiring.Set(view, "_speed", 10f);
+            SceneWiring.Add<UnityEngine.UI.LayoutElement>(SceneWiring.Get<GameObject>(view, "_footerGroup"));
+        }
 
         /// <summary>The tutorial's sequence in its plainest form: one checklist notification of one objective (id 0), shown
         /// until the objective is done; the objective is the tutorial's last.</summary>
