@@ -48,7 +48,7 @@ namespace Host
             RegisterPrefabs();
         }
 
-        /// <summary>Scene 0: the managers that live for the whole run (the asset bundles' among them), the developer console and the boot sequence.</summary>
+        /// <summary>Scene 0: the managers that live for the whole run (the asset bundles' among them, the statistics' listener), the developer console and the boot sequence.</summary>
         static void BuildBoot()
         {
             var managers = SceneWiring.Create("Managers", null, typeof(DontDestroy), typeof(Prinelix.AccountServices.ModFolderContentProvider), typeof(EventManager), typeof(DeveloperConsole),
@@ -56,6 +56,7 @@ namespace Host
             SceneWiring.Create("Localization", null, typeof(Prinelix.Language.SceneLocalization), typeof(Prinelix.Language.ScenePlatformLocalization));
             SceneWiring.Create("UserInterface", null, typeof(PersistentUserInterfaceProvider));
             SceneWiring.Create("Multiplayer", null, typeof(Renmelia.MultiplayerMng));
+            SceneWiring.Create("RemoteStats", null, typeof(Prinelix.Obfuscated.Users.RemoteStatsEventsListener));
             SceneWiring.Create("BootSequence", null, typeof(BootSequence));
         }
 
