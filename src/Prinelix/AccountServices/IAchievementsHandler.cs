@@ -3,13 +3,13 @@ using Prinelix.Obfuscated.Users;
 namespace Prinelix.AccountServices
 {
     /// <summary>
-    /// Handler with no platform: an unlocked achievement is kept in the player prefs, as a platform keeps it.
+    /// Handler that does nothing: no achievement is ever reported as unlocked.
     /// </summary>
     public class NoAchievementsHandler : NullObject<NoAchievementsHandler>, IAchievementsHandler
     {
         public bool IsAchievementUnlocked(EAchievement achId)
         {
-            return UnityEngine.PlayerPrefs.GetInt("ACHIEVEMENT_" + achId) == 1;
+            return false;
         }
 
         public void SubmitStats(AccountUserStats stats, bool immediate = false)
@@ -18,14 +18,13 @@ namespace Prinelix.AccountServices
 
         public void UnlockAchievement(EAchievement ach)
         {
-            UnityEngine.PlayerPrefs.SetInt("ACHIEVEMENT_" + ach, 1);
         }
     }
 
     public static class GAchievementsHandler
     {
         /// <summary>
-        /// Fixed to the offline handler, since nothing here sets another.
+        /// Fixed to the no-op handler, since nothing here sets another.
         /// </summary>
         private static IAchievementsHandler m_handler = NoAchievementsHandler.Instance;
 
