@@ -198,6 +198,7 @@ namespace Rewired
             new Binding(10, 64, KeyCode.R), new Binding(10, 64, KeyCode.F, Pole.Negative),
             new Binding(10, 1, KeyCode.W), new Binding(10, 1, KeyCode.S, Pole.Negative),
             new Binding(10, 0, KeyCode.D), new Binding(10, 0, KeyCode.A, Pole.Negative),
+            new Binding(10, 9, KeyCode.E), // interacting (getting off the raft with its paddle), as on foot
             // Map Editor (11)
             new Binding(11, 43, KeyCode.D), new Binding(11, 43, KeyCode.A, Pole.Negative),
             new Binding(11, 45, KeyCode.E), new Binding(11, 45, KeyCode.Q, Pole.Negative),
@@ -251,6 +252,7 @@ namespace Rewired
             new Binding(13, 80, 4),
             new Binding(11, 50, 5),
             new Binding(8, 30, 3),
+            new Binding(10, 2, 0), new Binding(10, 3, 1), // looking around from a vehicle's seat
         };
             internal static bool EnabledAtStart(int mapCategoryId) => mapCategoryId == 0;
 
