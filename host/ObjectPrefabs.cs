@@ -82,7 +82,10 @@ namespace Host
             raft.AllColliders = raft.GetComponentsInChildren<Collider>(true);
             raft.AllRigidbodies = raft.GetComponentsInChildren<Rigidbody>(true);
             raft.PaddleHook.Set("_attachingMask", new List<CraftingType> { paddle.CraftingType });
-            raft.GetComponent<PaddleVehicleMovement>().Set("_powerCurve", AnimationCurve.Constant(0, 1, 1)).Set("_engineForce", 200f);
+            // The operator's seat on the deck: the player's position is its head (the camera's), above the raft's box, not in it.
+            var seat = SceneWiring.Create("OperatingPosition", raft.transform).transform;
+            seat.localPosition = new Vector3(0, 0.9f, 0);
+            raft.GetComponent<PaddleVehicleMovement>().Set("_powerCurve", AnimationCurve.Constant(0, 1, 1)).Set("_engineForce", 200f).Set("_operatingPosition", seat);
             PrefabDatabase.Instance.Prefabs[BoltPrefabs.LIFERAFT.Value] = raft.gameObject;
             return raft;
         }
