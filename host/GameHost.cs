@@ -53,22 +53,28 @@ namespace Host
         public string Run(string line)
         {
             line = line.Trim();
-            string answer = "";
-            if (line.Length == 0) { }
-            else if (line == "quit") { Application.Quit(); return ""; }
-            else if (line.StartsWith("click ")) answer = Click(line.Substring(6).Trim());
-            else if (line.StartsWith("key ")) answer = Key(line.Substring(4).Split(' ', StringSplitOptions.RemoveEmptyEntries));
-            else if (line.StartsWith("look ")) answer = Look(line.Substring(5).Split(' ', StringSplitOptions.RemoveEmptyEntries));
-            else if (line.StartsWith("type ")) answer = Type(line.Substring(5));
-            else if (line.StartsWith("drag ")) answer = Drag(line.Substring(5).Split(' ', StringSplitOptions.RemoveEmptyEntries));
-            else if (line == "screen") return Screen();
-            else answer = Console(line);
+            if (line == "quit") { Application.Quit(); return ""; }
+            if (line == "screen") return Screen();
+            // Commands joined by `;` go one after another with no frames run between them (a look, then a held key at once).
+            string answer = string.Join("\n", line.Split(';').Select(command => Do(command.Trim())).Where(a => a.Length > 0));
             var loaded = new List<string>();
             Action<Scene, LoadSceneMode> onLoaded = (scene, mode) => loaded.Add("Scene: " + scene.name);
             SceneManager.sceneLoaded += onLoaded;
             try { Settle(); }
             finally { SceneManager.sceneLoaded -= onLoaded; }
             return string.Join("\n", new[] { answer }.Concat(loaded).Where(a => a.Length > 0));
+        }
+
+        /// <summary>Does one command: a click, a key, a look, typing, a drag, or a line for the developer console.</summary>
+        string Do(string line)
+        {
+            if (line.Length == 0) return "";
+            if (line.StartsWith("click ")) return Click(line.Substring(6).Trim());
+            if (line.StartsWith("key ")) return Key(line.Substring(4).Split(' ', StringSplitOptions.RemoveEmptyEntries));
+            if (line.StartsWith("look ")) return Look(line.Substring(5).Split(' ', StringSplitOptions.RemoveEmptyEntries));
+            if (line.StartsWith("type ")) return Type(line.Substring(5));
+            if (line.StartsWith("drag ")) return Drag(line.Substring(5).Split(' ', StringSplitOptions.RemoveEmptyEntries));
+            return Console(line);
         }
 
         /// <summary>Runs FramesPerLine frames, then on while a fade, a level load or an await goes on and until no scene has loaded for
