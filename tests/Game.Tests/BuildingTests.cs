@@ -80,5 +80,23 @@ namespace Game.Tests
             Assert.Single(Object.FindObjectsOfType<ConstructionObject_BED>());
             Assert.InRange(GameTime.Instance.MilitaryTime, woke, woke + 0.2f);
         }
+
+        [Fact]
+        public void TheBedAtTheWatersEdgeAnsweredOnAHeldEFromTheRaftAtSeaCantSaveFromAVehicleAndOpensNoDialogue()
+        {
+            var host = new Host.GameHost();
+            Player player = WorldTests.NewGame(host);
+            // The paddle and the lashing taken, the bed placed at the water's edge, the raft shoved off and rowed; the current carries it
+            // back along the shore, bringing the bed into the operator's look 2.4 s after it, before the view turns back ahead at 3 s.
+            foreach (string line in new[] { "look 30 0", "look 0 -21", "key E", "look -21 10.5", "key E", "look 51 10.5", "key C 0.1",
+                "click PreviousCategoryButton", "click Button", "key Mouse0", "look -20 -21", "key Mouse1+Mouse0+W+E 1", "key W 2", "key F1 1",
+                "look -30 -0.8; key F1 2.5; key E 0.6" })
+                host.Run(line);
+            string screen = host.Run("screen");
+            Assert.Contains("MessageLabel: BED_NTF_CANT_SAVE_VEHICLE_DESC", screen);
+            Assert.DoesNotContain("BED_DB_SLEEP_TITLE", screen);
+            Assert.Equal(1f, Time.timeScale);
+            Assert.True(player.Movement.CheckVehicle());
+        }
     }
 }
