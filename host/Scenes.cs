@@ -188,6 +188,8 @@ namespace Host
             TutorialObjectives(parent != null ? parent.GetComponentInChildren<Tutorial>(true) : Object.FindObjectOfType<Tutorial>(true));
             WorldManagers(parent);
             WorldPrefabs.MissionScreens(parent);
+            // The terrain's impostors, which the end game's crash scene turns off with the world.
+            SceneWiring.Create("Manager - Terrain Impostors", parent);
         }
 
         /// <summary>The game-over screen: its presenter and view on a canvas of its own.</summary>

@@ -16,6 +16,7 @@ namespace Host
             Items();
             Objects();
             Missions();
+            EndGame();
             Buildings();
             // The game's prefab list takes them from there (again after an engine reset, as each test makes).
             Prinelix.Serialization.Prefabs.LoadPrefabs();
@@ -29,6 +30,9 @@ namespace Host
 
         /// <summary>The mission islands' default maps, controllers, asset bundles and bosses.</summary>
         static partial void Missions();
+
+        /// <summary>The end game's aircraft, its asset bundle and what its stations take.</summary>
+        static partial void EndGame();
 
         /// <summary>The pieces of a shelter that are crafted and built.</summary>
         static partial void Buildings();

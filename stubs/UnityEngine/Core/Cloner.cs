@@ -98,8 +98,8 @@ namespace UnityEngine
                 {
                     if (f.IsLiteral || f.IsDefined(typeof(CompilerGeneratedAttribute)) && !all) continue;
                     if (all) { f.SetValue(dst, Shallow(f.GetValue(src), map)); continue; }
-                    // Odin's serialized bases also keep the fields of interface type: a component of the copy, or a plain object by value.
-                    if (!IsSerialized(f)) { if (Odin(src) && f.FieldType.IsInterface && f.GetValue(src) is object v && (f.IsPublic || f.IsDefined(typeof(SerializeField), true))) f.SetValue(dst, v is Object o ? Remap(o, map) : Copy(v, v.GetType(), map, 0)); continue; }
+                    // Odin's serialized bases also keep the fields of interface or abstract type (or arrays of them): a component of the copy, or a plain object by value.
+                    if (!IsSerialized(f)) { if (Odin(src) && (f.FieldType.IsInterface || (f.FieldType.GetElementType() ?? f.FieldType).IsAbstract) && f.GetValue(src) is object v && (f.IsPublic || f.IsDefined(typeof(SerializeField), true))) f.SetValue(dst, v is Object o ? Remap(o, map) : Copy(v, v.GetType(), map, 0)); continue; }
                     f.SetValue(dst, Copy(f.GetValue(src), f.FieldType, map, 0));
                 }
             }
