@@ -29,33 +29,36 @@ namespace Host
             var objectives = SceneWiring.Get<AircraftObjectives>(manager, "_objectives");
             var proximity = SceneWiring.Get<AircraftProximity>(manager, "_proximity");
             var vfx = SceneWiring.Get<AircraftVFX>(manager, "_vfx");
-            // Four stations in a row, 2 m apart, each filling its objective (the objectives' ids, their terms).
+            // Four stations on an arc 2 m around the place 3 m south of the aircraft where one stands to use them (60 and 20
+            // degrees west and east of north), each filling its objective (the objectives' ids, their terms).
             var refillers = new RefillerBase[] { ScriptableObject.CreateInstance<FoodRefiller>(), ScriptableObject.CreateInstance<WaterRefiller>(),
-                ScriptableObject.CreateInstance<FuelRefiller>(), ScriptableObject.CreateInstance<PartRefiller>().Set("_partRequired", part.CraftingType) };
-            string[] kinds = { "FOOD", "WATER", "FUEL", "PART" };
+                ScriptableObject.CreateInstance<PartRefiller>().Set("_partRequired", part.CraftingType), ScriptableObject.CreateInstance<FuelRefiller>() };
+            string[] kinds = { "FOOD", "WATER", "PART", "FUEL" };
             manager.Set("_stationPrefabs", kinds.Select((kind, i) =>
             {
                 var station = PlayerPrefabs.Prefab("STATION_" + kind, typeof(Interactive_AIRCRAFT_STATION), typeof(BoxCollider)).GetComponent<Interactive_AIRCRAFT_STATION>();
                 station.gameObject.layer = Layers.INTERACTIVE_OBJECTS;
                 station.Set("_displayName", "AIRCRAFT_STATION_" + kind).Set("_refiller", refillers[i]).Set("_endGameObjectiveId", i);
                 var position = Child(aircraft.transform, "Station" + i);
-                position.localPosition = new Vector3(-3 + 2 * i, 1, 0);
+                float angle = (-60 + 40 * i) * Mathf.Deg2Rad;
+                position.localPosition = new Vector3(2 * Mathf.Sin(angle), 1, -3 + 2 * Mathf.Cos(angle));
+                station.GetComponent<BoxCollider>().size = Vector3.one * 0.8f;
                 return new IPos { Prefab = station, Position = position };
             }).ToArray());
             objectives.Set("_objectives", kinds.Select((kind, i) => (ObjectiveBase)new Objective(i).Set("_description", "AIRCRAFT_OBJECTIVE_" + kind)).ToArray());
             SceneWiring.Get<Transform>(proximity, "_proximityPosition").localPosition = Vector3.down;
 
-            // The go-home interaction behind the stations (shown once they are done) and the cockpit's, ahead of its seat.
+            // The go-home interaction north of that place, between the stations (shown once they are done), and the cockpit's, ahead of its seat.
             var goHome = SceneWiring.Create("AircraftStation", aircraft.transform, typeof(Interactive_AIRCRAFT), typeof(BoxCollider)).GetComponent<Interactive_AIRCRAFT>();
-            goHome.transform.localPosition = new Vector3(0, 1, 2);
+            goHome.transform.localPosition = new Vector3(0, 1, -0.5f);
             var cockpit = SceneWiring.Create("Cockpit", aircraft.transform, typeof(Interactive_AIRCRAFT_COCKPIT), typeof(BoxCollider)).GetComponent<Interactive_AIRCRAFT_COCKPIT>();
-            cockpit.transform.localPosition = new Vector3(0, 1.5f, 5);
+            cockpit.transform.localPosition = new Vector3(0, 1, 4.2f);
             cockpit.GetComponent<BoxCollider>().size = new Vector3(2, 2, 1);
             foreach (var o in new Component[] { goHome, cockpit }) o.gameObject.layer = Layers.INTERACTIVE_OBJECTS;
             Replace(vfx, "_aircraftStation", goHome.gameObject);
             Replace(vfx, "_cockpitInteraction", cockpit.gameObject);
             goHome.gameObject.SetActive(false);
-            SceneWiring.Get<Transform>(vfx, "_cockpitOperatingPosition").localPosition = new Vector3(0, 0, 4);
+            SceneWiring.Get<Transform>(vfx, "_cockpitOperatingPosition").localPosition = new Vector3(0, 0, 3);
             foreach (var (animation, clip, length) in new[] { ("_aircraftTakeOffAnimation", "Aircraft_TakeOff", 10f), ("_crashAnimation", "Aircraft_Crash", 5f) })
             {
                 var blank = new AnimationClip { name = clip };

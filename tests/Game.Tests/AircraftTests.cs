@@ -28,16 +28,13 @@ namespace Game.Tests
             Vector3 island = world.Zones.Single(z => z.Id == "INTERNAL_MISSION_3").transform.position;
             _output.WriteLine($"player {player.transform.position} fwd {player.transform.forward} island {island}");
             foreach (string line in new[] { "key W", "look 23 -10", "key E", "look -23 10", "dev.god", "look 13.64 0", "key W+LeftShift 31", "dev.god", "look -13.64 0" }) _output.WriteLine(line + ": " + host.Run(line));
-            var cam = player.PlayerCamera.transform;
-            _output.WriteLine($"player {player.transform.position} cam {cam.position} {cam.forward} holds {player.Holder.CurrentObject}");
-            foreach (var s in Object.FindObjectsOfType<InteractiveObject>()) if ((s.transform.position - player.transform.position).magnitude < 10) _output.WriteLine($"{s.name} {s.transform.position}");
-            host.Run("key F1 3");
-            _output.WriteLine($"player {player.transform.position}");
-            _output.WriteLine(host.Run("screen"));
-            var prox = Object.FindObjectOfType<AircraftProximity>();
-            _output.WriteLine($"prox {prox != null} {(prox == null ? null : typeof(AircraftProximity).GetField("_inProximity", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(prox))} {SceneWiring.Get<Transform>(prox, "_proximityPosition").position}");
-            foreach (var s in Object.FindObjectsOfType<Interactive_AIRCRAFT_STATION>()) _output.WriteLine($"{s.name} {s.transform.position}");
-            foreach (var s in Object.FindObjectsOfType<InteractiveObject>()) if ((s.transform.position - island).magnitude < 60) _output.WriteLine($"{s.name} {s.transform.position}");
+            var objectives = Object.FindObjectOfType<AircraftObjectives>();
+            foreach (string line in new[] { "look -20 0", "key E 0.6", "look 6.67 -11", "key E", "look 6.67 11", "key E 0.6", "key H", "look 6.67 -11", "key E", "look 6.67 11", "key E 0.6",
+                "look 6.67 -11", "key E", "look 6.67 11", "key E 0.6", "key F1 5", "look -20 0", "key E 0.6", "click AIRCRAFT_DB_BUTTON_YES", "key F1 20" })
+            {
+                _output.WriteLine(line + ": " + host.Run(line) + $" holds {player.Holder.CurrentObject} looks {player.User.Controller.Raycaster.CurrentObject} done {string.Join(",", SceneWiring.Get<ObjectiveBase[]>(objectives, "_objectives").Select(o => o.IsCompleted))}");
+                _output.WriteLine(string.Join(" ", host.Run("screen").Split('\n').Where(l => l.Contains("AIRCRAFT") || l.Contains("Check") || l.Contains("Title") || l.Contains("Button"))));
+            }
         }
     }
 }
