@@ -1,4 +1,4 @@
-// The end game from the start: the aircraft on its island repaired at its stations, flown and crashed.
+// The end game from the start: the aircraft on its island, repaired at its stations.
 using System.Linq;
 using Host;
 using Prinelix;
@@ -10,31 +10,40 @@ namespace Game.Tests
 {
     public class AircraftTests : GameTest
     {
-        readonly Xunit.Abstractions.ITestOutputHelper _output;
-
         public AircraftTests(Xunit.Abstractions.ITestOutputHelper output) : base(output)
         {
-            _output = output;
         }
 
         [Fact]
-        public void TheAircraftIsRepairedAtItsStationsAndFlown()
+        public void TheAircraftsChecklistShowsNearItAndEachStationUsedWithItsItemTicksItsObjectiveUntilGoHomeShows()
         {
             Photon.Bolt.BoltNetwork.ShutdownImmediate();
             PlayerRegistry.Clear();
             var host = new GameHost();
+            // Without the tutorial, whose checklist would keep the aircraft's from showing; the coconut taken from the beach.
             Player player = WorldTests.NewGame(host, "click OptionsButton", "click TutorialButton", "click ApplyButton", "click BackButton");
-            var world = Object.FindObjectOfType<StrandedWorld>();
-            Vector3 island = world.Zones.Single(z => z.Id == "INTERNAL_MISSION_3").transform.position;
-            _output.WriteLine($"player {player.transform.position} fwd {player.transform.forward} island {island}");
-            foreach (string line in new[] { "key W", "look 23 -10", "key E", "look -23 10", "dev.god", "look 13.64 0", "key W+LeftShift 31", "dev.god", "look -13.64 0" }) _output.WriteLine(line + ": " + host.Run(line));
-            var objectives = Object.FindObjectOfType<AircraftObjectives>();
-            foreach (string line in new[] { "look -20 0", "key E 0.6", "look 6.67 -11", "key E", "look 6.67 11", "key E 0.6", "key H", "look 6.67 -11", "key E", "look 6.67 11", "key E 0.6",
-                "look 6.67 -11", "key E", "look 6.67 11", "key E 0.6", "key F1 5", "look -20 0", "key E 0.6", "click AIRCRAFT_DB_BUTTON_YES", "key F1 20" })
-            {
-                _output.WriteLine(line + ": " + host.Run(line) + $" holds {player.Holder.CurrentObject} looks {player.User.Controller.Raycaster.CurrentObject} done {string.Join(",", SceneWiring.Get<ObjectiveBase[]>(objectives, "_objectives").Select(o => o.IsCompleted))}");
-                _output.WriteLine(string.Join(" ", host.Run("screen").Split('\n').Where(l => l.Contains("AIRCRAFT") || l.Contains("Check") || l.Contains("Title") || l.Contains("Button"))));
-            }
+            foreach (string line in new[] { "key W", "look 23 -10", "key E", "look -23 10", "dev.god", "look 13.64 0", "key W+LeftShift 31", "dev.god", "look -13.64 0" })
+                host.Run(line);
+            Assert.Equal(InteractiveType.FOOD_COCONUT_DRINKABLE, player.Holder.CurrentObject.CraftingType.InteractiveType);
+            string shown = host.Run("screen");
+            Assert.Contains("MessageLabel: AIRCRAFT_NTF_THIS_COULD_BE_MY_ESCAPE", shown);
+            Assert.Contains("View/DescriptionLabel: AIRCRAFT_OBJECTIVE_FUEL", shown);
+            var objectives = SceneWiring.Get<ObjectiveBase[]>(Object.FindObjectOfType<AircraftObjectives>(), "_objectives");
+            // The food station (60 degrees west) takes the coconut; then each item on the ground is picked up and used on the
+            // station beside it.
+            host.Run("look -20 0");
+            Assert.Contains("ItemNameLabel: AIRCRAFT_STATION_FOOD", host.Run("screen"));
+            host.Run("key E 0.6");
+            Assert.True(objectives[0].IsCompleted);
+            foreach (string line in new[] { "look 6.67 -11", "key E", "look 6.67 11", "key E 0.6", "key H", "look 6.67 -11", "key E", "look 6.67 11", "key E 0.6",
+                "look 6.67 -11", "key E", "look 6.67 11", "key E 0.6" })
+                host.Run(line);
+            Assert.All(objectives, o => Assert.True(o.IsCompleted));
+            // All done, the stations go and the go-home interaction shows ahead, with its checklist.
+            host.Run("key F1 5");
+            host.Run("look -20 0");
+            Assert.Contains("DescriptionLabel: AIRCRAFT_OBJECTIVE_GO_HOME", host.Run("screen"));
+            Assert.IsType<Interactive_AIRCRAFT>(player.User.Controller.Raycaster.CurrentObject);
         }
     }
 }
