@@ -58,7 +58,7 @@ namespace Host
             Replace(vfx, "_aircraftStation", goHome.gameObject);
             Replace(vfx, "_cockpitInteraction", cockpit.gameObject);
             goHome.gameObject.SetActive(false);
-            SceneWiring.Get<Transform>(vfx, "_cockpitOperatingPosition").localPosition = new Vector3(0, 0, 3);
+            SceneWiring.Get<Transform>(vfx, "_cockpitOperatingPosition").localPosition = new Vector3(0, 1, 3);
             foreach (var (animation, clip, length) in new[] { ("_aircraftTakeOffAnimation", "Aircraft_TakeOff", 10f), ("_crashAnimation", "Aircraft_Crash", 5f) })
             {
                 var blank = new AnimationClip { name = clip };

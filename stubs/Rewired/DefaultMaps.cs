@@ -195,6 +195,7 @@ namespace Rewired
             // Vehicle (10)
             new Binding(10, 57, KeyCode.Space),
             new Binding(10, 58, KeyCode.LeftControl),
+            new Binding(10, 9, KeyCode.E),
             new Binding(10, 64, KeyCode.R), new Binding(10, 64, KeyCode.F, Pole.Negative),
             new Binding(10, 1, KeyCode.W), new Binding(10, 1, KeyCode.S, Pole.Negative),
             new Binding(10, 0, KeyCode.D), new Binding(10, 0, KeyCode.A, Pole.Negative),

@@ -14,7 +14,7 @@ namespace Prinelix.Intro
     /// Go-home interaction: opens a dialogue for the host's own player and raises Interacted once
     /// every departure requirement passes.
     /// </summary>
-    public class Interactive_AIRCRAFT : ReplicableMonoBehaviour, IInteractable
+    public class Interactive_AIRCRAFT : ReplicableMonoBehaviour, IInteractable, ISelectable
     {
         [SerializeField]
         [LocalizationTermDropdown]

@@ -10,7 +10,7 @@ namespace Prinelix.Intro
     /// Cockpit checklist: each accepted interaction raises the current stage and moves to the next
     /// one.
     /// </summary>
-    public class Interactive_AIRCRAFT_COCKPIT : ReplicableMonoBehaviour, IInteractable
+    public class Interactive_AIRCRAFT_COCKPIT : ReplicableMonoBehaviour, IInteractable, ISelectable
     {
         private MiniGuid _referenceId;
 
