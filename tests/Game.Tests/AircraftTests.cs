@@ -1,5 +1,4 @@
-// The end game from the start: the aircraft on its island, repaired at its stations.
-using System.Linq;
+// The end game from the start: the aircraft on its island repaired at its stations, then flown from its cockpit to its crash.
 using Host;
 using Prinelix;
 using Prinelix.Intro;
@@ -15,12 +14,13 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheAircraftsChecklistShowsNearItAndEachStationUsedWithItsItemTicksItsObjectiveUntilGoHomeShows()
+        public void TheAircraftsStationsUsedWithTheirItemsTickItsChecklistAndItsCockpitStepsFlyItToTheCrash()
         {
             Photon.Bolt.BoltNetwork.ShutdownImmediate();
             PlayerRegistry.Clear();
             var host = new GameHost();
-            // Without the tutorial, whose checklist would keep the aircraft's from showing; the coconut taken from the beach.
+            // Without the tutorial, whose checklist would keep the aircraft's from showing; the coconut taken from the beach,
+            // and the 2.3 km flown to the aircraft's island.
             Player player = WorldTests.NewGame(host, "click OptionsButton", "click TutorialButton", "click ApplyButton", "click BackButton");
             foreach (string line in new[] { "key W", "look 23 -10", "key E", "look -23 10", "dev.god", "look 13.64 0", "key W+LeftShift 31", "dev.god", "look -13.64 0" })
                 host.Run(line);
@@ -30,20 +30,29 @@ namespace Game.Tests
             Assert.Contains("View/DescriptionLabel: AIRCRAFT_OBJECTIVE_FUEL", shown);
             var objectives = SceneWiring.Get<ObjectiveBase[]>(Object.FindObjectOfType<AircraftObjectives>(), "_objectives");
             // The food station (60 degrees west) takes the coconut; then each item on the ground is picked up and used on the
-            // station beside it.
+            // station 20 degrees east of it (the water bottle, which stays in the hands, put away).
             host.Run("look -20 0");
             Assert.Contains("ItemNameLabel: AIRCRAFT_STATION_FOOD", host.Run("screen"));
             host.Run("key E 0.6");
             Assert.True(objectives[0].IsCompleted);
             foreach (string line in new[] { "look 6.67 -11", "key E", "look 6.67 11", "key E 0.6", "key H", "look 6.67 -11", "key E", "look 6.67 11", "key E 0.6",
-                "look 6.67 -11", "key E", "look 6.67 11", "key E 0.6" })
+                "look 6.67 -11", "key E", "look 6.67 11", "key E 0.6", "key F1 5", "look -20 0", "key E 0.6" })
                 host.Run(line);
             Assert.All(objectives, o => Assert.True(o.IsCompleted));
-            // All done, the stations go and the go-home interaction shows ahead, with its checklist.
-            host.Run("key F1 5");
-            host.Run("look -20 0");
-            Assert.Contains("DescriptionLabel: AIRCRAFT_OBJECTIVE_GO_HOME", host.Run("screen"));
-            Assert.IsType<Interactive_AIRCRAFT>(player.User.Controller.Raycaster.CurrentObject);
+            // All done, the go-home interaction ahead opens its dialogue; yes takes the player into the cockpit.
+            shown = host.Run("screen");
+            Assert.Contains("DescriptionLabel: AIRCRAFT_OBJECTIVE_GO_HOME", shown);
+            Assert.Contains("Title: AIRCRAFT_DB_GO_HOME_TITLE", shown);
+            host.Run("click AIRCRAFT_DB_BUTTON_YES");
+            host.Run("key F1 26");
+            Assert.IsType<Interactive_AIRCRAFT_COCKPIT>(player.User.Controller.Raycaster.CurrentObject);
+            // Its five steps, each E once the last one's sequence is done: the launch, and the flight, which ends in the crash.
+            foreach (string line in new[] { "key E 0.6", "key F1 16", "key E 0.6", "key F1 13", "key E 0.6", "key F1 16", "key E 0.6", "key F1 14", "key E 0.6", "key F1 35" })
+                host.Run(line);
+            Assert.True(player.Movement.IsInEndGameScene);
+            // The crash scene: the world turned off (the crash then ends at the credits' Show).
+            host.Run("key F1 60");
+            Assert.False(Object.FindObjectOfType<StrandedWorld>(true).gameObject.activeSelf);
         }
     }
 }
