@@ -4,7 +4,6 @@
 using System.Linq;
 using Prinelix;
 using Prinelix.Attributes;
-using Prinelix.Crafting;
 using Prinelix.Intro;
 using UnityEngine;
 using UnityEngine.Events;
@@ -16,7 +15,7 @@ namespace Host
     {
         static partial void EndGame()
         {
-            var loader = Listed<AircraftAssetLoader>(Path("EndGame/AIRCRAFT"), 17321).Set("_assetBundleName", "endgame/aircraft").Set("_assetName", "AIRCRAFT");
+            Listed<AircraftAssetLoader>(Path("EndGame/AIRCRAFT"), 17321).Set("_assetBundleName", "endgame/aircraft").Set("_assetName", "AIRCRAFT");
             // What a new game has no other way to: a jerrycan full of fuel, the engine part and a water bottle (the water
             // station takes a bottle, a skin or a coconut flask). The food is the spawn island's coconut.
             Item<InteractiveObject_FUELCAN>("Tools/JERRYCAN", 17322, InteractiveType.TOOLS_JERRYCAN).Moving(new Vector3(0.3f, 0.4f, 0.3f)).Set("_fuel", 4f);
@@ -48,7 +47,8 @@ namespace Host
             objectives.Set("_objectives", kinds.Select((kind, i) => (ObjectiveBase)new Objective(i).Set("_description", "AIRCRAFT_OBJECTIVE_" + kind)).ToArray());
             SceneWiring.Get<Transform>(proximity, "_proximityPosition").localPosition = Vector3.down;
 
-            // The go-home interaction north of that place, between the stations (shown once they are done), and the cockpit's, ahead of its seat.
+            // The go-home interaction north of that place, between the stations (shown once they are done), and the cockpit's,
+            // ahead of its seat, which stands 1 m up (a look from the ground's height meets the ground first).
             var goHome = SceneWiring.Create("AircraftStation", aircraft.transform, typeof(Interactive_AIRCRAFT), typeof(BoxCollider)).GetComponent<Interactive_AIRCRAFT>();
             goHome.transform.localPosition = new Vector3(0, 1, -0.5f);
             var cockpit = SceneWiring.Create("Cockpit", aircraft.transform, typeof(Interactive_AIRCRAFT_COCKPIT), typeof(BoxCollider)).GetComponent<Interactive_AIRCRAFT_COCKPIT>();
