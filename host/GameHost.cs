@@ -55,12 +55,12 @@ namespace Host
             line = line.Trim();
             if (line == "quit") { Application.Quit(); return ""; }
             if (line == "screen") return Screen();
-            // Commands joined by `;` go one after another with no frames run between them (a look, then a held key at once).
-            string answer = string.Join("\n", line.Split(';').Select(command => Do(command.Trim())).Where(a => a.Length > 0));
             var loaded = new List<string>();
             Action<Scene, LoadSceneMode> onLoaded = (scene, mode) => loaded.Add("Scene: " + scene.name);
             SceneManager.sceneLoaded += onLoaded;
-            try { Settle(); }
+            string answer;
+            // Commands joined by `;` go one after another with no frames run between them (a look, then a held key at once).
+            try { answer = string.Join("\n", line.Split(';').Select(command => Do(command.Trim())).Where(a => a.Length > 0)); Settle(); }
             finally { SceneManager.sceneLoaded -= onLoaded; }
             return string.Join("\n", new[] { answer }.Concat(loaded).Where(a => a.Length > 0));
         }
