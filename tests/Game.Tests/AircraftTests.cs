@@ -1,4 +1,5 @@
-// The end game from the start: the aircraft on its island repaired at its stations, then flown from its cockpit to its crash.
+// The end game from the start: the aircraft on its island repaired at its stations, then flown from its cockpit to its crash,
+// whose credits end at the main menu.
 using Host;
 using Prinelix;
 using Prinelix.Intro;
@@ -14,7 +15,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheAircraftsStationsUsedWithTheirItemsTickItsChecklistAndItsCockpitStepsFlyItToTheCrash()
+        public void TheAircraftsStationsUsedWithTheirItemsTickItsChecklistAndItsCockpitStepsFlyItToTheCrashAndTheCreditsBackToTheMenu()
         {
             Photon.Bolt.BoltNetwork.ShutdownImmediate();
             PlayerRegistry.Clear();
@@ -50,9 +51,12 @@ namespace Game.Tests
             foreach (string line in new[] { "key E 0.6", "key F1 16", "key E 0.6", "key F1 13", "key E 0.6", "key F1 16", "key E 0.6", "key F1 14", "key E 0.6", "key F1 35" })
                 host.Run(line);
             Assert.True(player.Movement.IsInEndGameScene);
-            // The crash scene: the world turned off (the crash then ends at the credits' Show).
+            // The crash scene: the world turned off, the end's achievement recorded; the credits roll and end at the main menu.
             host.Run("key F1 60");
             Assert.False(Object.FindObjectOfType<StrandedWorld>(true).gameObject.activeSelf);
+            Assert.True(SceneWiring.Get<bool[]>(player.GetComponent<Achievements>(), "_achieved")[(int)Prinelix.AccountServices.EAchievement.OUT_OF_THE_FRYING_PAN]);
+            Assert.Contains("Scene: MainMenu", host.Run("key F1 60"));
+            Assert.Contains("Label: MAIN_MENU_BUTTON_PLAY_DESC", host.Run("screen"));
         }
     }
 }
