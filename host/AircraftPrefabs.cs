@@ -23,7 +23,9 @@ namespace Host
             Item<InteractiveObject_FOOD>("Food/WATER_BOTTLE", 17324, InteractiveType.FOOD_WATER_BOTTLE).Moving(new Vector3(0.1f, 0.3f, 0.1f))
                 .Set("_canUse", true).Set("_servings", 1).Set("_hydration", 80);
 
+            // The loader stands at its zone's centre (its Load puts it back there), the aircraft on the island's southern shore.
             GameObject aircraft = PlayerPrefabs.Prefab("AIRCRAFT", typeof(AircraftManager));
+            aircraft.transform.localPosition = new Vector3(1.4f, 2, -42.2f);
             var manager = aircraft.GetComponent<AircraftManager>();
             var objectives = SceneWiring.Get<AircraftObjectives>(manager, "_objectives");
             var proximity = SceneWiring.Get<AircraftProximity>(manager, "_proximity");
