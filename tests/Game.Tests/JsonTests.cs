@@ -144,14 +144,17 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AddFieldReplacesAFieldOfTheSameName()
+        public void AddFieldKeepsAFieldOfTheSameNameBesideItAndSetFieldReplacesIt()
         {
             var jo = new JObject();
             jo.AddField("a", 1);
             jo.AddField("b", 2);
             jo.AddField("a", 3);
-            Assert.Equal(new[] { "a", "b" }, jo.Keys);
-            Assert.Equal(3, jo["a"].GetValue<int>());
+            Assert.Equal(new[] { "a", "b", "a" }, jo.Keys);
+            Assert.Equal(1, jo["a"].GetValue<int>());
+            jo.SetField("b", new JObject(4));
+            Assert.Equal(new[] { "a", "b", "a" }, jo.Keys);
+            Assert.Equal(4, jo["b"].GetValue<int>());
         }
     }
 }
