@@ -73,13 +73,13 @@ namespace Host
             Replace(intro, "_jet", null);
             SceneWiring.Create("PrivateJet", SceneWiring.Get<GameObject>(intro, "_introAssetsPrefab").transform, typeof(PrivateJet), typeof(AudioSource));
 
-            objectives.ObjectiveCompleted = Calls(new UnityEvent(), (vfx, nameof(vfx.EndGameObjectives_ObjectiveCompleted)));
-            objectives.ObjectivesCompleted = Calls(new UnityEvent(), (vfx, nameof(vfx.EndGameObjectives_ObjectivesCompleted)), (manager, nameof(manager.EndGameObjectives_ObjectivesCompleted)));
-            vfx.ObjectivesComplete = Calls(new UnityEvent(), (objectives, nameof(objectives.EndGameVfx_ObjectivesCompleted)));
-            proximity.EnteredProximity = Calls(new UnityEvent(), (objectives, nameof(objectives.EndGame_EnteredProximity)));
-            proximity.LeftProximity = Calls(new UnityEvent(), (objectives, nameof(objectives.EndGame_LeftProximity)));
-            goHome.Interacted = Calls(new UnityEvent(), (vfx, nameof(vfx.ReplicatedEnterCockpit)));
-            cockpit.Interacted = Calls(new InteractionSequenceEvent(), (vfx, nameof(vfx.InteractionCheck)));
+            objectives.ObjectiveCompleted = SceneWiring.Calls(new UnityEvent(), (vfx, nameof(vfx.EndGameObjectives_ObjectiveCompleted)));
+            objectives.ObjectivesCompleted = SceneWiring.Calls(new UnityEvent(), (vfx, nameof(vfx.EndGameObjectives_ObjectivesCompleted)), (manager, nameof(manager.EndGameObjectives_ObjectivesCompleted)));
+            vfx.ObjectivesComplete = SceneWiring.Calls(new UnityEvent(), (objectives, nameof(objectives.EndGameVfx_ObjectivesCompleted)));
+            proximity.EnteredProximity = SceneWiring.Calls(new UnityEvent(), (objectives, nameof(objectives.EndGame_EnteredProximity)));
+            proximity.LeftProximity = SceneWiring.Calls(new UnityEvent(), (objectives, nameof(objectives.EndGame_LeftProximity)));
+            goHome.Interacted = SceneWiring.Calls(new UnityEvent(), (vfx, nameof(vfx.ReplicatedEnterCockpit)));
+            cockpit.Interacted = SceneWiring.Calls(new InteractionSequenceEvent(), (vfx, nameof(vfx.InteractionCheck)));
             AssetBundle.Register("endgame/aircraft", aircraft);
         }
     }

@@ -95,11 +95,11 @@ namespace Host
             Replace(missionGoal, "_interactiveObject", goal);
             Replace(creature, "_interactiveObject", goal);
             Replace(creature, "_rigidBody", go.GetComponent<Rigidbody>());
-            goal.Set("_damaged", Calls(new BaseActionUnityEvent(), (creature, nameof(creature.Damaged)), (missionGoal, nameof(missionGoal.Goal_Damaged))));
+            goal.Set("_damaged", SceneWiring.Calls(new BaseActionUnityEvent(), (creature, nameof(creature.Damaged)), (missionGoal, nameof(missionGoal.Goal_Damaged))));
             // A spear that sticks in it damages it, as it does a boar.
-            go.AddComponent<Shootable>().Set("_shot", Calls(new DamageUnityEvent(), (goal, nameof(goal.Damage))));
-            goal.Destroyed = Calls(new UnityEvent(), (missionGoal, nameof(missionGoal.OnCompleted)));
-            goal.Resetted = Calls(new UnityEvent(), (creature, "Reset"));
+            go.AddComponent<Shootable>().Set("_shot", SceneWiring.Calls(new DamageUnityEvent(), (goal, nameof(goal.Damage))));
+            goal.Destroyed = SceneWiring.Calls(new UnityEvent(), (missionGoal, nameof(missionGoal.OnCompleted)));
+            goal.Resetted = SceneWiring.Calls(new UnityEvent(), (creature, "Reset"));
             PrefabDatabase.Instance.Prefabs[entity.Value] = go;
             return go;
         }
@@ -112,10 +112,10 @@ namespace Host
             var completed = SceneWiring.Create("MissionCompleted", parent, typeof(Canvas), typeof(MissionCompletedPresenter)).GetComponent<MissionCompletedPresenter>();
             InPanel(SceneWiring.Get<Component>(completed, "_view"));
             var relay = SceneWiring.Create("MissionEventBroadcasterRelay", parent, typeof(MissionEventBroadcasterRelay)).GetComponent<MissionEventBroadcasterRelay>();
-            relay.Set("_missionStarted", Calls(new MissionDetailsUnityEvent(), (name, nameof(name.MissionListener_MissionStarted))))
-                .Set("_missionCompleted", Calls(new MissionDetailsUnityEvent(), (completed, nameof(completed.MissionEventBroadcaster_MissionCompleted))))
+            relay.Set("_missionStarted", SceneWiring.Calls(new MissionDetailsUnityEvent(), (name, nameof(name.MissionListener_MissionStarted))))
+                .Set("_missionCompleted", SceneWiring.Calls(new MissionDetailsUnityEvent(), (completed, nameof(completed.MissionEventBroadcaster_MissionCompleted))))
                 .Set("_missionFailed", new UnityEvent())
-                .Set("_missionEnded", Calls(new UnityEvent(), (name, nameof(name.MissionListener_MissionEnded))))
+                .Set("_missionEnded", SceneWiring.Calls(new UnityEvent(), (name, nameof(name.MissionListener_MissionEnded))))
                 .Set("_enteredMissionProximity", new UnityEvent()).Set("_leftMissionProximity", new UnityEvent());
         }
 
@@ -126,15 +126,6 @@ namespace Host
             foreach (Transform part in view.transform.Cast<Transform>().ToList())
                 if (part != panel) part.SetParent(panel, false);
             panel.gameObject.SetActive(false);
-        }
-
-        /// <summary>An event calling these objects' methods, as its scene file sets them.</summary>
-        static T Calls<T>(T e, params (Object target, string method)[] calls) where T : UnityEventBase
-        {
-            var targets = new List<Object>();
-            var methods = new List<string>();
-            foreach (var (target, method) in calls) { targets.Add(target); methods.Add(method); }
-            return e.Set("m_Targets", targets).Set("m_MethodNames", methods);
         }
     }
 }

@@ -107,7 +107,7 @@ namespace Host
                 .Set("_canSkin", true).Set("_quantity", 1);
             var boar = Body<InteractiveObject_BOAR>(Boar, 17209, InteractiveType.ANIMALS_BOAR, more: typeof(Prinelix.Boar)).Moving(new Vector3(0.6f, 0.8f, 1.2f));
             Replace(boar, "_ragdoll", ragdoll);
-            var shot = new DamageUnityEvent().Set("m_Targets", new List<Object> { boar }).Set("m_MethodNames", new List<string> { nameof(boar.Damage) });
+            var shot = SceneWiring.Calls(new DamageUnityEvent(), (boar, nameof(boar.Damage)));
             boar.gameObject.AddComponent<Shootable>().Set("_shot", shot);
             boar.gameObject.AddComponent<BoltEntity>();
             boar.IsDamageable = true;

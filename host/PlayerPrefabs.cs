@@ -77,10 +77,7 @@ namespace Host
             Set(light, "_playerActionRequiredDescription", "PLAYER_ACTION_HOLD");
             Set(light, "_elementRequiredId", 9);
             Set(light, "_resultingActionDescription", "ITEM_INTERACTION_DESCRIPTION_LIGHT");
-            var lights = new GameActionEvent();
-            Set(lights, "m_Targets", new List<Object> { p.Lighter });
-            Set(lights, "m_MethodNames", new List<string> { nameof(FireLighter.FireLighting_GameAction) });
-            Set(light, "_action", lights);
+            Set(light, "_action", SceneWiring.Calls(new GameActionEvent(), (p.Lighter, nameof(FireLighter.FireLighting_GameAction))));
             var kindling = new GameObject("KindlingProxy").AddComponent<Animation>();
             kindling.transform.SetParent(p.Holder.transform, false);
             kindling.gameObject.SetActive(false);

@@ -70,6 +70,14 @@ namespace Host
         /// <summary>Sets a [SerializeField] of a component (or of a value it holds) to a value the scene holds (an array of objects, a number).</summary>
         public static void Set(object component, string field, object value) => Field(component.GetType(), field).SetValue(component, value);
 
+        /// <summary>An event calling these objects' methods, as its scene file sets them.</summary>
+        public static T Calls<T>(T e, params (Object target, string method)[] calls) where T : UnityEngine.Events.UnityEventBase
+        {
+            Set(e, "m_Targets", calls.Select(call => call.target).ToList());
+            Set(e, "m_MethodNames", calls.Select(call => call.method).ToList());
+            return e;
+        }
+
         /// <summary>Where the scene file puts the objects of these fields of a component: under the object of its container
         /// field (a menu's buttons under its control group), not under the component's own object.</summary>
         public static void Place(Type component, string container, params string[] fields)
