@@ -44,7 +44,7 @@ namespace AmplifyImpostors
 	}
 
 	/// <summary>
-	/// Custom shares the value 3 with URP, so the two compare equal and a switch cannot hold case
+	/// Custom takes its own value after URP, so the two compare unequal and a switch can hold case
 	/// labels for both.
 	/// </summary>
 	public enum RenderPipelineInUse
@@ -53,7 +53,7 @@ namespace AmplifyImpostors
 		LW,
 		HD,
 		URP,
-		Custom = 3
+		Custom
 	}
 
 	public enum CutMode
