@@ -135,9 +135,9 @@ public class AtmosphereClouds : MonoBehaviour
 		var overcastTextureOffset = (Vector2) Wind.Direction;
 		overcastTextureOffset *= Time.timeSinceLevelLoad * _overcastTextureSpeed;
 		Shader.SetGlobalVector("_OvercastTex_Coords", new Vector4(1, 1, overcastTextureOffset.x, overcastTextureOffset.y) * (1/_overcastTextureScale));
-		// Pow of a negative altitude gives NaN, so the overcast value is undefined while the sun
+		// Altitude is clamped at zero before Pow, so the overcast value is zero while the sun
 		// is below the horizon.
-		Shader.SetGlobalFloat("_Overcast", Mathf.Max(Mathf.Pow(Singleton<Atmosphere>.Instance.Altitude, 0.3f)));
+		Shader.SetGlobalFloat("_Overcast", Mathf.Pow(Mathf.Max(Singleton<Atmosphere>.Instance.Altitude, 0f), 0.3f));
 
 		Shader.SetGlobalTexture("_OvercastTex", _overcastTexture != null ? _overcastTexture : Texture2D.whiteTexture);
 	}
