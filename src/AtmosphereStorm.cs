@@ -104,9 +104,9 @@ public class AtmosphereStorm : Singleton<AtmosphereStorm>, IPersistentSaveable
     if (Game.Mode.IsClient())
       return;
 
-    // Scaling by 0.3 makes rainRatio*100 at most 30, so any percentage of 30 or more triggers on
-    // every free day.
-    ReplicatedCheckWeather(GameCalendar.Instance.Day, UnityEngine.Random.value * 0.3f, UnityEngine.Random.value, UnityEngine.Random.value);
+    // rainRatio is uniform over 0 to 1, so rainRatio*100 falls within the percentage at the
+    // configured chance.
+    ReplicatedCheckWeather(GameCalendar.Instance.Day, UnityEngine.Random.value, UnityEngine.Random.value, UnityEngine.Random.value);
   }
 
   private void GameTime_HourChanged(float hours)
