@@ -42,9 +42,9 @@ public class AtmosphereTemperature : Singleton<AtmosphereTemperature>
 
   public float GetOceanTemperatureForDepth(float depth)
   {
-    // Negative depth is scaled by 1/128 before use, so depth -128 reads the curve at 0.0071; zero
+    // Negative depth is scaled by 1/7000 before use, so depth -128 reads the curve at about 0.018; zero
     // or positive depth gives the surface value.
-    return _oceanTemperature * (depth < 0 ? _oceanTemperatureThermocline.Evaluate(Mathf.Abs(depth * 0.0078125f)) : 1);
+    return _oceanTemperature * (depth < 0 ? _oceanTemperatureThermocline.Evaluate(Mathf.Abs(depth * 0.00014285714f)) : 1);
   }
 
   public UVIndex GetUVIndex()
