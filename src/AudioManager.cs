@@ -96,6 +96,9 @@ public class AudioManager : MonoBehaviour, IAudioPlayer
 
 	protected void OnDestroy()
 	{
+		// A destroyed duplicate owns nothing of the live manager.
+		if (_Instance != this) return;
+
 		Timing.KillCoroutines(_updateSequence);
 
 		// The actor pools are static per type, so they are disposed here to keep them from

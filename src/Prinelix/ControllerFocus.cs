@@ -42,7 +42,7 @@ namespace Prinelix
         private void Awake()
         {
 			// A duplicate destroys itself. It has not subscribed to anything yet, so its OnDestroy
-			// unsubscribes only no-op handlers, but it also sets _Instance to null.
+			// unsubscribes only no-op handlers and leaves _Instance alone.
 			if (_Instance != null)
 			{
 				PrinelixTeam.Destroy(gameObject);
@@ -75,7 +75,7 @@ namespace Prinelix
 			ReInput.ControllerConnectedEvent -= Rewired_OnControllerConnected;
 			ReInput.ControllerDisconnectedEvent -= Rewired_OnControllerDisconnected;
 
-			_Instance = null;
+			if (_Instance == this) _Instance = null;
         }
 
         public void Subscribe(IMenuPanel panel)
