@@ -61,7 +61,7 @@ public class Boss_Eel : Piscus_Creature
         // The first hit only wakes the eel and deals no damage; later hits go through to the base.
         if (!_introSetup)
         {
-            _introSetup = true;
+            ReplicatedIntroSetup();
             return;
         }
         base.ApplyDamage(damageTaken);
