@@ -58,12 +58,11 @@ public class Boss_Shark : Piscus_Creature
     }
     public override void ApplyDamage(float damageTaken)
     {
-        // Unlike the eel, damage always applies; the first hit also sets the wake-up flag, but
-        // OnAwakened is not called.
+        // Unlike the eel, damage always applies; the first hit also wakes the shark.
         base.ApplyDamage(damageTaken);
         if (!_introSetup)
         {
-            _introSetup = true;
+            ReplicatedIntroSetup();
             return;
         }
     }
