@@ -22,6 +22,7 @@ public class FlockChildAudio : MonoBehaviour
     {
         if (!_audioSource.isPlaying)
         {
+            Timing.KillCoroutines(_playSequence);
             _playSequence = Timing.RunCoroutine(Play_Sequence());
         }
     }
