@@ -179,10 +179,9 @@ public class FollowSpawn : CellObjectSpawner, IHashCollection {
 					if (newX < 0 || newX > 2 || newY < 0 || newY > 2) {
 						int n = _spawnGrids[x, y].Objects.childCount;
 						for (int i = 0; i < n; i++) {
-							// The child is always taken at index 0 because each DestroyPooled call
-							// is expected to detach it and shift the rest down. The count n is
-							// read once, before the loop starts.
-							ObjectPoolManager.DestroyPooled(_spawnGrids[x, y].Objects.GetChild(0).gameObject);
+							// DestroyPooled leaves the child under its holder, so children are
+							// taken by index from the last down.
+							ObjectPoolManager.DestroyPooled(_spawnGrids[x, y].Objects.GetChild(n - 1 - i).gameObject);
 						}
 						_spawnGrids[x, y].CanGenerate = true;
 					}
@@ -395,9 +394,11 @@ public class FollowSpawn : CellObjectSpawner, IHashCollection {
 		int upperBound2 = array.GetUpperBound(1);
 		for (int j = array.GetLowerBound(0); j <= upperBound; j++) {
 			for (int k = array.GetLowerBound(1); k <= upperBound2; k++) {
-				// Iterates the direct children of the tile transform, which are the Combined and
-				// Objects holders, not the spawned objects themselves.
-				foreach (Transform current in array[j, k].Transform) {
+				// Iterates the spawned objects under the tile's Objects holder, from the last child
+				// down, so removing a child does not skip the next one.
+				Transform objects = array[j, k].Objects;
+				for (int i = objects.childCount - 1; i >= 0; i--) {
+					Transform current = objects.GetChild(i);
 					if (Vector3.Distance(current.position, position) <= radius) {
 						ObjectPoolManager.DestroyPooled(current.gameObject);
 					}
