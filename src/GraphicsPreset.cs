@@ -129,7 +129,7 @@ public static class GraphicsPreset
         MotionBlur = Quality_MotionBlur.ON,
         Bloom = Quality_Bloom.ON,
         LensEffects = Quality_OFF_ON.ON,
-        WaterQuality = Quality_LAPTOP_ULTRA.HIGH,
+        WaterQuality = Quality_LAPTOP_ULTRA.ULTRA,
         WaterReflections = Quality_OFF_HIGH.HIGH,
         Caustics = Quality_Caustics.ON
     };
