@@ -78,6 +78,7 @@ namespace LE_LevelEditor.Logic
             if (Singleton<LE_LevelEditorMain>.Instance.MapScreenshots.Count >= 8)
             {
                 //Replace an old screen shot with the new one.
+                Destroy(Singleton<LE_LevelEditorMain>.Instance.MapScreenshots[replacementCounter]);
                 Singleton<LE_LevelEditorMain>.Instance.MapScreenshots[replacementCounter] = screenShot;
                 replacementCounter++;
 
@@ -100,8 +101,14 @@ namespace LE_LevelEditor.Logic
         /// </summary>
         public void TakeManualScreenShots()
         {
+            StartCoroutine(TakeManualScreenShotsRoutine());
+        }
+
+        IEnumerator TakeManualScreenShotsRoutine()
+        {
             //store the current camera position
             Vector3 cameraTempPosition = _camTransform.position;
+            Quaternion cameraTempRotation = _camTransform.rotation;
 
             //Top left.
             _camTransform.transform.position = new Vector3(165f, 0f, 113f);
@@ -109,22 +116,28 @@ namespace LE_LevelEditor.Logic
             // origin.
             _camTransform.transform.LookAt(Vector3.zero);
             RenderLevelPreviewScreenshot();
+            yield return null;
 
             //Bottom left
             _camTransform.position = new Vector3(-165f, 0f, 113f);
             _camTransform.LookAt(Vector3.zero);
             RenderLevelPreviewScreenshot();
+            yield return null;
 
             //Top Right
             _camTransform.position = new Vector3(165f, 0f, -113f);
             _camTransform.LookAt(Vector3.zero);
             RenderLevelPreviewScreenshot();
+            yield return null;
 
             //Bottom Right
             _camTransform.position = new Vector3(-165f, 0f, -113f);
             _camTransform.LookAt(Vector3.zero);
             RenderLevelPreviewScreenshot();
+            yield return null;
 
+            _camTransform.position = cameraTempPosition;
+            _camTransform.rotation = cameraTempRotation;
         }
        
     }
