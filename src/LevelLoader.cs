@@ -725,6 +725,31 @@ public class LevelLoader : MonoBehaviour, ILoader
         }
         else if (Game.State == GameState.Happening)
         {
+            CurrentLoader.DeferredLoading.Clear();
+            CurrentLoader.PostLoading.Clear();
+            CurrentLoader.PhysicalLoading.Clear();
+            CurrentLoader.IsLoading = false;
+            CurrentLoader = null;
+
+            _isLoadingScene = false;
+
+            foreach (IGameCamera camera in Cameras.AllCameras)
+            {
+                camera.gameObject.SetActive(true);
+            }
+
+            RewiredUtilities.SetAndCacheMapsEnabled(RewiredUtilities.Players, true, 0);
+
+            if (Game.Mode.IsMultiplayer())
+            {
+                if (Game.Mode.IsServer())
+                {
+                    MultiplayerMng.UpdateSessionToken_IsBusy(false);
+                }
+
+                PlayerRegistry.LocalPeer.SetTimeout(timeout);
+            }
+
             AudioListener.volume = 1.0f;
             yield break;
         }
