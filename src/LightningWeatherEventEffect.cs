@@ -68,8 +68,11 @@ public class LightningWeatherEventEffect : WeatherEventEffectBase
   public override void Cease()
   {
     base.Cease();
-    // Stopping the coroutine skips its cleanup, which can leave the light on and _isDone false.
+    // Stopping the coroutine skips its cleanup, so the light, global and _isDone are reset here.
     Timing.KillCoroutines(_lightningSequence);
+    Shader.SetGlobalFloat("_SheetLightning", 0);
+    _light.enabled = false;
+    _isDone = true;
 
   }
 
