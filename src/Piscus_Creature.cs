@@ -309,7 +309,7 @@ public class Piscus_Creature : StateMachine<Piscus_Creature>, IPlayerProximityHa
 	{
 		get
 		{
-			return _maxSpeed;
+			return _minSpeed;
 		}
 	}
 
