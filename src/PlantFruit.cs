@@ -97,6 +97,8 @@ public class PlantFruit
   {
     var food = sender as InteractiveObject_FOOD;
     if (food != null)
+      food.DetachedEvent -= Fruit_Detached;
+    if (food != null && food == this._fruit)
     {
       LastHarvestedTime = GameTime.Now;
       this._fruit = null;
