@@ -51,8 +51,8 @@ namespace Prinelix
             }
             for (var index = 0; index < _audio.Length; index++)
             {
-                var volume = normalizedFade * _audio[index].OriginalVolume;
-                _audio[index].AudioSource.volume = Easing.EaseIn(volume, EasingType.Cubic);
+                var volume = Easing.EaseIn(normalizedFade, EasingType.Cubic) * _audio[index].OriginalVolume;
+                _audio[index].AudioSource.volume = volume;
             }
         }
 
