@@ -190,6 +190,26 @@ namespace Prinelix
                 }
             }
 
+            // Past the outer edge of the grid no cell matches, so the grid is rebuilt around the
+            // snapped followed position instead of shifted.
+            if ( nextCell == null )
+            {
+                Cell<TCellObject> center = _cells[ CELLS * CELLS / 2 ];
+                if ( Mathf.Abs( localPos.x - center.Position.x ) > HalfCellWidth * CELLS ||
+                     Mathf.Abs( localPos.z - center.Position.z ) > HalfCellWidth * CELLS )
+                {
+                    center.Position = new Vector3(
+                        Mathf.Round( localPos.x / ( CELL_RESOLUTION * 2 ) ) * ( CELL_RESOLUTION * 2 ),
+                        0,
+                        Mathf.Round( localPos.z / ( CELL_RESOLUTION * 2 ) ) * ( CELL_RESOLUTION * 2 ) );
+                    for ( int k = 0; k < _cells.Length; k++ )
+                    {
+                        _cells[k].Generated = false;
+                        _cells[k].Loaded = false;
+                    }
+                }
+            }
+
             const int CENTER_INDEX = CELLS * CELLS / 2;
             // If the player is still in the centre cell, nothing is shifted. Positions and objects
             // are still refreshed below.
@@ -544,9 +564,6 @@ namespace Prinelix
                     if ( validPlacement )
                     {
                         _placements.Add( placement );
-                        // This break leaves the inner loop after the first valid slot, so a row
-                        // adds at most one placement.
-                        break;
                     }
                 }
             }
