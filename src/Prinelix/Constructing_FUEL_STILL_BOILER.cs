@@ -241,7 +241,7 @@ namespace Prinelix
             _mash = Mathf.Clamp(_mash,0,MAX_MASH);
             
             Refilled?.Invoke();
-            if (_fire.IsBurning)
+            if (_fire != null && _fire.IsBurning)
             {
                 Fire_Started();
             }
@@ -306,8 +306,11 @@ namespace Prinelix
         {
             var obj = base.Save();
             obj.AddField("Mash", _mash);
-            // Save requires a fire; it is stored by reference id so Load can find it again.
-            obj.AddField("Fire",_fire.ReferenceId.ToString());
+            // The fire, when present, is stored by reference id so Load can find it again.
+            if (_fire != null)
+            {
+                obj.AddField("Fire",_fire.ReferenceId.ToString());
+            }
 
             var collectorData = SavingUtilities.Save(_collector);
             if (collectorData != null)
@@ -333,7 +336,12 @@ namespace Prinelix
             
             // The fire may not be loaded yet, so it is looked up by id in a deferred step and
             // wired up there.
-            var fireReferenceState = data.GetField("Fire").GetValue<string>().ToMiniGuid();
+            var fireField = data.GetField("Fire");
+            if (fireField == null)
+            {
+                return;
+            }
+            var fireReferenceState = fireField.GetValue<string>().ToMiniGuid();
             
             global::LevelLoader.CurrentLoader.DeferredLoading.Add(() =>
             {
