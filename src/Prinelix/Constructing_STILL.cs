@@ -160,8 +160,7 @@ namespace Prinelix
                 _splashParticle.Play();
             }
             
-            // Unlike the boiler, every machine runs this timer, and each tick is also posted to
-            // peers.
+            // Unlike the boiler, every machine runs this timer, and each tick boils locally only.
             _collectingSequence = Timing.RunCoroutine(Boil_Sequence());
             StartedCollecting?.Invoke();
         }
@@ -192,7 +191,7 @@ namespace Prinelix
 				if (_collectingTimer > DECREMENT_INTERVAL_HOURS)
 				{
 					_collectingTimer = 0f;
-                    ReplicatedBoil(DECREMENT_UNIT);
+                    Boil(DECREMENT_UNIT);
 				} 
 
                 yield return 0f;
