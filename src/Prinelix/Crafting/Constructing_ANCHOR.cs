@@ -162,8 +162,10 @@ namespace Prinelix.Crafting
 			// them.
 			RaftStructure.StructureBuoyancy.SetDampening(0.7f);
 			
+			if (!_deployed) {
+				_raftStructure.AnchorsDeployed++;
+			}
 			_deployed = true;
-			_raftStructure.AnchorsDeployed++;
 
 			OnDeploy?.Invoke();
 		}
