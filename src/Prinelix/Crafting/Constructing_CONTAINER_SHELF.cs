@@ -195,8 +195,8 @@ namespace Prinelix.Crafting
 					IAttachable attachable = Attachables[i];
 					IAttachingAnchor myAnchor = AttachableAnchors[i];
 					if(!attachable.IsNullOrDestroyed()) {
-						attachable.transform.position = transform.position + attachable.transform.rotation * myAnchor.GetPosition();
-						attachable.transform.rotation = transform.rotation * myAnchor.GetRotation();
+						attachable.transform.rotation = transform.rotation * (myAnchor.GetRotation() * attachable.AttachingAnchor.GetRotation());
+						attachable.transform.position = transform.position + transform.rotation * myAnchor.GetPosition() + attachable.transform.rotation * attachable.AttachingAnchor.GetPosition();
 					}
 				}
 				
