@@ -280,6 +280,8 @@ namespace Prinelix.Crafting
                 Food = null;
 
                 CanInteract = true;
+
+                OnDetached();
             }
         }
 
