@@ -237,6 +237,7 @@ namespace Prinelix.Crafting
             {
                 saveDialogueBox.Destroy();
                 HideDialogue(PlayerRegistry.LocalPlayer);
+                MultiplayerMng.UpdateSessionToken_IsBusy(false);
             }
 
             base.OnPlayerDisconnect(disconnectedEvent);
