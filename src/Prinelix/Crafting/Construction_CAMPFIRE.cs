@@ -287,7 +287,7 @@ namespace Prinelix.Crafting
             if (Food == null)
             {
                 InteractiveObject_FOOD food = obj as InteractiveObject_FOOD;
-                if (food != null && food.CanAttach && food.Cooking)
+                if (food != null && food.CanAttach && food.Cooking && (transform.parent == null || transform.parent.GetComponentInChildren<Constructing_FUEL_STILL_BOILER>() == null))
                 {
                     if (!(food.Spoiled || food.Cooking.IsCooked || (food.Smoking != null && food.Smoking.IsSmoked)))
                     {
@@ -590,6 +590,13 @@ namespace Prinelix.Crafting
             for (int i = 0; i < _cookables.Count; i++)
             {
                 _cookables[i].IsBeingCooked = false;
+            }
+
+            if (_isCooking)
+            {
+                BaseActionUtilities.Populate(ActionEventData, this);
+                StoppedCooking?.Invoke(this, ActionEventData);
+                _isCooking = false;
             }
 
             _isBurning = false;
