@@ -70,7 +70,10 @@ namespace Prinelix.Crafting
                     _draggable = draggable;
                     foreach (var plr in PlayerRegistry.AllPlayers)
                         if (plr != _player && plr.Dragger._draggable != null && plr.Dragger._draggable == draggable)
+                        {
+                            _draggable = null;
                             return;
+                        }
                     ReplicatedStartDrag(_draggable as ISaveablePrefab, _controller.Raycaster.LastHitInfo.distance, _controller.Raycaster.LastHitInfo.point);
                 }
             }
