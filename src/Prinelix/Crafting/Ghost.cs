@@ -167,9 +167,9 @@ namespace Prinelix.Crafting
 
         private void InitializeCollider(ICraftable craftable)
         {
-            // If no collider matches, _activeCollider becomes null and the lines after the switch
-            // throw.
+            // If no collider matches, _activeCollider becomes null and no collider is activated.
             _ghostColliders.TryGetValue(craftable.ColliderType, out _activeCollider);
+            if (_activeCollider == null) { return; }
 
             switch (craftable.ColliderType)
             {
@@ -197,7 +197,7 @@ namespace Prinelix.Crafting
 
         public void IgnoreCollider(Collider collider, bool ignore)
         {
-            _activeCollider.IgnoreCollider(collider, ignore);
+            _activeCollider?.IgnoreCollider(collider, ignore);
         }
         
         private void DisableAllColliders()
