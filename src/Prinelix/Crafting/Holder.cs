@@ -224,7 +224,7 @@ namespace Prinelix.Crafting
             IPickupable pickupable = obj as IPickupable;
             if (this.IsValidPickupable(pickupable))
             {
-                this.Pickup(pickupable, true);
+                this.PostReplicatedPickup(pickupable, true);
             }
         }
 
