@@ -29,6 +29,7 @@ namespace Prinelix.Crafting
 
         private IHaveFuel _movementFuel;
         private bool _operating;
+        private bool _markedBusy;
 
         public bool CanInteract { get; set; } = true;
 
@@ -134,9 +135,10 @@ namespace Prinelix.Crafting
         {
             // While a server is missing peers, the session token is marked busy for as long as the
             // gyrocopter is operated.
-            if (Game.Mode.IsServer() && !PlayerUtilities.AllPeersPresent())
+            if (Game.Mode.IsServer() && (!PlayerUtilities.AllPeersPresent() || (!value && _markedBusy)))
             {
                 MultiplayerMng.UpdateSessionToken_IsBusy(value);
+                _markedBusy = value;
             }
 
             _operating = value;
