@@ -131,8 +131,8 @@ namespace Prinelix.Crafting
 
             public override void OnPeer()
             {
-                // Clears the stop flag on the receiving peer.
-                this.Player.User._primaryActionUseStop = false;
+                // Sets the stop flag on the receiving peer.
+                this.Player.User._primaryActionUseStop = true;
             }
         }
 
@@ -260,7 +260,7 @@ namespace Prinelix.Crafting
 
             // The owner drives the loop from input; a peer instead replays queued uses until the
             // loop is ended.
-            while (!_primaryActionUseStop && !useable.IsNullOrDestroyed())
+            while ((!_primaryActionUseStop || (!_player.IsOwner && _replicatedSingleUses.Count > 0)) && !useable.IsNullOrDestroyed())
             {
                 if (_player.IsOwner)
                 {
@@ -278,6 +278,10 @@ namespace Prinelix.Crafting
                         || !ValidatePrimary(useable))
                     {
                         _primaryActionUseStop = true;
+                        if (Game.Mode.IsMultiplayer())
+                        {
+                            new ReplicateUseStop() { Player = _player }.Post();
+                        }
                     }
                 }
                 else if (_replicatedSingleUses.Count > 0)
