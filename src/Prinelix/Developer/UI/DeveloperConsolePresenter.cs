@@ -170,9 +170,8 @@ namespace Prinelix.Developer.UI
         {
             if(Input.GetButtonDown("Submit"))
             {
-                // The check is on the output label, not the input field, so an empty input can
-                // still be executed.
-                if(string.IsNullOrEmpty(_view.OutputLabel.Text))
+                // An empty input is not executed.
+                if(string.IsNullOrEmpty(_view.InputField.Text))
                 {
                     return;
                 }
