@@ -187,7 +187,7 @@ namespace Prinelix
                 var boid = _flock.Boids[i];
                 // A point hits the flock if it lies within 0.1 of any boid; the squared comparison
                 // is against 0.01.
-                if ((position - transform.TransformPoint(boid.Position)).sqrMagnitude < PrinelixMath.Sqr(0.1f))
+                if ((position - boid.Position).sqrMagnitude < PrinelixMath.Sqr(0.1f))
                     return true;
             }
             return false;
