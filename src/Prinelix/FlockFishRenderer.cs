@@ -97,16 +97,19 @@ namespace Prinelix
         private void DoBounds()
         {
             var center = Vector3.zero;
-            _bounds.size = Vector3.zero;
             for (int i = 0; i < _matrices.Count; i++)
             {
                 var m = _matrices[i];
                 var position = (Vector3)m.GetColumn(3);
                 center += position;
-                _bounds.Encapsulate(position);
             }
             center /= _matrices.Count;
             _bounds.center = center;
+            _bounds.size = Vector3.zero;
+            for (int i = 0; i < _matrices.Count; i++)
+            {
+                _bounds.Encapsulate((Vector3)_matrices[i].GetColumn(3));
+            }
         }
 
         private void DoRender()
