@@ -338,7 +338,8 @@ namespace Prinelix
 			}
 			private IEnumerator<float> ConnectSegments()
 			{
-				List<InteractiveObject_PALM_LOG> segments = new List<InteractiveObject_PALM_LOG>();
+				List<InteractiveObject_PALM_LOG> segments = new List<InteractiveObject_PALM_LOG>(new InteractiveObject_PALM_LOG[SegmentsReferenceIds.Length]);
+				int foundCount = 0;
 				float deadline = Time.unscaledTime + Peer.DEFAULT_TIMEOUT;
 				bool allFound = false;
 				// Segments may arrive after the message, so lookups repeat each frame until all
@@ -355,14 +356,14 @@ namespace Prinelix
 						InteractiveObject_PALM_LOG segment = MultiplayerMng.FindObject<InteractiveObject_PALM_LOG>(segmentId);
 						if (!PrinelixTeam.IsNullOrDestroyed(segment))
 						{
-							segments.Add(segment);
+							segments[i] = segment;
+							foundCount++;
 							// Found ids are cleared so later passes skip them and count stays
-							// right; segments keep the order in which they were found, not the
-							// master's order.
+							// right; each segment is stored at the master's index.
 							SegmentsReferenceIds[i] = default(MiniGuid);
 						}
 					}
-					allFound = SegmentsReferenceIds.Length == segments.Count;
+					allFound = SegmentsReferenceIds.Length == foundCount;
 					if (!allFound)
 					{
 						yield return 0f;
