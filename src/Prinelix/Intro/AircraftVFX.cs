@@ -1149,7 +1149,7 @@ namespace Prinelix.Intro
 
         private void RotateEngineHatch(float rotation)
         {
-            var localRotation = _engingeHatch.localRotation;
+            var localRotation = _engingeHatch.localEulerAngles;
             
             _engingeHatch.localRotation = Quaternion.Euler(localRotation.x, localRotation.y, rotation);
         }
@@ -1166,8 +1166,8 @@ namespace Prinelix.Intro
 
         private void RotateFuelHatch(float rotation)
         {
-            var localRotation_1 = _fuelHatch1.localRotation;
-            var localRotation_2 = _fuelHatch2.localRotation;
+            var localRotation_1 = _fuelHatch1.localEulerAngles;
+            var localRotation_2 = _fuelHatch2.localEulerAngles;
 
             _fuelHatch1.localRotation = Quaternion.Euler(rotation, localRotation_1.y, localRotation_1.z);
             _fuelHatch2.localRotation = Quaternion.Euler(rotation, localRotation_2.y, localRotation_2.z);
