@@ -314,7 +314,7 @@ namespace Prinelix
 
         protected bool ValidateLandingSpot(HidingSpot hidingSpot)
         {
-            var player = PlayerUtilities.FindClosestPlayer(transform.position, 20f);
+            var player = PlayerUtilities.FindClosestPlayer(hidingSpot.transform.position, 20f);
             return player.IsNullOrDestroyed();
         }
 
