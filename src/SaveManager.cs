@@ -344,9 +344,7 @@ public static class SaveManager
         // using a file stream seems to increase the performance of reading large saves.
         try {
 
-            // The file is opened for read and write access even though it is only read, so a
-            // read-only file fails here and the method returns null.
-            using (var fs = new FileStream(path, FileMode.Open, FileAccess.ReadWrite))
+            using (var fs = new FileStream(path, FileMode.Open, FileAccess.Read))
             {
                 using (var sr = new StreamReader(fs))
                 {

@@ -294,7 +294,7 @@ namespace Prinelix.Language
 			try
 			{
 				// Open file for reading
-				using ( var fileStream = new FileStream( path, FileMode.Open, FileAccess.ReadWrite ) )
+				using ( var fileStream = new FileStream( path, FileMode.Open, FileAccess.Read ) )
 				{
 					using ( var streamReader = new StreamReader( fileStream ) )
 					{
