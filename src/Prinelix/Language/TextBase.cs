@@ -108,11 +108,12 @@ namespace Prinelix.Language
         }
 
         /// <summary>
-        /// Sets the ids only; the wrappers catch up on the next deserialize.
+        /// Sets the ids and rebuilds the wrappers to match.
         /// </summary>
         public void SetActions(params int[] actionIds)
         {
             _rewiredActions = actionIds;
+            _actions = actionIds?.Select(r => new RewiredActionIdWrapper(r)).ToArray();
         }
 
         /// <summary>
