@@ -74,8 +74,8 @@ namespace Prinelix
             pB2[1] = Vector3.Dot(B3, vA[i]);
 
             // Intervals do not overlap, so there is no collision
-            if (Mathf.Abs(t) > Mathf.Abs(pA[0]) + Mathf.Abs(pB[0]) && Mathf.Abs(t) > Mathf.Abs(pA[1]) + Mathf.Abs(pB[1])
-               && Mathf.Abs(t) > Mathf.Abs(pA2[0]) + Mathf.Abs(pB2[0]) && Mathf.Abs(t) > Mathf.Abs(pA2[1]) + Mathf.Abs(pB2[1]))
+            if (Mathf.Abs(t) > Mathf.Max(Mathf.Abs(pA[0]), Mathf.Abs(pA[1]), Mathf.Abs(pA2[0]), Mathf.Abs(pA2[1]))
+               + Mathf.Max(Mathf.Abs(pB[0]), Mathf.Abs(pB[1]), Mathf.Abs(pB2[0]), Mathf.Abs(pB2[1])))
             {
                return false;
             }
