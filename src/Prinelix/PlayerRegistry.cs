@@ -431,15 +431,12 @@ namespace Prinelix
         {
             var playersJson = new Serialization.Json.JObject();
 
-            // Entries that serialize to null are skipped, so the saved index of a later player can
-            // shift down. Load assumes the indices line up.
+            // Entries that serialize to null are kept as null, so the saved index of each player
+            // matches its list position. Load assumes the indices line up.
             for (int i = 0; i < _AllPlayers.Count; i++)
             {
                 var playerJson = Serialization.SavingUtilities.Save(_AllPlayers[i]);
-                if (playerJson != null)
-                {
-                    playersJson.Add(playerJson);
-                }
+                playersJson.Add(playerJson);
             }
             return playersJson;
         }
@@ -468,7 +465,7 @@ namespace Prinelix
                 // sorted by Id. A player past the end of the save gets no data.
                 var playerData = i < data.Children.Count ? data.Children[i] : null;
 
-                if (playerData == null)
+                if (playerData == null || playerData.IsNull())
                 {
                     // Player 0 anchors everyone else, so a save without it cannot be applied.
                     // Players without data are placed next to player 0 instead.
@@ -484,7 +481,7 @@ namespace Prinelix
             }
 
             // Keep the second player's data without its movement for the client copy
-            if (Game.Mode.IsServer() && AllPlayers.Count == 1 && data.Children.Count == 2 && data.Children[1] != null)
+            if (Game.Mode.IsServer() && AllPlayers.Count == 1 && data.Children.Count == 2 && data.Children[1] != null && !data.Children[1].IsNull())
             {
                 LevelLoader.Instance.ServerClientCopy = new Serialization.Json.JObject()
                     .Set("Persistent/PlayerRegistry/#1", data.Children[1])
