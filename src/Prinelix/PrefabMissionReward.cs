@@ -26,7 +26,8 @@ namespace Prinelix
             if (Game.Mode.IsClient())
                 return;
 
-            MultiplayerMng.Instantiate<SaveablePrefab>(_rewardPrefab.PrefabId, MiniGuid.New());
+            for (int i = 0, count = Mathf.Max(1, _quantity); i < count; i++)
+                MultiplayerMng.Instantiate<SaveablePrefab>(_rewardPrefab.PrefabId, MiniGuid.New());
         }
     }
 }
