@@ -69,6 +69,9 @@ namespace Prinelix
 
     void ICellObject.Subscribe(ICell cell)
     {
+      if (_cell != null)
+        _cell.LodChanged -= Cell_LodChanged;
+
       _cell = cell;
       _cell.LodChanged += Cell_LodChanged;
 
