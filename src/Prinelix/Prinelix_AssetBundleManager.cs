@@ -68,6 +68,18 @@ namespace Prinelix
                 {
                     return;
                 }
+                if (loadOperation.AssetBundle == null && loadOperation.Aborted == false)
+                {
+                    _bundles.Remove(loadOperation.AssetBundleName);
+                    foreach (var pending in _operations)
+                    {
+                        if (pending is LoadAssetFromBundleOperation assetOperation && pending.AssetBundleName == loadOperation.AssetBundleName)
+                        {
+                            assetOperation.Fail();
+                        }
+                    }
+                    return;
+                }
                 bundle.AssetBundle = loadOperation.AssetBundle;
             }
             if (operation is LoadAssetFromBundleOperation && operation.Aborted)
@@ -399,7 +411,7 @@ namespace Prinelix
         /// <summary>
         /// <inheritdoc cref="LoadOperationBase.IsDone"/>
         /// </summary>
-        public override bool IsDone => _request?.isDone ?? Aborted;
+        public override bool IsDone => _request?.isDone ?? (Aborted || _failed);
 
         /// <summary>
         /// <inheritdoc cref="LoadOperationBase.Loaded"/>
@@ -448,6 +460,14 @@ namespace Prinelix
         }
 
         /// <summary>
+        /// `Fail` marks this operation as done without an asset because its asset bundle could not be loaded.
+        /// </summary>
+        internal void Fail()
+        {
+            _failed = true;
+        }
+
+        /// <summary>
         /// <inheritdoc cref="LoadAssetFromBundleOperationBase.GetAsset{TObject}"/>
         /// </summary>
         public override TObject GetAsset<TObject>()
@@ -459,6 +479,7 @@ namespace Prinelix
         // Data...
         #region Data...
         private AssetBundleRequest _request;
+        private bool _failed;
         #endregion
     }
 }
