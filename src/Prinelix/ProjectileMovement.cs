@@ -152,7 +152,7 @@ namespace Prinelix
 
 			// Only the thrower's side casts for hits; other peers apply hits from the replicated
 			// queue below.
-			if (_thrower.IsOwner)
+			if (_thrower != null && _thrower.IsOwner)
 			{
 				CheckCollision((position, hit) =>
 				{
@@ -349,8 +349,8 @@ namespace Prinelix
 
 				Broken?.Invoke(this, eventData);
 				Vector3 attachForce = Rigidbody.mass * Rigidbody.velocity;
-				rigidbody.AddForce(attachForce, ForceMode.Impulse);
-				var shootable = rigidbody.GetComponent<Shootable>();
+				rigidbody?.AddForce(attachForce, ForceMode.Impulse);
+				var shootable = rigidbody?.GetComponent<Shootable>();
 				if (shootable)
 				{
 					shootable.Shot?.Invoke(
