@@ -256,12 +256,13 @@ namespace Prinelix.Rendering
 
         private void AdjustTextureSize(int size)
         {
-            if (this._imposterTexture != null && this._imposterTexture.size == size)
+            if (!this.IsTextureInvalid() && this._imposterTexture.size == size)
                 return;
 
             if (this._imposterTexture != null)
             {
-                DynamicImposterManager.Instance.ReleaseRenderTexture(this._imposterTexture);
+                if (!this.IsTextureInvalid())
+                    DynamicImposterManager.Instance.ReleaseRenderTexture(this._imposterTexture);
                 this._imposterTexture = null;
             }
 
