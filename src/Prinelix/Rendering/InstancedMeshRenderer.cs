@@ -51,7 +51,7 @@ namespace Prinelix.Rendering
             var matrices = Data.GetMatrices();
             Bounds newBounds = new Bounds();
 
-            int count = instanceCount == -1? matrices.Length : Mathf.Min(DrawCount, matrices.Length);
+            int count = instanceCount == -1? matrices.Length : Mathf.Min(instanceCount, matrices.Length);
             for (int i = 0; i < count; i++)
             {
                 Matrix4x4 mat = matrices[i];
