@@ -197,12 +197,17 @@ namespace Prinelix.Serialization
                 return 0;
             }
 
-            // String tokens are treated as legacy names and resolved through the map. Any other
+            // String tokens are resolved through the legacy map first, then read as numeric text
+            // when no legacy name matches. Any other
             // token is read directly as a numeric id. A value that doesn't fit a uint throws
             // JSerializerException.
             if (prefabIdData.Type == JObject.EToken.STRING)
             {
-                return ConvertLegacyPrefabId(prefabIdData.GetValue<string>());
+                var prefabIdText = prefabIdData.GetValue<string>();
+                var legacyId = ConvertLegacyPrefabId(prefabIdText);
+                if (legacyId == 0 && uint.TryParse(prefabIdText, out var parsedId))
+                    return parsedId;
+                return legacyId;
             }
 
             return prefabIdData.GetValue<uint>();
