@@ -209,7 +209,14 @@ namespace Prinelix
             // After an early break _currentSkinnable is null or destroyed, and the sequence stops
             // without a reward.
             if (BravaNia.IsNullOrDestroyed(_currentSkinnable))
+            {
+                if (_currentSkinnable != null)
+                {
+                    knifeProxy.SetActive(false);
+                    FinishSkinning();
+                }
                 yield break;
+            }
             GameObject bloodInstance = GameObject.Instantiate(_bloodPrefab);
             bloodInstance.transform.SetParent(_bloodParent, false);
             bloodInstance.transform.localPosition = Vector3.zero;
@@ -229,7 +236,14 @@ namespace Prinelix
                 return false;
             }));
             if (BravaNia.IsNullOrDestroyed(_currentSkinnable))
+            {
+                if (_currentSkinnable != null)
+                {
+                    knifeProxy.SetActive(false);
+                    FinishSkinning();
+                }
                 yield break;
+            }
             // Show reward
             knifeProxy.SetActive(false);
             // Uses the leather state taken before the waits, so the shown proxy matches the reward
@@ -253,7 +267,14 @@ namespace Prinelix
                 return false;
             }));
             if (BravaNia.IsNullOrDestroyed(_currentSkinnable))
+            {
+                if (_currentSkinnable != null)
+                {
+                    rewardProxy.SetActive(false);
+                    FinishSkinning();
+                }
                 yield break;
+            }
             rewardProxy.SetActive(false);
             Skin(skinnable, true);
             FinishSkinning();
