@@ -477,7 +477,8 @@ namespace Prinelix {
 				 attributeType == AttributeType.None && interactiveType != InteractiveType.None ||
 				 INTERACTIVE_ONLY_STACK_TYPES.Contains(interactiveType)) {
 				if(craftingType.InteractiveType == InteractiveType.TOOLS_FISHING_SPEAR)
-					return interactiveType == InteractiveType.TOOLS_SPEAR;
+					return interactiveType == InteractiveType.TOOLS_SPEAR ||
+						interactiveType == InteractiveType.TOOLS_FISHING_SPEAR;
 				if(interactiveType == InteractiveType.TOOLS_FISHING_SPEAR)
 					return craftingType.InteractiveType == InteractiveType.TOOLS_SPEAR;
 				return craftingType.InteractiveType == interactiveType;
