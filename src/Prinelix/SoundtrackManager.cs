@@ -273,6 +273,7 @@ namespace Prinelix
             // first.
             Timing.KillCoroutines(_fadeOutCoroutine);
             Timing.KillCoroutines(_transitionCoroutine);
+            Timing.KillCoroutines(_startCoroutine);
             _fadeOutCoroutine = Timing.RunCoroutine(FadeOutTrack_Sequence());
         }
 
@@ -290,6 +291,8 @@ namespace Prinelix
                 return;
 
             Timing.KillCoroutines(_startCoroutine);
+            Timing.KillCoroutines(_fadeOutCoroutine);
+            Timing.KillCoroutines(_transitionCoroutine);
             _startCoroutine = Timing.RunCoroutine(StartTrack_Sequence(track, fadeInRate));
         }
 
@@ -330,6 +333,8 @@ namespace Prinelix
             if (track == null)
                 return;
 
+            Timing.KillCoroutines(_startCoroutine);
+            Timing.KillCoroutines(_fadeOutCoroutine);
             Timing.KillCoroutines(_transitionCoroutine);
             _transitionCoroutine = Timing.RunCoroutine(TransitionTrack_Sequence(track));
         }
