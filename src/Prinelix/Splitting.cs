@@ -145,9 +145,9 @@ namespace Prinelix
 								{
 									Vector3 direction = io.transform.position - transform.position;
 									Vector3 targetDir = (Vector3.up + direction).normalized;
-									float dist = direction.magnitude;
-									// Force falls off with distance and is zero beyond the
-									// explosion radius, e.g. 0.25 of 0.5 gives half.
+									float dist = Mathf.Max(0f, direction.magnitude - distance.magnitude);
+									// Force falls off with distance past the spawn ring and is zero
+									// beyond the explosion radius, e.g. 0.25 of 0.5 gives half.
 									if (dist < _explosionRadius)
 									{
 										io.rigidbody.AddForce(targetDir * impulse * (1 - dist / _explosionRadius), ForceMode.Impulse);
