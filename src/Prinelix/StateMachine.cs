@@ -164,15 +164,15 @@ namespace Prinelix
 
 				if (methodInfo != null)
 				{
-					// Lets EnterState and ExitState be plain void methods; the wrapper yields
-					// null, which the coroutine ignores.
+					// Lets EnterState and ExitState be plain void methods; the wrapper runs
+					// the method and returns an empty coroutine.
 					if (typeof(TDelegate) == typeof(Func<IEnumerator>) && methodInfo.ReturnType != typeof(IEnumerator))
 					{
 						var action = Delegate.CreateDelegate(typeof(Action), this, methodInfo) as Action;
 						func = new Func<IEnumerator>(() =>
 						{
 							action();
-							return null;
+							return DoNothingCoroutine();
 						});
 					}
 					else
