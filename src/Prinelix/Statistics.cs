@@ -1051,7 +1051,10 @@ namespace Prinelix
 
         private void RemoveNegativeStatusEffects()
         {
-            _playerEffects.RemoveWhere(effect => !effect.PositiveEffect);
+            foreach (var effect in _playerEffects.Where(effect => !effect.PositiveEffect).ToList())
+            {
+                RemoveStatusEffect(effect);
+            }
         }
 
         public IList<string> GetStatusEffects()
