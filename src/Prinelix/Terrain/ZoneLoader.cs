@@ -459,9 +459,9 @@ namespace Prinelix.Terrain
       {
         for (int z = 0; z < INDEX_SIZE - amountFactor; z += amountFactor)
         {
-          // The cap is checked per sampled point. Because the counter only grows when
-          // maxObjectCount is non-zero, a maxObjectCount of 0 returns at the first point.
-          if (objectCountGenerated >= zoneObjects.maxObjectCount) return;
+          // The cap is checked per sampled point. A maxObjectCount of 0 means no cap, and the
+          // counter only grows when maxObjectCount is non-zero.
+          if (zoneObjects.maxObjectCount != 0 && objectCountGenerated >= zoneObjects.maxObjectCount) return;
           GenerationPoints generationPoint = zone.GenerationPoints[x, z];
 
           if (_random.NextDouble() < zoneObjects.spawnChance / 100f)
