@@ -67,7 +67,7 @@ namespace Prinelix
       _objectives.Last().Completed -= LastObjective_Completed;
       Completed = null;
       UnsubscribeEvents();
-      Instance = null;
+      if (Instance == this) Instance = null;
     }
 
     private void UnsubscribeEvents()
