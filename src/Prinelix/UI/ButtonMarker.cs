@@ -23,6 +23,7 @@ namespace Prinelix.UI
         _marker.enabled = false;
         // Detaching keeps the marker from being destroyed along with a selectable that goes away.
         _marker.transform.SetParent(null, false);
+        _previous = null;
         return;
       }
 
