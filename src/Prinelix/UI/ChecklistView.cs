@@ -82,8 +82,10 @@ namespace Prinelix.UI
 
 			var closePropertyId = Animator.StringToHash("Close");
 			_animator.Play(closePropertyId);
+			// Play takes effect on the next animator update, so wait one frame before reading.
+			yield return float.NegativeInfinity;
 
-			// Read right after Play, so it may be the state before Close takes over; Abs keeps it
+			// Read one frame after Play, once Close has taken over; Abs keeps it
 			// non-negative.
 			var closeAnimatonStateLength = Mathf.Abs(_animator.GetCurrentAnimatorStateInfo(0).length);
 			yield return Timing.WaitForSeconds(closeAnimatonStateLength);
