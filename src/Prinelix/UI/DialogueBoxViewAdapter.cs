@@ -315,13 +315,13 @@ namespace Prinelix.UI
             {
                 case DialogueButton.Ok:
                 case DialogueButton.OkCancel:
-                    // Ok has one button, so index 1 exists only for OkCancel.
-                    _buttons[1].PerformClick();
+                    // The last button is Ok for Ok and Cancel for OkCancel.
+                    _buttons[_buttons.Count - 1].PerformClick();
                     break;
                 case DialogueButton.YesNo:
                 case DialogueButton.YesNoCancel:
-                    // YesNo has two buttons, so index 2 exists only for YesNoCancel.
-                    _buttons[2].PerformClick();
+                    // The last button is No for YesNo and Cancel for YesNoCancel.
+                    _buttons[_buttons.Count - 1].PerformClick();
                     break;
                 default:
                     break;
