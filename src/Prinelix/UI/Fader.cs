@@ -120,6 +120,8 @@ namespace Prinelix.UI
             {
                 _view.CanvasGroup.Alpha = 0f;
                 callback?.Invoke();
+                _view.Hide();
+                _isFading = false;
                 yield break;
             }
 
@@ -173,6 +175,7 @@ namespace Prinelix.UI
             {
                 _view.CanvasGroup.Alpha = 1f;
                 callback?.Invoke();
+                _isFading = false;
                 yield break;
             }
 
