@@ -102,8 +102,10 @@ namespace Prinelix.UI
 			_view.CloudsButton.SelectionChanged += OptionButton_Changed;
 
 			WireWidgetEvents(_view.WaterQualityButton);
+			WireWidgetEvents(_view.WaterReflectionsButton);
 			WireWidgetEvents(_view.CausticsButton);
 			_view.WaterQualityButton.SelectionChanged += OptionButton_Changed;
+			_view.WaterReflectionsButton.SelectionChanged += OptionButton_Changed;
 			_view.CausticsButton.SelectionChanged += OptionButton_Changed;
 
 			WireWidgetEvents(_view.AmbientOcclusionButton);
@@ -148,8 +150,10 @@ namespace Prinelix.UI
 			_view.CloudsButton.SelectionChanged -= OptionButton_Changed;
 
 			UnwireWidgetEvents(_view.WaterQualityButton);
+			UnwireWidgetEvents(_view.WaterReflectionsButton);
 			UnwireWidgetEvents(_view.CausticsButton);
 			_view.WaterQualityButton.SelectionChanged -= OptionButton_Changed;
+			_view.WaterReflectionsButton.SelectionChanged -= OptionButton_Changed;
 			_view.CausticsButton.SelectionChanged -= OptionButton_Changed;
 
 			UnwireWidgetEvents(_view.AmbientOcclusionButton);
