@@ -52,6 +52,7 @@ namespace Prinelix.UI
 
 		private List<IOptionCategoryHeader> _optionCategories = new List<IOptionCategoryHeader>();
 		private Dictionary<string, ControllerAssignment> _controllerAssignments = new Dictionary<string, ControllerAssignment>();
+		private int _joystickIndexOffset;
 		private bool _dirtyMappings;
 
 		#endregion
@@ -517,6 +518,7 @@ namespace Prinelix.UI
 			kbmPlayerButton.Enabled = false;
 
 			Joystick[] joysticks = ReInput.controllers.GetJoysticks();
+			_joystickIndexOffset = 0;
 			// When the current player's id is 1 and more than one joystick is connected, the None
 			// choice is removed from every joystick button.
 			if(_optionsMenuPresenter.CurrentPlayerInput.id == 1 && joysticks.Length > 1)
@@ -524,6 +526,7 @@ namespace Prinelix.UI
 				// The filter is lazy, so it is applied each time a joystick button reads the
 				// values.
 				values = values.Where(x => x.Text != "ASSIGNED_PLAYER_NONE");
+				_joystickIndexOffset = 1;
 			}
 			for(int i = 0; i < joysticks.Length; i++)
 			{
@@ -541,7 +544,7 @@ namespace Prinelix.UI
 					// PlayerId 0 gives P1 (1) and PlayerId 1 gives P2 (2).
 					assignedPlayer = (AssignedPlayer)(assignment.PlayerId + 1);
 				}
-				joystickPlayerButton.SelectedIndex = Reflection.GetIndex(assignedPlayer);
+				joystickPlayerButton.SelectedIndex = Math.Max(0, Reflection.GetIndex(assignedPlayer) - _joystickIndexOffset);
 
 				// With a single joystick and a current player id of 1, that joystick's assignment
 				// is locked.
@@ -651,7 +654,7 @@ namespace Prinelix.UI
 			}
 
 			// Relies on the index lining up with the AssignedPlayer order None, P1, P2.
-			AssignedPlayer playerSelection = (AssignedPlayer)button.SelectedIndex;
+			AssignedPlayer playerSelection = (AssignedPlayer)(button.SelectedIndex + _joystickIndexOffset);
 			if(playerSelection == AssignedPlayer.None)
 			{
 				UnassignController(joystick.id);
