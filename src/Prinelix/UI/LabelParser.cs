@@ -93,7 +93,7 @@ namespace Prinelix.UI
                 _newCharCount += 1;
             }
 
-            sender.Text = new string(_newChars);
+            sender.Text = new string(_newChars, 0, _newCharCount);
         }
 
         void InitializeCharBuffers(int length)
