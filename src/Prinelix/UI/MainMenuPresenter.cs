@@ -1149,9 +1149,8 @@ namespace Prinelix.UI
 				
 				foreach (var player in PlayerRegistry.AllPlayers)
 				{
-					// Stops the whole loop at the first player without input; the later steps
-					// below still run.
-					if (player.Input.IsNullOrDestroyed()) return;
+					// Players without input are skipped; the later steps below still run.
+					if (player.Input.IsNullOrDestroyed()) continue;
 					
 					player.PlayerUI.UserInterface.EventSystem.Suspend(player.Input.id != _currentPlayerInput.id);
 					player.PlayerUI.UserInterface.EventSystem.SetSelectedGameObject(null);
