@@ -253,6 +253,8 @@ namespace Prinelix.UI.MapEditor
 
 			var saveErrorMessage = "";
 
+			var mapExistedBefore = Maps.UserMapList.Any(map => map.EditorData.Id == CurrentMap.EditorData.Id);
+
 			try
 			{
 				Maps.SaveMap(CurrentMap, FilePath.LOCAL_MAPS_FOLDER);
@@ -271,8 +273,9 @@ namespace Prinelix.UI.MapEditor
 			}
 			else
 			{
-				// On failure the map is deleted before the error is shown.
-				Maps.DeleteMap(CurrentMap);
+				// On failure a newly created map is deleted before the error is shown.
+				if (!mapExistedBefore)
+					Maps.DeleteMap(CurrentMap);
 
 				var errorMessage = Localization.GetLanguageHandler().Localize("MAP_EDITOR_SAVE_MENU_DB_ERROR_SAVING_MAP_DESC", saveErrorMessage);
 
