@@ -166,6 +166,13 @@ namespace Prinelix.UI
 
             SceneManager.sceneLoaded -= SceneManager_SceneLoaded;
 
+            if ( _gameMode.IsMultiplayer() )
+            {
+                EventManager.RemoveListener<PlayerConnectedEvent>(OnConnect);
+                EventManager.RemoveListener<PlayerDisconnectedEvent>(OnDisconnect);
+                PlayerRegistry.ServerPeer?.RemoveListener(ServerPeerObserver);
+            }
+
             ReInput.ControllerConnectedEvent -= Rewired_OnControllerConnected;
             ReInput.ControllerDisconnectedEvent -= Rewired_OnControllerDisconnected;
 
