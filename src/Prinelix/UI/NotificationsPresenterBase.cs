@@ -166,6 +166,20 @@ namespace Prinelix.UI
 
 			if (_currentNotification != null)
 			{
+				// An interrupted notification is already back on the stack; otherwise keep it for
+				// replay if it survives suspension, or end it so its listeners still run.
+				if (!_currentNotification.Interrupted)
+				{
+					if (_currentNotification.SurviveSuspension && !_currentNotification.Disposed)
+					{
+						_notifications.Push(_currentNotification);
+					}
+					else
+					{
+						_currentNotification.Finish();
+					}
+				}
+
 				_currentNotification = null;
 				_notificationPresenter.ForceHide();
 			}
