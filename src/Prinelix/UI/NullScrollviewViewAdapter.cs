@@ -12,9 +12,9 @@ namespace Prinelix.UI {
 
         /// <summary>
         /// base.transform on a MonoBehaviour created with new is not backed by a live object, so
-        /// reading it is not usable like a normal component transform.
+        /// this returns null instead of reading it.
         /// </summary>
-        Transform IViewAdapter.transform { get { return base.transform; } }
+        Transform IViewAdapter.transform { get { return null; } }
 
         /// <summary>
         /// Content is always the shared null transform adapter, so positioning content has no
