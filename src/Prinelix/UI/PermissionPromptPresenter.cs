@@ -111,6 +111,7 @@ namespace Prinelix.UI
 
 			gameObject.SetActive(false);
 			_reduceTime = false;
+			_hideCoroutine = null;
 
 			// The cursor is hidden again only when the player is in the World map. In the Crafting
 			// map, focus goes back to the crafting menu.
@@ -130,11 +131,18 @@ namespace Prinelix.UI
 		}
 
 		/// <summary>
-		/// Closes the prompt without accepting or refusing the request and leaves the coroutine
-		/// running, so the timeout still refuses it later.
+		/// Closes the prompt without accepting the request. Deactivating stops the timeout
+		/// coroutine, so a pending request is refused here instead.
 		/// </summary>
 		public void Hide()
 		{
+			if (_hideCoroutine != null)
+			{
+				_hideCoroutine = null;
+				_reduceTime = false;
+				Photon.Bolt.BoltNetwork.Refuse(endpoint);
+				Renmelia.MultiplayerMng.UpdateClientOnHold(_currentClientId);
+			}
 			gameObject.SetActive(false);
 			if (PlayerRegistry.LocalPlayer.Input.GetCurrentMapId() == (int)InputMap.World)
 			{
@@ -156,6 +164,10 @@ namespace Prinelix.UI
 		/// </summary>
 		public void AbortConnection(EndGameSequenceEvent e)
 		{
+			if (_hideCoroutine == null)
+			{
+				return;
+			}
 			Hide(false);
 		}
 	}
