@@ -34,7 +34,7 @@ namespace Prinelix.UI
 		/// </summary>
 		protected virtual void Format()
 		{
-			if (Data != null)
+			if (Data != null && SelectedValue != null)
 			{
 				View.Image.Sprite = Icons.GetSmallIcon(SelectedValue.Value.CraftingType.AttributeType, SelectedValue.Value.CraftingType.InteractiveType);
 
