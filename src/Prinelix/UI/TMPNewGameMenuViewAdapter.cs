@@ -124,6 +124,7 @@ namespace Prinelix.UI
 
         private void ClearTooltip()
         {
+            _tooltip = null;
             _tooltipLabel.Text = string.Empty;
             _tooltipCanvasGroup.Alpha = 0f;
         }
