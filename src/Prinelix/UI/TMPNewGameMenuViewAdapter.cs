@@ -124,6 +124,7 @@ namespace Prinelix.UI
 
         private void ClearTooltip()
         {
+            LeanTween.cancel(gameObject);
             _tooltip = null;
             _tooltipLabel.Text = string.Empty;
             _tooltipCanvasGroup.Alpha = 0f;

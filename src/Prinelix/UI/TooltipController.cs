@@ -10,10 +10,12 @@ namespace Prinelix.UI
   string _tooltip;
 
   /// <summary>
-  /// Hides at once, with no fade, and leaves the stored text as it was.
+  /// Hides at once, with no fade, and forgets the stored text.
   /// </summary>
   public void ClearTooltip()
   {
+   LeanTween.cancel(gameObject);
+   _tooltip = null;
    _view.Label.Text = string.Empty;
    _view.CanvasGroup.Alpha = 0f;
   }

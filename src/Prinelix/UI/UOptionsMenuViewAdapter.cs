@@ -131,6 +131,7 @@ namespace Prinelix.UI
 
 		private void ClearTooltip()
 		{
+			LeanTween.cancel(gameObject);
 			_tooltipLabel.Text = string.Empty;
 			_tooltipCanvasGroup.Alpha = 0.0f;
 		}
