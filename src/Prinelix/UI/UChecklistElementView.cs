@@ -30,20 +30,22 @@ namespace Prinelix.UI
 
 		public override void SetComplete()
 		{
+			_animating = true;
 			_completeSequence = Timing.RunCoroutine(Complete_Sequence());
 		}
 
 		private IEnumerator<float> Complete_Sequence()
 		{
-			// Waits one frame before animating, so IsBusy stays false during that frame.
+			// Waits one frame before animating; IsBusy is already true during that frame.
 			yield return float.NegativeInfinity;
 
 			_animating = true;
 
 			var checkPropertyId = Animator.StringToHash("Check");
 			_checkBoxAnimator.Play(checkPropertyId);
+			_checkBoxAnimator.Update(0f);
 
-			// Read right after Play, so it may be the previous state's length; Abs keeps the wait
+			// Update(0) applies Play before the length is read; Abs keeps the wait
 			// non-negative.
 			var checkAnimationStateLength = Mathf.Abs(_checkBoxAnimator.GetCurrentAnimatorStateInfo(0).length);
 			yield return Timing.WaitForSeconds(checkAnimationStateLength);

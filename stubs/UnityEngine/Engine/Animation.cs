@@ -276,6 +276,9 @@ namespace UnityEngine
             Play(stateName, layer, normalizedTimeOffset);
         }
 
+        /// <summary>Evaluates the animator by deltaTime now; with no clips there is nothing to evaluate.</summary>
+        public void Update(float deltaTime) { }
+
         /// <summary>The state a layer plays; with no clips in the controller its length is 0.</summary>
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo { m_Length = 0f };
     }
