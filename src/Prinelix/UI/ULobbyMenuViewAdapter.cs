@@ -220,6 +220,7 @@ namespace Prinelix.UI
         {
             foreach (Transform child in _lobbyEntryElementContainer)
             {
+                child.gameObject.SetActive(false);
                 Destroy(child.gameObject);
             }
         }
