@@ -6,8 +6,7 @@ namespace Prinelix
     {
         public static UVIndex GetUVIndex(int value)
         {
-            // Mapping: 11+ Extreme, 8 to 10 VeryHigh, 6 to 7 Moderate, 5 or below Low; High is
-            // never returned here.
+            // Mapping: 11+ Extreme, 8 to 10 VeryHigh, 6 to 7 High, 3 to 5 Moderate, 2 or below Low.
             if (value > 10)
             {
                 return UVIndex.Extreme;
@@ -17,6 +16,10 @@ namespace Prinelix
                 return UVIndex.VeryHigh;
             }
             else if (value > 5)
+            {
+                return UVIndex.High;
+            }
+            else if (value > 2)
             {
                 return UVIndex.Moderate;
             }
