@@ -53,6 +53,10 @@ namespace Prinelix
 
     protected virtual void OnDestroy()
     {
+      Timing.KillCoroutines(_startSequence);
+      Timing.KillCoroutines(_stopSequence);
+      Timing.KillCoroutines(_runSequence);
+
       // Stops the looping engine sound so it does not outlive this object.
       _audioPlayer?.Stop(_runningAudioHandle);
 
