@@ -100,8 +100,14 @@ namespace Prinelix
 
         private void EventManager_PlayerDisconnected(PlayerDisconnectedEvent disconnectedEvent)
         {
-            if (Operator == null)
+            if (Operator == null || Operator.Id != disconnectedEvent.PlayerId)
+            {
+                // A disconnected passenger has no player reference here, so only the seat is freed.
+                var passengerSeat = GetPassengerSeat(disconnectedEvent.PlayerId);
+                if (passengerSeat != null)
+                    passengerSeat.PlayerId = -1;
                 return;
+            }
 
             if (Operator.Id != disconnectedEvent.PlayerId)
                 return;
@@ -166,9 +172,10 @@ namespace Prinelix
                 var item = _passengerSeats[i];
                 if (item.PlayerId == id)
                 {
-                    // This sets the seat rotation's w to 1 on every lookup, which turns a zero
-                    // quaternion into identity.
-                    item.Rotation.w = 1f;
+                    // This sets the seat rotation's w to 1 when it is a zero quaternion, which
+                    // turns it into identity.
+                    if (item.Rotation.x == 0f && item.Rotation.y == 0f && item.Rotation.z == 0f && item.Rotation.w == 0f)
+                        item.Rotation.w = 1f;
                     return item;
                 }
             }
