@@ -12,19 +12,19 @@ namespace Prinelix
 	{
 		#region Zone Based Procedural Object Helpers
 		/// <summary>
-		/// Returns the first result from the zones' save containers; a zone with no match
-		/// contributes default(T).
+		/// Returns the first match from the zones' save containers, or default(T) when no
+		/// zone has a match.
 		/// </summary>
 		public static T FindObject<T>(this System.Collections.Generic.IEnumerable<Zone> zones, MiniGuid referenceId)
 			where T : ISaveableReference
 		{
-			return zones.Select(z => z.SaveContainer.FindObject<T>(referenceId)).FirstOrDefault_NonAlloc();
+			return zones.Select(z => z.SaveContainer.FindObject<T>(referenceId)).Where(o => o != null).FirstOrDefault_NonAlloc();
 		}
 
         public static T FindObjectRanged<T>(this System.Collections.Generic.IEnumerable<Zone> zones, MiniGuid referenceId, int startIndex, int range = -1)
             where T : ISaveableReference
         {
-            return zones.Select(z => z.SaveContainer.FindObjectRanged<T>(referenceId, startIndex, range)).FirstOrDefault_NonAlloc();
+            return zones.Select(z => z.SaveContainer.FindObjectRanged<T>(referenceId, startIndex, range)).Where(o => o != null).FirstOrDefault_NonAlloc();
         }
         #endregion
 
