@@ -15,6 +15,7 @@ namespace Prinelix
     {
         private bool m_showGui;
         private GameObject m_camera;
+        private GameObject m_flockManager;
 
         private void Awake()
         {
@@ -180,7 +181,7 @@ namespace Prinelix
 
         private void ToggleFlocks()
         {
-            GameObject flockManager = GameObject.Find("Manager - Flocks");
+            GameObject flockManager = m_flockManager != null ? m_flockManager : (m_flockManager = GameObject.Find("Manager - Flocks"));
 
             if (flockManager == null)
             {
