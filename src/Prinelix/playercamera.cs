@@ -379,7 +379,7 @@ namespace Prinelix
                 _camSmooth = 10f;
 
                 // Actual distance into the wall, we take a little margin
-                _currentCameraDistance = Vector3.Distance(transform.position, hit.point) - 0.5f;
+                _currentCameraDistance = Mathf.Max(0f, Vector3.Distance(transform.position, hit.point) - 0.5f);
             }
 
             return transform.position + GetThirdPersonCameraOffset() + _camera.transform.forward * -_currentCameraDistance;
