@@ -1008,9 +1008,9 @@ namespace Renmelia
 			if(null != c)
 				return c;
 
-			// Moves to the parent before using Unity's GetComponentInParent, which returns null if
+			// Moves to the parent before using Unity's GetComponentInParent, and returns null if
 			// there is no parent.
-			return transform.parent.GetComponentInParent<T>();
+			return null != transform.parent ? transform.parent.GetComponentInParent<T>() : null;
 		}
 
 		public static Vector3 ReadVector3(this UdpPacket packet)
