@@ -198,9 +198,8 @@ namespace Renmelia
             if (typeof(IMultiplayerStorageReference).IsAssignableFrom(type))
             {
                 var target = @object as IMultiplayerStorageReference;
-                // A null reference throws here; the caught error skips the field and shifts every
-                // later field for the reader.
-                packet.WriteMiniGuid((target?.ReferenceId).Value);
+                // A null reference is written as the default id.
+                packet.WriteMiniGuid(target?.ReferenceId ?? default(MiniGuid));
                 return;
             }
 
