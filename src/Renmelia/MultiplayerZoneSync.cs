@@ -289,6 +289,7 @@ namespace Renmelia
             _zoneDownloadRatio = 1;
             _zoneDownloadState = DownloadState.Completed;
 
+            int index = _zoneDownloadIndex;
             JObject zone = null;
             // Decompression runs off the main thread. The zone is read only after the wait
             // finishes.
@@ -297,9 +298,9 @@ namespace Renmelia
             });
             yield return ta.WaitUntilDone("decompress json");
 
-            MultiplayerMng.Log($"Received zone {_zoneDownloadIndex} {zone.Children.Count} size: {data.Length}", "zone_sync", "green");
+            MultiplayerMng.Log($"Received zone {index} {zone.Children.Count} size: {data.Length}", "zone_sync", "green");
 
-            EventManager.RaiseEvent(new ZoneDownloadedEvent(_zoneDownloadIndex, zone));
+            EventManager.RaiseEvent(new ZoneDownloadedEvent(index, zone));
         }
 
         private void Label( Rect rect, string text )
