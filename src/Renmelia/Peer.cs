@@ -306,6 +306,11 @@ namespace Renmelia
                 {
                     new ReplicateParam { Peer = Peer, Param = param, Value = Peer.Get(param) }.Post();
                 }
+
+                if (Peer.entity.IsOwner)
+                {
+                    new ReplicateOnlineIdentity { Peer = Peer, OnlineIdentity = Peer._onlineName }.Post();
+                }
             }
         }
 
@@ -512,7 +517,7 @@ namespace Renmelia
                 _gameStartingCrate = Options.CustomSettings.StartingCrate;
                 _worldSeed = StrandedWorld.LOCAL_WORLD_SEED;
 
-                _onlineName = System.Environment.UserName;
+                OnlineName = System.Environment.UserName;
             }
             else
             {
