@@ -51,12 +51,12 @@ namespace Renmelia
         /// <summary>
         /// the current fov value for a "full" zoom
         /// </summary>
-        private float FULL_ZOOM_FOV => Mathf.Atan(Mathf.Tan(Cameras.DefaultFOV * Mathf.Deg2Rad) / MAX_ZOOM_LEVEL) * Mathf.Rad2Deg;
+        private float FULL_ZOOM_FOV => 2f * Mathf.Atan(Mathf.Tan(Cameras.DefaultFOV * 0.5f * Mathf.Deg2Rad) / MAX_ZOOM_LEVEL) * Mathf.Rad2Deg;
 
         /// <summary>
         /// the current fov value for a x2 zoom
         /// </summary>
-        private float X2_ZOOM_FOV => Mathf.Atan(Mathf.Tan(Cameras.DefaultFOV * Mathf.Deg2Rad) / X2_ZOOM_LEVEL) * Mathf.Rad2Deg;
+        private float X2_ZOOM_FOV => 2f * Mathf.Atan(Mathf.Tan(Cameras.DefaultFOV * 0.5f * Mathf.Deg2Rad) / X2_ZOOM_LEVEL) * Mathf.Rad2Deg;
 
         /// <summary>
         /// virtual handler for the toggled event
