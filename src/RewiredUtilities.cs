@@ -351,7 +351,7 @@ public static partial class RewiredUtilities
 	}
 
 	/// <summary>
-	/// Each replacement reuses the existing element map's element and id. Returns false when the
+	/// Each replacement binds the new element, reusing the existing element map's id. Returns false when the
 	/// map does not bind the action, or when every replacement failed.
 	/// </summary>
 	public static bool ReplaceElementForAction(this ControllerMap map, int newElementId, int actionId)
@@ -364,7 +364,7 @@ public static partial class RewiredUtilities
 		
 		foreach (var actionElementMap in actionElementMaps)
 		{
-			var assignment = new ElementAssignment(actionElementMap.controllerMap.controllerType, actionElementMap.elementType, actionElementMap.elementIdentifierId, actionElementMap.axisRange, actionElementMap.keyCode, actionElementMap.modifierKeyFlags, actionElementMap.actionId, actionElementMap.axisContribution, actionElementMap.invert, actionElementMap.id);
+			var assignment = new ElementAssignment(actionElementMap.controllerMap.controllerType, actionElementMap.elementType, newElementId, actionElementMap.axisRange, KeyCode.None, actionElementMap.modifierKeyFlags, actionElementMap.actionId, actionElementMap.axisContribution, actionElementMap.invert, actionElementMap.id);
 
 			var prevName = actionElementMap.elementIdentifierName;
 			if (!map.ReplaceElementMap(assignment, out var result))
