@@ -45,9 +45,9 @@ public class SailTest : MonoBehaviour
 		sailDir = sailDir * directionalFactor;
 
 		var theta = keelDir * sailDir * headWind;
-		// Rudder.localRotation.y is the quaternion's y component, passed straight to Cos and Sin.
-		var straightForce = transform.forward * Mathf.Cos(Rudder.localRotation.y);
-		var sideForce = transform.right * Mathf.Sin(Rudder.localRotation.y);
+		// The rudder's local yaw angle, converted to radians, is passed to Cos and Sin.
+		var straightForce = transform.forward * Mathf.Cos(Rudder.localEulerAngles.y * Mathf.Deg2Rad);
+		var sideForce = transform.right * Mathf.Sin(Rudder.localEulerAngles.y * Mathf.Deg2Rad);
 
 		var direction = straightForce - sideForce;
 
