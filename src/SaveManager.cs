@@ -507,10 +507,10 @@ public static class SaveManager
                     DialogueIcon.Warning, 
                     DialogueType.Base);
 
-                // The partly written file is removed after a failed write, so a truncated file is
-                // not left behind to be loaded later.
-                if (File.Exists(saveFile))
-                    File.Delete(saveFile);
+                // The partly written temporary file is removed after a failed write, so a truncated
+                // file is not left behind.
+                if (File.Exists(saveFile + ".tmp"))
+                    File.Delete(saveFile + ".tmp");
             }
 
         }
@@ -540,16 +540,22 @@ public static class SaveManager
 		
         // Write save to disk.
 		try {
-			// FileMode.Create truncates an existing file, so the old contents are gone once
-			// writing begins.
-			using (var fs = new FileStream(path, FileMode.Create, FileAccess.Write, FileShare.ReadWrite))
+			// The data is written to a temporary file first, and the existing save is only
+			// replaced once writing has completed.
+			var tempPath = path + ".tmp";
+			using (var fs = new FileStream(tempPath, FileMode.Create, FileAccess.Write, FileShare.ReadWrite))
 			{
 				using (var sw = new StreamWriter(fs))
 				{
 					sw.Write(rootData.ToString());
-					return true;
 				}
 			}
+
+			if (File.Exists(path))
+				File.Replace(tempPath, path, null);
+			else
+				File.Move(tempPath, path);
+			return true;
 		} catch (Exception e)
 		{
 			Debug.Log("SaveManager:: Error saving progress:\n\n" + e);
