@@ -68,8 +68,8 @@ public class SkillsEffectMultipliersAsset : ScriptableObject
         }
         else
         {
-            // Every level from 7 up returns index 6.
-            return _hunting[6];
+            // Every level from 7 up returns the last entry, index 7.
+            return _hunting[7];
         }
     }
 
