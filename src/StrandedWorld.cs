@@ -923,9 +923,9 @@ public class StrandedWorld : Singleton<StrandedWorld>, IDynamicParentProvider, I
 
     void LoadZone(Zone zone)
     {
-        var zoneData = _zoneSavedObjectsLookup[zone.gameObject.name];
+        var zoneData = GetZoneData(zone);
 
-        JObject objectData = zoneData.GetField("Objects");
+        JObject objectData = zoneData?.GetField("Objects");
         // Saved objects are loaded. A zone without them is created from scratch.
         if (objectData != null && !objectData.IsNull())
         {
