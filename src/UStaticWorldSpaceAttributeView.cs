@@ -32,6 +32,7 @@ public class UStaticWorldSpaceAttributeView : WorldSpaceAttributeViewBase
         // show.
         Reset();
 
+        Timing.KillCoroutines(_showSequence);
         _showSequence = Timing.RunCoroutine(Show_Sequence(attribute));
     }
 

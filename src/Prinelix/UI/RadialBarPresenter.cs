@@ -105,6 +105,7 @@ namespace Prinelix.UI
             // Reset cancels a pending fade before a new sequence starts, so the fade cannot hide
             // the fresh gauge.
             Reset();
+            Timing.KillCoroutines(_showSequence);
             _showSequence = Timing.RunCoroutine(Show_Sequence());
         }
 
