@@ -17,5 +17,9 @@ public class UnscaledTimeParticle : MonoBehaviour
             // Steps children too and continues from the current state instead of restarting.
             _particleSystem.Simulate(Time.unscaledDeltaTime, true, false);
         }
+        else if (_particleSystem.isPaused)
+        {
+            _particleSystem.Play(true);
+        }
     }
 }

@@ -56,6 +56,7 @@ namespace UnityEngine
 
         public bool isPlaying { get { Advance(); return m_Playing && !m_Paused; } }
         public bool isStopped => !m_Playing && !m_Paused;
+        public bool isPaused => m_Paused;
 
         public float time
         {
