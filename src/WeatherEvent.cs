@@ -105,6 +105,7 @@ public class WeatherEvent : MonoBehaviour
 		// fade values.
 		Timing.KillCoroutines(_startSequence);
 		Timing.KillCoroutines(_stopSequence);
+		CancelInvoke("DelayedStartEvent");
 
 		_startedTime = GameTime.Now;
 
@@ -121,6 +122,7 @@ public class WeatherEvent : MonoBehaviour
 		// when its hold ends.
 		Timing.KillCoroutines(_startSequence);
 		Timing.KillCoroutines(_stopSequence);
+		CancelInvoke("DelayedStartEvent");
 
 		_stopSequence = Timing.RunCoroutine(StopEvent_Sequence());
 	}
@@ -145,8 +147,8 @@ public class WeatherEvent : MonoBehaviour
 			_isActive = elapsedMinutes > _buildTime;
 
 			// If _buildTime is zero the division gives infinity or NaN before the clamp, so a zero
-			// build time should be checked here.
-			_normalizedBuildTime = Mathf.Clamp01(elapsedMinutes / _buildTime);
+			// build time is treated as fully built.
+			_normalizedBuildTime = _buildTime > 0f ? Mathf.Clamp01(elapsedMinutes / _buildTime) : 1f;
 
 			float normalizedTimeOfDay = GameTime.Instance.NormalizedTime;
 
