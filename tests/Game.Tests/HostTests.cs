@@ -48,6 +48,10 @@ namespace Game.Tests
             host.Run("click PlayOnlineButton");
             Assert.Contains("Message: PLAY_ONLINE_MENU_CREATE_SESSION_CREATING_ERROR_CONNECTING", host.Run("screen"));
             host.Run("click BUTTON_OK");
+            // Escape answers an Ok dialogue as its one button does.
+            host.Run("click PlayOnlineButton");
+            host.Run("key Escape");
+            Assert.DoesNotContain("Message: PLAY_ONLINE_MENU_CREATE_SESSION_CREATING_ERROR_CONNECTING", host.Run("screen"));
             host.Run("click OptionsButton");
             Assert.Contains("HudInformationButton/SelectionLabel: QUALITY_HUD_INFORMATION_ITEM_NAMES", host.Run("screen"));
             host.Run("click HudInformationButton");

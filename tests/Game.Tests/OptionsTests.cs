@@ -102,6 +102,10 @@ namespace Game.Tests
             graphics.PresetButton.SelectedIndex = (int)Quality_Preset.HIGH;
             graphics.ShadowQualityButton.SelectedIndex = (int)Quality_Shadows.LOW;
             Click(view.ApplyButton);
+            // Water reflections alone make the settings ready to apply.
+            graphics.WaterReflectionsButton.SelectedIndex = (int)Quality_OFF_HIGH.OFF;
+            Assert.True(view.ApplyButton.Enabled);
+            Click(view.ApplyButton);
 
             Assert.Equal(BravaNia.LinearToDecibel(0.25f), Mixer("MusicVolume"));
             Assert.Equal(BravaNia.LinearToDecibel(0f), Mixer("UIVolume"));
@@ -186,6 +190,7 @@ namespace Game.Tests
             Click(view.ApplyButton);
             GraphicsSettings s = Options.GraphicsSettings;
             Assert.Equal(preset, s.Preset);
+            Assert.Equal(preset.ToString(), s.WaterQuality.ToString());
             Assert.Equal(
                 (expected.DrawDistance, expected.TextureQuality, expected.ShadowQuality, expected.BillboardDensity, expected.Grass, expected.Clouds,
                  expected.WaterQuality, expected.WaterReflections, expected.Caustics, expected.AmbientOcclusion, expected.Antialiasing, expected.Bloom),
