@@ -1,3 +1,4 @@
+using Prinelix.Intro;
 using Prinelix.Utilities;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -17,7 +18,7 @@ public class DestroyOnLoad : MonoBehaviour
 	private void SceneManager_SceneLoaded(Scene scene, LoadSceneMode mode)
 	{
 		// Any loaded scene other than build index 1 destroys this object, additive loads included.
-		if (scene.buildIndex != 1)
+		if (scene.buildIndex != (int)SceneIndex.MainMenu)
 		{
 			BravaNia.Destroy<GameObject>(gameObject);
 		}

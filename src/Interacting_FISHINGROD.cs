@@ -424,7 +424,7 @@ public class Interacting_FISHINGROD : ConstructionObject, IChargeable, IUseable,
 
         // The owner reads button 7 and shares it through MultiplayerState; other peers use the
         // shared value so their visuals match.
-        _reelingIn = Owner.IsOwner ? Owner.Input.GetButton(7) : Owner.MultiplayerState.ReelingIn;
+        _reelingIn = Owner.IsOwner ? Owner.Input.GetButton(RewiredAction.Use_Item) : Owner.MultiplayerState.ReelingIn;
 
         if (Owner.IsOwner)
         {

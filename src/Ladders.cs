@@ -59,7 +59,7 @@ public class Ladders : MonoBehaviour
 			{
 				// A player still climbing is moved back off the ladder before the climb state is
 				// exited.
-				player.Movement.CharacterController.Move(-((Component)player.Movement).transform.forward * 1f + ((Component)player.Movement).transform.up * 0.2f * Time.deltaTime);
+				player.Movement.CharacterController.Move(-player.Movement.transform.forward * 1f + player.Movement.transform.up * 0.2f * Time.deltaTime);
 			}
 			player.Movement.ExitLadder();
 		}

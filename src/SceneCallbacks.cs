@@ -5,6 +5,7 @@ using Prinelix;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Prinelix.Crafting;
+using Prinelix.Intro;
 using Prinelix.Serialization;
 using Prinelix.Serialization.Json;
 using Prinelix.Utilities;
@@ -57,12 +58,12 @@ public class SceneCallbacks : MonoBehaviour
 
         // Build index 3 in multiplayer only creates the local players; the camera snap below is
         // skipped here.
-        if (Game.State == GameState.Multiplayer && scene.buildIndex == 3)
+        if (Game.State == GameState.Multiplayer && scene.buildIndex == (int)SceneIndex.HomebaseV2)
         {
             PlayerRegistry.CreateLocalPlayers();
             return;
         }
-        else if (Game.State == GameState.NewGame && scene.buildIndex == 2)
+        else if (Game.State == GameState.NewGame && scene.buildIndex == (int)SceneIndex.Intro)
         {
             PlayerRegistry.CreateLocalPlayers();
         }
@@ -77,7 +78,7 @@ public class SceneCallbacks : MonoBehaviour
                 // Players that are not initialized have no usable movement or camera yet, so they
                 // are skipped.
                 if (!player.IsInitialized) continue;
-                ((Component)player.Movement).transform.position = RaftPosition + new Vector3((0 + player.Id * 0.7f), 1f, 0);
+                player.Movement.transform.position = RaftPosition + new Vector3((0 + player.Id * 0.7f), 1f, 0);
             }
         }
 
@@ -102,14 +103,14 @@ public class SceneCallbacks : MonoBehaviour
     /// </summary>
     public IEnumerator<float> Level_SceneLoaded_Sequence(int scene)
     {
-        if (Game.State == GameState.Multiplayer && scene == 3)
+        if (Game.State == GameState.Multiplayer && scene == (int)SceneIndex.HomebaseV2)
         {
             yield return PrinelixTiming.WaitForAllPlayers();
             PlayerRegistry.InitializeReplicants();
             yield break;
         }
 
-        if (Game.State == GameState.NewGame && scene == 2)
+        if (Game.State == GameState.NewGame && scene == (int)SceneIndex.Intro)
         {
             // The clock is set and paused before the wait, so the time stays fixed while players
             // load.
@@ -119,7 +120,7 @@ public class SceneCallbacks : MonoBehaviour
             PlayerRegistry.InitializeReplicants();
             for (int i = 0; i < PlayerRegistry.AllPlayers.Count; i++)
             {
-                ((Component)PlayerRegistry.AllPlayers[i].Movement).transform.position =  new Vector3(0, 10, 0);
+                PlayerRegistry.AllPlayers[i].Movement.transform.position =  new Vector3(0, 10, 0);
             }
         }
         else if (Game.State == GameState.LoadGame)
@@ -160,10 +161,10 @@ public class SceneCallbacks : MonoBehaviour
             // join order.
             for (int i = 0; i < PlayerRegistry.AllPlayers.Count; i++)
             {
-                ((Component)PlayerRegistry.AllPlayers[i].Movement).transform.position = RaftPosition + new Vector3((0f + i * 0.7f), 1f, 0);
+                PlayerRegistry.AllPlayers[i].Movement.transform.position = RaftPosition + new Vector3((0f + i * 0.7f), 1f, 0);
             }
         }
-        else if (scene == 4 && Game.State == GameState.Tutorial)
+        else if (scene == (int)SceneIndex.MapEditor && Game.State == GameState.Tutorial)
         {
             GameTime.Instance.MilitaryTime_NoEvents = 11;
             GameTime.Instance.Paused = true;

@@ -96,17 +96,17 @@ namespace Prinelix
             if (DeveloperConsolePresenter.Instance && DeveloperConsolePresenter.Instance.IsOpen)
                 return;
 
-            float x = _player.Input.GetAxis(0);
-            float z = _player.Input.GetAxis(1);
+            float x = _player.Input.GetAxis(RewiredAction.Move_Horizontal);
+            float z = _player.Input.GetAxis(RewiredAction.Move_Vertical);
 
             curSpeed = nrmFlySpeed;
 
-            if (_player.Input.GetButton(6))
+            if (_player.Input.GetButton(RewiredAction.Sprint))
             {
                 curSpeed = maxFlySpeed;
             }
 
-            if (_player.Input.GetButton(5))
+            if (_player.Input.GetButton(RewiredAction.Crouch))
             {
                 curSpeed = minFlySpeed;
             }

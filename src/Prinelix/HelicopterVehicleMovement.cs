@@ -162,11 +162,11 @@ namespace Prinelix
 				return Operator.MultiplayerState.VehicleAltitudeInput;
 			else
 			{
-				if (Operator.Input.GetButton(58))
+				if (Operator.Input.GetButton(RewiredAction.Vehicle_Descend))
 					return -1;
 				else
 				{
-					if (Operator.Input.GetButton(57))
+					if (Operator.Input.GetButton(RewiredAction.Vehicle_Ascend))
 						return 1;
 					else
 						return 0;

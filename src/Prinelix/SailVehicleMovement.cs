@@ -22,7 +22,7 @@ namespace Prinelix
       {
         return Operator.MultiplayerState.VehicleSail;
       }
-      return Operator.Input.GetAxis(64);
+      return Operator.Input.GetAxis(RewiredAction.Vehicle_Sail);
     }
     [SerializeField]
     private Constructing_SAIL _sailConstruction = (Constructing_SAIL) null;

@@ -224,12 +224,12 @@ namespace Prinelix
 			_2dView.SetPhysical(_player.PlayerSkills.PhysicalDisplayedPercent * 7f / 7f);
 			_2dView.SetCraftsmanship(_player.PlayerSkills.CraftsmanshipDisplayedPercent * 7f / 7f);
 
-			if (_player.Input.GetButtonDown(34))
+			if (_player.Input.GetButtonDown(RewiredAction.Watch_Cycle_Forward))
 			{
 				_2dView.CycleWatchModeForward();
 				_onWatchModeChanged?.Invoke();
 			}
-			else if (_player.Input.GetButtonDown(40))
+			else if (_player.Input.GetButtonDown(RewiredAction.Watch_Cycle_Backward))
 			{
 				_2dView.CycleWatchModeBackward();
 				_onWatchModeChanged?.Invoke();

@@ -60,7 +60,7 @@ namespace Prinelix.Crafting
 
             // Button 7 is the throw button below, so a press of 8 while 7 is held does not begin a
             // drag.
-            if (!_player.Input.GetButton(7) && _player.Input.GetButtonDown(8) && CanDrag && _localCanDrag)
+            if (!_player.Input.GetButton(RewiredAction.Use_Item) && _player.Input.GetButtonDown(RewiredAction.Drag_Item) && CanDrag && _localCanDrag)
             {
                 var draggable = _controller.Raycaster.CurrentObject as IDraggable;
                 if (draggable != null && draggable.CanDrag && !draggable.IsDragging)
@@ -155,10 +155,10 @@ namespace Prinelix.Crafting
                     {
                         // Releasing button 8 or losing permission drops the object without
                         // throwing.
-                        if (!_player.Input.GetButton(8) || !_draggable.CanDrag || !CanDrag || !_localCanDrag)
+                        if (!_player.Input.GetButton(RewiredAction.Drag_Item) || !_draggable.CanDrag || !CanDrag || !_localCanDrag)
                             ReplicatedStopDrag(false);
 
-                        if (_player.Input.GetButtonDown(7))
+                        if (_player.Input.GetButtonDown(RewiredAction.Use_Item))
                         {
                             ReplicatedStopDrag(true);
                             if (Game.Mode.IsMultiplayer())

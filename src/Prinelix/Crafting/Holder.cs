@@ -176,15 +176,15 @@ namespace Prinelix.Crafting
 
             // The else chain means at most one of switch, drop or hands runs per frame, with
             // switch first.
-            if (this._player.Input.GetButtonDown(29))
+            if (this._player.Input.GetButtonDown(RewiredAction.Switch_Item))
             {
                 this.ReplicatedSwitchCurrent();
             }
-            else if (this._player.Input.GetButtonDown(10))
+            else if (this._player.Input.GetButtonDown(RewiredAction.Drop_Item))
             {
                 this.ReplicatedDropCurrent();
             }
-            else if (this._player.Input.GetButtonDown(17))
+            else if (this._player.Input.GetButtonDown(RewiredAction.Free_Hands))
             {
                 this.ReplicatedSelectHands();
             }

@@ -133,7 +133,7 @@ namespace Prinelix.Crafting
                 this.OnInteractingUpdated(this._timer);
                 // Holding longer than 0.35 seconds runs the action; letting go earlier counts as a
                 // tap.
-                if (this._timer > 0.35f || !this._player.Input.GetButton(9))
+                if (this._timer > 0.35f || !this._player.Input.GetButton(RewiredAction.Pickup_Item))
                 {
                     this._time = false;
                     if (this._timer < 0.35f)
@@ -152,7 +152,7 @@ namespace Prinelix.Crafting
                 return;
             }
 
-            if (this._player.Input.GetButtonDown(9))
+            if (this._player.Input.GetButtonDown(RewiredAction.Pickup_Item))
             {
                 if (this._gameActions.Count > 0)
                 {

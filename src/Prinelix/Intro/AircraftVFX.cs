@@ -885,7 +885,7 @@ namespace Prinelix.Intro
                 {
                     // Roll builds up from raw axis input and is held to ±10 degrees. Only the
                     // owner reads input.
-                    var rotateInput = _player1.Input.GetAxis(0);
+                    var rotateInput = _player1.Input.GetAxis(RewiredAction.Move_Horizontal);
                     roll += rotateInput;
                     roll = Mathf.Clamp(roll, -10, 10);
                 }

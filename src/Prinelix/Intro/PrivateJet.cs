@@ -209,7 +209,7 @@ namespace Prinelix.Intro
 				bool shouldSkip = false;
 
 				// Skip with keyboard
-				if (_player.Input.GetButtonShortPress(39) && _canSkipIntro)
+				if (_player.Input.GetButtonShortPress(RewiredAction.UI_Escape) && _canSkipIntro)
 				{
 					shouldSkip = true;
 				}
@@ -542,8 +542,8 @@ namespace Prinelix.Intro
 			while(true)
 			{
 				yield return Timing.WaitForSeconds(UnityEngine.Random.Range(5, 15));
-				GameObject e = Instantiate(explosion, explosionPositions[UnityEngine.Random.Range(0, explosionPositions.Length)].transform.position, Quaternion.identity);
-				e.transform.parent = _sceneContainer.transform;
+				GameObject explosionInstance = Instantiate(explosion, explosionPositions[UnityEngine.Random.Range(0, explosionPositions.Length)].transform.position, Quaternion.identity);
+				explosionInstance.transform.parent = _sceneContainer.transform;
 				_player.PlayerCamera.CameraMovement.ShakeCamera(1 * 1.5f, 0.015f);
 			}
 		}

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
+using Prinelix.Intro;
 using Prinelix.Utilities;
 using MEC;
 using Rewired;
@@ -92,9 +93,9 @@ namespace Prinelix.UI
     private bool CheckInputPressed()
     {
       // Buttons 30, 31 and 39 count as skip or continue for any player.
-      return ReInput.players.Players.Any_NonAlloc(p => p.GetButtonDown(30) ||
-                                                   p.GetButtonDown(31) ||
-                                                   p.GetButtonDown(39));
+      return ReInput.players.Players.Any_NonAlloc(p => p.GetButtonDown(RewiredAction.UI_Confirm) ||
+                                                   p.GetButtonDown(RewiredAction.UI_Cancel) ||
+                                                   p.GetButtonDown(RewiredAction.UI_Escape));
     }
 
     private void FadeAudioCallback(float value)
@@ -107,7 +108,7 @@ namespace Prinelix.UI
     {
       m_textScreen.SetHeaderText("TEXT_LOADING");
       m_textScreen.Show();
-      SceneManager.LoadScene(1);
+      SceneManager.LoadScene((int)SceneIndex.MainMenu);
     }
   }
 }

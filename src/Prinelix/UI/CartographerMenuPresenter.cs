@@ -1,4 +1,5 @@
 using Prinelix.AccountServices;
+using Prinelix.Intro;
 using Prinelix.Language;
 using Prinelix.Terrain;
 using Prinelix.UI.MapEditor;
@@ -129,7 +130,7 @@ namespace Prinelix.UI
         {
             // This menu lives only in the scene with build index 1; loading any other scene
             // destroys it.
-            if (scene.buildIndex != 1)
+            if (scene.buildIndex != (int)SceneIndex.MainMenu)
             {
                 PrinelixTeam.Destroy(gameObject);
             }
@@ -291,7 +292,7 @@ namespace Prinelix.UI
 
             // Cancel works only while the view is visible. Remove needs a selected slot, set by a
             // click or by UpdateWorldMapSlot.
-            if (player.GetButtonDown(31) && _view.Visible)
+            if (player.GetButtonDown(RewiredAction.UI_Cancel) && _view.Visible)
             {
                 CancelButton_Click(null);
             }
@@ -301,7 +302,7 @@ namespace Prinelix.UI
                 return;
             }
 
-            if (player.GetButtonDown(41))
+            if (player.GetButtonDown(RewiredAction.UI_Delete))
             {
                 RemoveWorldMap(_currentMapSlot);
             }
@@ -1044,7 +1045,7 @@ namespace Prinelix.UI
 
             Singleton<Fader>.Instance.FadeOut(3.0f, FadeMode.Solid, () =>
             {
-                _mainMenuPresenter.LoadLevel(4);
+                _mainMenuPresenter.LoadLevel((int)SceneIndex.MapEditor);
             });
         }
 
@@ -1057,7 +1058,7 @@ namespace Prinelix.UI
 
             Singleton<Fader>.Instance.FadeOut(3.0f, FadeMode.Solid, () =>
             {
-                _mainMenuPresenter.LoadLevel(4);
+                _mainMenuPresenter.LoadLevel((int)SceneIndex.MapEditor);
             });
         }
 

@@ -5,6 +5,7 @@ using Prinelix.UI.MapEditor;
 using System;
 using UnityEngine.SceneManagement;
 using Prinelix.Language;
+using Prinelix.Intro;
 using System.Linq;
 
 namespace Prinelix.UI
@@ -36,7 +37,7 @@ namespace Prinelix.UI
         {
             // Any scene other than build index 1 destroys this tooltip, so it only survives while
             // that scene is loaded.
-            if (scene.buildIndex != 1)
+            if (scene.buildIndex != (int)SceneIndex.MainMenu)
             {
                 PrinelixTeam.Destroy(gameObject);
             }

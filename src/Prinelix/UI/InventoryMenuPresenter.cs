@@ -142,11 +142,11 @@ namespace Prinelix.UI
 
 			// Button 63 is one axis: positive moves left through a slot's stack, negative moves
 			// right.
-			if (_player.Input.GetButtonDown(63))
+			if (_player.Input.GetButtonDown(RewiredAction.Radial_Menu_Navigation))
 			{
 				_radialPresenter.NavigateLeft();
 			}
-			else if (_player.Input.GetNegativeButtonDown(63))
+			else if (_player.Input.GetNegativeButtonDown(RewiredAction.Radial_Menu_Navigation))
 			{
 				_radialPresenter.NavigateRight();
 			}
@@ -206,7 +206,7 @@ namespace Prinelix.UI
 			}
 
 			// Guards re-entry and ignores the open while button 39 is pressed in the same frame.
-			if (_open || _player.Input.GetButtonDown(39))
+			if (_open || _player.Input.GetButtonDown(RewiredAction.UI_Escape))
 			{
 				return;
 			}

@@ -610,7 +610,7 @@ namespace Prinelix.UI
 			var p = ReInput.players.GetPlayer(0);
 			
 			//if in a menu that requires an escape
-			if (p.GetButtonDown(39) || p.GetButtonDown(31))
+			if (p.GetButtonDown(RewiredAction.UI_Escape) || p.GetButtonDown(RewiredAction.UI_Cancel))
 			{
 				if (_view.Visible)
 				{

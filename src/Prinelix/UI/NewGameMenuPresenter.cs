@@ -9,6 +9,7 @@ using Prinelix.Events;
 using Prinelix.Language;
 using Prinelix.AccountServices;
 using Prinelix.Utilities.Reflection;
+using Prinelix.Intro;
 using BravaNia = Prinelix.Utilities.BravaNia;
 
 namespace Prinelix.UI
@@ -206,7 +207,7 @@ namespace Prinelix.UI
         {
             // Build index 1 is treated as the menu scene; loading any other scene destroys both
             // this presenter and its view.
-            if ( scene.buildIndex != 1 )
+            if ( scene.buildIndex != (int)SceneIndex.MainMenu )
             {
                 BravaNia.Destroy(_view.gameObject);
                 BravaNia.Destroy(gameObject);
@@ -534,7 +535,7 @@ namespace Prinelix.UI
 
             var p1 = ReInput.players.GetPlayer(0);
             // Buttons 39 and 31 are Rewired action ids on player 0; either one acts as Back.
-            if ( p1.GetButtonDown(39) || p1.GetButtonDown(31) )
+            if ( p1.GetButtonDown(RewiredAction.UI_Escape) || p1.GetButtonDown(RewiredAction.UI_Cancel) )
             {
                 if ( !_lateSuspend && _view.Visible )
                 {

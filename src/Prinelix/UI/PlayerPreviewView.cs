@@ -1,4 +1,5 @@
 using UnityEngine;
+using Prinelix.Intro;
 
 namespace Prinelix.UI
 {
@@ -59,7 +60,7 @@ namespace Prinelix.UI
         /// </summary>
         private void SceneManager_SceneLoaded(UnityEngine.SceneManagement.Scene scene, UnityEngine.SceneManagement.LoadSceneMode mode)
         {
-            if (scene.buildIndex != 1)
+            if (scene.buildIndex != (int)SceneIndex.MainMenu)
             {
                 if (_camera != null)
                 {

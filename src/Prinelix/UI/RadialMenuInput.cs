@@ -41,7 +41,7 @@ namespace Prinelix.UI
 
         public override void CheckInput()
         {
-            if (Input.GetButtonUp(12))
+            if (Input.GetButtonUp(RewiredAction.Inventory_Menu))
             {
                 OpenState currentState = _menu.Open;
                 // The reserved state is left alone, so a release neither opens nor closes the
@@ -85,7 +85,7 @@ namespace Prinelix.UI
             {
                 case OpenState.Closed:
                     {
-                        if (Input.GetButtonDown(12))
+                        if (Input.GetButtonDown(RewiredAction.Inventory_Menu))
                             _menu.Show();
                     }
                     break;
@@ -93,7 +93,7 @@ namespace Prinelix.UI
                     {
                         // Any state other than Closed counts as open here, so releasing the button
                         // closes the menu.
-                        if (!Input.GetButton(12))
+                        if (!Input.GetButton(RewiredAction.Inventory_Menu))
                         {
                             OnOpenKeyUp();
                             _menu.Hide();

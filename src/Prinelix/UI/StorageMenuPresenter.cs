@@ -126,11 +126,11 @@ namespace Prinelix.UI
 
             _radialPresenter.UpdateSelector();
 
-            if (_player.Input.GetButtonDown(63))
+            if (_player.Input.GetButtonDown(RewiredAction.Radial_Menu_Navigation))
             {
                 _radialPresenter.NavigateLeft();
             }
-            else if (_player.Input.GetNegativeButtonDown(63))
+            else if (_player.Input.GetNegativeButtonDown(RewiredAction.Radial_Menu_Navigation))
             {
                 _radialPresenter.NavigateRight();
             }

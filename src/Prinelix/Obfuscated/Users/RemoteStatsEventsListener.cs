@@ -1,5 +1,6 @@
 using Prinelix.AccountServices;
 using Prinelix.Events;
+using Prinelix.Intro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -79,12 +80,12 @@ namespace Prinelix.Obfuscated.Users
         private void SceneManager_SceneLoaded(Scene scene, LoadSceneMode mode)
         {
             // Subscribe to events from the island hopper menu upon game scene loading
-            if (scene.buildIndex == 1)
+            if (scene.buildIndex == (int)SceneIndex.MainMenu)
             {
                 var cartographer = FindObjectOfType<UI.CartographerMenuPresenter>();
                 cartographer.WorldApplied += Cartographer_WorldApplied;
             }
-            else if (scene.buildIndex == 4)
+            else if (scene.buildIndex == (int)SceneIndex.MapEditor)
             {
                 var saveMenu = FindObjectOfType<UI.MapEditor.MapEditorSaveMenuPresenter>();
                 saveMenu.Saved += MapEditorSaveMenuPresenter_Saved;

@@ -1,3 +1,4 @@
+using Prinelix.Intro;
 using Prinelix.Language;
 using Prinelix.Terrain;
 using Prinelix.UI;
@@ -125,7 +126,7 @@ namespace Prinelix.UI.MapEditor
         {
             // Toggle is ignored while the save panel is open, so the same press does not also
             // close this menu.
-            if (_initialized && ReInput.players.GetPlayer(0).GetButtonDown(39) && !_childPanelOpen)
+            if (_initialized && ReInput.players.GetPlayer(0).GetButtonDown(RewiredAction.UI_Escape) && !_childPanelOpen)
             {
                 if (_view.Visible)
                 {
@@ -177,7 +178,7 @@ namespace Prinelix.UI.MapEditor
             // Fades out over 3 seconds and loads scene 1 only after the fade completes.
             Singleton<Fader>.Instance.FadeOut(3f, FadeMode.Solid, delegate
             {
-                SceneManager.LoadScene(1);
+                SceneManager.LoadScene((int)SceneIndex.MainMenu);
             });
         }
     }
