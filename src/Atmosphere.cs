@@ -498,8 +498,8 @@ public class Atmosphere : Singleton<Atmosphere>
 		var localTime = Singleton<GameTime>.Instance.MilitaryTime;
 		// Time here is in hours; 0.2617994 is pi/12, turning hours into radians, and 3.8197186 is
 		// 12/pi, turning the radian offset back to hours.
-		var meanSolarTimeInSeconds = localTime + 0.17f * Mathf.Sin(0.03369f * (_date - 80)) - 0.129f * Mathf.Sin(0.017699113f * (_date - 8)) + 3.8197186f * (meanZoneTimeInRadians - LONGITUDE);
-		var meanSolarTimeInRadians = 0.2617994f * meanSolarTimeInSeconds;
+		var meanSolarTimeInHours = localTime + 0.17f * Mathf.Sin(0.03369f * (_date - 80)) - 0.129f * Mathf.Sin(0.017699113f * (_date - 8)) + 3.8197186f * (meanZoneTimeInRadians - LONGITUDE);
+		var meanSolarTimeInRadians = 0.2617994f * meanSolarTimeInHours;
 		var sinSolarTime = Mathf.Sin(meanSolarTimeInRadians);
 		var cosSolarTime = Mathf.Cos(meanSolarTimeInRadians);
 

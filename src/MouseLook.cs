@@ -134,23 +134,23 @@ public class MouseLook : MonoBehaviour, IAimAssist, INeedPlayerComponent, IIdleU
 			return;
 		}
 		MovementTimer();
-		float num = _smoothing;
+		float blend = _smoothing;
 		if (_lerpAngles)
 		{
 			// Lerp mode maps stick deflection straight to an angle inside the limits. -1 gives the
 			// minimum and 0.5 gives half the maximum.
-			float axisRelative = _invertMouseY ? RewiredUtilities.GetAxisRelative(_player.Input, 3, EDeltaTimeType.Smoothed) : (0f - RewiredUtilities.GetAxisRelative(_player.Input, 3, EDeltaTimeType.Smoothed));
+			float axisRelative = _invertMouseY ? RewiredUtilities.GetAxisRelative(_player.Input, RewiredAction.Look_Vertical, EDeltaTimeType.Smoothed) : (0f - RewiredUtilities.GetAxisRelative(_player.Input, RewiredAction.Look_Vertical, EDeltaTimeType.Smoothed));
 			_rotationY = Mathf.Abs(axisRelative) * ((axisRelative < 0f) ? _verticalMin : _verticalMax);
-			float axis = _player.Input.GetAxis(2);
+			float axis = _player.Input.GetAxis(RewiredAction.Look_Horizontal);
 			_rotationX = Mathf.Abs(axis) * ((axis < 0f) ? _horizontalMin : _horizontalMax);
 			_clampViewUpdate = false;
-			num = 5f;
+			blend = 5f;
 			if (Mathf.Abs(axis) + Mathf.Abs(axisRelative) < Mathf.Epsilon)
 			{
-				float num2 = Mathf.LerpAngle(_rotationX, 0f, Time.deltaTime);
-				_rotationX = ((Mathf.Abs(num2 - _rotationX) < 0.01f) ? 0f : num2);
-				float num3 = Mathf.LerpAngle(_rotationY, 0f, Time.deltaTime);
-				_rotationY = ((Mathf.Abs(num3 - _rotationY) < 0.01f) ? 0f : num3);
+				float easedYaw = Mathf.LerpAngle(_rotationX, 0f, Time.deltaTime);
+				_rotationX = ((Mathf.Abs(easedYaw - _rotationX) < 0.01f) ? 0f : easedYaw);
+				float easedPitch = Mathf.LerpAngle(_rotationY, 0f, Time.deltaTime);
+				_rotationY = ((Mathf.Abs(easedPitch - _rotationY) < 0.01f) ? 0f : easedPitch);
 			}
 			// Both mode flags last one frame, so ClampViewToPosUpdate must be called every frame
 			// to keep its mode.
@@ -159,9 +159,9 @@ public class MouseLook : MonoBehaviour, IAimAssist, INeedPlayerComponent, IIdleU
 		else
 		{
 			// Dividing by zoom level slows turning while zoomed.
-			float num4 = RewiredUtilities.GetAxisRelative(_player.Input, 3, EDeltaTimeType.Smoothed) * _sensitivityY / _player.SpyGlass.ZoomLevel;
-			_rotationY += ((!_invertMouseY) ? (0f - num4) : num4);
-			_rotationX += RewiredUtilities.GetAxisRelative(_player.Input, 2, EDeltaTimeType.Smoothed) * _sensitivityX / _player.SpyGlass.ZoomLevel;
+			float pitchDelta = RewiredUtilities.GetAxisRelative(_player.Input, RewiredAction.Look_Vertical, EDeltaTimeType.Smoothed) * _sensitivityY / _player.SpyGlass.ZoomLevel;
+			_rotationY += ((!_invertMouseY) ? -pitchDelta : pitchDelta);
+			_rotationX += RewiredUtilities.GetAxisRelative(_player.Input, RewiredAction.Look_Horizontal, EDeltaTimeType.Smoothed) * _sensitivityX / _player.SpyGlass.ZoomLevel;
 			if (_rotationX < -360f)
 			{
 				_rotationX += 360f;
@@ -174,7 +174,7 @@ public class MouseLook : MonoBehaviour, IAimAssist, INeedPlayerComponent, IIdleU
 			if (ClampSkinning || ClampLedge || ClampLadder || ClampWatch || ClampIntro || _clampViewUpdate)
 			{
 				_clampViewUpdate = false;
-				num = 2f;
+				blend = 2f;
 				_rotationX = ClampAngle(_rotationX, _horizontalMin, _horizontalMax);
 				_rotationY = Mathf.Clamp(_rotationY, _verticalMin, _verticalMax);
 			}
@@ -187,24 +187,24 @@ public class MouseLook : MonoBehaviour, IAimAssist, INeedPlayerComponent, IIdleU
 		}
 		// Yaw combines the accumulated angle with the target direction. Pitch comes straight from
 		// _rotationY, and roll is always zero.
-		Quaternion val = Quaternion.Euler(0f, _rotationX, 0f);
+		Quaternion yaw = Quaternion.Euler(0f, _rotationX, 0f);
 		if (_angle != Vector3.zero)
 		{
-			val *= Quaternion.LookRotation(_angle);
+			yaw *= Quaternion.LookRotation(_angle);
 		}
-		Vector3 val2 = transform.eulerAngles;
-		val2.x = _rotationY;
-		val2.y = val.eulerAngles.y;
-		val2.z = 0f;
-		transform.rotation = Quaternion.Lerp(transform.rotation, Quaternion.Euler(val2), 10f / num * Time.deltaTime);
+		Vector3 euler = transform.eulerAngles;
+		euler.x = _rotationY;
+		euler.y = yaw.eulerAngles.y;
+		euler.z = 0f;
+		transform.rotation = Quaternion.Lerp(transform.rotation, Quaternion.Euler(euler), 10f / blend * Time.deltaTime);
 	}
 
 	public void DoAimAssist()
 	{
-		Ray val = new Ray(_camera.transform.position, _camera.transform.forward);
+		Ray ray = new Ray(_camera.transform.position, _camera.transform.forward);
 		// Anything on the mask within a 2-unit sphere up to 30 units ahead swaps in the fixed
 		// assist sensitivity rather than scaling the player's.
-		if (Physics.SphereCast(val, 2f, 30f, _aimAssistLayerMask.value))
+		if (Physics.SphereCast(ray, 2f, 30f, _aimAssistLayerMask.value))
 		{
 			_sensitivityX = _aimAssistSensitivityX;
 			_sensitivityY = _aimAssistSensitivityY;
@@ -320,7 +320,7 @@ public class MouseLook : MonoBehaviour, IAimAssist, INeedPlayerComponent, IIdleU
 	private void MovementTimer()
 	{
 		// Reads raw axes. The timer stops rising past 30 seconds and resets on any input.
-		if (_player.Input.GetAxis(3) + _player.Input.GetAxis(2) == 0f)
+		if (_player.Input.GetAxis(RewiredAction.Look_Vertical) + _player.Input.GetAxis(RewiredAction.Look_Horizontal) == 0f)
 		{
 			if (_timeSinceLastMoved < 30f)
 			{

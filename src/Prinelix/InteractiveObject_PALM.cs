@@ -49,60 +49,60 @@ namespace Prinelix
 		}
 		private List<InteractiveObject_PALM_LOG> GenerateTreeSegments()
 		{
-			List<InteractiveObject_PALM_LOG> list = new List<InteractiveObject_PALM_LOG>();
+			List<InteractiveObject_PALM_LOG> segments = new List<InteractiveObject_PALM_LOG>();
 			// The first segment sits at height 1.638; each later one is SEGMENT_OFFSET higher, so
 			// for _treeNumber 3 they stand at 1.638, 3.668 and 5.698.
-			float num = 1.638f;
-			Vector3 localPosition = new Vector3(_treeTrunk.localPosition.x, num, _treeTrunk.localPosition.z);
-			InteractiveObject_PALM_LOG interactiveObject_PALM_LOG = MultiplayerMng.Instantiate<InteractiveObject_PALM_LOG>(TreeManager.Instance.TreeSegments[0].PrefabId, MiniGuid.New());
-			interactiveObject_PALM_LOG.transform.rotation = base.transform.rotation;
+			float baseHeight = 1.638f;
+			Vector3 localPosition = new Vector3(_treeTrunk.localPosition.x, baseHeight, _treeTrunk.localPosition.z);
+			InteractiveObject_PALM_LOG segment = MultiplayerMng.Instantiate<InteractiveObject_PALM_LOG>(TreeManager.Instance.TreeSegments[0].PrefabId, MiniGuid.New());
+			segment.transform.rotation = base.transform.rotation;
 			// Parenting first lets localPosition be given in the tree's space; unparenting then
 			// leaves the log at that world pose.
-			interactiveObject_PALM_LOG.transform.parent = base.transform;
-			interactiveObject_PALM_LOG.transform.localPosition = localPosition;
-			interactiveObject_PALM_LOG.transform.parent = null;
-			interactiveObject_PALM_LOG.TransformParent = StrandedWorld.Instance.SaveDynamicContainer;
-			interactiveObject_PALM_LOG.Parent();
-			list.Add(interactiveObject_PALM_LOG);
+			segment.transform.parent = base.transform;
+			segment.transform.localPosition = localPosition;
+			segment.transform.parent = null;
+			segment.TransformParent = StrandedWorld.Instance.SaveDynamicContainer;
+			segment.Parent();
+			segments.Add(segment);
 			// A tree with _treeNumber 1 has just the base segment plus the top.
 			if (_treeNumber != 1)
 			{
-				localPosition = new Vector3(_treeTrunk.localPosition.x, num + 2.03f, _treeTrunk.localPosition.z);
+				localPosition = new Vector3(_treeTrunk.localPosition.x, baseHeight + 2.03f, _treeTrunk.localPosition.z);
 				// Picks the TreeSegments prefab index: 2 for middle pieces, 1 for the fourth piece
 				// of a four-segment tree.
-				int num2 = 1;
+				int segmentPrefabIndex = 1;
 				if (_treeNumber == 2)
 				{
-					num2 = 2;
+					segmentPrefabIndex = 2;
 				}
 				for (int i = 1; i < _treeNumber; i++)
 				{
-					interactiveObject_PALM_LOG = MultiplayerMng.Instantiate<InteractiveObject_PALM_LOG>(TreeManager.Instance.TreeSegments[num2].PrefabId, MiniGuid.New());
-					interactiveObject_PALM_LOG.transform.rotation = base.transform.rotation;
-					interactiveObject_PALM_LOG.transform.parent = base.transform;
-					interactiveObject_PALM_LOG.transform.localPosition = localPosition;
-					interactiveObject_PALM_LOG.transform.parent = null;
-					interactiveObject_PALM_LOG.TransformParent = StrandedWorld.Instance.SaveDynamicContainer;
-					interactiveObject_PALM_LOG.Parent();
-					list.Add(interactiveObject_PALM_LOG);
+					segment = MultiplayerMng.Instantiate<InteractiveObject_PALM_LOG>(TreeManager.Instance.TreeSegments[segmentPrefabIndex].PrefabId, MiniGuid.New());
+					segment.transform.rotation = base.transform.rotation;
+					segment.transform.parent = base.transform;
+					segment.transform.localPosition = localPosition;
+					segment.transform.parent = null;
+					segment.TransformParent = StrandedWorld.Instance.SaveDynamicContainer;
+					segment.Parent();
+					segments.Add(segment);
 					localPosition += new Vector3(0f, 2.03f, 0f);
-					num2 = 2;
+					segmentPrefabIndex = 2;
 					if (_treeNumber == 4 && i == 3)
 					{
-						num2 = 1;
+						segmentPrefabIndex = 1;
 					}
 				}
 			}
-			InteractiveObject_PALM_LOG interactiveObject_PALM_LOG2 = MultiplayerMng.Instantiate<InteractiveObject_PALM_LOG>(TreeManager.Instance.TreeTopSegement.PrefabId, MiniGuid.New());
-			interactiveObject_PALM_LOG2.transform.rotation = base.transform.rotation;
-			interactiveObject_PALM_LOG2.transform.parent = base.transform;
+			InteractiveObject_PALM_LOG topSegment = MultiplayerMng.Instantiate<InteractiveObject_PALM_LOG>(TreeManager.Instance.TreeTopSegement.PrefabId, MiniGuid.New());
+			topSegment.transform.rotation = base.transform.rotation;
+			topSegment.transform.parent = base.transform;
 			// Top height is 1.65 + 2.03 * _treeNumber, e.g. 7.74 for a three-segment tree.
-			interactiveObject_PALM_LOG2.transform.localPosition = new Vector3(0f, 1.65f + 2.03f * (float)_treeNumber, 0f);
-			interactiveObject_PALM_LOG2.transform.parent = null;
-			interactiveObject_PALM_LOG2.TransformParent = StrandedWorld.Instance.SaveDynamicContainer;
-			interactiveObject_PALM_LOG2.Parent();
-			list.Add(interactiveObject_PALM_LOG2);
-			return list;
+			topSegment.transform.localPosition = new Vector3(0f, 1.65f + 2.03f * _treeNumber, 0f);
+			topSegment.transform.parent = null;
+			topSegment.TransformParent = StrandedWorld.Instance.SaveDynamicContainer;
+			topSegment.Parent();
+			segments.Add(topSegment);
+			return segments;
 		}
 		private void GenerateFruit()
 		{
@@ -112,14 +112,14 @@ namespace Prinelix
 			{
 				return;
 			}
-			Vector3 localPosition = new Vector3(0f, 1f + 2.03f * (float)_treeNumber, 0f);
+			Vector3 localPosition = new Vector3(0f, 1f + 2.03f * _treeNumber, 0f);
 			GameObject gameObject = UnityEngine.Object.Instantiate(_fruitSpawnerPrefab);
 			gameObject.transform.parent = base.transform;
 			gameObject.transform.localPosition = localPosition;
 			// The seed comes from the tree's position, so every peer and every session picks the
 			// same count; it is capped at 63 and needs at least one spawner child.
-			int num = Mathf.Min(StrandedWorld.Instance.GenerateLocalSeed(base.transform.position).Range(1, gameObject.transform.childCount), 63);
-			for (int i = 0; i < num; i++)
+			int fruitCount = Mathf.Min(StrandedWorld.Instance.GenerateLocalSeed(base.transform.position).Range(1, gameObject.transform.childCount), 63);
+			for (int i = 0; i < fruitCount; i++)
 			{
 				// Fruit ids are derived from the tree's ReferenceId and index, so master and
 				// clients agree on them without sending them.
@@ -182,23 +182,23 @@ namespace Prinelix
 			// ReplicateConnectTreeSegments.
 			if (Game.Mode.IsMaster())
 			{
-				List<InteractiveObject_PALM_LOG> list = GenerateTreeSegments();
-				ReplicatedConnectTreeSegments(list);
+				List<InteractiveObject_PALM_LOG> segments = GenerateTreeSegments();
+				ReplicatedConnectTreeSegments(segments);
 				// Impulse is at least 10; 20 / count only exceeds it for a single entry, which
 				// this list never is.
-				float num = Mathf.Max(10f, 20f / (float)list.Count);
-				list[list.Count - 1].rigidbody.AddForce(_fallDir * num, ForceMode.Impulse);
+				float impulse = Mathf.Max(10f, 20f / segments.Count);
+				segments[segments.Count - 1].rigidbody.AddForce(_fallDir * impulse, ForceMode.Impulse);
 			}
 			// Players climbing a ladder on this tree are taken off it before the tree is
 			// destroyed.
-			Ladders componentInChildren = GetComponentInChildren<Ladders>();
-			if (componentInChildren != null)
+			Ladders ladder = GetComponentInChildren<Ladders>();
+			if (ladder != null)
 			{
-				foreach (IPlayer allPlayer in PlayerRegistry.AllPlayers)
+				foreach (IPlayer player in PlayerRegistry.AllPlayers)
 				{
-					if (allPlayer.Movement.activeLadder == componentInChildren)
+					if (player.Movement.activeLadder == ladder)
 					{
-						allPlayer.Movement.ExitLadder();
+						player.Movement.ExitLadder();
 					}
 				}
 			}
@@ -215,29 +215,29 @@ namespace Prinelix
 		/// </summary>
 		private static void ConnectTreeSegments(List<InteractiveObject_PALM_LOG> segments)
 		{
-			int num = 0;
+			int linkedCount = 0;
 			for (int i = 0; i < segments.Count - 1; i++)
 			{
-				InteractiveObject_PALM_LOG interactiveObject_PALM_LOG = segments[i];
+				InteractiveObject_PALM_LOG segment = segments[i];
 				InteractiveObject_PALM_LOG connectedAboveLog = segments[i + 1];
 				if (i > 0)
 				{
 					InteractiveObject_PALM_LOG connectedBelowLog = segments[i - 1];
-					interactiveObject_PALM_LOG.ConnectedBelowLog = connectedBelowLog;
+					segment.ConnectedBelowLog = connectedBelowLog;
 				}
-				interactiveObject_PALM_LOG.ConnectedAboveLog = connectedAboveLog;
-				FixedJoint obj = segments[i].gameObject.AddComponent<FixedJoint>();
-				obj.connectedBody = connectedAboveLog.rigidbody;
-				obj.breakForce = float.PositiveInfinity;
-				obj.breakTorque = float.PositiveInfinity;
-				interactiveObject_PALM_LOG.FixedJoint = obj;
-				num++;
+				segment.ConnectedAboveLog = connectedAboveLog;
+				FixedJoint joint = segments[i].gameObject.AddComponent<FixedJoint>();
+				joint.connectedBody = connectedAboveLog.rigidbody;
+				joint.breakForce = float.PositiveInfinity;
+				joint.breakTorque = float.PositiveInfinity;
+				segment.FixedJoint = joint;
+				linkedCount++;
 			}
 			// The loop stops before the last entry, so the top segment's below link is set here.
-			if (num > 0)
+			if (linkedCount > 0)
 			{
-				InteractiveObject_PALM_LOG connectedBelowLog2 = segments[num - 1];
-				segments[num].ConnectedBelowLog = connectedBelowLog2;
+				InteractiveObject_PALM_LOG below = segments[linkedCount - 1];
+				segments[linkedCount].ConnectedBelowLog = below;
 			}
 		}
 		public void AttachFruit(InteractiveObject_FOOD fruit, Transform position)

@@ -207,35 +207,35 @@ namespace Prinelix
 			{
 				// Searches the whole chain for a dragged segment; if one exists, the other
 				// segments get a small downward impulse.
-				bool flag = false;
+				bool anyDragging = false;
 				for (InteractiveObject_PALM_LOG connectedAboveLog = this; connectedAboveLog != null; connectedAboveLog = connectedAboveLog._connectedAboveLog)
 				{
 					if (connectedAboveLog.IsDragging)
 					{
-						flag = true;
+						anyDragging = true;
 						break;
 					}
 				}
-				if (!flag)
+				if (!anyDragging)
 				{
-					for (InteractiveObject_PALM_LOG connectedAboveLog = _connectedBelowLog; connectedAboveLog != null; connectedAboveLog = connectedAboveLog._connectedBelowLog)
+					for (InteractiveObject_PALM_LOG log = _connectedBelowLog; log != null; log = log._connectedBelowLog)
 					{
-						if (connectedAboveLog.IsDragging)
+						if (log.IsDragging)
 						{
-							flag = true;
+							anyDragging = true;
 							break;
 						}
 					}
 				}
-				if (flag)
+				if (anyDragging)
 				{
 					for (InteractiveObject_PALM_LOG connectedAboveLog = _connectedAboveLog; connectedAboveLog != null; connectedAboveLog = connectedAboveLog._connectedAboveLog)
 					{
 						connectedAboveLog.rigidbody.AddForce(Vector3.up * -0.1f, ForceMode.Impulse);
 					}
-					for (InteractiveObject_PALM_LOG connectedAboveLog = _connectedBelowLog; connectedAboveLog != null; connectedAboveLog = connectedAboveLog._connectedBelowLog)
+					for (InteractiveObject_PALM_LOG log = _connectedBelowLog; log != null; log = log._connectedBelowLog)
 					{
-						connectedAboveLog.rigidbody.AddForce(Vector3.up * -0.1f, ForceMode.Impulse);
+						log.rigidbody.AddForce(Vector3.up * -0.1f, ForceMode.Impulse);
 					}
 				}
 			}
@@ -265,16 +265,16 @@ namespace Prinelix
 				rigidbody.isKinematic = true;
 			}
 			base.Load(data);
-			JObject field = data.GetField("ConnectedAboveLog");
-			if (field != null)
+			JObject aboveField = data.GetField("ConnectedAboveLog");
+			if (aboveField != null)
 			{
-				MiniGuid connectedAboveLogData = field.GetValue<string>().ToMiniGuid();
+				MiniGuid connectedAboveLogData = aboveField.GetValue<string>().ToMiniGuid();
 				LevelLoader.CurrentLoader.DeferredLoading.Add(delegate
 				{
-					InteractiveObject_PALM_LOG interactiveObject_PALM_LOG = MultiplayerMng.FindObject<InteractiveObject_PALM_LOG>(connectedAboveLogData);
-					if (interactiveObject_PALM_LOG != null)
+					InteractiveObject_PALM_LOG aboveLog = MultiplayerMng.FindObject<InteractiveObject_PALM_LOG>(connectedAboveLogData);
+					if (aboveLog != null)
 					{
-						_connectedAboveLog = interactiveObject_PALM_LOG;
+						_connectedAboveLog = aboveLog;
 						// Only the lower log of a pair rebuilds the joint, matching
 						// ConnectTreeSegments; it uses default break limits, not infinity.
 						_fixedJoint = base.gameObject.AddComponent<FixedJoint>();
@@ -286,16 +286,16 @@ namespace Prinelix
 					}
 				});
 			}
-			JObject field2 = data.GetField("ConnectedBelowLog");
-			if (field2 != null)
+			JObject belowField = data.GetField("ConnectedBelowLog");
+			if (belowField != null)
 			{
-				MiniGuid connectedBelowLogData = field2.GetValue<string>().ToMiniGuid();
+				MiniGuid connectedBelowLogData = belowField.GetValue<string>().ToMiniGuid();
 				LevelLoader.CurrentLoader.DeferredLoading.Add(delegate
 				{
-					InteractiveObject_PALM_LOG interactiveObject_PALM_LOG = MultiplayerMng.FindObject<InteractiveObject_PALM_LOG>(connectedBelowLogData);
-					if (interactiveObject_PALM_LOG != null)
+					InteractiveObject_PALM_LOG belowLog = MultiplayerMng.FindObject<InteractiveObject_PALM_LOG>(connectedBelowLogData);
+					if (belowLog != null)
 					{
-						_connectedBelowLog = interactiveObject_PALM_LOG;
+						_connectedBelowLog = belowLog;
 					}
 					else
 					{
@@ -304,7 +304,7 @@ namespace Prinelix
 				});
 			}
 			// Linked logs stay non-pickable; the links themselves are only set later.
-			if (field != null || field2 != null)
+			if (aboveField != null || belowField != null)
 			{
 				CanPickUp = false;
 			}

@@ -28,45 +28,45 @@ namespace Prinelix
         /// </summary>
         public override void DoReward()
         {
-            InteractiveObject itemWithMaxHalfStaminaForTransfer = GameObject.Instantiate<InteractiveObject>(_reward);
+            InteractiveObject localCopy = GameObject.Instantiate<InteractiveObject>(_reward);
 
             // Only the first player with room gets the notice, and break stops any further
             // notices.
             foreach(var player in PlayerRegistry.AllPlayers)
             {
-                if(player.Holder.Storage.CanPush(itemWithMaxHalfStaminaForTransfer, true))
+                if(player.Holder.Storage.CanPush(localCopy, true))
                 {
-                    PlatformLocalizedText x = new PlatformLocalizedText();
-                    x.SetTerm("INVENTORY_MENU_NTF_ITEM_STORED_DESC");
-                    x.SetArgs(new string[] { (itemWithMaxHalfStaminaForTransfer).DisplayName });
-                    x.SetActions(new int[] { 12 });
-                    LocalizedNotification.Post(player, NotificationPriority.Immediate, 8f, x, true);
+                    PlatformLocalizedText notice = new PlatformLocalizedText();
+                    notice.SetTerm("INVENTORY_MENU_NTF_ITEM_STORED_DESC");
+                    notice.SetArgs(new string[] { localCopy.DisplayName });
+                    notice.SetActions(new int[] { RewiredAction.Inventory_Menu });
+                    LocalizedNotification.Post(player, NotificationPriority.Immediate, 8f, notice, true);
                     break;
                 }
             }
 
-            BravaNia.Destroy<InteractiveObject>(itemWithMaxHalfStaminaForTransfer);
+            BravaNia.Destroy<InteractiveObject>(localCopy);
 
             // Clients stop here so the networked reward is spawned once, by the host.
             if(MPExtensions.IsClient(Game.Mode))
             {
                 return;
             }
-            InteractiveObject itemWithMaxHalfStaminaForTransfer2 = MultiplayerMng.Instantiate<InteractiveObject>(_reward.PrefabId, MiniGuid.New());
+            InteractiveObject rewardItem = MultiplayerMng.Instantiate<InteractiveObject>(_reward.PrefabId, MiniGuid.New());
 
             foreach (var player in PlayerRegistry.AllPlayers)
             {
-                if (player.Holder.Storage.CanPush(itemWithMaxHalfStaminaForTransfer2, true))
+                if (player.Holder.Storage.CanPush(rewardItem, true))
                 {
                     // The item goes to the first player with room, and return skips the ground
                     // placement below.
-                    player.Holder.Storage.ReplicatedPush(itemWithMaxHalfStaminaForTransfer2 as IPickupable);
+                    player.Holder.Storage.ReplicatedPush(rewardItem as IPickupable);
                     return;
                 }
             }
 
             // When nobody has room, the item is placed at the first registered player's position.
-            itemWithMaxHalfStaminaForTransfer2.transform.position = PlayerRegistry.AllPlayers.FirstOrDefault_NonAlloc().transform.position;
+            rewardItem.transform.position = PlayerRegistry.AllPlayers.FirstOrDefault_NonAlloc().transform.position;
         }
     }
 }

@@ -373,14 +373,14 @@ namespace Prinelix.Terrain
       // the same zone.
       _random.Reinitialise(StrandedWorld.WORLD_SEED - zone.Seed);
 
-      // num2 is the total rarity weight used for the weighted pick below.
-      float num2 = 0f;
+      // totalRarity is the total rarity weight used for the weighted pick below.
+      float totalRarity = 0f;
       if (zoneObjects.Objects.Length != 0)
       {
-        for (int index2 = 0; index2 < zoneObjects.Objects.Length; ++index2)
+        for (int i = 0; i < zoneObjects.Objects.Length; ++i)
         {
-          ZoneObject zoneObject = zoneObjects.Objects[index2];
-          num2 += zoneObject.Rarity;
+          ZoneObject zoneObject = zoneObjects.Objects[i];
+          totalRarity += zoneObject.Rarity;
         }
       }
 
@@ -393,31 +393,31 @@ namespace Prinelix.Terrain
 
       // Each of the maxObjectCount attempts rolls spawnChance as a percentage. Every success
       // places an object at the same manualPosition relative to the zone, with no rotation.
-      for (int index1 = 0; index1 < zoneObjects.maxObjectCount; ++index1)
+      for (int attempt = 0; attempt < zoneObjects.maxObjectCount; ++attempt)
       {
         if (_random.NextDouble() < zoneObjects.spawnChance / 100f)
         {
-          int index2 = 0;
+          int chosenIndex = 0;
           if (zoneObjects.Objects.Length != 0)
           {
             // Weighted pick: a draw in [0, total) walks the cumulative weights. For example,
             // rarities 1, 3 with a draw of 2.5 give 2.5 >= 1, then 1.5 < 3, so index 1 is chosen.
             // A draw that falls past every weight keeps index 0.
-            double num3 = _random.NextDouble() * num2;
-            for (int index3 = 0; index3 < zoneObjects.Objects.Length; ++index3)
+            double draw = _random.NextDouble() * totalRarity;
+            for (int i = 0; i < zoneObjects.Objects.Length; ++i)
             {
-              if (num3 < zoneObjects.Objects[index3].Rarity)
+              if (draw < zoneObjects.Objects[i].Rarity)
               {
-                index2 = index3;
+                chosenIndex = i;
                 break;
               }
-              num3 -= zoneObjects.Objects[index3].Rarity;
+              draw -= zoneObjects.Objects[i].Rarity;
             }
           }
 
           Vector3 pos = zone.transform.position + zoneObjects.manualPosition;
           Quaternion rot = Quaternion.identity;
-          IGenerationObject obj = zoneObjects.Objects[index2].Obj;
+          IGenerationObject obj = zoneObjects.Objects[chosenIndex].Obj;
 
           generationCallback(obj, pos, rot, zone);
         }
@@ -434,13 +434,13 @@ namespace Prinelix.Terrain
       _random.Reinitialise(StrandedWorld.WORLD_SEED - zone.Seed);
 
 
-      float num2 = 0f;
+      float totalRarity = 0f;
       if (zoneObjects.Objects.Length != 0)
       {
-        for (int index2 = 0; index2 < zoneObjects.Objects.Length; ++index2)
+        for (int i = 0; i < zoneObjects.Objects.Length; ++i)
         {
-          ZoneObject zoneObject = zoneObjects.Objects[index2];
-          num2 += zoneObject.Rarity;
+          ZoneObject zoneObject = zoneObjects.Objects[i];
+          totalRarity += zoneObject.Rarity;
         }
       }
 
@@ -474,19 +474,19 @@ namespace Prinelix.Terrain
                 {
                   if (generationPoint.steepNess < zoneObjects.maxSteepness && generationPoint.steepNess > zoneObjects.minSteepness)
                   {
-                    int index2 = 0;
+                    int chosenIndex = 0;
                     if (zoneObjects.Objects.Length != 0)
                     {
-                      double num3 = _random.NextDouble() * num2;
-                      for (int index3 = 0; index3 < zoneObjects.Objects.Length; ++index3)
+                      double draw = _random.NextDouble() * totalRarity;
+                      for (int i = 0; i < zoneObjects.Objects.Length; ++i)
                       {
-                        if (num3 < zoneObjects.Objects[index3].Rarity)
+                        if (draw < zoneObjects.Objects[i].Rarity)
                         {
-                          index2 = index3;
+                          chosenIndex = i;
                           break;
                         }
 
-                        num3 -= zoneObjects.Objects[index3].Rarity;
+                        draw -= zoneObjects.Objects[i].Rarity;
                       }
                     }
 
@@ -522,7 +522,7 @@ namespace Prinelix.Terrain
                     if (zoneObjects.occupyPoint)
                       generationPoint.Occupied = true;
 
-                    IGenerationObject obj = zoneObjects.Objects[index2].Obj;
+                    IGenerationObject obj = zoneObjects.Objects[chosenIndex].Obj;
 
                     generationCallback(obj, pos, rot, zone);
                     if (zoneObjects.maxObjectCount != 0)

@@ -181,7 +181,7 @@ namespace Prinelix.Testing
 
 		private void ConvertLookUpTable(Texture2D texture)
 		{
-			if ((bool)texture)
+			if (texture)
 			{
 				// The table's height must equal the floor of the square root of its width. For
 				// example, a width of 256 needs a height of 16.
@@ -192,33 +192,33 @@ namespace Prinelix.Testing
 				}
 				// The x and z sizes are fixed at 16, so the loops below only copy the whole table
 				// when the width is 256.
-				int num = 16;
-				int height = ((Texture)texture).height;
-				int num2 = 16;
+				int width = 16;
+				int height = texture.height;
+				int depth = 16;
 				Color[] pixels = texture.GetPixels();
-				Color[] array = new Color[pixels.Length];
-				for (int i = 0; i < num; i++)
+				Color[] texels = new Color[pixels.Length];
+				for (int i = 0; i < width; i++)
 				{
 					for (int j = 0; j < height; j++)
 					{
-						for (int k = 0; k < num2; k++)
+						for (int k = 0; k < depth; k++)
 						{
 							// Each source row holds sixteen slices of 16 texels placed side by
 							// side. This rearranges them so each slice is its own 16×height layer
 							// of the 3D texture.
-							array[i + j * num + k * num * height] = pixels[i + j * num * num2 + k * num];
+							texels[i + j * width + k * width * height] = pixels[i + j * width * depth + k * width];
 						}
 					}
 				}
 				// Destroys any 3D texture left from an earlier conversion before making a new one.
-				if ((bool)_inscatterEncoded)
+				if (_inscatterEncoded)
 				{
-					UnityEngine.Object.DestroyImmediate((UnityEngine.Object)_inscatterEncoded);
+					UnityEngine.Object.DestroyImmediate(_inscatterEncoded);
 				}
-				_inscatterEncoded = new Texture3D(num, height, num2, TextureFormat.ARGB32, mipChain: false);
+				_inscatterEncoded = new Texture3D(width, height, depth, TextureFormat.ARGB32, mipChain: false);
 				_inscatterEncoded.wrapMode = TextureWrapMode.Clamp;
 				_inscatterEncoded.filterMode = FilterMode.Bilinear;
-				_inscatterEncoded.SetPixels(array);
+				_inscatterEncoded.SetPixels(texels);
 				_inscatterEncoded.Apply();
 			}
 			else
@@ -303,34 +303,34 @@ namespace Prinelix.Testing
 
 		private void CalculateSunAndMoonPosition()
 		{
-			float f = (float)Math.PI / 180f * _latitude;
-			float num = Mathf.Sin(f);
-			float num2 = Mathf.Cos(f);
-			float f2 = (float)Math.PI / 180f * _longitude;
+			float LATITUDE = (float)Math.PI / 180f * _latitude;
+			float sinLat = Mathf.Sin(LATITUDE);
+			float cosLat = Mathf.Cos(LATITUDE);
+			float LONGITUDE = (float)Math.PI / 180f * _longitude;
 			// The solar declination, in radians, is found from the day of year. _date starts at
 			// 180, and _latitude and _longitude are never assigned here, so they stay at 0.
-			float f3 = 0.4093f * Mathf.Sin(0.017073873f * (_date - 81f));
-			float num3 = Mathf.Sin(f3);
-			float num4 = Mathf.Cos(f3);
+			float DECLINATION_OF_THE_SUN = 0.4093f * Mathf.Sin(0.017073873f * (_date - 81f));
+			float sinDecl = Mathf.Sin(DECLINATION_OF_THE_SUN);
+			float cosDecl = Mathf.Cos(DECLINATION_OF_THE_SUN);
 			// Rounds the longitude down to whole 15-degree time zones. For example, 37° gives zone
 			// 2.
-			float num5 = (int)(_longitude / 15f);
-			float num6 = (float)Math.PI / 12f * num5;
+			float timezone = (int)(_longitude / 15f);
+			float meanZoneTimeInRadians = (float)Math.PI / 12f * timezone;
 			// The solar time in hours is the clock time plus the equation-of-time terms, plus
 			// 3.8197 (12/π) times the gap, in radians, between the zone meridian and the real
 			// longitude.
-			float f4 = _timeOfDay + 0.17f * Mathf.Sin(0.03369f * (_date - 80f)) - 0.129f * Mathf.Sin(0.017699113f * (_date - 8f)) + 3.8197186f * (num6 - f2);
-			float f5 = (float)Math.PI / 12f * f4;
-			float num7 = Mathf.Sin(f5);
-			float num8 = Mathf.Cos(f5);
+			float meanSolarTimeInHours = _timeOfDay + 0.17f * Mathf.Sin(0.03369f * (_date - 80f)) - 0.129f * Mathf.Sin(0.017699113f * (_date - 8f)) + 3.8197186f * (meanZoneTimeInRadians - LONGITUDE);
+			float meanSolarTimeInRadians = (float)Math.PI / 12f * meanSolarTimeInHours;
+			float sinSolarTime = Mathf.Sin(meanSolarTimeInRadians);
+			float cosSolarTime = Mathf.Cos(meanSolarTimeInRadians);
 			// This gives the solar altitude from the latitude, declination and hour angle. The
 			// next lines give the azimuth.
-			float num9 = Mathf.Asin(num * num3 - num2 * num4 * num8);
-			float num10 = (0f - num4) * num7;
-			float num11 = num2 * num3 - num * num4 * num8;
-			float num12 = Mathf.Atan2(num10, num11);
-			float theta = (float)Math.PI / 2f - num9;
-			float phi = num12;
+			float ALTITUDE_ANGLE = Mathf.Asin(sinLat * sinDecl - cosLat * cosDecl * cosSolarTime);
+			float x = -cosDecl * sinSolarTime;
+			float y = cosLat * sinDecl - sinLat * cosDecl * cosSolarTime;
+			float AZIMUTH = Mathf.Atan2(x, y);
+			float theta = (float)Math.PI / 2f - ALTITUDE_ANGLE;
+			float phi = AZIMUTH;
 			_sunIlluminary.transform.position = _transform.position + _transform.rotation * SphericalToCartesian(_sunOrbitRadius, theta, phi);
 			_sunIlluminary.transform.LookAt(_transform.position);
 			// The moon is placed at the polar angle θ+π with the same φ, which puts it opposite
@@ -345,41 +345,41 @@ namespace Prinelix.Testing
 			// This brings back the same solar altitude that CalculateSunAndMoonPosition worked
 			// out, in radians.
 			_altitude = (float)Math.PI / 2f - theta;
-			float b = Mathf.Abs(_altitude);
-			float num = (float)Math.PI / 180f;
-			float num2 = (float)Math.PI / 15f;
+			float absAltitude = Mathf.Abs(_altitude);
+			float sunFadeBand = (float)Math.PI / 180f;
+			float moonFadeBand = (float)Math.PI / 15f;
 			if (_altitude > 0f)
 			{
 				_moonIlluminary.enabled = false;
 				_sunIlluminary.enabled = true;
 				// The sun fades in over its first 1° above the horizon. For example, at 0.5° it
 				// shines at half of _sunLightIntensity.
-				float num3 = Mathf.Lerp(0f, _sunLightIntensity, Mathf.Abs(b) / num);
-				_sunIlluminary.intensity = ((Mathf.Abs(b) < num) ? num3 : _sunLightIntensity);
+				float sunIntensity = Mathf.Lerp(0f, _sunLightIntensity, Mathf.Abs(absAltitude) / sunFadeBand);
+				_sunIlluminary.intensity = ((Mathf.Abs(absAltitude) < sunFadeBand) ? sunIntensity : _sunLightIntensity);
 			}
 			else
 			{
 				_moonIlluminary.enabled = true;
 				_sunIlluminary.enabled = false;
 				// The moon fades in over 12° (π/15) as the sun sinks below the horizon.
-				float num4 = Mathf.Lerp(0f, _moonLightIntensity, Mathf.Abs(b) / num2);
-				_moonIlluminary.intensity = ((Mathf.Abs(b) < num2) ? num4 : _moonLightIntensity);
+				float moonIntensity = Mathf.Lerp(0f, _moonLightIntensity, Mathf.Abs(absAltitude) / moonFadeBand);
+				_moonIlluminary.intensity = ((Mathf.Abs(absAltitude) < moonFadeBand) ? moonIntensity : _moonLightIntensity);
 			}
 			// The gradients run over the day: 0 is midnight, 0.5 is noon and 1 is 24:00.
 			float time = 1f / 24f * _timeOfDay;
-			Color color = _sunLightColorGradient.Evaluate(time);
-			Color color2 = _moonLightColorGradient.Evaluate(time);
-			_sunIlluminary.color = color;
-			_moonIlluminary.color = color2;
-			Color color3 = _ambientGroundColorGradient.Evaluate(time);
+			Color sunColor = _sunLightColorGradient.Evaluate(time);
+			Color moonColor = _moonLightColorGradient.Evaluate(time);
+			_sunIlluminary.color = sunColor;
+			_moonIlluminary.color = moonColor;
+			Color groundColor = _ambientGroundColorGradient.Evaluate(time);
 			// Uses the colour CalculateAmbientColor made earlier this frame, so Update must call
 			// that method first.
 			RenderSettings.ambientLight = _ambientLightColor;
-			RenderSettings.ambientEquatorColor = Color.Lerp(color3, _ambientLightColor, 0.6f);
-			RenderSettings.ambientGroundColor = color3;
+			RenderSettings.ambientEquatorColor = Color.Lerp(groundColor, _ambientLightColor, 0.6f);
+			RenderSettings.ambientGroundColor = groundColor;
 			if (_environmentReflectionProbe.gameObject.activeSelf)
 			{
-				_environmentReflectionProbe.backgroundColor = color3;
+				_environmentReflectionProbe.backgroundColor = groundColor;
 			}
 		}
 
@@ -401,15 +401,15 @@ namespace Prinelix.Testing
 		/// </summary>
 		private Vector3 SphericalToCartesian(float radius, float theta, float phi)
 		{
-			float num = Mathf.Sin(theta);
-			float num2 = Mathf.Cos(theta);
-			float num3 = Mathf.Sin(phi);
-			float num4 = Mathf.Cos(phi);
-			Vector3 zero = Vector3.zero;
-			zero.x = radius * num * num4;
-			zero.y = radius * num2;
-			zero.z = radius * num * num3;
-			return zero;
+			float sinTheta = Mathf.Sin(theta);
+			float cosTheta = Mathf.Cos(theta);
+			float sinPhi = Mathf.Sin(phi);
+			float cosPhi = Mathf.Cos(phi);
+			Vector3 position = Vector3.zero;
+			position.x = radius * sinTheta * cosPhi;
+			position.y = radius * cosTheta;
+			position.z = radius * sinTheta * sinPhi;
+			return position;
 		}
 	}
 }
