@@ -80,22 +80,22 @@ public class Achievements : MonoBehaviour, INeedPlayerComponent, ISaveable
 
 	private bool GetAchieved(Prinelix.AccountServices.EAchievement ach)
 	{
-		int num = (int)ach;
+		int index = (int)ach;
 		// Index 0 and values at or past the array length count as not achieved.
-		if (num > 0 && num < _achieved.Length)
+		if (index > 0 && index < _achieved.Length)
 		{
-			return _achieved[num];
+			return _achieved[index];
 		}
 		return false;
 	}
 
 	private void SetAchieved(Prinelix.AccountServices.EAchievement ach, bool value)
 	{
-		int num = (int)ach;
+		int index = (int)ach;
 		// Writes to index 0 or to an out-of-range index are dropped.
-		if (num > 0 && num < _achieved.Length)
+		if (index > 0 && index < _achieved.Length)
 		{
-			_achieved[num] = value;
+			_achieved[index] = value;
 		}
 	}
 
@@ -103,8 +103,8 @@ public class Achievements : MonoBehaviour, INeedPlayerComponent, ISaveable
 	{
 		// The array has one slot per enum name, so flag indices rely on enum values running from 0
 		// to count minus 1.
-		int num = Enum.GetNames(typeof(Prinelix.AccountServices.EAchievement)).Length;
-		_achieved = new bool[num];
+		int count = Enum.GetNames(typeof(Prinelix.AccountServices.EAchievement)).Length;
+		_achieved = new bool[count];
 	}
 
 	public void SetPlayer(Prinelix.IPlayer player)
@@ -208,13 +208,13 @@ public class Achievements : MonoBehaviour, INeedPlayerComponent, ISaveable
 	{
 		// This counts zones that hold at least one campfire, not campfires. Three fires on one
 		// island add 1.
-		int num = Prinelix.Singleton<StrandedWorld>.Instance.Zones.Sum((Zone z) => (z.Attributes.CampFires <= 0) ? 
+		int zonesWithCampFire = Prinelix.Singleton<StrandedWorld>.Instance.Zones.Sum((Zone z) => (z.Attributes.CampFires <= 0) ? 
             0 : 1);
-		if (num >= 5)
+		if (zonesWithCampFire >= 5)
 		{
 			DoAchievement(Prinelix.AccountServices.EAchievement.ANOTHER_DAY_ANOTHER_SHORE);
 		}
-		if (num >= 10)
+		if (zonesWithCampFire >= 10)
 		{
 			DoAchievement(Prinelix.AccountServices.EAchievement.COLUMBUS);
 		}
@@ -477,24 +477,15 @@ public class Achievements : MonoBehaviour, INeedPlayerComponent, ISaveable
 				}
 			}
 		}
-		bool value = data.GetField("usedLoom").GetValue<bool>();
-		_usedLoom = value;
-		bool value2 = data.GetField("usedCompass").GetValue<bool>();
-		_usedCompass = value2;
-		int value3 = data.GetField("daysWithoutHop").GetValue<int>();
-		_daysWithoutHop = value3;
-		int value4 = data.GetField("daysWithoutFish").GetValue<int>();
-		_daysWithoutFish = value4;
-		int value5 = data.GetField("daysWithoutMeat").GetValue<int>();
-		_daysWithoutMeat = value5;
-		int value6 = data.GetField("toolsCrafted").GetValue<int>();
-		_toolsCrafted = value6;
-		int value7 = data.GetField("missionTrophiesCrafted").GetValue<int>();
-		_missionTrophiesCrafted = value7;
-		int value8 = data.GetField("corrugatedFurnitureCrafted").GetValue<int>();
-		_corrugatedFurnitureCrafted = value8;
-		int value9 = data.GetField("sheltersScavenged").GetValue<int>();
-		_sheltersScavenged = value9;
+		_usedLoom = data.GetField("usedLoom").GetValue<bool>();
+		_usedCompass = data.GetField("usedCompass").GetValue<bool>();
+		_daysWithoutHop = data.GetField("daysWithoutHop").GetValue<int>();
+		_daysWithoutFish = data.GetField("daysWithoutFish").GetValue<int>();
+		_daysWithoutMeat = data.GetField("daysWithoutMeat").GetValue<int>();
+		_toolsCrafted = data.GetField("toolsCrafted").GetValue<int>();
+		_missionTrophiesCrafted = data.GetField("missionTrophiesCrafted").GetValue<int>();
+		_corrugatedFurnitureCrafted = data.GetField("corrugatedFurnitureCrafted").GetValue<int>();
+		_sheltersScavenged = data.GetField("sheltersScavenged").GetValue<int>();
 		// If pilesCrafted is absent, the current count is kept.
 		JObject field2 = data.GetField("pilesCrafted");
 		if (field2 != null)

@@ -61,11 +61,11 @@ public class AudioActorFactory<TAudioActor> : IDisposable where TAudioActor : Au
 	private TAudioActor Pop()
 	{
 		// Reused actors keep their last pitch and volume, so both are reset here.
-		TAudioActor val = ((_actorPool.Count <= 0) ? Create_() : _actorPool.Pop());
-		val.Source.Pitch = 1f;
-		val.Source.Volume = 1f;
-		_activeActors.Add(val);
-		return val;
+		TAudioActor actor = ((_actorPool.Count <= 0) ? Create_() : _actorPool.Pop());
+		actor.Source.Pitch = 1f;
+		actor.Source.Volume = 1f;
+		_activeActors.Add(actor);
+		return actor;
 	}
 
 	public void Pool_(TAudioActor audioActor)

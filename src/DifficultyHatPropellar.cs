@@ -9,8 +9,8 @@ public class DifficultyHatPropellar : MonoBehaviour
 	private void Update()
 	{
 		// Spins 80 degrees per second around the local Y axis, independent of frame rate.
-		int num = 80;
-		float d = (float)num * Time.deltaTime;
-		((Component)_hatPropellar).transform.Rotate(0f, d, 0f);
+		int degreesPerSecond = 80;
+		float angle = (float)degreesPerSecond * Time.deltaTime;
+		_hatPropellar.transform.Rotate(0f, angle, 0f);
 	}
 }

@@ -389,19 +389,14 @@ public class FollowSpawn : CellObjectSpawner, IHashCollection {
 	}
 
 	public void ClearPatch(Vector3 position, float radius) {
-		SpawnGrid[,] array = _spawnGrids;
-		int upperBound = array.GetUpperBound(0);
-		int upperBound2 = array.GetUpperBound(1);
-		for (int j = array.GetLowerBound(0); j <= upperBound; j++) {
-			for (int k = array.GetLowerBound(1); k <= upperBound2; k++) {
-				// Iterates the spawned objects under the tile's Objects holder, from the last child
-				// down, so removing a child does not skip the next one.
-				Transform objects = array[j, k].Objects;
-				for (int i = objects.childCount - 1; i >= 0; i--) {
-					Transform current = objects.GetChild(i);
-					if (Vector3.Distance(current.position, position) <= radius) {
-						ObjectPoolManager.DestroyPooled(current.gameObject);
-					}
+		foreach (SpawnGrid grid in _spawnGrids) {
+			// Iterates the spawned objects under the tile's Objects holder, from the last child
+			// down, so removing a child does not skip the next one.
+			Transform objects = grid.Objects;
+			for (int i = objects.childCount - 1; i >= 0; i--) {
+				Transform current = objects.GetChild(i);
+				if (Vector3.Distance(current.position, position) <= radius) {
+					ObjectPoolManager.DestroyPooled(current.gameObject);
 				}
 			}
 		}

@@ -224,7 +224,7 @@ public class LootContainerSpawner : SaveablePrefab
     public override JObject Save()
     {
         JObject jObject = base.Save();
-        JObject transformData = JSerializer.Serialize((Component)this.transform);
+        JObject transformData = JSerializer.Serialize(this.transform);
         jObject.AddField("Transform", transformData);
         jObject.AddField("containersGenerated", JSerializer.Serialize(  (object)this._containersGenerated));
         jObject.AddField("Scavenged", JSerializer.Serialize(  (object)this._scavenged) );

@@ -51,8 +51,8 @@ public class MapLoader : ILoader
 				}
 				// A result of zero means there is no usable id, so the entry is logged and
 				// skipped.
-				uint num = Prinelix.Serialization.Prefabs.ConvertLegacyPrefabId(prefab);
-				if (num == 0)
+				uint prefabId = Prinelix.Serialization.Prefabs.ConvertLegacyPrefabId(prefab);
+				if (prefabId == 0)
 				{
 					Debug.LogError("MapLoader::LoadMap:: Error loading instantiated object with empty prefab id.");
 					continue;
@@ -60,11 +60,11 @@ public class MapLoader : ILoader
 				GameObject result = null;
 				// The first reference whose Id matches is used. If none match, result stays null
 				// and the entry is only logged.
-				foreach (LE_Object current2 in Singleton<LE_LevelEditorMain>.Instance.MapObjectReferences)
+				foreach (LE_Object mapObject in Singleton<LE_LevelEditorMain>.Instance.MapObjectReferences)
 				{
-					if (current2.Id == num)
+					if (mapObject.Id == prefabId)
 					{
-						result = UnityEngine.Object.Instantiate(current2.gameObject);
+						result = UnityEngine.Object.Instantiate(mapObject.gameObject);
 						// Strips Unity's "(Clone)" suffix so the object keeps the prefab's name.
 						result.name = result.name.Replace("(Clone)", "");
 						break;
@@ -87,7 +87,7 @@ public class MapLoader : ILoader
 				}
 				else
 				{
-					Debug.LogError("mapLoader:: Error loading object " + num + " :: no object to be instantiated!");
+					Debug.LogError("mapLoader:: Error loading object " + prefabId + " :: no object to be instantiated!");
 				}
 			}
 		}

@@ -146,7 +146,7 @@ public static class Options
         jobject.AddField("Audio", SavingUtilities.Save(Options._audioSettings));
 
         // Attempt to save the file with proper error handling
-        bool flag = false;
+        bool saveSucceeded = false;
         // FileMode.Create truncates an existing file before writing, so a failure midway can leave
         // a fragment. The fragment is deleted below, and the next Load then finds no file and
         // keeps defaults instead of parsing it.
@@ -165,16 +165,16 @@ public static class Options
             }
             // This is set only after both usings are disposed, so the final flush to disk is
             // covered by the try, and a flush error lands in the catch.
-            flag = true;
+            saveSucceeded = true;
         }
         catch (Exception ex)
         {
-            flag = false;
+            saveSucceeded = false;
             Debug.LogError("Options::Save:: Could not save options to file.\n" + ex);
         }
         
         // If save was successful, trigger saved event
-        if (flag)
+        if (saveSucceeded)
         {
             // Saved is raised only after a complete write. On failure the exception is not
             // rethrown, and callers learn of it only through the log.
@@ -350,18 +350,18 @@ public static class Options
 					// The first Read skips the object's opening character. An optional "\r" (13)
 					// and then "\n" (10) are consumed to tell whether the file was written with
 					// line breaks.
-					bool flag = streamReader.Peek() == 13;
-					if (flag)
+					bool hasCarriageReturn = streamReader.Peek() == 13;
+					if (hasCarriageReturn)
 					{
 						streamReader.Read();
 					}
-					bool flag2 = streamReader.Peek() == 10;
-					if (flag2)
+					bool hasLineFeed = streamReader.Peek() == 10;
+					if (hasLineFeed)
 					{
 						streamReader.Read();
 					}
 					string value;
-					if (flag || flag2)
+					if (hasCarriageReturn || hasLineFeed)
 					{
 						// With line breaks, the version is taken from the next line
 						value = streamReader.ReadLine().Trim().Substring(12, 7);

@@ -56,9 +56,9 @@ public class ProjectileObject : ConstructionObject, IPickupable, IAnimatablePrim
   {
     // Captured before the base call, which may change Owner; only an unowned projectile is
     // destroyed when its thrower leaves.
-    bool flag = !Owner.IsNullOrDestroyed();
+    bool hadOwner = !Owner.IsNullOrDestroyed();
     base.OnPlayerDisconnect(disconnectedEvent);
-    if (!flag)
+    if (!hadOwner)
     {
       if (!this._projectileMovement.Thrower.IsNullOrDestroyed() && this._projectileMovement.Thrower.Id == disconnectedEvent.PlayerId)
       {

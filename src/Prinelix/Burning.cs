@@ -80,8 +80,7 @@ namespace Prinelix
         public void Load( JObject data )
         {
             // The key must match the one written by Save.
-            float deserialize = data.GetField( "fuelPoints" ).GetValue<float>();
-            _fuelHours = deserialize;
+            _fuelHours = data.GetField( "fuelPoints" ).GetValue<float>();
         }
     }
 }

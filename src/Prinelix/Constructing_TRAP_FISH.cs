@@ -432,8 +432,7 @@ namespace Prinelix
             // Without this field the current value is kept.
             if( field )
             {
-                DateTime deserialize1 = JSerializer.Deserialize<DateTime>( field );
-                _lastCaughtTime = deserialize1;
+                _lastCaughtTime = JSerializer.Deserialize<DateTime>( field );
             }
             
             JObject p = data.GetField( "TrapSet" );

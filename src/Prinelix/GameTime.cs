@@ -128,9 +128,7 @@ namespace Prinelix
         {
             get
             {
-                var result = DeltaTimeSecond / MINUTES_IN_ONE_HOUR;
-
-                return result;
+                return DeltaTimeSecond / MINUTES_IN_ONE_HOUR;
             }
         }
 
@@ -138,9 +136,7 @@ namespace Prinelix
         {
             get
             {
-                var result = DeltaTimeMinute / MINUTES_IN_ONE_HOUR;
-                
-                return result;
+                return DeltaTimeMinute / MINUTES_IN_ONE_HOUR;
             }
         }
 
@@ -148,9 +144,7 @@ namespace Prinelix
         {
             get
             {
-                var result = DeltaTimeHour / 24;
-                
-                return result;
+                return DeltaTimeHour / 24;
             }
         }
         

@@ -699,20 +699,15 @@ public class InteractiveObject : BaseObject, IPickupable, IAnimatablePrimary, IU
             _burning.Load(burningData);
         }
 
-        float _dp = data.GetField("durabilityPoints").GetValue<float>();
-        this._durabilityPoints = _dp;
+        this._durabilityPoints = data.GetField("durabilityPoints").GetValue<float>();
 
-        bool _dsIntrct = data.GetField("isInteractive").GetValue<bool>();
-        this._canInteract = _dsIntrct;
+        this._canInteract = data.GetField("isInteractive").GetValue<bool>();
 
-        bool _dscanUse = data.GetField("canUse").GetValue<bool>();
-        this._canUse = _dscanUse;
+        this._canUse = data.GetField("canUse").GetValue<bool>();
 
-        bool _dsCanUseOnObject = data.GetField("canUseOnObjects").GetValue<bool>();
-        this._canUseOnObjects = _dsCanUseOnObject;
+        this._canUseOnObjects = data.GetField("canUseOnObjects").GetValue<bool>();
 
-        bool _dsDmg = data.GetField("canDamage").GetValue<bool>();
-        this._canDamage = _dsDmg;
+        this._canDamage = data.GetField("canDamage").GetValue<bool>();
     }
     #endregion
 }

@@ -258,8 +258,7 @@ namespace Prinelix
             // Without this field the current value is kept.
             if( field )
             {
-                DateTime deserialize1 = JSerializer.Deserialize<DateTime>( field );
-                _lastHarvestedTime = deserialize1;
+                _lastHarvestedTime = JSerializer.Deserialize<DateTime>( field );
             }
 
             // Polling starts here because Start returns early while loading.

@@ -101,7 +101,7 @@ namespace Prinelix
 
      public bool CanInteract { get; set; } = true;
       
-      bool IQueryWaves.Active => (UnityEngine.Object)this.gameObject != (UnityEngine.Object)null && this.gameObject.activeInHierarchy;
+      bool IQueryWaves.Active => this.gameObject != null && this.gameObject.activeInHierarchy;
 
       IEnumerable<WaveQuery> IQueryWaves.WaveQueries
       {

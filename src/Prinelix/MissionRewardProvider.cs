@@ -10,9 +10,7 @@ namespace Prinelix
 
         public IMissionReward[] GetRewards()
         {
-            var rewards = _rewards;
-
-            return rewards;
+            return _rewards;
         }
 
         public void DoRewards(IPlayer player)

@@ -51,17 +51,17 @@ namespace Prinelix
 
 		public IDictionary<FlockSpecies, FlockData> GetFlockData()
 		{
-			Dictionary<FlockSpecies, FlockData> dictionary = new Dictionary<FlockSpecies, FlockData>();
-			foreach (KeyValuePair<global::Zone.BiomeType, List<FlockData>> keyValuePair in this._biomeFlocks)
+			Dictionary<FlockSpecies, FlockData> flocksBySpecies = new Dictionary<FlockSpecies, FlockData>();
+			foreach (KeyValuePair<global::Zone.BiomeType, List<FlockData>> biomeEntry in this._biomeFlocks)
 			{
-				foreach (FlockData flockData in keyValuePair.Value)
+				foreach (FlockData flockData in biomeEntry.Value)
 				{
 					// Each species may appear only once across all biomes, because Add throws on a
 					// duplicate key.
-					dictionary.Add(flockData.Species, flockData);
+					flocksBySpecies.Add(flockData.Species, flockData);
 				}
 			}
-			return dictionary;
+			return flocksBySpecies;
 		}
 
 		private Dictionary<global::Zone.BiomeType, List<FlockData>> _biomeFlocks;

@@ -888,8 +888,7 @@ namespace Renmelia
             {
                 if (referenceId.IsDefault() || BravaNia.IsNullOrDestroyed(_instance))
                 {
-                    T t = default(T);
-                    return t;
+                    return default(T);
                 }
 
                 //search
@@ -919,8 +918,7 @@ namespace Renmelia
                 var entity = BoltNetwork.FindEntity(new NetworkId(networkId));
                 if (null == entity)
                 {
-                    T t = default(T);
-                    return t;
+                    return default(T);
                 }
 
                 return entity.GetComponent<T>();
@@ -929,8 +927,7 @@ namespace Renmelia
             {
                 LogError($"Error while finding entity {networkId}: {e.Message}\n{e.StackTrace}");
 
-                T t = default(T);
-                return t;
+                return default(T);
             }
         }
 

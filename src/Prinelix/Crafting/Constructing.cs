@@ -561,12 +561,12 @@ public class Constructing : BaseObject, IConstructable, ISelectable {
 			// capsule, and takes the first that is free.
 			for (int x = -1; x < 2; x++) {
 				for (int z = -1; z < 2; z++) {
-					var currentCheckLength = new Vector3(x, 0F, z);
-					var test = pointA + currentCheckLength;
-					var test2 = pointB + currentCheckLength;
+					var offset = new Vector3(x, 0F, z);
+					var shiftedA = pointA + offset;
+					var shiftedB = pointB + offset;
 					
-					if (!Physics.CheckCapsule(test, test2, characterController.radius, mask)) {
-						translatePoint = Vector3.up + currentCheckLength;
+					if (!Physics.CheckCapsule(shiftedA, shiftedB, characterController.radius, mask)) {
+						translatePoint = Vector3.up + offset;
 						return true;
 					}
 				}

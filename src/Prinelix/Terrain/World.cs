@@ -281,11 +281,10 @@ namespace Prinelix.Terrain
 
                 return result;
             }
-            LoadingResult result2 = new LoadingResult();
-
-            result2.Succeeded = true;
-
-            return result2;
+            return new LoadingResult
+            {
+                Succeeded = true
+            };
         }
 
         /// <summary>
@@ -364,22 +363,20 @@ namespace Prinelix.Terrain
             {
                 if (Directory.GetDirectories(FilePath.WORLD_FOLDER).Length == 0)
                 {
-                    LoadingResult result2 = new LoadingResult();
-
-                    result2.Message = "WORLD_MSG_EMPTY_WORLD_FOLDER";
-                    result2.Succeeded = false;
-
-                    return result2;
+                    return new LoadingResult
+                    {
+                        Message = "WORLD_MSG_EMPTY_WORLD_FOLDER",
+                        Succeeded = false
+                    };
                 }
             }
             catch (Exception e)
             {
-                LoadingResult result3 = new LoadingResult();
-
-                result3.Message = e.Message;
-                result3.Succeeded = false;
-
-                return result3;
+                return new LoadingResult
+                {
+                    Message = e.Message,
+                    Succeeded = false
+                };
             }
 
             try
@@ -397,41 +394,37 @@ namespace Prinelix.Terrain
                             string mapFolderName = Path.GetFileName(mapPath);
                             if(!Maps.ValidateMapFolder(PathTools.Combine(worldFolder,mapFolderName), mapFolderName))
                             {
-                                LoadingResult result4 = new LoadingResult();
-
-                                result4.Message = "WORLD_MSG_MISSING_MAP_FOLDER " + mapFolderName;
-                                result4.Succeeded = false;
-
-                                return result4;
+                                return new LoadingResult
+                                {
+                                    Message = "WORLD_MSG_MISSING_MAP_FOLDER " + mapFolderName,
+                                    Succeeded = false
+                                };
                             }
                         }
                     }
                     else
                     {
-                        LoadingResult result5 = new LoadingResult();
-
-                        result5.Message = "WORLD_MSG_MISSING_WORLD_FOLDER";
-                        result5.Succeeded = false;
-
-                        return result5;
+                        return new LoadingResult
+                        {
+                            Message = "WORLD_MSG_MISSING_WORLD_FOLDER",
+                            Succeeded = false
+                        };
                     }
                 }
             }
-            catch (Exception e2)
+            catch (Exception e)
             {
-                LoadingResult result6 = new LoadingResult();
-
-                result6.Message = e2.Message;
-                result6.Succeeded = false;
-
-                return result6;
+                return new LoadingResult
+                {
+                    Message = e.Message,
+                    Succeeded = false
+                };
             }
 
-            LoadingResult result7 = new LoadingResult();
-
-            result7.Succeeded = true;
-
-            return result7;
+            return new LoadingResult
+            {
+                Succeeded = true
+            };
         }
 
         private static Map CreateProceduralMap(int index, int seed)

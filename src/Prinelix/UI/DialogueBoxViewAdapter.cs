@@ -199,40 +199,40 @@ namespace Prinelix.UI
                     no.Text = "BUTTON_NO";
                     break;
                 case DialogueButton.YesNoCancel:
-                    var y = CreateButton();
-                    y.Click += OnAccept;
-                    y.Text = "BUTTON_YES";
+                    var yesButton = CreateButton();
+                    yesButton.Click += OnAccept;
+                    yesButton.Text = "BUTTON_YES";
 
-                    var n = CreateButton();
-                    n.Click += OnDecline;
-                    n.Text = "BUTTON_NO";
+                    var noButton = CreateButton();
+                    noButton.Click += OnDecline;
+                    noButton.Text = "BUTTON_NO";
 
-                    var c = CreateButton();
-                    c.Click += OnCancel;
-                    c.Text = "BUTTON_CANCEL";
+                    var cancelButton = CreateButton();
+                    cancelButton.Click += OnCancel;
+                    cancelButton.Text = "BUTTON_CANCEL";
                     break;
                 case DialogueButton.Custom:
                     // Each custom button appears only when its label is non-empty, so one to three
                     // buttons may exist.
                     if (!string.IsNullOrEmpty(Action1))
                     {
-                        var a = CreateButton();
-                        a.Click += OnAccept;
-                        a.Text = Action1;
+                        var action1Button = CreateButton();
+                        action1Button.Click += OnAccept;
+                        action1Button.Text = Action1;
                     }
 
                     if (!string.IsNullOrEmpty(Action2))
                     {
-                        var b = CreateButton();
-                        b.Click += OnDecline;
-                        b.Text = Action2;
+                        var action2Button = CreateButton();
+                        action2Button.Click += OnDecline;
+                        action2Button.Text = Action2;
                     }
 
                     if (!string.IsNullOrEmpty(Action3))
                     {
-                        var d = CreateButton();
-                        d.Click += OnCancel;
-                        d.Text = Action3;
+                        var action3Button = CreateButton();
+                        action3Button.Click += OnCancel;
+                        action3Button.Text = Action3;
                     }
                     break;
                 case DialogueButton.None:

@@ -227,11 +227,11 @@ namespace Prinelix.UI
 			{
 				resolution = Screen.width + " x " + Screen.height;
 			}
-			int num = _view.ResolutionButton.Elements.FindIndex((IOptionElementData r) => r.Text.Equals(resolution, StringComparison.OrdinalIgnoreCase));
+			int index = _view.ResolutionButton.Elements.FindIndex((IOptionElementData r) => r.Text.Equals(resolution, StringComparison.OrdinalIgnoreCase));
 			// If no entry matches, the control keeps its previous selection.
-			if (num != -1)
+			if (index != -1)
 			{
-				_view.ResolutionButton.SelectedIndex = num;
+				_view.ResolutionButton.SelectedIndex = index;
 			}
 		}
 
@@ -435,8 +435,8 @@ namespace Prinelix.UI
 		{
 			// Maps slider value 0..1 to a whole degree value between 60 and 90. For example, 0.5
 			// gives 75, shown as "75.0"; 0.99 gives 89 because the cast truncates.
-			int num = 60 + (int)((float)30 * value);
-			_view.FieldOfViewSlider.ValueText = $"{num:f1}";
+			int fieldOfView = 60 + (int)(30f * value);
+			_view.FieldOfViewSlider.ValueText = $"{fieldOfView:f1}";
 		}
 
 		/// <summary>
@@ -500,15 +500,15 @@ namespace Prinelix.UI
 		{
 			// Expects "W x H". For example, "1280 x 720" splits on 'x' into "1280 " and " 720";
 			// Trim removes the spaces before parsing.
-			string[] array = resolution.Split('x');
-			if (!int.TryParse(array[0].Trim(), out width))
+			string[] parts = resolution.Split('x');
+			if (!int.TryParse(parts[0].Trim(), out width))
 			{
 				// On failure both outputs are zeroed and the resolution is not changed.
 				width = 0;
 				height = 0;
 				return false;
 			}
-			if (!int.TryParse(array[1].Trim(), out height))
+			if (!int.TryParse(parts[1].Trim(), out height))
 			{
 				width = 0;
 				height = 0;
