@@ -16,7 +16,7 @@ namespace Prinelix.UI
 
     private void Update()
     {
-      var current = EventSystem.main.currentSelectedGameObject;
+      var current = EventSystem.current.currentSelectedGameObject;
 
       if (current == null)
       {

@@ -200,7 +200,7 @@ namespace Prinelix.UI
 
             // Tab only moves focus from the name field to the visibility option; it does nothing
             // elsewhere.
-            if (EventSystem.main.currentSelectedGameObject == _view.InputField.transform.gameObject)
+            if (EventSystem.current.currentSelectedGameObject == _view.InputField.transform.gameObject)
             {
                 if (playerInput.GetButtonDown((int)MapActions.UI_Tab))
                 {

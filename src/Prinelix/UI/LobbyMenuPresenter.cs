@@ -162,7 +162,7 @@ namespace Prinelix.UI {
             _view.Show();
             _selectedFilterWidget = _view.GetFirstButton() as TMPLabelButtonViewAdapter;
             _selectedFilterWidget.Select();
-            EventSystem.main.SetSelectedGameObject(_selectedFilterWidget.transform.gameObject);
+            EventSystem.current.SetSelectedGameObject(_selectedFilterWidget.transform.gameObject);
 
             SubscribeToInputEvents();
 

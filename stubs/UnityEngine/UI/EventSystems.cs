@@ -29,12 +29,6 @@ namespace UnityEngine.EventSystems
             set { s_Current = value; }
         }
 
-        // The name the game's callers use for the current event system.
-        public static EventSystem main
-        {
-            get { return current; }
-        }
-
         public GameObject currentSelectedGameObject
         {
             get { return _currentSelected; }
