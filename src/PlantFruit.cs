@@ -96,8 +96,6 @@ public class PlantFruit
   private void Fruit_Detached(IAttachable sender)
   {
     var food = sender as InteractiveObject_FOOD;
-    if (food != null)
-      food.DetachedEvent -= Fruit_Detached;
     if (food != null && food == this._fruit)
     {
       LastHarvestedTime = GameTime.Now;
