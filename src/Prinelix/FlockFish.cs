@@ -211,7 +211,7 @@ namespace Prinelix
         public override void Load(Serialization.Json.JObject data)
         {
             base.Load(data);
-            CreateBoids(3);
+            CreateBoids((int)data.GetField("Pop").GetValue<float>());
         }
     }
 }

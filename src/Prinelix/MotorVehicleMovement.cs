@@ -125,9 +125,9 @@ namespace Prinelix
       else
       {
         // The flag makes the event fire once per empty tank, and fuel is pinned at zero.
+        _fuel = 0.0f;
         if (!_ranOutOfFuel)
         {
-          _fuel = 0.0f;
           _ranOutOfFuel = true;
           OnFuelRanOut();
         }

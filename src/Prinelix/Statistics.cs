@@ -1225,10 +1225,13 @@ namespace Prinelix
 
                     if (SavingUtilities.Load(effect, effectSaveData))
                     {
+                        var startedTime = effect.StartedTime;
                         if (!this.ApplyStatusEffect(effect, true))
                         {
                             Debug.Log("Statistics::Load:: Effect already added.", this);
                         }
+                        // Applying stamps the effect as new; a loaded one keeps its saved start.
+                        effect.StartedTime = startedTime;
                     }
                     else
                     {

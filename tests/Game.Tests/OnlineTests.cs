@@ -238,6 +238,13 @@ namespace Game.Tests
             host.Run("click BUTTON_OK");
             Assert.Contains("Message: WRONG_CODE_MESSAGE", host.Run("screen"));
             Assert.Empty(_errors);
+
+            // Back, and Join again: a connection lost on this visit (Bolt's callback) is answered with the error too.
+            host.Run("click BUTTON_OK");
+            host.Run("click BackButton");
+            host.Run("click PlayOnlineJoinButton");
+            UnityEngine.Object.FindObjectOfType<MultiplayerMng>().Disconnected(null);
+            Assert.Contains("PLAY_ONLINE_MENU_CREATE_SESSION_CREATING_ERROR_CONNECTING", Dialogs());
         }
 
         // ---- the rules they rest on ----

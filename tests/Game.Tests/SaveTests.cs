@@ -74,6 +74,8 @@ namespace Game.Tests
         {
             Player player = StartNewGame();
             GameTime.Instance.Tick = 1500.5f;
+            GameCalendar.Instance.Day = 11;
+            Assert.True(player.Statistics.ApplyStatusEffect(StatusEffect.BLEEDING));
             GameCalendar.Instance.Day = 12;
             player.transform.position = new Vector3(10.5f, 2f, -33.25f);
             _errors.Clear();
@@ -88,12 +90,15 @@ namespace Game.Tests
             GameTime.Instance.Tick = 100f;
             GameCalendar.Instance.Day = 1;
             player.transform.position = Vector3.zero;
+            player.Statistics.RemoveStatusEffect(StatusEffect.BLEEDING);
 
             LoadGame(SaveManager.LoadSaveFile(Mode));
 
             Assert.Equal(1500.5f, GameTime.Instance.Tick);
             Assert.Equal(12, GameCalendar.Instance.Day);
             Assert.Equal(new Vector3(10.5f, 2f, -33.25f), player.transform.position);
+            // The bleeding keeps the day it started on.
+            Assert.Equal(12, player.Statistics.PlayerEffects.Single(e => e.Name == nameof(StatusEffect.BLEEDING)).StartedTime.Day);
             // The crafting combinations file is not among the game's data here, so the crafter saves none and says so on load.
             Assert.DoesNotContain(_errors, e => !e.Contains("[CraftingCombinations]"));
         }

@@ -530,11 +530,11 @@ public class Constructing : BaseObject, IConstructable, ISelectable {
 							}
 						}
 					}
-					_previousLevel = (int)currentHP;
 					// Every level collider is a trigger except at the last level, so players can
 					// walk through the lower stages.
 					_constructingLevelColliders[y].isTrigger = currentHP != _constructingLevels.Length - 1 ? true : false;
 				}
+				_previousLevel = (int)currentHP;
 			}
 		}
 	}

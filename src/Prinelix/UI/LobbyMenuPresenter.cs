@@ -131,14 +131,14 @@ namespace Prinelix.UI {
             _currentPlayerInput = input;
             _phothonSessionList = new Map<Guid, UdpSession>();
 
-            ShowSessionsDialog(
-                "PLAY_ONLINE_MENU_LOBBY_DIALOG_LOADING_TITLE",
-                "PLAY_ONLINE_MENU_LOBBY_DIALOG_LOADING_MESSAGE");
-
             if (BoltNetwork.IsRunning) {
                 Debug.LogError("Lobby: BoltNetwork is already running");
                 return;
             }
+
+            ShowSessionsDialog(
+                "PLAY_ONLINE_MENU_LOBBY_DIALOG_LOADING_TITLE",
+                "PLAY_ONLINE_MENU_LOBBY_DIALOG_LOADING_MESSAGE");
 
             Game.Mode = GameMode.Client;
             MultiplayerMng.AuthenticateUser(
@@ -150,6 +150,7 @@ namespace Prinelix.UI {
             // seconds. BoltOnSuccess stops it on a successful connect.
             _connectingCoroutine = StartCoroutine(WaitAndTimeOut(SESSION_LIST_TIMEOUT));
 
+            EventManager.AddListener<PlayerDisconnectedEvent>(OnDisconnect);
             _view.ShowView += View_ShowView;
             _view.HideView += View_HideView;
 
@@ -174,11 +175,12 @@ namespace Prinelix.UI {
         }
 
         /// <summary>
-        /// The disconnect listener is removed even when the view is already hidden, so leaving
-        /// never produces a connection-error dialog.
+        /// The disconnect listener is removed, and a pending connect or join timeout stopped, even
+        /// when the view is already hidden, so leaving never produces a connection-error dialog.
         /// </summary>
         public void Hide() {
             EventManager.RemoveListener<PlayerDisconnectedEvent>(OnDisconnect);
+            StopConnectingCoroutine();
 
             if (!_view.Visible) {
                 return;
